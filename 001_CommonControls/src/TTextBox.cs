@@ -1,0 +1,16 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Common.Controls
+{
+    /// <summary>
+    /// Subclass of TextBox that adds nothing, so it behaves exactly as its base.
+    /// </summary>
+    public class TTextBox : TextBox
+    {
+        public TTextBox()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using BelraTro.MireRa.Communication.Data;
+using ProtoBuf;
+
+
+namespace BelraTro.MireRa.Communication.Data.Command
+{
+    /// <summary>
+    /// There is no 0 member. An unset value is 0, which is not Global, so IsNeedToResponseCommand
+    /// falls back to the target list.
+    /// </summary>
+    public enum CommandTargetType
+    {
+        Global = 1,
+
+        Partion = 2,
+    }
+
+    /// <summary>
+    /// No 0 member, so a default value names no protocol.
+    /// </summary>
+    public enum CommandProtocolType
+    {
+        TCP = 1,
+
+        UDP = 2,
+
+        LongTCP = 3,
+    }
+}

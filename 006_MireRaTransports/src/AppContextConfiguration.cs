@@ -1,0 +1,18 @@
+using MireRa.Framework;
+using MireRa.Framework.Events;
+using System;
+using MireRa.CommonUtils.Appconfig;
+using MireRa.Framework.AuthInterface;
+
+namespace MireRa.Transports
+{
+    internal class AppContextConfiguration
+    {
+        internal static string GetAppConfigParam(string con)
+        {
+            // Config values are resolved through the framework's event facade under the
+            // "ConfigParam" key. A null result makes bool.TryParse fail, which reads as false.
+            return ((IFuncAggregator)MireRa.Framework.AppContext.EventFacade).Func<string>("ConfigParam", con);
+        }
+    }
+}

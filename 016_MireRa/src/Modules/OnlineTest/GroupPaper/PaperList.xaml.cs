@@ -1,0 +1,20 @@
+using MireRa.Banck;
+using MireRa.CommonUtils;
+using MireRa.CommonUtils.Util;
+using MireRa.Model.OnlineTest;
+using MireRa.Services;
+using MireRa.View;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace MireRa.Modules.OnlineTest.GroupPaper
+{
+    public partial class PaperList : UserControl
+    {
+        public PaperList()
+        {
+            this.InitializeComponent();
+            this.DataContext = new PaperListVM(this.listboxPaper);
+        }
+    }
+}

@@ -1,0 +1,76 @@
+using MireRa.ClassManager.ViewModel;
+using MireRa.CommonUtils;
+using MireRa.Interface;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+namespace MireRa.ClassManager.Model
+{
+    /// <summary>
+    /// 小组信息
+    /// </summary>
+    [JsonObject(MemberSerialization.OptIn)]
+    public class GroupModel : NotifyBase, IGroup, IGroupClass
+    {
+        /// <summary>
+        /// Not serialized; the owning GroupCollection sets it from the position.
+        /// </summary>
+        private int _index;
+        [JsonIgnore]
+        public int Index
+        {
+            get { return _index; }
+            set
+            {
+                if (value != _index)
+                {
+                    _index = value;
+                    this.RaisePropertyChanged("Index");
+                }
+            }
+        }
+
+        [JsonProperty("Id")]
+        public string Id { get; set; }
+
+        private string _name = string.Empty;
+
+        [JsonProperty("Name")]
+        public string Name
+        {
+            get
+            {
+                return _name;
+            }
+            set
+            {
+                // Throws on assigning to the name field when it is null, which only happens if
+                // null was stored here first or via JSON.
+                if (!_name.Equals(value))
+                {
+                    _name = value;
+                    this.RaisePropertyChanged("Name");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Not serialized; membership is rebuilt from each student's GroupId by
+        /// ClassModel.InitGroup.
+        /// </summary>
+        private ObservableCollection<StudentModel> _students = new ObservableCollection<StudentModel>();
+        [JsonIgnore]
+        public ObservableCollection<StudentModel> Students
+        {
+            get { return _students; }
+
+        }
+
+        IEnumerable<IStudent> IGroupClass.StudentList
+        {
+            get { return this.Students; }
+        }
+    }
+
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Linq;
+
+using log4net.Appender;
+using log4net.Core;
+using log4net.Util;
+using log4net.Layout;
+using log4net.Repository.Hierarchy;
+using log4net.Layout.Pattern;
+
+namespace MireRa.CommonUtils.Logger
+{
+    /// <summary>
+    /// 继承自log4net的Appender,多重写一个消息
+    /// </summary>
+    public class RollingFileAppenderBase2 : RollingFileAppender
+    {
+        public event Action<LoggingEvent> LoggingMessageEvent;
+        public RollingFileAppenderBase2()
+            : base()
+        {
+        }
+
+        protected override void Append(LoggingEvent loggingEvent)
+        {
+            if (LoggingMessageEvent != null)
+            {
+                LoggingMessageEvent(loggingEvent);
+            }
+
+            base.Append(loggingEvent);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using log4net;
+
+namespace MireRa.Logger
+{
+    sealed class Log : Log<Default>
+    {
+    }
+}

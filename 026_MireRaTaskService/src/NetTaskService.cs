@@ -1,0 +1,95 @@
+using MireRa.Transports;
+using Microsoft.CSharp.RuntimeBinder;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using MireRa.TaskService.Pipe;
+using System;
+using NamedPipeWrapper;
+using MireRa.TaskService.Plugins;
+
+namespace MireRa.TaskService
+{
+    /// <summary>
+    /// Wires pipe messages, plugins, the HTTP queue and transfer persistence together.
+    /// </summary>
+    public static class NetTaskService
+    {
+
+
+        private static readonly string HttpTaskMsg = "FireHttpTask";
+
+        public static void Start()
+        {
+            TaskPipeService.PipeMessageEvent += TaskPipeService_PipeMessageEvent;
+            TaskPipeService.Start();
+            // Starts a connectivity check now rather than waiting for the first timer tick.
+            Network.InvalidateState();
+
+            //插件初始化
+            PluginsManager.Instance.LoadAllAssembly();
+
+            //启动任务线程
+            HttpTaskManager.Instance.Start();
+
+            // Saved transfers are restored after the pipe, plugins and HTTP worker are running.
+            NetTaskStoreManager.Start();
+        }
+
+        public static void Stop()
+        {
+            NetTaskStoreManager.SaveAll();
+            TaskPipeService.Stop();
+        }
+
+        private static void TaskPipeService_PipeMessageEvent(PipeMessage obj)
+        {
+            // "FireHttpTask" messages carry a JSON HttpTask; AddTask replaces any Id it contains.
+            if (obj.Id == HttpTaskMsg)
+            {
+                try
+                {
+                    HttpTask task = JsonConvert.DeserializeObject<HttpTask>(obj.Message);
+                    HttpTaskManager.Instance.AddTask(task);
+                }
+                catch (Exception ex)
+                {
+                    Logger.Log.Error(ex);
+                }
+            }
+            else
+            {
+                Logger.Log.Info("TaskPipeService_PipeMessageEvent:" + obj.Id);
+                // Plugins are tried in list order. The first handler that returns true consumes
+                // the message, and a throwing handler passes it on to the next one.
+                foreach (var item in PluginsManager.Instance.PluginModuleList)
+                {
+                    try
+                    {
+                        if (item.MessageHander(obj.Id, obj.Message))
+                        {
+                            break;
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Log.Error(ex);
+                    }
+                }
+            }
+
+
+        }
+
+
+        public static void PushMessage(string pipeName, string id, string content)
+        {
+            var client = new PipeClientService(pipeName);
+            // If the pipe can't be reached, the message is dropped without logging.
+            if (client.CanConnect)
+            {
+                client.PushMessage(new PipeMessage { Id = id, Message = content }, null);
+            }
+        }
+
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace Quanevel.Common.Events
+{
+    /// <summary>
+    /// Defines methods that wrap a delegate and can return the original delegate.
+    /// </summary>
+    public interface IDelegateReference
+    {
+        /// <summary>
+        /// Gets the delegate that is wrapped by this reference object.
+        /// </summary>
+        Delegate Target { get; }
+    }
+}
