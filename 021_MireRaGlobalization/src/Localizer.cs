@@ -92,8 +92,8 @@ namespace MireRa.Globalization {
         }
 
         /// <summary>
-        /// A stored setting wins; otherwise the UI culture picks the language, and Default comes
-        /// back when no entry matches, as for "vi".
+        /// A stored setting wins; otherwise the UI culture picks the language, and English comes
+        /// back when no entry matches, as for "vi" (as GetMainAPPLanguage falls back).
         /// </summary>
         private static Language GetLanguage() {
             Language language;
@@ -106,7 +106,7 @@ namespace MireRa.Globalization {
             // ChineseSimplified.
             return cache.Where(entity => entity.Value != null && entity.Value.Name == item)
                         .Select(entity => entity.Key)
-                        .FirstOrDefault();
+                        .DefaultIfEmpty(Language.English).First();
         }
         /// <summary>
         /// Swaps the dictionary before saving, so a missing DynamicResourceDictionary throws and

@@ -11,6 +11,11 @@ namespace BelraTro.MireRa.Communication.Data.Heartbeat
         Available = 0,
 
         /// <summary>
+        /// 可用（同 Available）
+        /// </summary>
+        Allowed = Available,
+
+        /// <summary>
         /// 去重
         /// </summary>
         Reuse = 1,

@@ -9,6 +9,10 @@ namespace MireRa.Device.AnswerCard
     public enum VoteType : byte
     {
         /// <summary>
+        /// 无
+        /// </summary>
+        None = 0x00,
+        /// <summary>
         /// A
         /// </summary>
         A = 0x01,
@@ -39,6 +43,15 @@ namespace MireRa.Device.AnswerCard
         /// <summary>
         /// 正确
         /// </summary>
-        Right = 0x80
+        Right = 0x80,
+        /// <summary>
+        /// 数字键1–6（与 C–F、错误、正确同位）
+        /// </summary>
+        C1 = 0x04,
+        C2 = 0x08,
+        C3 = 0x10,
+        C4 = 0x20,
+        C5 = 0x40,
+        C6 = 0x80
     }
 }

@@ -186,7 +186,15 @@ namespace MireRa.Device.CKAnswerCard
         /// <summary>
         /// 判断
         /// </summary>
-        Judgment = 0x03
+        Judgment = 0x03,
+        /// <summary>
+        /// 单选（同 SingleChoice）
+        /// </summary>
+        SingleSelection = SingleChoice,
+        /// <summary>
+        /// 判断（同 Judgment）
+        /// </summary>
+        Judge = Judgment
     }
     /// <summary>
     /// 回答选项
@@ -225,7 +233,16 @@ namespace MireRa.Device.CKAnswerCard
         /// <summary>
         /// I
         /// </summary>
-        I = 0x80
+        I = 0x80,
+        /// <summary>
+        /// 第1、2项（判断题：正确、错误）
+        /// </summary>
+        Item1 = 0x01,
+        Item2 = 0x02,
+        /// <summary>
+        /// 全部选项
+        /// </summary>
+        AllChoice = 0xFF
     }
     /// <summary>
     /// 判断题回答选项
