@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
-using MireRa.NetTask.Common;
 
 namespace MireRa.NetTask
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
-using MireRa.NetTask.Common;
 
 namespace MireRa.NetTask
 {

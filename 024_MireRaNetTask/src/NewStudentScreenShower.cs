@@ -1,4 +1,3 @@
-using MireRa.NetTask.Common;
 using System;
 using System.Collections.Generic;
 using System.Threading;

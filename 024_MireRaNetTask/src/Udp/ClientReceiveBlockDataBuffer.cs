@@ -1,4 +1,3 @@
-using MireRa.NetTask.Common;
 using System.Net;
 
 namespace MireRa.NetTask.Udp

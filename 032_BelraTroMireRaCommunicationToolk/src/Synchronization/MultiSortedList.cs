@@ -139,5 +139,36 @@ namespace BelraTro.MireRa.Communication.Toolkit.Synchronization
                 }
             }
         }
+
+        /// <summary>
+        /// 获取ValueList
+        /// </summary>
+        public IList<N> ValueList
+        {
+            get
+            {
+                lock (this.lockObj)
+                {
+                    return this.list.Values.ToList();
+                }
+            }
+        }
+
+        /// <summary>
+        /// 遍历集合
+        /// 注: 遍历过程会给整个集合加锁, 因此操作需迅速; 可从action中返回false退出遍历
+        /// </summary>
+        /// <param name="action"></param>
+        public void Foreach(Func<M, N, bool> action)
+        {
+            lock (this.lockObj)
+            {
+                foreach (var item in this.list)
+                {
+                    if (!action(item.Key, item.Value))
+                        break;
+                }
+            }
+        }
     }
 }

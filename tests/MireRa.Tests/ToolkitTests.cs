@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using BelraTro.MireRa.Communication.Toolkit.Encrypt;
+using BelraTro.MireRa.Communication.Toolkit.Pipe;
+using BelraTro.MireRa.Communication.Toolkit.Synchronization;
+using Xunit;
+
+namespace MireRa.Tests
+{
+    public class ToolkitTests
+    {
+        private static readonly byte[] Plain = Encoding.UTF8.GetBytes("lock screen: class-1");
+
+        [Fact]
+        public void XorEnXorAndDes_RoundTrip()
+        {
+            byte[] xor = XOREncryptAndDecryptHelper.Encrypt(Plain);
+            Assert.Equal((byte)(Plain[0] ^ 0xFF), xor[0]);
+            Assert.Equal(Plain, XOREncryptAndDecryptHelper.Decrypt(xor));
+
+            // EnXOR adds 7 confusion bytes that Decrypt throws away again.
+            byte[] enxor = EnXOREncryptAndDecryptHelper.Encrypt(Plain);
+            Assert.Equal(Plain.Length + 7, enxor.Length);
+            Assert.Equal(Plain, EnXOREncryptAndDecryptHelper.Decrypt(enxor));
+
+            byte[] key = Encoding.ASCII.GetBytes("k3y-8byt");
+            byte[] iv = Encoding.ASCII.GetBytes("iv-8byte");
+            byte[] des = DESEncryptAndDecryptHelper.Encrypt(Plain, key, iv);
+            Assert.NotEqual(Plain, des);
+            Assert.Equal(Plain, DESEncryptAndDecryptHelper.Decrypt(des, key, iv));
+        }
+
+        [Fact]
+        public void MultiSortedList_AtCapacityEvictsSmallestKey()
+        {
+            // The senders' backup caches rely on this: the oldest (lowest) frame id goes first.
+            var backup = new MultiSortedList<uint, string>(2);
+            backup.Add(7, "a");
+            backup.Add(5, "b");
+            backup.Add(9, "c");
+            Assert.Equal(new uint[] { 7, 9 }, backup.KeyList.ToArray());
+            Assert.Null(backup[5]);
+            Assert.Equal(new[] { "a", "c" }, backup.ValueList.ToArray());
+        }
+
+        [Fact]
+        public void Pipe_OversizedBodyIsSkippedAndFramingStaysAligned()
+        {
+            string name = "toolkit_" + Guid.NewGuid().ToString("N");
+            var received = new List<KeyValuePair<uint, byte[]>>();
+            var got = new ManualResetEventSlim();
+            using (var server = new ServerPipe(name, 1, 16))
+            {
+                server.ClientPipeDataReceived += (stamp, data) => { lock (received) received.Add(new KeyValuePair<uint, byte[]>(stamp, data)); got.Set(); };
+                server.StartPipeDataRecv();
+                using (var client = new ClientPipe(name, 3))
+                {
+                    client.Send(new byte[40]);
+                    client.Send(new byte[] { 1, 2, 3, 4, 5 });
+                    Assert.True(got.Wait(5000));
+                }
+            }
+            Assert.Single(received);
+            Assert.Equal(3u, received[0].Key);
+            Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, received[0].Value);
+        }
+    }
+}
