@@ -8,14 +8,14 @@ namespace MireRa.SystemManager
     /// <summary>
     /// 防火墙辅助类
     /// </summary>
-    class FireWallHelper
+    public class FireWallHelper
     {
 		/// <summary>
 		/// 防火墙是否开启
 		/// </summary>
 		public static bool IsFireWallEnable()
 		{
-			INetFwMgr netFwMgr = (INetFwMgr)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwMgr"));
+			INetFwMgr netFwMgr = (INetFwMgr)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwMgr"));
 			if (netFwMgr.LocalPolicy.CurrentProfile.FirewallEnabled == true)	// 防火墙是否开启
 				return true;
 			return false;
@@ -29,8 +29,8 @@ namespace MireRa.SystemManager
 		/// <param name="protocol">协议 TCP/UDP</param>
 		public static void NetFwAddPorts(string name, int port, string protocol)
 		{
-			INetFwMgr netFwMgr = (INetFwMgr)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwMgr"));
-			INetFwOpenPort portClass = (INetFwOpenPort)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwOpenPort"));
+			INetFwMgr netFwMgr = (INetFwMgr)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwMgr"));
+			INetFwOpenPort portClass = (INetFwOpenPort)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwOpenPort"));
 			portClass.Name = name;
 			portClass.Port = port;
 			// Any protocol other than "TCP" (case-insensitive) is treated as UDP.
@@ -70,7 +70,7 @@ namespace MireRa.SystemManager
 		public static void NetFwAddApps(string name, string executablePath)
 		{
 			// win8以上操作系统
-			INetFwPolicy2 policy2 = (INetFwPolicy2)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwPolicy2"));
+			INetFwPolicy2 policy2 = (INetFwPolicy2)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwPolicy2"));
 			// Activator.CreateInstance either returns an object or throws, so the else branch for
 			// the older API is not reached by a null result here.
 			if (policy2 != null)
@@ -80,7 +80,7 @@ namespace MireRa.SystemManager
 				INetFwRule rule = NetFwSearchAd(executablePath);
 				if (rule == null)
 				{
-					INetFwRule firewallRule2 = (INetFwRule) Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FWRule"));
+					INetFwRule firewallRule2 = (INetFwRule) Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FWRule"));
 					firewallRule2.ApplicationName = executablePath;
 					firewallRule2.Action = NET_FW_ACTION_.NET_FW_ACTION_ALLOW;
 					firewallRule2.Enabled = true;
@@ -106,10 +106,10 @@ namespace MireRa.SystemManager
 			else
 			{
 				// win7以下操作系统
-				INetFwMgr netFwMgr = (INetFwMgr)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwMgr"));
+				INetFwMgr netFwMgr = (INetFwMgr)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwMgr"));
 				INetFwAuthorizedApplication app =
 					(INetFwAuthorizedApplication)Activator.CreateInstance(
-						Type.GetTypeFromProgID("HNetCfg.FwAuthorizedApplication"));
+						NetFwProgID.GetTypeFromProgID("HNetCfg.FwAuthorizedApplication"));
 
 				app.Name = name;
 				app.ProcessImageFileName = executablePath;
@@ -133,7 +133,7 @@ namespace MireRa.SystemManager
 		/// <param name="protocol">协议 TCP/UDP</param>
 		public static void NetFwDelApps(int port, string protocol)
 		{
-			INetFwMgr netFwMgr = (INetFwMgr)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwMgr"));
+			INetFwMgr netFwMgr = (INetFwMgr)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwMgr"));
 			// Unlike NetFwAddPorts, this match is case-sensitive, so "tcp" removes the UDP entry.
 			if (protocol == "TCP")
 			{
@@ -150,7 +150,7 @@ namespace MireRa.SystemManager
 		/// </summary>
 		public static void NetFwDelApps(string executablePath)
 		{
-			INetFwMgr netFwMgr = (INetFwMgr)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwMgr"));
+			INetFwMgr netFwMgr = (INetFwMgr)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwMgr"));
 			INetFwAuthorizedApplications RemoveApps = netFwMgr.LocalPolicy.CurrentProfile.AuthorizedApplications;
 			RemoveApps.Remove(executablePath);
 		}
@@ -160,7 +160,7 @@ namespace MireRa.SystemManager
 		/// </summary>
 		public static bool NetFwExists(string executablePath)
 		{
-			INetFwMgr netFwMgr = (INetFwMgr)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwMgr"));
+			INetFwMgr netFwMgr = (INetFwMgr)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwMgr"));
 			INetFwAuthorizedApplication app = NetFwSearch(netFwMgr, executablePath);
 			return (app != null);
 		}
@@ -170,7 +170,7 @@ namespace MireRa.SystemManager
 		/// </summary>
 		public static INetFwAuthorizedApplication NetFwSearch(string executablePath)
 		{
-			INetFwMgr netFwMgr = (INetFwMgr)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwMgr"));
+			INetFwMgr netFwMgr = (INetFwMgr)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwMgr"));
 			return NetFwSearch(netFwMgr, executablePath);
 		}
 
@@ -192,7 +192,7 @@ namespace MireRa.SystemManager
 
 		public static INetFwRule NetFwSearchAd(string executablePath)
 		{
-			INetFwPolicy2 firewallPolicy = (INetFwPolicy2)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwPolicy2"));
+			INetFwPolicy2 firewallPolicy = (INetFwPolicy2)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwPolicy2"));
 			return NetFwSearchAd(firewallPolicy, executablePath);
 		}
 
@@ -245,7 +245,7 @@ namespace MireRa.SystemManager
 		public static void ClearNetFwRule(string executablePath)
 		{
 			int RuleCount = 0;
-			INetFwPolicy2 firewallPolicy = (INetFwPolicy2)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwPolicy2"));
+			INetFwPolicy2 firewallPolicy = (INetFwPolicy2)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwPolicy2"));
 			if (firewallPolicy != null)
 			{
 				foreach (INetFwRule app in firewallPolicy.Rules)
@@ -279,7 +279,7 @@ namespace MireRa.SystemManager
 		public static void ClearNetFwRule2(string executablePath)
 		{
 			int RuleCount = 0;
-			INetFwPolicy2 firewallPolicy = (INetFwPolicy2)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwPolicy2"));
+			INetFwPolicy2 firewallPolicy = (INetFwPolicy2)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwPolicy2"));
 			if (firewallPolicy != null)
 			{
 				foreach (INetFwRule app in firewallPolicy.Rules)
@@ -311,7 +311,7 @@ namespace MireRa.SystemManager
 		public static int NetFwRuleCount(string executablePath)
 		{
 			int RuleCount = 0;
-			INetFwPolicy2 firewallPolicy = (INetFwPolicy2)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwPolicy2"));
+			INetFwPolicy2 firewallPolicy = (INetFwPolicy2)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwPolicy2"));
 			if (firewallPolicy != null)
 			{
 				foreach (INetFwRule app in firewallPolicy.Rules)
