@@ -8,15 +8,15 @@ using log4net.Layout;
 using log4net.Repository.Hierarchy;
 using log4net.Layout.Pattern;
 
-namespace MireRa.CommonUtils.Logger
+namespace Quanevel.Common.Utility.Logger
 {
     /// <summary>
     /// 继承自log4net的Appender,多重写一个消息
     /// </summary>
-    public class RollingFileAppenderBase2 : RollingFileAppender
+    public class RollingFileAppenderBase : RollingFileAppender
     {
         public event Action<LoggingEvent> LoggingMessageEvent;
-        public RollingFileAppenderBase2()
+        public RollingFileAppenderBase()
             : base()
         {
         }

@@ -1,4 +1,3 @@
-using MireRa.Ipc.Common;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -8,6 +7,7 @@ using System.Threading.Tasks;
 
 namespace MireRa.Ipc
 {
+    using MireRa.Ipc.Common; // inside the namespace, so its GetUtf8String/GetHexString win over System.StringExtensions' copies
     /// <summary>
     /// Each value is the hundreds digit of the command codes that belong to it. Receivers get the
     /// module back as code / 100.

@@ -27,7 +27,7 @@ namespace MireRa.Ipc
         /// <summary>
         /// 内存共享管理器
         /// </summary>
-        private MemoryFileManager _memoryFileManager = new MemoryFileManager("IntelligentDesktop", maxBufferLen: MaxMessageSize);
+        private MemoryFileManager _memoryFileManager = new MemoryFileManager("IntelligentDesktop", maxFileSize: MaxMessageSize);
         /// <summary>
         /// AES Key
         /// </summary>

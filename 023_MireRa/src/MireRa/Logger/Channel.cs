@@ -6,7 +6,7 @@ using log4net.Layout;
 
 namespace MireRa.Logger
 {
-    abstract class Channel
+    public abstract class Channel
     {
         protected abstract Level GetLevel();
 

@@ -6,7 +6,7 @@ using log4net.Util;
 
 namespace MireRa.Logger
 {
-    sealed class Default : Channel
+    public sealed class Default : Channel
     {
         protected override Level GetLevel()
         {

@@ -5,7 +5,7 @@ using log4net.Core;
 
 namespace MireRa.Logger
 {
-    sealed class IPC : Channel
+    public sealed class IPC : Channel
     {
         protected override Level GetLevel()
         {

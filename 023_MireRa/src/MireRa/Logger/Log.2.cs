@@ -11,7 +11,7 @@ namespace MireRa.Logger
     using Hierarchy = log4net.Repository.Hierarchy.Hierarchy;
     using Logger = log4net.Repository.Hierarchy.Logger;
 
-    class Log<TChannel> where TChannel : Channel, new()
+    public class Log<TChannel> where TChannel : Channel, new()
     {
         static readonly ILog logger;
 
@@ -69,6 +69,9 @@ namespace MireRa.Logger
         public static void InfoFormat(IFormatProvider provider, string format, params object[] args)
             => Log<TChannel>.logger.Info(string.Format(provider, format, args));
 
+        // Callers' short form: Info("text {0}", x) formats, Info("text：", x) appends
+        public static void Info(object format, params object[] args) => Log<TChannel>.logger.Info(Format(format, args));
+
         // Log the message at the WARN level
         public static void Warn(object message) => Log<TChannel>.logger.Warn(message);
 
@@ -81,6 +84,13 @@ namespace MireRa.Logger
         // Log a formatted message string with the WARN level
         public static void WarnFormat(IFormatProvider provider, string format, params object[] args)
             => Log<TChannel>.logger.Warn(string.Format(provider, format, args));
+
+        // Warning is the callers' name for Warn
+        public static void Warning(object message) => Log<TChannel>.logger.Warn(message);
+
+        public static void Warning(object message, System.Exception exception) => Log<TChannel>.logger.Warn(message, exception);
+
+        public static void Warning(object format, params object[] args) => Log<TChannel>.logger.Warn(Format(format, args));
 
         // Log the message at the ERROR level
         public static void Error(object message) => Log<TChannel>.logger.Error(message);
@@ -95,6 +105,8 @@ namespace MireRa.Logger
         // Log a formatted message string with the ERROR level
         public static void ErrorFormat(IFormatProvider provider, string format, params object[] args)
             => Log<TChannel>.logger.Error(string.Format(provider, format, args));
+
+        public static void Error(object format, params object[] args) => Log<TChannel>.logger.Error(Format(format, args));
 
         // Log the message at the FATAL level
         public static void Fatal(object message) => Log<TChannel>.logger.Fatal(message);
@@ -127,5 +139,12 @@ namespace MireRa.Logger
         [Conditional("DEBUG")]
         public static void DebugFormat(IFormatProvider provider, string format, params object[] args)
             => Log<TChannel>.logger.Debug(string.Format(provider, format, args));
+
+        [Conditional("DEBUG")]
+        public static void Debug(object format, params object[] args) => Log<TChannel>.logger.Debug(Format(format, args));
+
+        // A text holding {0} is a format; any other text gets the arguments appended
+        static string Format(object format, object[] args)
+            => format is string s && s.Contains("{0") ? string.Format(s, args) : format + string.Concat(args);
     }
 }

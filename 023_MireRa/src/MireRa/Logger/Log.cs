@@ -2,7 +2,7 @@ using log4net;
 
 namespace MireRa.Logger
 {
-    sealed class Log : Log<Default>
+    public sealed class Log : Log<Default>
     {
     }
 }
