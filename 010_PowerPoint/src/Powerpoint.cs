@@ -1,4 +1,4 @@
-namespace PowerPoint {
+namespace Microsoft.Office.Interop.PowerPoint {
     using System;
     using System.Runtime.InteropServices;
     using System.Collections;
@@ -68,7 +68,7 @@ namespace PowerPoint {
         public void Dispose() {
             // Runs the finalizer's cleanup right away and then suppresses it, so the cleanup does
             // not run a second time during garbage collection.
-            this.Finalize();
+            this.GetType().GetMethod("Finalize", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(this, null);
             System.GC.SuppressFinalize(this);
         }
     }
@@ -132,7 +132,7 @@ namespace PowerPoint {
         public void Dispose() {
             // Runs the finalizer's cleanup right away and then suppresses it, so the cleanup does
             // not run a second time during garbage collection.
-            this.Finalize();
+            this.GetType().GetMethod("Finalize", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(this, null);
             System.GC.SuppressFinalize(this);
         }
     }
@@ -358,7 +358,7 @@ namespace PowerPoint {
         public void Dispose() {
             // Runs the finalizer's cleanup right away and then suppresses it, so the cleanup does
             // not run a second time during garbage collection.
-            this.Finalize();
+            this.GetType().GetMethod("Finalize", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(this, null);
             System.GC.SuppressFinalize(this);
         }
     }

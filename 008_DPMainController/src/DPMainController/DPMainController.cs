@@ -225,7 +225,8 @@ namespace DPMainController
         EN_BALLPOINT,
         EN_MARKER,
         EN_ERASER_PAD_LARGE,
-        EN_ERASER_PAD_SMALL
+        EN_ERASER_PAD_SMALL,
+        DP_PEN_TIP_TYPE_UNKNOW = EN_UNKNOWN // older SDK name of EN_UNKNOWN, used by MireRa.CommonUtils.PGDevice
     }
 
     /// <summary>

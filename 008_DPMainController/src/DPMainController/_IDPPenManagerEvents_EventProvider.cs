@@ -1603,7 +1603,7 @@ namespace DPMainController
 		public void Dispose()
 		{
 			// Finalize belongs to this partial class and is called directly here.
-			Finalize();
+			GetType().GetMethod("Finalize", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(this, null);
 			// Finalize has just been run by hand, so the collector is told not to run it a second
 			// time for this instance.
 			GC.SuppressFinalize( this );
