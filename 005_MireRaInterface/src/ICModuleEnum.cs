@@ -91,5 +91,45 @@ namespace MireRa.Interface
         分组挑人=45,
 
         光荣榜,
+
+        // Names used by the program's callers (another version of this list): the same features under their other names.
+        Login = 登录,
+
+        VPR_LOGIN = 声纹识别,
+
+        Minimize_Show = 启动,
+
+        Record = 录课,
+
+        Tool_Clock = 计时器,
+
+        Tool_Score = 小组评分,
+
+        Tool_SelectStudent = 随机挑人,
+
+        Tool_SpotLight = 聚光灯,
+
+        Tool_GroupSelect = 分组挑人,
+
+        StudentRollcall = 更多点名,
+
+        FileTransfer = 文件传输,
+
+        BarrageReviews = 弹幕评论,
+
+        ScreenBoardCast = 屏幕广播,
+
+        StudentLockScreen = 学生锁屏,
+
+        StudentShutdown = 学生关机,
+
+        MobilePlatform = 移动讲台,
+
+        DrawShapeModule = 形状,
+
+        // No counterpart in the list above: the values after 光荣榜.
+        StuInviligation = 光荣榜 + 1,
+
+        RescanningAnswerCard,
     }
 }

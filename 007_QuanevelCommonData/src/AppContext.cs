@@ -1,7 +1,7 @@
 using System;
-using Quanevel.Common.Events;
+using MireRa.Framework.Events;
 
-namespace Quanevel.Common.Data
+namespace MireRa.Framework
 {
     /// <summary>
     /// Holds the single application host; once a non-null host is set, any further assignment
@@ -26,6 +26,19 @@ namespace Quanevel.Common.Data
                 }
                 _Current = value;
             }
+        }
+
+        /// <summary>
+        /// The event and function facade of the current host.
+        /// </summary>
+        public static IEventFacade EventFacade
+        {
+            get { return _Current.EventFacade; }
+        }
+
+        public static T Resolve<T>()
+        {
+            return _Current.Resolve<T>();
         }
     }
 }

@@ -1,6 +1,6 @@
-using Quanevel.Common.Events;
+using MireRa.Framework.Events;
 
-namespace Quanevel.Common.Data
+namespace MireRa.Framework
 {
     /// <summary>
     /// Contract for the host stored once in AppContext.Current, exposing its event facade.
@@ -8,5 +8,7 @@ namespace Quanevel.Common.Data
     public interface IAppHost
     {
         IEventFacade EventFacade { get; }
+
+        T Resolve<T>();
     }
 }

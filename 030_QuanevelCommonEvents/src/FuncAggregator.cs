@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Quanevel.Common.Events
+namespace MireRa.Framework.Events
 {
     public class FuncAggregator : IFuncAggregator
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace Quanevel.Common.Events
+namespace MireRa.Framework.Events
 {
     /// <summary>
     /// Defines methods that wrap a delegate and can return the original delegate.

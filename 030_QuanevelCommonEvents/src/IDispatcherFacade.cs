@@ -1,6 +1,6 @@
 using System;
 
-namespace Quanevel.Common.Events
+namespace MireRa.Framework.Events
 {
     /// <summary>
     /// Provides a dispatcher facade for invoking delegates on the UI thread.

@@ -1,4 +1,4 @@
-namespace Quanevel.Common.Events
+namespace MireRa.Framework.Events
 {
     /// <summary>
     /// This interface is the main entry point for the EventAggregator.

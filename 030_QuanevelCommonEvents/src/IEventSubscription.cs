@@ -1,6 +1,6 @@
 using System;
 
-namespace Quanevel.Common.Events
+namespace MireRa.Framework.Events
 {
     /// <summary>
     /// Define the behavior of a subscription from an <see cref="EventBase"/>.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Quanevel.Common.Events
+namespace MireRa.Framework.Events
 {
     /// <summary>
     /// Define los metodos necesario para un agregador de funciones

@@ -1,4 +1,4 @@
-namespace Quanevel.Common.Events
+namespace MireRa.Framework.Events
 {
     /// <summary>
     /// Choose the thread in which a subscriber will be invoked on.

@@ -1,4 +1,4 @@
-namespace Quanevel.Common.Data.Events
+namespace MireRa.Framework
 {
     /// <summary>
     /// Payload for GeneralEvent; every constructor chains to the shorter one, so unset fields stay

@@ -1,6 +1,6 @@
-using Quanevel.Common.Events;
+using MireRa.Framework.Events;
 
-namespace Quanevel.Common.Data.Events
+namespace MireRa.Framework
 {
     /// <summary>
     /// Application-wide event carrying an EventParameter, so one event type serves many named

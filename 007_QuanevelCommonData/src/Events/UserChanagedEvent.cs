@@ -1,6 +1,7 @@
-using Quanevel.Common.Events;
+using MireRa.Framework.Events;
+using MireRa.Interface;
 
-namespace Quanevel.Common.Data.Events
+namespace MireRa.Framework
 {
     /// <summary>
     /// Published with the IUser that the current user changed to.
