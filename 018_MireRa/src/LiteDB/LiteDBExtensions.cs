@@ -9,7 +9,7 @@ namespace LiteDB
     public static class LiteDBExtensions
     {
         // ~= Query.And() 如果有性能问题 自己优化
-        public static Query AndQ(this Query q, Query andQ)
+        public static BsonExpression AndQ(this BsonExpression q, BsonExpression andQ)
         {
             // Each call nests one more And node, so long chains build a deep tree.
             return Query.And(q, andQ);
@@ -22,9 +22,9 @@ namespace LiteDB
         {
             // The ids are projected into a list-like sequence before deleting, but Find is still
             // enumerated lazily while files are removed.
-            foreach (var info in r.FileStorage.Find(prefix).Select(f => new { Id = f.Id }))
+            foreach (var info in r.Database.FileStorage.Find("_id LIKE @0", prefix + "%").Select(f => new { Id = f.Id }).ToList())
             {
-                r.FileStorage.Delete(info.Id);
+                r.Database.FileStorage.Delete(info.Id);
             }
         }
 
@@ -43,7 +43,7 @@ namespace LiteDB
         {
             // Shrink rewrites the whole data file with the new password, so its cost grows with
             // database size.
-            r.Engine.Shrink(pwd);
+            r.Database.Rebuild(new LiteDB.Engine.RebuildOptions { Password = pwd });
         }
     }
 }

@@ -74,7 +74,7 @@ namespace Sqlite
             return Query<T>().FirstOrDefault(predicate);
         }
 
-        public TableQuery<T> Query<T>() where T : class
+        public TableQuery<T> Query<T>() where T : class, new()
         {
             return Connection.Table<T>();
         }

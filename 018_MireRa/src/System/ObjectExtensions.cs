@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
+using MireRa.Threading.Tasks;
 
 namespace System
 {
@@ -46,7 +47,7 @@ namespace System
         {
             // The value and block travel together as a tuple state; the task returns the same
             // instance.
-            return Task.Factory.StartNew(state =>
+            return TaskFactoryExtensions.StartNew(Task.Factory, state =>
             {
                 state.Item2(state.Item1);
                 return state.Item1;

@@ -28,6 +28,11 @@ namespace System
             OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
         }
 
+        /// <summary>
+        /// Lets MireRa.CommonUtils.NotifyBaseExtensions raise the event from outside.
+        /// </summary>
+        internal void RaisePropertyChanged(string propertyName) => OnPropertyChanged(propertyName);
+
         protected void OnPropertyChanged(PropertyChangedEventArgs e)
         {
             // The handler is read once, so one removed on another thread between check and call

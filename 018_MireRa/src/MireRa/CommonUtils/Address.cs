@@ -1,9 +1,6 @@
 using System;
 using System.Security.Cryptography;
 using MireRa.CommonUtils;
-using MireRa.CommonUtils.NetWork;
-using MireRa.CommonUtils.Net;
-using MireRa.CommonUtils.NetWork.Message;
 
 namespace MireRa.CommonUtils
 {

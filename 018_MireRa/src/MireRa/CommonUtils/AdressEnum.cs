@@ -8,6 +8,7 @@ namespace MireRa.CommonUtils
     [Obsolete("已经作废此类，请使用HttpHelper类", true)]
     public enum AdressEnum
     {
-        EbooK
+        EbooK,
+        QueryEbookStatus
     }
 }

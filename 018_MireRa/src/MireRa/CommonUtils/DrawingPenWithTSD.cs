@@ -1,4 +1,3 @@
-using MireRa.Framework.Utils;
 using System;
 using System.Collections.Generic;
 

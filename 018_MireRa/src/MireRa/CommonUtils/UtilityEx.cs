@@ -1,6 +1,4 @@
 using MireRa.Framework;
-using MireRa.Framework.Entities;
-using MireRa.Framework.SystemCfg;
 using System.Text.RegularExpressions;
 using System.Windows;
 

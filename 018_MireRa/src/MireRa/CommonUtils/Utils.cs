@@ -20,7 +20,6 @@ using MireRa.Windows;
 using System.Windows.Documents;
 using System.Management;
 using MireRa.Windows.Messaging;
-using MireRa.Windows.Enum;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 

@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 
 namespace MireRa.CommonUtils

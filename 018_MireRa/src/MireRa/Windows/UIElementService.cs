@@ -12,7 +12,6 @@ namespace MireRa.Windows
     using System.Windows.Data;
     using System.Windows.Input;
 
-    using MireRa.Windows.Underline;
     using MireRa.Windows.Messaging;
 
     /// <summary>

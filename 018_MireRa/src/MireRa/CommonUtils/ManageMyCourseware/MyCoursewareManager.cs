@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using MireRa.CommonUtils.Logger;
-using MireRa.CommonUtils.ManageMyResource;
+using MireRa.CommonUtils.LocalDbManage;
 
 namespace MireRa.CommonUtils.ManageMyCourseware
 {

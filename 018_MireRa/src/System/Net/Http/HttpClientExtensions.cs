@@ -9,6 +9,7 @@ namespace System.Net.Http
     using System.Text;
     using System.Threading;
     using System.Threading.Tasks;
+    using MireRa.Threading.Tasks;
     using static MireRa.ErrorReport;
 
     /// <summary>

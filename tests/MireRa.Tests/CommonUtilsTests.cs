@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using MireRa.CommonUtils;
+using MireRa.CommonUtils.LocalDbManage;
+using MireRa.CommonUtils.ManageMyCourseware;
+using MireRa.Windows.Messaging;
+using Xunit;
+
+namespace MireRa.Tests
+{
+    public class CommonUtilsTests
+    {
+        [Fact]
+        public void CoursewareCacheFindsASavedCoursewareUntilItsFileIsGone()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "mirera-cw-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            SqlLiteHelper.DBPath = Path.Combine(dir, "MyResource.db");
+
+            // As 016 does: the storage root of the user, then a downloaded courseware saved and looked up.
+            MyCoursewareManager.UpdateResPath("u1", "Teacher", dir);
+            string path = MyCoursewareManager.SaveRes(new MyCoursewareEx
+            {
+                Id = "c1", Title = "O'Lesson.pptx", UserId = "u1", UserName = "Teacher", ChapterId = "ch1", LoginPlantFormCode = "p1"
+            });
+            Assert.StartsWith(dir, path);
+            File.WriteAllText(path, "x");
+
+            Assert.Equal(path, MyCoursewareManager.CheckRes("c1", "u1"));
+            Assert.Equal("O'Lesson.pptx", MyCoursewareManager.GetFullRes("c1", "u1").Title);
+            Assert.Single(MyCoursewareManager.GetOfflineCourseware("u1", "ch1", "p1"));
+            Assert.Empty(MyCoursewareManager.GetOfflineCourseware("u1", "ch2", "p1"));
+
+            // A row whose file is gone counts as missing and is removed.
+            File.Delete(path);
+            Assert.Equal("0", MyCoursewareManager.CheckRes("c1", "u1"));
+            Assert.Empty(OrmSys.Serialize<MyCoursewareEx>(SqlLiteHelper.ExecuteDataTable("SELECT * FROM MyCourseware")));
+        }
+
+        [Fact]
+        public void Rc4EncodeGivesAnAuthcodeThatDecodesToThePassword()
+        {
+            string token = RC4Crypto.Instance.encode("pässword");
+            Assert.StartsWith("a", token);
+            Assert.Equal(token, RC4Crypto.Instance.encode("pässword"));
+            Assert.Equal("", RC4Crypto.Instance.encode(""));
+
+            // Decoded by the authcode rule the server applies: RC4 over "0000000000" + check + text.
+            string key = Md5(Md5("YOUR_UC_KEY").Substring(0, 16));
+            string keyb = Md5(Md5("YOUR_UC_KEY").Substring(16, 16));
+            string plain = Rc4(Encoding.GetEncoding("iso-8859-1").GetString(Convert.FromBase64String(Pad(token.Substring(1)))), key + Md5(key + "a"));
+            Assert.Equal("0000000000", plain.Substring(0, 10));
+            Assert.Equal("pässword", plain.Substring(26));
+            Assert.Equal(Md5("pässword" + keyb).Substring(0, 16), plain.Substring(10, 16));
+        }
+
+        [Fact]
+        public void SerializableHelperRoundTripsBinaryFilesAndXml()
+        {
+            var value = new Sample { Name = "课件", Numbers = new List<int> { 1, 2, 3 } };
+            string file = Path.Combine(Path.GetTempPath(), "mirera-ser-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                Assert.True(SerializableHelper.SaveAsBinary(value, file, true));
+                Sample back = SerializableHelper.LoadBinaryFile<Sample>(file, true);
+                Assert.Equal(value.Name, back.Name);
+                Assert.Equal(value.Numbers, back.Numbers);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+            Assert.Null(SerializableHelper.LoadBinaryFile<Sample>(file, true));
+            Assert.Equal(value.Numbers, SerializableHelper.Deserialize<Sample>(SerializableHelper.Serialize(value)).Numbers);
+        }
+
+        [Fact]
+        public void MessengerDeliversByTokenToLiveRecipientsOnly()
+        {
+            var messenger = new Messenger();
+            var recipient = new object();
+            var got = new List<string>();
+            messenger.Register<string>(recipient, "t1", got.Add);
+            messenger.Send("to t1", "t1");
+            messenger.Send("to t2", "t2");
+            messenger.Unregister<string>(recipient);
+            messenger.Send("after", "t1");
+            Assert.Equal(new[] { "to t1" }, got);
+        }
+
+        [Fact]
+        public void ZiplibHelperZipsAndUnzipsWithAPassword()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "mirera-zip-" + Guid.NewGuid().ToString("N"));
+            string source = Path.Combine(root, "src");
+            Directory.CreateDirectory(Path.Combine(source, "sub"));
+            File.WriteAllText(Path.Combine(source, "sub", "a.txt"), "hello");
+            string zip = Path.Combine(root, "p.zip");
+            try
+            {
+                ZiplibHelper.Zip(source, zip, "pw");
+                ZiplibHelper.UnZip(zip, Path.Combine(root, "out"), "pw");
+                Assert.Equal("hello", File.ReadAllText(Path.Combine(root, "out", "sub", "a.txt")));
+                Assert.ThrowsAny<Exception>(() => ZiplibHelper.UnZip(zip, Path.Combine(root, "bad"), "wrong"));
+                Assert.False(ZiplibHelper.ZipFileDictory(Path.Combine(root, "missing"), Path.Combine(root, "m.zip")));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Serializable]
+        public class Sample
+        {
+            public string Name { get; set; }
+
+            public List<int> Numbers { get; set; }
+        }
+
+        private static string Md5(string text)
+        {
+            using (var md5 = MD5.Create())
+            {
+                var sb = new StringBuilder();
+                foreach (byte b in md5.ComputeHash(Encoding.UTF8.GetBytes(text))) sb.Append(b.ToString("x2"));
+                return sb.ToString();
+            }
+        }
+
+        private static string Pad(string base64)
+        {
+            return base64 + new string('=', (4 - base64.Length % 4) % 4);
+        }
+
+        private static string Rc4(string data, string key)
+        {
+            int[] box = new int[256];
+            for (int i = 0; i < 256; i++) box[i] = i;
+            for (int i = 0, j = 0; i < 256; i++)
+            {
+                j = (j + box[i] + key[i % key.Length]) % 256;
+                int t = box[i]; box[i] = box[j]; box[j] = t;
+            }
+            var result = new StringBuilder();
+            for (int n = 0, a = 0, j = 0; n < data.Length; n++)
+            {
+                a = (a + 1) % 256;
+                j = (j + box[a]) % 256;
+                int t = box[a]; box[a] = box[j]; box[j] = t;
+                result.Append((char)(data[n] ^ box[(box[a] + box[j]) % 256]));
+            }
+            return result.ToString();
+        }
+    }
+}
