@@ -27,6 +27,7 @@ namespace MireRa.Tests
                 Id = "c1", Title = "O'Lesson.pptx", UserId = "u1", UserName = "Teacher", ChapterId = "ch1", LoginPlantFormCode = "p1"
             });
             Assert.StartsWith(dir, path);
+            Directory.CreateDirectory(Path.Combine(dir, "u1", "c1")); // as the downloader does; the path uses '\\' (MONO_IOMAP maps it)
             File.WriteAllText(path, "x");
 
             Assert.Equal(path, MyCoursewareManager.CheckRes("c1", "u1"));
