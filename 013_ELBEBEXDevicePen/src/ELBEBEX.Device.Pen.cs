@@ -46,6 +46,20 @@ namespace ELBEBEX.Device.Pen
         Color_872589,//桃
         Color_FFFFFF,//白
 
+        BeginTouch,//开始录课
+        EndTouch,//暂停录课
+        DoubleTouch,//保存录课
+        LongTouch,//清空笔迹
+        Full,//画布还原
+        Pen1Color,//画笔颜色1
+        Pen2Color,//画笔颜色2
+        Pen3Color,//画笔颜色3
+        Pen1Width,//画笔粗细1
+        Pen2Width,//画笔粗细2
+        Pen3Width,//画笔粗细3
+        RealTimeVideo,//屏幕共享
+        SelectAll,//推送白板给全体学生
+        SelectDing,//布置作业
     }
 
     /// <summary>

@@ -464,7 +464,7 @@ namespace ELBEBEX.Device.Pen
         /// </summary>
         /// <param name="pwd"></param>
         /// <param name="resultFun">参数1：是否设置成功</param>
-        public void VerifyPassword(string pwd, Action<bool> resultFun)
+        public void VerifyPassword(string pwd, Action<bool> resultFun = null)
         {
             _N2Pen.VerifyPassword(pwd, resultFun);
         }

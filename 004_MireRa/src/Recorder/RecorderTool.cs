@@ -59,7 +59,7 @@ namespace MireRa.Recorder
 
         public IpcModuleType IpcModuleType
         {
-            get { return IpcModuleType.MireRaApp_MireRaRecorder; }
+            get { return IpcModuleType.录课; }
         }
 
         private AutoResetEvent _autoEvent = new AutoResetEvent(false);
@@ -90,7 +90,7 @@ namespace MireRa.Recorder
                         {
                             CancelRecord();
 
-                            IpcChannelClient.SendMessage(IpcCommandType.PlateType_Source_GeneralSoftware_CMD_FFMPEG_ERROR, R.Get("CounterWindow_Tip6"));
+                            IpcChannelClient.SendMessage(IpcCommandType.录课_录制出错, R.Get("CounterWindow_Tip6"));
                         }
                     }
                     catch (Exception e)
@@ -110,7 +110,7 @@ namespace MireRa.Recorder
             //开始录制
             _captureTimer.Start();
             FFmpegTool.StartWrite();
-            IpcChannelClient.SendMessage(IpcCommandType.PlateType_ThreePin_MireRaRecorder_SUB_RecordStarted);
+            IpcChannelClient.SendMessage(IpcCommandType.录课_开始录制通知);
 
             // The main thread parks here; IpcNotify sets the event after stop or cancel has
             // finished its cleanup.
@@ -180,7 +180,7 @@ namespace MireRa.Recorder
         {
             switch (commandType)
             {
-                case IpcCommandType.PlateType_ThreePin_MireRaRecorder_SUB_RecordStop:
+                case IpcCommandType.录课_停止录制:
                     {
                         _isRecording = false;
                         _captureTimer.Enabled = false;
@@ -206,19 +206,19 @@ namespace MireRa.Recorder
 
                         DeleteTempFile(TempMp4Path);
 
-                        IpcChannelClient.SendMessage(IpcCommandType.PlateType_ThreePin_MireRaRecorder_SUB_RecordStopped);
+                        IpcChannelClient.SendMessage(IpcCommandType.录课_保存成功);
 
                         _autoEvent.Set();
                     }
                     break;
-                case IpcCommandType.PlateType_ThreePin_MireRaRecorder_SUB_RecordCancel:
+                case IpcCommandType.录课_取消录制:
                     {
                         CancelRecord();
 
                         _autoEvent.Set();
                     }
                     break;
-                case IpcCommandType.PlateType_ThreePin_MireRaRecorder_SUB_RecordSuspend:
+                case IpcCommandType.录课_暂停录制:
                     {
                         // StopWrite and StartWrite bracket a pause; the timer is toggled alongside
                         // so ticks are not spent while paused.
@@ -226,7 +226,7 @@ namespace MireRa.Recorder
                         _captureTimer.Enabled = false;
                     }
                     break;
-                case IpcCommandType.PlateType_ThreePin_MireRaRecorder_SUB_RecordContinue:
+                case IpcCommandType.录课_继续录制:
                     {
                         FFmpegTool.StartWrite();
                         _captureTimer.Enabled = true;

@@ -11,6 +11,7 @@ using PenSerialLink;
 using UsbHid;
 using TELVIRO.Components;
 using TELVIRO.Library;
+using TELVIRO.Library.Data;
 
 namespace PenNotebookSync
 {

@@ -310,6 +310,12 @@ namespace SerialPen
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public bool SelectBrush(byte red, byte green)
+        {
+            return true;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public System.Drawing.Point GetCursorPosition(int x, int y)
         {
             return System.Drawing.Point.Empty;

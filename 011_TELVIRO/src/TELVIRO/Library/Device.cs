@@ -279,8 +279,8 @@ namespace TELVIRO.Library
         {
             get
             {
-                // Returns null, so dereferencing the result throws.
-                return null;
+                // Always Top, the first position.
+                return default(DevicePosition);
             }
             set
             {
