@@ -1,8 +1,9 @@
 using System;
 using System.Windows;
 using System.Linq;
+using Common.Controls;
 
-namespace Common.Controls
+namespace MireRa.CommonUtils
 {
     /// <summary>
     /// Every overload blocks in ShowDialog and returns true only for a true dialog result. False
@@ -47,6 +48,11 @@ namespace Common.Controls
         /// without waiting for the user.
         /// </summary>
         public static event Action<string,Exception> ExceptionEvent;
+        public static bool ShowError(string content)
+        {
+            return ShowError(content, null, null, null);
+        }
+
         public static bool ShowError(string content,Exception ex)
         {
             return ShowError(content, ex, null, null);

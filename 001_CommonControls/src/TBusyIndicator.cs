@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Common.Controls
+namespace MireRa.Controls
 {
     /// <summary>
     /// Subclass of the toolkit BusyIndicator that adds nothing, so it behaves exactly as its base.

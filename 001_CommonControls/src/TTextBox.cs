@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Common.Controls
+namespace MireRa.Controls
 {
     /// <summary>
     /// Subclass of TextBox that adds nothing, so it behaves exactly as its base.

@@ -1,9 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
-using Common.Business;
-using Common.Business.ViewModel;
+using MireRa.CommonUtils;
+using Common.Controls;
 
-namespace Common.Controls
+namespace MireRa.Controls
 {
     public class TUserControl : UserControl
     {

@@ -1,6 +1,6 @@
 #region using
-using Common.Business;
-using Common.Business.ViewModel;
+using MireRa.CommonUtils;
+using MireRa.Controls;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
-using Common.Business;
-using Common.Business.ViewModel;
+using MireRa.CommonUtils;
 using System;
 using System.Linq;
 
@@ -9,7 +8,7 @@ namespace Common.Controls
     /// Shared busy state: every TWindow binds IsBusy to Instance, so setting it makes all open
     /// windows busy.
     /// </summary>
-    public  class TWindowIndicator:Common.Business.ViewModel.NotifyBase
+    public  class TWindowIndicator:NotifyBase
     {
         bool _IsBusy;
         TWindowIndicator() { }

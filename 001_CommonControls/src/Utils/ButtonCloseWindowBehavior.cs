@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Interactivity;
-using Common.Business;
+using MireRa.CommonUtils;
 
 namespace Common.Controls.Utils
 {

@@ -428,8 +428,8 @@ namespace MireRa.ClassManager.Model
             }
 
             // The maximum is taken over all students before renumbering, so new numbers start
-            // above every existing card. Example: cards 5, 5, 9 become 10, 11, 9, because both 5s
-            // see each other as duplicates before either changes.
+            // above every existing card. Example: cards 5, 5, 9 become 10, 5, 9, because once the
+            // first 5 is renumbered the second no longer clashes.
             foreach (StudentModel student in this.Students)
             {
                 maxCardNumber = Math.Max(maxCardNumber, student.CardNumber);

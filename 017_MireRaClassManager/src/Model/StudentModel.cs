@@ -201,6 +201,19 @@ namespace MireRa.ClassManager.Model
         }
 
         /// <summary>
+        /// The sex as text ("Male"/"Female").
+        /// </summary>
+        [JsonIgnore]
+        string IStudent.Gender {
+            get {
+                return this.SexType.ToString();
+            }
+            set {
+                this.SexType = (SexType)Enum.Parse(typeof(SexType), value);
+            }
+        }
+
+        /// <summary>
         /// Copies this student's group, card, pen and source into the target; Id and name of the
         /// target are kept.
         /// </summary>

@@ -4,6 +4,7 @@ using MireRa.Interface;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.IO;
+using JsonHelper = MireRa.CommonUtils.JsonHelper;
 
 namespace MireRa.ClassManager.Services
 {

@@ -10,7 +10,6 @@ using System.Windows;
 using MireRa.CommonUtils;
 using MireRa.ClassManager.CommonUtils;
 using MireRa.ClassManager.ViewModel;
-using MireRa.ClassManager.View;
 using MireRa.Interface;
 using JsonHelper = MireRa.CommonUtils.JsonHelper;
 using Logger = MireRa.CommonUtils.Logger;

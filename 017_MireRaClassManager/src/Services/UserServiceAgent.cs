@@ -1,5 +1,5 @@
 using System;
-using MireRa.CommonUtils.XmlHelper;
+using MireRa.CommonUtils;
 using Newtonsoft.Json;
 using MireRa.ClassManager.CommonUtils;
 using Newtonsoft.Json.Linq;
@@ -71,7 +71,7 @@ namespace MireRa.ClassManager.Services
             JObject data = new JObject(new JProperty("password", password));
 
             string GetUserInfoUrl = "http://203.0.113.10:21214/coursecenter_api/out/encryptPassword";
-            string result = HttpHeplerEx.HttpPost<string>(GetUserInfoUrl, data.ToString(), string.Empty, "application/json;charset=utf-8");
+            string result = HttpHelperEx.HttpPost<string>(GetUserInfoUrl, data.ToString(), string.Empty, contentType: "application/json;charset=utf-8");
             return result;
         }
 
@@ -103,10 +103,10 @@ namespace MireRa.ClassManager.Services
             User user = new User();
             try
             {
-                var result = HttpHeplerEx.HttpPost(GetUserInfoUrl, data.ToString(), new
+                var result = HttpHelperEx.HttpPost(GetUserInfoUrl, data.ToString(), new
                 {
                     sessionUser = user
-                }, "application/json;charset=utf-8");
+                }, contentType: "application/json;charset=utf-8");
                 return result.sessionUser;
             }
             catch (Exception ex)

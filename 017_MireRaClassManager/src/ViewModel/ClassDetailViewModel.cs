@@ -1,6 +1,7 @@
 using System;
 using MireRa.CommonUtils;
 using MireRa.ClassManager.CommonUtils;
+using Utils = MireRa.ClassManager.CommonUtils.Utils;
 using MireRa.ClassManager.Locators;
 using MireRa.ClassManager.Model;
 using MireRa.Device.AnswerCard;

@@ -5,6 +5,7 @@ using MireRa.ClassManager.Model;
 using System.Collections.ObjectModel;
 using MireRa.CommonUtils;
 using MireRa.ClassManager.CommonUtils;
+using Utils = MireRa.ClassManager.CommonUtils.Utils;
 
 namespace MireRa.ClassManager.ViewModel
 {

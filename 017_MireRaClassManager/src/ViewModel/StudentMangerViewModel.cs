@@ -19,6 +19,7 @@ using MireRa.CommonUtils;
 using MireRa.Interface;
 using Newtonsoft.Json.Linq;
 using MireRa.ClassManager.CommonUtils;
+using Utils = MireRa.ClassManager.CommonUtils.Utils;
 
 namespace MireRa.ClassManager.ViewModel
 {

@@ -1,0 +1,12 @@
+using MireRa.Interface;
+
+namespace MireRa.ClassManager.Services
+{
+    /// <summary>
+    /// 用户服务代理
+    /// </summary>
+    public interface IUserServiceAgent
+    {
+        IUser Login(string userName, string password, string userType);
+    }
+}
