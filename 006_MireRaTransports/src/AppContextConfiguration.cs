@@ -1,8 +1,6 @@
 using MireRa.Framework;
 using MireRa.Framework.Events;
 using System;
-using MireRa.CommonUtils.Appconfig;
-using MireRa.Framework.AuthInterface;
 
 namespace MireRa.Transports
 {

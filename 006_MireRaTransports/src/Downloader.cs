@@ -407,13 +407,13 @@ namespace MireRa.Transports
 
         /// <summary>
         /// Completed is posted to the WPF dispatcher, so handlers run on the UI thread after
-        /// Download has moved on.
+        /// Download has moved on (without a WPF application, at once on the download thread).
         /// </summary>
         protected void OnCompleted()
         {
             if (Completed != null)
             {
-                Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                UiThread.BeginInvoke(new Action(() =>
                 {
                     Completed(this);
                 }));

@@ -518,8 +518,9 @@ namespace MireRa.Transports
         {
             if (Completed != null)
             {
-                // BeginInvoke queues the handlers to the UI thread without waiting for them.
-                Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                // BeginInvoke queues the handlers to the UI thread without waiting for them (without a
+                // WPF application they run at once on this thread).
+                UiThread.BeginInvoke(new Action(() =>
                 {
                     Completed(this);
                 }));

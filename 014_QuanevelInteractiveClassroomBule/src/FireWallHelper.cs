@@ -49,9 +49,9 @@ namespace Quanevel.InteractiveClassroom.BuletoothPen.ICPenHost
         {
             // Late-bound COM creation through the ProgID, so the firewall manager is resolved at
             // run time.
-            Type netFwMgrType = Type.GetTypeFromProgID("HNetCfg.FwMgr");
+            Type netFwMgrType = NetFwProgID.GetTypeFromProgID("HNetCfg.FwMgr");
             INetFwMgr netFwMgr = (INetFwMgr)Activator.CreateInstance(netFwMgrType);
-            Type objectOfTheClassToCreate = Type.GetTypeFromProgID("HNetCfg.FwAuthorizedApplication");
+            Type objectOfTheClassToCreate = NetFwProgID.GetTypeFromProgID("HNetCfg.FwAuthorizedApplication");
             INetFwAuthorizedApplication netFwApplication = (INetFwAuthorizedApplication)Activator.CreateInstance(objectOfTheClassToCreate);
             netFwApplication.Name = name;
             netFwApplication.ProcessImageFileName = executablePath;
@@ -73,13 +73,13 @@ namespace Quanevel.InteractiveClassroom.BuletoothPen.ICPenHost
         }
         private static bool NetFwEnable()
         {
-            Type netFwMgrType = Type.GetTypeFromProgID("HNetCfg.FwMgr");
+            Type netFwMgrType = NetFwProgID.GetTypeFromProgID("HNetCfg.FwMgr");
             INetFwMgr netFwMgr = (INetFwMgr)Activator.CreateInstance(netFwMgrType);
             return netFwMgr.LocalPolicy.CurrentProfile.FirewallEnabled;
         }
         private static INetFwAuthorizedApplication NetFwSearch(string executablePath)
         {
-            Type netFwMgrType = Type.GetTypeFromProgID("HNetCfg.FwMgr");
+            Type netFwMgrType = NetFwProgID.GetTypeFromProgID("HNetCfg.FwMgr");
             INetFwMgr netFwMgr = (INetFwMgr)Activator.CreateInstance(netFwMgrType);
             return NetFwSearch(netFwMgr, executablePath);
         }

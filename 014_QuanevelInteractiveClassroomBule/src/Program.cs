@@ -1,9 +1,10 @@
 using System;
 using Quanevel.Common.Utility;
+using Logger = Quanevel.Common.Utility.Logger;
 using System.IO;
 using System.Reflection;
 using System.Threading;
-using Quanevel.InteractiveClassroom.Core.Pipe;
+using MireRa.Core.Pipe;
 
 namespace Quanevel.InteractiveClassroom.BuletoothPen.ICPenHost
 {

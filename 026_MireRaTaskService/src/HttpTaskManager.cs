@@ -7,6 +7,7 @@ using System.IO;
 using System.Threading;
 using Newtonsoft.Json;
 using MireRa.TaskService.Common;
+using MireRa.CommonUtils;
 using System.Reflection;
 
 namespace MireRa.TaskService

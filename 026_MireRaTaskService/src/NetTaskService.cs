@@ -3,6 +3,7 @@ using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using MireRa.TaskService.Pipe;
+using MireRa.Core.Pipe;
 using System;
 using NamedPipeWrapper;
 using MireRa.TaskService.Plugins;

@@ -1,10 +1,10 @@
-using MireRa.Model;
+using MireRa.TaskService.ClassroomTask;
 using MireRa.Transports;
 using MireRa.CommonUtils;
-using MireRa.Services;
 using ICSharpCode.SharpZipLib.Zip;
 using MireRa.Core;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -65,6 +65,11 @@ namespace MireRa.Core.Transports
         public string FilePath { get; set; }
 
         /// <summary>
+        /// Where Completed registers the lesson (the task service gets it with the settings).
+        /// </summary>
+        public string UploadClassroomUrl { get; set; }
+
+        /// <summary>
         /// Fills in a task for one recorded lesson folder. user and SelectChapter must not be null,
         /// since both are dereferenced. Returns this so the call can be chained.
         /// </summary>
@@ -100,6 +105,17 @@ namespace MireRa.Core.Transports
                     userSessionId = user.USessionId,
                     loginPlatformCode = user.LoginPlatformCode,
                 };
+            return this;
+        }
+
+        /// <summary>
+        /// The task service's form: the upload and lesson URLs come with the settings.
+        /// </summary>
+        public ClassroomTaskInfo Create(string filePath, string id, string dispalyName, string classId, string className, User user, TeachingChapter SelectChapter, ClassroomSettings setting)
+        {
+            Create(filePath, id, dispalyName, classId, className, user, SelectChapter);
+            this.Setting = setting;
+            this.UploadClassroomUrl = setting.UploadClassroomUrl;
             return this;
         }
 
@@ -195,7 +211,7 @@ namespace MireRa.Core.Transports
             try
             {
                 // The server's id for the new lesson is kept in ClassRoomId.
-                this.ClassRoomId = ClassroomManager.Instance.UploadClassroom(Model, User);
+                this.ClassRoomId = UploadClassroom(Model, User);
             }
             catch (Exception ex)
             {
@@ -204,6 +220,35 @@ namespace MireRa.Core.Transports
                 // Logged, then thrown on so the caller still sees the failure.
                 throw ex;
             }
+        }
+
+        /// <summary>
+        /// Registers the uploaded lesson at UploadClassroomUrl (the body the main program's
+        /// ClassroomManager.UploadClassroom sends) and returns the server's id for it.
+        /// </summary>
+        private string UploadClassroom(UploadClassroomModel classroom, User user)
+        {
+            JObject jsonObj = new JObject(
+                 new JProperty("classId", classroom.ClassId),
+                 new JProperty("classname", classroom.ClassName),
+                 new JProperty("textbookId", classroom.TextbookId),
+                 new JProperty("textbookName", classroom.TextbookName),
+                 new JProperty("subjectId", classroom.SubjectId),
+                 new JProperty("subjectName", classroom.SubjectName),
+                 new JProperty("chapterId", classroom.ChapterId),
+                 new JProperty("chapterName", classroom.ChapterName),
+                 new JProperty("title", classroom.Title),
+                 new JProperty("context", classroom.Context),
+                 new JProperty("createUserid", user.UserId),
+                 new JProperty("creator", user.RealName),
+                 new JProperty("resourceId", classroom.ResourceId),
+                 new JProperty("classTime", classroom.ClassTime.ToString("yyyy-MM-dd HH:mm:ss")),
+                 new JProperty("userSessionId", user.USessionId),
+                 new JProperty("loginPlatformCode", user.LoginPlatformCode),
+                 new JProperty("platformCode", user.PlatformCode)
+             );
+            JsonResultAgent res = HttpHelperEx.HttpPostAgent(UploadClassroomUrl, jsonObj.ToString(), 10 * 1000, "application/json;charset=utf-8");
+            return res.JObject.GetValue("data").Value<string>("cid");
         }
 
         /// <summary>

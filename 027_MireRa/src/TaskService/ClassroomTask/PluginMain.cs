@@ -1,5 +1,6 @@
 using MireRa.CommonUtils;
-using MireRa.TaskService.Logger;
+using MireRa.Logger;
+using MireRa.Core.Transports;
 using MireRa.TaskService.Plugins;
 using MireRa.Transports;
 using Newtonsoft.Json;

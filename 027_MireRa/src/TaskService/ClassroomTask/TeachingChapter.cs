@@ -89,5 +89,10 @@ namespace MireRa.TaskService.ClassroomTask
         /// 教材册名称
         /// </summary>
         public string VolumeName { get; set; }
+
+        public TeachingChapter Clone()
+        {
+            return (TeachingChapter)this.MemberwiseClone();
+        }
     }
 }
