@@ -6,7 +6,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
 using BelraTro.MireRa.Communication.Toolkit.NetUtilities.Wlan;
-using BelraTro.MireRa.Communication.Toolkit.Logger;
 
 namespace BelraTro.MireRa.Communication.Toolkit.NetUtilities
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
-using BelraTro.MireRa.Communication.Toolkit.Logger;
 
 namespace BelraTro.MireRa.Communication.Toolkit.NetUtilities
 {
