@@ -107,6 +107,6 @@ public sealed class DesignerElement : FrameworkElement
     }
 }
 
-public sealed class DesignerElementAdornerDecorator : IInkCanvasAdornerDecorator
+public sealed class DesignerElementAdornerDecorator : AdornerDecorator, IInkCanvasAdornerDecorator
 {
 }

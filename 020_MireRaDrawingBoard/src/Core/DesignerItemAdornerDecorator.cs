@@ -2,8 +2,8 @@ namespace MireRa.DrawingBoard.Core;
 using MireRa.Windows.Controls;
 
 /// <summary>
-/// Marker type with no members; it only fills the IInkCanvasAdornerDecorator slot.
+/// Decorator with its own adorner layer, for the function menus (FuncMenu) of the items below it.
 /// </summary>
-public sealed class DesignerItemAdornerDecorator : IInkCanvasAdornerDecorator
+public sealed class DesignerItemAdornerDecorator : System.Windows.Documents.AdornerDecorator, IInkCanvasAdornerDecorator
 {
 }

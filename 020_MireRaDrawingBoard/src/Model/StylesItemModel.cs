@@ -1,4 +1,3 @@
-using MireRa.DrawingBoard.FontItems;
 using MireRa.Framework;
 using System;
 using System.Windows;

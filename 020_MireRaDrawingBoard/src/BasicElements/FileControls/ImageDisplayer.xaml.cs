@@ -1,3 +1,5 @@
+using MireRa.Controls;
+using MireRa.CommonUtils;
 using System;
 using System.ComponentModel;
 using System.IO;

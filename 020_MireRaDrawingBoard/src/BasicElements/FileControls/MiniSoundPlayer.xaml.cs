@@ -1,6 +1,5 @@
 using MireRa.CommonUtils.Logger;
 using MireRa.CommonUtils.PopWindow;
-using MireRa.DrawingBoard.BasicElements.FileControls.CommonUI;
 using MireRa.DrawingBoard.BasicElements.FileControls.FileInterface;
 using MireRa.DrawingBoard.Core;
 using MireRa.DrawingBoard.Core.Model;
@@ -18,14 +17,13 @@ using System.Windows.Threading;
 using System.Xml.Linq;
 using MireRa.DrawingBoard.Interface;
 using System.Diagnostics;
-using MireRa.CommonUtils.Util;
 
 namespace MireRa.DrawingBoard.BasicElements.FileControls
 {
     /// <summary>
     /// MiniSoundPlayer.xaml 的交互逻辑
     /// </summary>
-    public partial class MiniSoundPlayer : UserControl, IResource
+    public partial class MiniSoundPlayer : UserControl, IResource, IPlayStop, IFileControl, IDeleteRelease, ISelectControl, INotifyPropertyChanged
     {
         private string sd;
         private TimeSpan _totalTime;

@@ -1,3 +1,4 @@
+using MireRa.Controls;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;

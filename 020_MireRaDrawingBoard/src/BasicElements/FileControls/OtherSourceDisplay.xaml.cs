@@ -10,7 +10,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Xml.Linq;
-using MireRa.DrawingBoard.UndoStore;
 using MireRa.Globalization;
 using System.Windows.Interop;
 using System.Windows.Media.Effects;

@@ -5,8 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
 using MireRa.DrawingBoard.BasicElements.FileControls.FileInterface;
-using MireRa.DrawingBoard.Core.BeautifySetting;
-using MireRa.DrawingBoard.ViewModel.Sketchpad;
 using System.Windows.Controls.Primitives;
 
 namespace MireRa.DrawingBoard.BasicElements.FileControls

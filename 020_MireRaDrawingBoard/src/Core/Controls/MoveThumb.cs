@@ -1,6 +1,5 @@
 using MireRa.DrawingBoard.Core.Model;
 using MireRa.DrawingBoard.Model;
-using MireRa.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -79,8 +78,8 @@ namespace MireRa.DrawingBoard.Core.Controls
                     MakeMoveRange(System.Windows.Rect.Empty, System.Windows.Rect.Empty, e, out x, out y);
                     foreach (DesignerItem item in designerItems)
                     {
-                        left = Canvas.GetLeft(item) - 5;
-                        top = Canvas.GetTop(item) - 5;
+                        left = Canvas.GetLeft(item);
+                        top = Canvas.GetTop(item);
                         minLeft = left + x;
                         minTop = top + y;
                         // Only top-level items are placed here; items with a parent are left where

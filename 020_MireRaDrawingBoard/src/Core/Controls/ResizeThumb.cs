@@ -1,7 +1,5 @@
 using MireRa.CommonUtils;
-using MireRa.Controls;
 using MireRa.DrawingBoard.Model;
-using MireRa.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,7 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
-using DesignerItem = MireRa.DrawingBoard.Core.Model.DesignerItem;
+using DesignerItem = MireRa.DrawingBoard.Core.DesignerItem;
 
 namespace MireRa.DrawingBoard.Core.Controls
 {

@@ -1,3 +1,4 @@
+using System;
 namespace MireRa.DrawingBoard.Model.Line {
     using MireRa.DrawingBoard.Model.Shape;
     using System.Collections.Generic;

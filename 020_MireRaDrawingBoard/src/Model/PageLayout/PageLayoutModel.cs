@@ -1,3 +1,4 @@
+using System;
 namespace MireRa.DrawingBoard.Model.PageLayout {
     using System.Windows.Media;
 

@@ -1,3 +1,4 @@
+using System;
 namespace MireRa.DrawingBoard.Model.RichEditorBox {
     /// <summary>
     /// Font and style for a rich text box. Both getters create a default on first read, so callers

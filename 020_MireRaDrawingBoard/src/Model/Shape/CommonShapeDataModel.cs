@@ -1,3 +1,4 @@
+using System;
 namespace MireRa.DrawingBoard.Model.Shape {
     using MireRa.DrawingBoard.Model.RichEditorBox;
     using System.Windows;

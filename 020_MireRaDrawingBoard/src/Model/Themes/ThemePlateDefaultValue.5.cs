@@ -4,7 +4,7 @@ namespace MireRa.DrawingBoard.Model.Themes {
     /// <summary>
     /// ThemePlateDefaultValue 针对现有样式的占位符进行缓存
     /// </summary>
-    public class ThemePlateDefaultValue {
+    public partial class ThemePlateDefaultValue {
         private static bool IsInite = false;
         public static string ThemeType = "";
         /// <summary>

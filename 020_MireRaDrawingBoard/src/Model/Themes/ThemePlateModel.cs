@@ -30,7 +30,7 @@ namespace MireRa.DrawingBoard.Model.Themes {
         /// The font arguments default to 0 and null. TextFont is created on first read, so the
         /// lines below fill a fresh FontModel.
         /// </summary>
-        public ThemePlateModel(double width, double height, double left, double top, MireRa.DrawingBoard.Model.PlateControls.PlateControlType plateType, int fontSize = default(int), System.Windows.Media.FontFamily fontFamily = default(System.Windows.Media.FontFamily), System.Windows.Media.SolidColorBrush fontColor = default(System.Windows.Media.SolidColorBrush), int horizontalAlignment = 0, int verticalAlignment = 0) {
+        public ThemePlateModel(double width, double height, double left, double top, MireRa.DrawingBoard.Model.PlateControls.PlateControlType plateType, double fontSize = default(double), System.Windows.Media.FontFamily fontFamily = default(System.Windows.Media.FontFamily), System.Windows.Media.SolidColorBrush fontColor = default(System.Windows.Media.SolidColorBrush), int horizontalAlignment = 0, int verticalAlignment = 0) {
             this.Width = width;
             this.Height = height;
             this.Left = left;

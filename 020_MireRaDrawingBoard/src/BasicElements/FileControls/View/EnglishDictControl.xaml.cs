@@ -1,7 +1,6 @@
 using MireRa.CommonUtils.ManageFileFolder;
 using MireRa.DrawingBoard.Core;
 using MireRa.DrawingBoard.Interface;
-using MireRa.DrawingBoard.Utils.HighDefinition;
 using MireRa.Windows;
 using MireRa.Windows.Messaging;
 using System;
@@ -231,7 +230,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls.View
                 string ext = GetExtensionFromURL(url);
                 // Cache file name: MD5 of the URL plus its extension. The same URL always maps to
                 // the same file, so it is downloaded once and played from disk afterwards.
-                string fileFullPath = System.IO.Path.Combine(ConfigAppPath.CiBaAudioPath, StringExtensions.GetMD5Hash(url) + ext);
+                string fileFullPath = System.IO.Path.Combine(ConfigAppPath.CiBaAudioPath, url.GetMD5Hash() + ext);
 
                 if (!System.IO.File.Exists(fileFullPath))
                 {

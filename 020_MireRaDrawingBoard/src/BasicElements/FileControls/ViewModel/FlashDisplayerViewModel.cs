@@ -1,4 +1,4 @@
-using MireRa.Core;
+using MireRa.CommonUtils;
 using MireRa.DrawingBoard.Core;
 using MireRa.DrawingBoard.Model.FileControls;
 using MireRa.Globalization;

@@ -1,4 +1,3 @@
-using MireRa.DrawingBoard.Controls;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Media;
 using MireRa.DrawingBoard.BasicElements.Shapes.View;
 using MireRa.DrawingBoard.BasicElements.Shapes.ViewModel;

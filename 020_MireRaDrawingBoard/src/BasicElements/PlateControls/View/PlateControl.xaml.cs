@@ -1,3 +1,5 @@
+using MireRa.DrawingBoard.Core.Model;
+using PageManager = MireRa.DrawingBoard.Core.PageManager;
 using MireRa.CommonUtils.Logger;
 using MireRa.DrawingBoard.BasicElements.Common;
 using MireRa.DrawingBoard.BasicElements.PlateControls.ViewModel;
@@ -275,7 +277,7 @@ namespace MireRa.DrawingBoard.BasicElements.PlateControls.View
             else
             {
                 richTextBox.Visibility = Visibility.Collapsed;
-                if (PageManager.Courseware.Instance.CurrentPage.DesingerCanvas.DisplayMode == DisplayMode.EDIT)
+                if (PageManager.Course.Instance.CurrentBoard.DesingerCanvas.DisplayMode == DisplayMode.EDIT)
                 {
                     textBlock.Visibility = Visibility.Visible;
                 }

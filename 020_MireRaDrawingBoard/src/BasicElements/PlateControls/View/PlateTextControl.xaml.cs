@@ -8,9 +8,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using MireRa.CommonUtils;
 using MireRa.CommonUtils.Logger;
-using MireRa.DrawingBoard.BasicElements.Core;
-using MireRa.DrawingBoard.BasicElements.RobCanvasControls.View;
-using MireRa.DrawingBoard.BasicElements.RobCanvasControls.ViewModel;
 using MireRa.DrawingBoard.Core;
 using MireRa.DrawingBoard.Core.PageManager;
 using MireRa.DrawingBoard.BasicElements.PlateControls.ViewModel;
@@ -37,7 +34,7 @@ namespace MireRa.DrawingBoard.BasicElements.PlateControls.View
     private void RichTextBox_TextChanged(object sender, TextChangedEventArgs e)
     {
       // With no current page there is no title to sync, so nothing is updated.
-      if (Courseware.Instance.CurrentPage == null)
+      if (Course.Instance.CurrentBoard == null)
         return;
       RichTextBox Text = sender as RichTextBox;
       // The view model and its designer item must both be set; otherwise the change is ignored.
@@ -47,7 +44,7 @@ namespace MireRa.DrawingBoard.BasicElements.PlateControls.View
       TextRange textRange = new TextRange(Text.Document.ContentStart, Text.Document.ContentEnd);
       PlateControlViewModel dataContext = this.DataContext as PlateControlViewModel;
       if (dataContext.ControlExtendType == PlateControlType.Title)
-        Courseware.Instance.CurrentPage.DesingerCanvas.PlateControlInfo.TitleText = textRange.Text.Replace("\r\n", "").Replace("\t", "");
+        Course.Instance.CurrentBoard.DesingerCanvas.PlateControlInfo.TitleText = textRange.Text.Replace("\r\n", "").Replace("\t", "");
       // Only boxes given a minimum height grow with their content; the outer item is kept 6 taller
       // than the text box, so a 40-high box gives a 46-high item.
       if (Text.MinHeight != 0.0)

@@ -1,3 +1,4 @@
+using PageManager = MireRa.DrawingBoard.Core.PageManager;
 using MireRa.CommonUtils;
 using MireRa.DrawingBoard.Core;
 using MireRa.DrawingBoard.Interface;

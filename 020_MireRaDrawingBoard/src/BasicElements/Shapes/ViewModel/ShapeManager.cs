@@ -1,3 +1,6 @@
+using MireRa.CommonUtils;
+using AppContext = MireRa.Framework.AppContext;
+using PageManager = MireRa.DrawingBoard.Core.PageManager;
 using MireRa.DrawingBoard.BasicElements.Menu;
 using MireRa.DrawingBoard.BasicElements.Menu.SubMenu;
 using MireRa.DrawingBoard.BasicElements.Shapes.View;

@@ -1,3 +1,4 @@
+using MireRa.DrawingBoard.Core.Model;
 using System;
 using System.Windows;
 using System.Windows.Controls;

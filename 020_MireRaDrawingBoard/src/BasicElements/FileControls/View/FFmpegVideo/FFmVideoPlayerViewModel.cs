@@ -1,3 +1,4 @@
+using AppContext = MireRa.Framework.AppContext;
 using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;

@@ -5,13 +5,9 @@ using System.Windows.Input;
 using System.Windows.Media.Media3D;
 using System.Windows;
 using MireRa.CommonUtils;
-using MireRa.CommonUtils.Media;
 using MireRa.DrawingBoard.Core;
-using MireRa.DrawingBoard.Core.Helpers;
 using MireRa.DrawingBoard.Core.Model;
-using MireRa.DrawingBoard.Desktop;
 using MireRa.Framework;
-using MireRa.Framework.Configuration;
 using System.Windows.Threading;
 using System.ComponentModel.Design;
 
