@@ -34,8 +34,10 @@ namespace MireRa.Ink
         private StrokeCollection currentStrokes;//当前手写笔迹集合
         private StrokeCollection recognizeStrokes = new StrokeCollection();//临时识别文字手写笔迹集合
         private FrameworkElement eraserImg;//橡皮擦
-        private int eraserWidth = 1;//橡皮擦宽
-        private int eraserHeight = 1;//橡皮擦高
+        private double eraserWidth = 1;//橡皮擦宽
+        private double eraserHeight = 1;//橡皮擦高
+        private double eScale = 1;//画布缩放比例
+        private double eAngle = 0;//橡皮旋转角度
         private int penType;
         private int eraserType;
         private StylusShape currentEraserShape;//橡皮擦类型
@@ -59,7 +61,7 @@ namespace MireRa.Ink
         public event Action<System.Windows.Point, double, double> OnMaskMouseEraseNotifyEvent;//鼠标橡皮擦envent
         public event Action<System.Windows.Point, double, double> OnMaskTouchEraseNotifyEvent;//触控橡皮擦envent
 
-        public DrawComponent(Panel panel, ContentControl control, StrokeCollection current, FrameworkElement eraser, int eWidth, int eHeight)
+        public DrawComponent(Panel panel, ContentControl control, StrokeCollection current, FrameworkElement eraser, double eWidth, double eHeight)
         {
             parentPanel = panel;
             inkControl = control;
@@ -121,17 +123,17 @@ namespace MireRa.Ink
         }
 
         //重设橡皮尺寸（鼠标）
-        private StylusShape ResizeMouseEraser(int w, int h)
+        private StylusShape ResizeMouseEraser(double w, double h)
         {
             if (editingMode == 1)//矩形橡皮擦
             {
-                return new RectangleStylusShape(w, h, 0);
+                return new RectangleStylusShape(w, h, eAngle);
             }
             else if (editingMode == 2)//画圆橡皮
             {
-                return new EllipseStylusShape(w, h, 0);
+                return new EllipseStylusShape(w, h, eAngle);
             }
-            return new RectangleStylusShape(w, h, 0);
+            return new RectangleStylusShape(w, h, eAngle);
         }
 
         //重设橡皮尺寸（触控）
@@ -164,20 +166,20 @@ namespace MireRa.Ink
                 {
                     scale = 0.4;
                 }
-                eraserImg.Width = Math.Round(120 * scale);
-                eraserImg.Height = Math.Round(180 * scale);
-                return new RectangleStylusShape(eraserImg.Width, eraserImg.Height, 0);
+                eraserImg.Width = Math.Round(120 * scale / eScale);
+                eraserImg.Height = Math.Round(180 * scale / eScale);
+                return new RectangleStylusShape(eraserImg.Width, eraserImg.Height, eAngle);
             }
             else if (editingMode == 2)//画圆橡皮
             {
-                double r = 30;
-                eraserImg.Width = 36;
-                eraserImg.Height = 54;
-                return new EllipseStylusShape(r, r, 0);
+                double r = 30 / eScale;
+                eraserImg.Width = 36 / eScale;
+                eraserImg.Height = 54 / eScale;
+                return new EllipseStylusShape(r, r, eAngle);
             }
             // Only reached for modes other than 0, 1 and 2, and it reuses whatever size the image
             // already has.
-            return new RectangleStylusShape(eraserImg.Width, eraserImg.Height, 0);
+            return new RectangleStylusShape(eraserImg.Width, eraserImg.Height, eAngle);
         }
 
         private void UpdateEraserAdornerLocation(System.Windows.Point point)
@@ -616,10 +618,26 @@ namespace MireRa.Ink
             this.eraserType = type;
         }
 
-        public void SetEraserSize(int w, int h)
+        public void SetEraserSize(double w, double h)
         {
             eraserWidth = w;
             eraserHeight = h;
+        }
+
+        /// <summary>
+        /// The board's zoom: the palm eraser keeps its size on screen by shrinking by it on the board.
+        /// </summary>
+        public void SetEScale(double scale)
+        {
+            eScale = scale;
+        }
+
+        /// <summary>
+        /// Rotation (degrees) of the eraser shapes, so that they stay upright on screen over a rotated board.
+        /// </summary>
+        public void SetEAngle(double angle)
+        {
+            eAngle = angle;
         }
 
         public void AddStrokeEvent(CustomStroke sk)

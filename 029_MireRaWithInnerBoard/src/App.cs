@@ -5,6 +5,7 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Interop;
 using MireRa.CommonUtils;
+using MireRa.Core.Pipe;
 using MireRa.Plugins;
 using NamedPipeWrapper;
 

@@ -15,6 +15,7 @@ using MireRa.DrawingBoard.Core;
 using MireRa.DrawingBoard.Core.Model;
 using MireRa.DrawingBoard.Core.PageManager;
 using MireRa.DrawingBoard.Model.FileControls;
+using MireRa.Modules.Tools;
 using MireRa.WithInnerBoard.Controls;
 using MireRa.WithInnerBoard.Model;
 using PropertyChanged;
@@ -35,6 +36,15 @@ namespace MireRa.WithInnerBoard
             InitializeComponent();
             this.vm = new MainWindowVM(this);
             this.DataContext = vm;
+            // The ink layer follows the tool: Course.EditingModeType holds the EditingModeType values as an int.
+            this.dc.EditingModeType = (EditingModeType)vm.CourseInstance.EditingModeType;
+            vm.CourseInstance.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == "EditingModeType")
+                {
+                    this.dc.EditingModeType = (EditingModeType)vm.CourseInstance.EditingModeType;
+                }
+            };
         }
 
         public void OpenBoard()
@@ -54,7 +64,7 @@ namespace MireRa.WithInnerBoard
         {
             this.POP_Eraser.IsOpen = false;
             this.vm.CourseInstance.IsHitTest = true;
-            this.vm.CourseInstance.EditingModeType = EditingModeType.Pen;
+            this.vm.CourseInstance.EditingModeType = (int)EditingModeType.Pen;
             this.vm.CurrentBoardEditingMode = BoardEditingMode.Pen;
         }
 
@@ -134,7 +144,7 @@ namespace MireRa.WithInnerBoard
             this.CourseInstance = Course.Instance;
             this.ColorItems = CreateColors();
             this.CourseInstance.IsHitTest = true;
-            CourseInstance.EditingModeType = EditingModeType.Pen;
+            CourseInstance.EditingModeType = (int)EditingModeType.Pen;
             this.CourseInstance.PModel.PenColor = Colors.Red;
             this.CourseInstance.PModel.PenThickness = 4.0d;
         }
@@ -237,7 +247,7 @@ namespace MireRa.WithInnerBoard
                 return new DelegateCommand(() =>
                     {
                         CourseInstance.IsHitTest = false;
-                        CourseInstance.EditingModeType = EditingModeType.Cursor;
+                        CourseInstance.EditingModeType = (int)EditingModeType.Cursor;
                     }, () =>
                     {
                         return true;
@@ -254,7 +264,7 @@ namespace MireRa.WithInnerBoard
                 return new DelegateCommand(() =>
                     {
                         CourseInstance.IsHitTest = true;
-                        CourseInstance.EditingModeType = EditingModeType.Pen;
+                        CourseInstance.EditingModeType = (int)EditingModeType.Pen;
                     }, () =>
                     {
                         return true;
@@ -271,7 +281,7 @@ namespace MireRa.WithInnerBoard
                 return new DelegateCommand(() =>
                 {
                     CourseInstance.IsHitTest = true;
-                    CourseInstance.EditingModeType = EditingModeType.Eraser;
+                    CourseInstance.EditingModeType = (int)EditingModeType.Eraser;
                 }, () =>
                 {
                     return true;
@@ -317,19 +327,19 @@ namespace MireRa.WithInnerBoard
                 {
                     case BoardEditingMode.Select:
                         CourseInstance.IsHitTest = false;
-                        CourseInstance.EditingModeType = EditingModeType.Cursor;
+                        CourseInstance.EditingModeType = (int)EditingModeType.Cursor;
                         break;
                     case BoardEditingMode.Pen:
                         CourseInstance.IsHitTest = true;
-                        CourseInstance.EditingModeType = EditingModeType.Pen;
+                        CourseInstance.EditingModeType = (int)EditingModeType.Pen;
                         break;
                     case BoardEditingMode.Eraser:
                     case BoardEditingMode.EraserCustom:
                         CourseInstance.IsHitTest = true;
-                        CourseInstance.EditingModeType = EditingModeType.Eraser;
+                        CourseInstance.EditingModeType = (int)EditingModeType.Eraser;
                         break;
                 }
-                base.Notify("CurrentBoardEditingMode");
+                base.OnPropertyChanged("CurrentBoardEditingMode");
             }
         }
 

@@ -11,6 +11,8 @@ using System.Windows.Input.StylusPlugIns;
 using MireRa.DrawingBoard.Core.PageManager;
 using System.Threading.Tasks;
 using MireRa.CommonUtils;
+// The pen this canvas draws with; 018's static GlobalConstantCU carries no Default pen.
+using GlobalConstantCU = MireRa.Controls.Drawing.PenSettings;
 
 
 
@@ -42,19 +44,19 @@ namespace MireRa.Controls.Drawing
             string eraserImageSource = "";
             if (primaryScreenWidth >= 1920)
             {
-                eraserImageSource = "pack://application:,,,/MireRa;component/Images/Eraser/擦对象 大.cur";
+                eraserImageSource = "pack://application:,,,/MireRa.Ink;component/Images/Eraser/擦对象 大.cur";
                 EraserWidth = 58;
                 EraserHeight = 78;
             } 
             else if (primaryScreenWidth >= 1400 && primaryScreenWidth < 1920)
             {
-                eraserImageSource = "pack://application:,,,/MireRa;component/Images/Eraser/擦对象 中.cur";
+                eraserImageSource = "pack://application:,,,/MireRa.Ink;component/Images/Eraser/擦对象 中.cur";
                 EraserWidth = 44;
                 EraserHeight = 62;
             } 
             else
             {
-                eraserImageSource = "pack://application:,,,/MireRa;component/Images/Eraser/擦对象 小.cur";
+                eraserImageSource = "pack://application:,,,/MireRa.Ink;component/Images/Eraser/擦对象 小.cur";
                 EraserWidth = 38;
                 EraserHeight = 54;
             }
@@ -78,7 +80,7 @@ namespace MireRa.Controls.Drawing
             // Uses whatever size the statics hold now: 58x78 unless SetEraserImageByScreenWidth
             // has already run.
             this.EraserShape = new RectangleStylusShape(EraserWidth, EraserHeight);
-            _uri = new Uri(@"pack://application:,,,/MireRa;component/Images/DrawPen/画笔光标.cur", UriKind.RelativeOrAbsolute);
+            _uri = new Uri(@"pack://application:,,,/MireRa.Ink;component/Images/DrawPen/画笔光标.cur", UriKind.RelativeOrAbsolute);
             this.Cursor = new System.Windows.Input.Cursor(Application.GetResourceStream(_uri).Stream);
             this.StrokeCollected += new InkCanvasStrokeCollectedEventHandler(MultiInkCanvas_StrokeCollected);
             this.StrokeErasing += new InkCanvasStrokeErasingEventHandler(MultiInkCanvas_StrokeErasing);
@@ -105,6 +107,11 @@ namespace MireRa.Controls.Drawing
         int id = -100;
 
         public bool isfromZoomOutNew = false;
+
+        /// <summary>
+        /// Raised when a further finger starts a stroke; the main program closes its page thumbnail popup on it.
+        /// </summary>
+        public static event Action TouchStrokeStarted;
         /// <summary>
         /// Picks the live renderer for the current pen type. Brush width is thickness / 6 * 10, so
         /// thickness 6 gives 10. It does nothing while isfromZoomOutNew is set.
@@ -246,8 +253,9 @@ namespace MireRa.Controls.Drawing
                 e.TouchDevice.Capture(this);
 
             }
-            // Only touches past the early returns above close the page thumbnail popup.
-            App.BoardWindow.BoardView.bottomFuncControl.turnPageControl.PopupThumbnail.IsOpen = false;
+            // Only touches past the early returns above close the page thumbnail popup (the main program's
+            // App.BoardWindow.BoardView.bottomFuncControl.turnPageControl.PopupThumbnail, through TouchStrokeStarted).
+            TouchStrokeStarted?.Invoke();
         }
 
         protected override void OnPreviewTouchMove(TouchEventArgs e)
@@ -640,7 +648,7 @@ namespace MireRa.Controls.Drawing
                 case EraseType.Whole:
                     // Whole-stroke erasing needs no eraser shape, so only the cursor and mode
                     // change.
-                    _uri = new Uri(@"pack://application:,,,/MireRa;component/Images/Eraser/擦对象.cur", UriKind.RelativeOrAbsolute);
+                    _uri = new Uri(@"pack://application:,,,/MireRa.Ink;component/Images/Eraser/擦对象.cur", UriKind.RelativeOrAbsolute);
                     mi.Cursor = new System.Windows.Input.Cursor(Application.GetResourceStream(_uri).Stream);
                     mi.EditingMode = InkCanvasEditingMode.EraseByStroke;
 
@@ -653,7 +661,7 @@ namespace MireRa.Controls.Drawing
             switch ((EditingModeType)e.NewValue)
             {
                 case EditingModeType.Ink:
-                    _uri = new Uri(@"pack://application:,,,/MireRa;component/Images/DrawPen/画笔光标.cur", UriKind.RelativeOrAbsolute);
+                    _uri = new Uri(@"pack://application:,,,/MireRa.Ink;component/Images/DrawPen/画笔光标.cur", UriKind.RelativeOrAbsolute);
                     mi.Cursor = new System.Windows.Input.Cursor(Application.GetResourceStream(_uri).Stream);
                     mi.EditingMode = InkCanvasEditingMode.Ink;
 
