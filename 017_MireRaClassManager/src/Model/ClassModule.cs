@@ -1,6 +1,7 @@
 using MireRa.ClassManager.ViewModel;
 using MireRa.CommonUtils;
 using MireRa.Interface;
+using MireRa.Model.Base;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -18,6 +19,26 @@ namespace MireRa.ClassManager.Model
         public const long MAX_TEACHER_CONTROLER = 0x7fffffffffffffffL;
 
         public const int MAX_STUDENTS_COUNT = 120;
+
+        /// <summary>
+        /// The class of the lesson under way (set when the lesson starts, cleared at logout).
+        /// </summary>
+        public static ClassModel CurrentClass { get; set; }
+
+        public ClassModel()
+        {
+        }
+
+        /// <summary>
+        /// A lesson's class: its teacher, name, kind of lesson and subject.
+        /// </summary>
+        public ClassModel(TeacherModel teacher, string name, ClassType classType, SubjectModel subject)
+        {
+            Teacher = teacher;
+            Name = name;
+            ClassType = classType;
+            Subject = subject;
+        }
 
         private bool enableDataValidate;
         [JsonIgnore]
@@ -340,6 +361,78 @@ namespace MireRa.ClassManager.Model
 
 
 
+        #region The lesson's class
+
+        public ClassType ClassType { get; private set; }
+
+        /// <summary>
+        /// One number per lesson (the statistics' course number, the board marks' Guid).
+        /// </summary>
+        public Guid Guid { get; } = Guid.NewGuid();
+
+        /// <summary>
+        /// The roster class the lesson is given to: the lesson takes that class's students and groups.
+        /// </summary>
+        public string ClassID
+        {
+            get { return Id; }
+            set
+            {
+                Id = value;
+                ClassModel roster = StudentManger.GetInstance().IsLoaded ? StudentManger.GetInstance().GetClasss().OfType<ClassModel>().FirstOrDefault(c => c.Id == value) : null;
+                if (roster != null)
+                {
+                    Students = roster.Students;
+                    _groups = roster.Groups;
+                }
+            }
+        }
+
+        public string ClassName
+        {
+            get { return Name; }
+        }
+
+        /// <summary>
+        /// A class of the school platform (a real class), not one the teacher made.
+        /// </summary>
+        public bool IsRealClass { get; set; }
+
+        public TeacherLoginInfo TeacherLoginInfo { get; set; }
+
+        public MireRa.TaskService.ClassroomTask.TeachingChapter TeachingChapter { get; set; }
+
+        public string BookId { get; set; }
+
+        public string BookName { get; set; }
+
+        public string ChapterId { get; set; }
+
+        public string ChapterName { get; set; }
+
+        /// <summary>
+        /// The students with lookup by id or answer-card number and their online flags.
+        /// </summary>
+        public StudentCollection StudentCollectionModel
+        {
+            get { return Students; }
+        }
+
+        /// <summary>
+        /// Students whose terminals are online.
+        /// </summary>
+        public int OnlineCount
+        {
+            get { return Students.Count(s => s.IsActived); }
+        }
+
+        /// <summary>
+        /// Students offline when the roll call began.
+        /// </summary>
+        public int OfflineCount { get; set; }
+
+        #endregion
+
         IEnumerable<IStudent> IGroupClass.StudentList
         {
             get { return this.Students; }
@@ -611,6 +704,25 @@ namespace MireRa.ClassManager.Model
                 }
                 return false;
             });
+        }
+
+        public StudentCollection StudentInfo
+        {
+            get { return this; }
+        }
+
+        public StudentModel GetStudent(long cardNumber)
+        {
+            return this.FirstOrDefault(s => s.CardNumber == cardNumber);
+        }
+
+        public void SetStudentActivity(string id, bool isActived)
+        {
+            StudentModel student = GetStudent(id);
+            if (student != null)
+            {
+                student.IsActived = isActived;
+            }
         }
 
         /// 移除对应id的学生

@@ -67,6 +67,53 @@ namespace MireRa.ClassManager.Model
 
         }
 
+        /// <summary>
+        /// The group's score (flowers) in the scoring tool.
+        /// </summary>
+        public int FlowerCount { get; set; }
+
+        private string _flowerImage;
+
+        public string FlowerImage
+        {
+            get { return _flowerImage; }
+            set
+            {
+                _flowerImage = value;
+                this.RaisePropertyChanged("FlowerImage");
+            }
+        }
+
+        private bool _isGSSelected;
+
+        /// <summary>
+        /// Picked by the group pick tool.
+        /// </summary>
+        public bool IsGSSelected
+        {
+            get { return _isGSSelected; }
+            set
+            {
+                _isGSSelected = value;
+                this.RaisePropertyChanged("IsGSSelected");
+            }
+        }
+
+        private bool _isGSSelecting;
+
+        /// <summary>
+        /// Lit while the group pick tool runs over the groups.
+        /// </summary>
+        public bool IsGSSelecting
+        {
+            get { return _isGSSelecting; }
+            set
+            {
+                _isGSSelecting = value;
+                this.RaisePropertyChanged("IsGSSelecting");
+            }
+        }
+
         IEnumerable<IStudent> IGroupClass.StudentList
         {
             get { return this.Students; }

@@ -1,8 +1,11 @@
+using BelraTro.MireRa.Communication.Data.Heartbeat;
 using MireRa.ClassManager.ViewModel;
 using MireRa.CommonUtils;
 using MireRa.Interface;
 using Newtonsoft.Json;
+using MireRa.Model.WorkShow;
 using System;
+using System.Collections.Generic;
 
 namespace MireRa.ClassManager.Model
 {
@@ -225,6 +228,69 @@ namespace MireRa.ClassManager.Model
             student.Source = this.Source;
         }
         
+        #region In the lesson
+
+        [JsonIgnore]
+        public GroupModel BelongToGroup {
+            get { return Group; }
+        }
+
+        [JsonIgnore]
+        public Int64 AnswerCardNumber {
+            get { return CardNumber; }
+        }
+
+        private bool _isActived;
+
+        /// <summary>
+        /// Online in the lesson: a terminal of the student is connected, or the answer card answered.
+        /// </summary>
+        [JsonIgnore]
+        public bool IsActived {
+            get { return _isActived; }
+            set {
+                if (value != _isActived) {
+                    _isActived = value;
+
+                    RaisePropertyChanged("IsActived");
+                }
+            }
+        }
+
+        private bool _isSelected;
+
+        [JsonIgnore]
+        public bool IsSelected {
+            get { return _isSelected; }
+            set {
+                if (value != _isSelected) {
+                    _isSelected = value;
+
+                    RaisePropertyChanged("IsSelected");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The student's computer runs the background service.
+        /// </summary>
+        [JsonIgnore]
+        public bool InstalledService { get; set; }
+
+        /// <summary>
+        /// The kinds of terminal the student is online with.
+        /// </summary>
+        [JsonIgnore]
+        public StudentTerminalType TerminalTyppeOnline { get; set; }
+
+        /// <summary>
+        /// The student's work for each subjective question, by question id.
+        /// </summary>
+        [JsonIgnore]
+        public Dictionary<string, SubjectiveQuestionStudentAnswer> SubjectiveQuestionAnswerDic { get; } = new Dictionary<string, SubjectiveQuestionStudentAnswer>();
+
+        #endregion
+
         /// <summary>
         /// 这个学生数据是新学生吗？
         /// </summary>

@@ -22,7 +22,19 @@ namespace MireRa.ClassManager.Model
         private ClassCollection _classs = new ClassCollection();
         private bool _cacheLoaded;
         private bool _cloudLoaded;
+        private string _loginName;
         #endregion
+
+        public TeacherModel()
+        {
+        }
+
+        public TeacherModel(string id, string name, string loginName)
+        {
+            _id = id;
+            _name = name;
+            _loginName = loginName;
+        }
 
         #region Properties
         [JsonProperty("userid")]
@@ -136,7 +148,7 @@ namespace MireRa.ClassManager.Model
 
         public string UserName
         {
-            get { return Name; }
+            get { return _loginName ?? Name; }
         }
 
         public string USessionId
