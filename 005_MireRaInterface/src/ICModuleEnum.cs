@@ -127,6 +127,9 @@ namespace MireRa.Interface
 
         DrawShapeModule = 形状,
 
+        // The resource page's "open file" (a local courseware file).
+        详细页面_打开文件 = 本地资源,
+
         // No counterpart in the list above: the values after 光荣榜.
         StuInviligation = 光荣榜 + 1,
 

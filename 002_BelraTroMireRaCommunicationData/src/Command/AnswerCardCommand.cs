@@ -8,7 +8,8 @@ namespace BelraTro.MireRa.Communication.Data.Command
         End,
         Begin,
         ForceCollectPapers,
-        NormalSendFinishedNotify
+        NormalSendFinishedNotify,
+        Stop = End, Start = Begin, SendStudentAnswer = ForceCollectPapers, SendDataComplete = NormalSendFinishedNotify
     }
 
     /// <summary>
@@ -24,6 +25,14 @@ namespace BelraTro.MireRa.Communication.Data.Command
 
         MultipleChoiceByLetter = 4,
 
-        TrueOrFalse = 5
+        TrueOrFalse = 5,
+
+        Single = ChoiceByLetter, Multi = MultipleChoiceByLetter, Judge = TrueOrFalse,
+
+        /// <summary>A poll: one option per student, no right answer.</summary>
+        Vote = 6,
+
+        /// <summary>Fill in the blanks; answered on cards as a multiple choice.</summary>
+        Completion = 7
     }
 }

@@ -10,6 +10,14 @@ namespace BelraTro.MireRa.Communication.Data.Command
     {
         Invalid = -1,
 
-        Quit
+        Quit,
+
+        EndClass = Quit,
+
+        /// <summary>Restart the student terminal.</summary>
+        Restart,
+
+        /// <summary>Shut the student terminal down.</summary>
+        Shutdown
     }
 }

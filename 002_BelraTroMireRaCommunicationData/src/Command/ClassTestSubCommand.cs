@@ -11,6 +11,9 @@ namespace BelraTro.MireRa.Communication.Data.Command
 
         ForceCollectPapers,
 
-        ExamPaperNormalSendFinishedNotify
+        ExamPaperNormalSendFinishedNotify,
+
+        EXAM_FINISH_NO_GATHER = End, EXAM_BEGIN = Begin, TIME_UP = ForceCollectPapers,
+        NOTIFY_PAPER_SEND_FINISHED = ExamPaperNormalSendFinishedNotify
     }
 }

@@ -12,5 +12,10 @@ namespace BelraTro.MireRa.Communication.Data.Command
         EFileSendStart,
 
         EFileNormalSendFinishedNotify,
+
+        // Names the main program uses.
+        Undefined = EFileSendEnd, Cancel = EFileSendEnd, STOP_RECEIVE = EFileSendEnd,
+        Start = EFileSendStart, READY_RECEIVE = EFileSendStart, Filetransferring = EFileSendStart,
+        FINISH_RECEIVE = EFileNormalSendFinishedNotify,
     }
 }

@@ -44,7 +44,11 @@ namespace BelraTro.MireRa.Communication.Data.Command
 
         InteractiveClassTest,
 
-        AnswerCard
+        AnswerCard,
+
+        // Names the main program uses for the same modes.
+        NoStatus = None, EndClassCommand = ClassRoomOper, Teaching = TeacherShow, ShortSwitchMutexInteractive = StudentShow,
+        TestQuestion = AllVote, INTERACTION_COMMON = InteractiveClassTest, AnswerCardSwitch = AnswerCard
     }
 
     public enum ClassTestExamType {
@@ -76,12 +80,18 @@ namespace BelraTro.MireRa.Communication.Data.Command
     {
         Off,
 
-        On
+        On,
+
+        OFF = Off, Close = Off, Disabled = Off, ON = On, Open = On, Enabled = On,
+
+        /// <summary>Not switched either way: the idle state of the main program's command templates.</summary>
+        None = -1
     }
 
     public enum LockScreenType : byte {
         Default = 0,
-        BlackScreen = 1
+        BlackScreen = 1,
+        Normal = Default
     }
 
     /// <summary>

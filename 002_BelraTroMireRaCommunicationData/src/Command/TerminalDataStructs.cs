@@ -13,6 +13,11 @@ namespace BelraTro.MireRa.Communication.Data.Command
         Global = 1,
 
         Partion = 2,
+
+        // Names the main program uses: every terminal, or only those in the target list.
+        All = Global, ALL_STUDENT = Global, Standard = Global, DEVICE = Global, Student = Global, ToServer = Global,
+        TeacherTerminal = Global, StudentTerminal = Global, StudentPc = Global,
+        Specific = Partion, SpecifiedGroups = Partion,
     }
 
     /// <summary>
@@ -25,5 +30,8 @@ namespace BelraTro.MireRa.Communication.Data.Command
         UDP = 2,
 
         LongTCP = 3,
+
+        // Names the main program uses: short data over TCP, screen streams over a long-lived TCP link.
+        BasicProtocol = TCP, ScreenProtocol = LongTCP,
     }
 }

@@ -12,6 +12,8 @@ namespace BelraTro.MireRa.Communication.Data.Heartbeat
         /// <summary>
         /// 游客登录
         /// </summary>
-        Tourist
+        Tourist,
+
+        Old = Account, New = Tourist
     }
 }

@@ -23,6 +23,8 @@ namespace BelraTro.MireRa.Communication.Data.Heartbeat
         /// <summary>
         /// 改为下课
         /// </summary>
-        OutOfClass = 2
+        OutOfClass = 2,
+
+        Unknown = None, JoinClass = TryJoinByIdentityId, KeepOnline = InClass, ExitClass = OutOfClass
     }
 }

@@ -18,6 +18,8 @@ namespace BelraTro.MireRa.Communication.Data.Heartbeat
         /// <summary>
         ///  检测到
         /// </summary>
-        Yes = 1 
+        Yes = 1,
+
+        SUCCEED = Yes, Succeed = Yes, FAILED = No
     }
 }

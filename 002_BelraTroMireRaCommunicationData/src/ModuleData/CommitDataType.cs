@@ -16,5 +16,7 @@ namespace BelraTro.MireRa.Communication.Data.ModuleData
         /// 进度
         /// </summary>
         Progress = 2,
+
+        SurveyAnswer = Answer,
     }
 }

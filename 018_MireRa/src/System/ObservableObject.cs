@@ -33,6 +33,11 @@ namespace System
         /// </summary>
         internal void RaisePropertyChanged(string propertyName) => OnPropertyChanged(propertyName);
 
+        /// <summary>
+        /// Raises PropertyChanged for the named property (the name the view models call it by).
+        /// </summary>
+        protected void Notify(string propertyName) => OnPropertyChanged(propertyName);
+
         protected void OnPropertyChanged(PropertyChangedEventArgs e)
         {
             // The handler is read once, so one removed on another thread between check and call

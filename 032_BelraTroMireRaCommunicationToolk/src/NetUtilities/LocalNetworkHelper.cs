@@ -113,6 +113,23 @@ namespace BelraTro.MireRa.Communication.Toolkit.NetUtilities
             iPv4AddressList = iPv4Addresses;
             return state;
         }
+
+        /// <summary>
+        /// 获取本地ip信息,按网卡:网卡ID(LocalNetworkInfo.NicID) -> 该网卡的IPv4
+        /// </summary>
+        public static LocalNetworkState TryGetLocalIpAddressEx(out Dictionary<string, string> nicIdIPv4Dict)
+        {
+            nicIdIPv4Dict = new Dictionary<string, string>();
+            foreach (var info in LocalNetworkExtendHelper.GetAllNetworkInfoByIpv4())
+            {
+                IPAddress ipAddress;
+                if (IPAddress.TryParse(info.IPv4, out ipAddress) && !CheckIpIsBelongToInvalidNetwork(ipAddress) && !IPAddress.IsLoopback(ipAddress))
+                {
+                    nicIdIPv4Dict[info.NicID] = info.IPv4;
+                }
+            }
+            return nicIdIPv4Dict.Count <= 0 ? LocalNetworkState.NotAccess : (nicIdIPv4Dict.Count == 1 ? LocalNetworkState.Normal : LocalNetworkState.Ambiguity);
+        }
         
         /// <summary>
         /// 验证流量系统设计的私有ip地址

@@ -11,6 +11,7 @@ namespace MireRa.CommonUtils
         /// to.
         /// </summary>
         none,//空
+        NoSet = none,
         selected,//|选择题
         classificationList,//|分类题
         optionList,//|判断题

@@ -33,5 +33,10 @@ namespace MireRa.CommonUtils
         学生答题,
 
         随堂检测,
+
+        // The interactive methods the lesson statistics count (ClassroomStatisticsWindowViewModel).
+        // Own values: the statistics chart labels slices by member name, which an alias would make ambiguous.
+        InClassExercise, SingleBoardAnswer, InteractiveMethodStatistics, GroupScoreData, InteractiveMethodStaticsRage,
+        SingleBoardTeacher, DefaultView, OpenFileForStatistics, AddInsertForStatistics,
     }
 }

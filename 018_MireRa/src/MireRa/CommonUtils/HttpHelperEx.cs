@@ -192,6 +192,14 @@ namespace MireRa.CommonUtils
             get { return JObject == null ? string.Empty : JObject.ToString(); }
         }
 
+        /// <summary>
+        /// "resultDesc": the servers' message for the reply (why it failed).
+        /// </summary>
+        public string ResultMsg
+        {
+            get { return JObject == null ? string.Empty : JObject.Value<string>("resultDesc"); }
+        }
+
         public bool IsSucceed
         {
             get { return JObject != null && JObject.Value<string>("result") == SucceedCode; }

@@ -28,6 +28,9 @@ namespace MireRa.CommonUtils
         /// <summary>
         /// 学科工具（学生）查阅
         /// </summary>
-        SubjectTool3
+        SubjectTool3,
+
+        // Names the exercise menus use: exercises get the full menu, students' packages the send-only one.
+        Category1 = InterQuestion, Category2 = SubjectTool2, Category3 = SubjectTool3
     }
 }

@@ -1011,6 +1011,33 @@ namespace MireRa.CommonUtils
             return imgBytes;
         }
 
+        /// <summary>
+        /// 元素截图为 JPEG：按 scale 缩放，并旋转 angle 度（90 的倍数，侧转时宽高互换）
+        /// </summary>
+        public static byte[] GetJpgImage(UIElement targetElement, int quality, double scale, int angle)
+        {
+            double w = targetElement.RenderSize.Width * scale, h = targetElement.RenderSize.Height * scale;
+            bool sideways = angle % 180 != 0;
+            double outW = sideways ? h : w, outH = sideways ? w : h;
+            if (outW < 1 || outH < 1) return null;
+            RenderTargetBitmap renderTargetBitmap = new RenderTargetBitmap((int)outW, (int)outH, 96d, 96d, PixelFormats.Pbgra32);
+            DrawingVisual drawingVisual = new DrawingVisual();
+            using (DrawingContext drawingContext = drawingVisual.RenderOpen())
+            {
+                drawingContext.PushTransform(new RotateTransform(angle, outW / 2, outH / 2));
+                drawingContext.DrawRectangle(new VisualBrush(targetElement), null, new Rect((outW - w) / 2, (outH - h) / 2, w, h));
+            }
+            renderTargetBitmap.Render(drawingVisual);
+            JpegBitmapEncoder pbe = new JpegBitmapEncoder();
+            pbe.QualityLevel = quality;
+            pbe.Frames.Add(BitmapFrame.Create(renderTargetBitmap));
+            using (MemoryStream ms = new MemoryStream())
+            {
+                pbe.Save(ms);
+                return ms.ToArray();
+            }
+        }
+
         public static byte[] GetJpgImagenew(string imagePath, int quality, double scale)
         {
             Size sizeInfo = GetImgSize(imagePath);

@@ -7,7 +7,7 @@ namespace MireRa.CommonUtils
     /// Base view-model that follows its view's lifetime, calling InitializeData each time a
     /// FrameworkElement view raises Loaded.
     /// </summary>
-    public class ViewModelBase : ObservableObject, IViewModel
+    public class ViewModelBase : NotifyBase, IViewModel
     {
         public IWindow Window
         {
@@ -44,8 +44,8 @@ namespace MireRa.CommonUtils
                     }
                     _View = value;
                     // Window depends on View, so both notifications are raised on every change.
-                    OnPropertyChanged(nameof(Window));
-                    OnPropertyChanged(nameof(View));
+                    RaisePropertyChanged(nameof(Window));
+                    RaisePropertyChanged(nameof(View));
                     if (value is FrameworkElement)
                     {
                         (value as FrameworkElement).Loaded += Load;

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Newtonsoft.Json;
 
 namespace MireRa.TaskService.ClassroomTask
 {
@@ -89,6 +91,44 @@ namespace MireRa.TaskService.ClassroomTask
         /// 教材册名称
         /// </summary>
         public string VolumeName { get; set; }
+
+        /// <summary>
+        /// 教材（课本）Id
+        /// </summary>
+        public string BookId { get; set; }
+
+        /// <summary>
+        /// Whether the node is opened in the chapter tree.
+        /// </summary>
+        public bool IsExpanded { get; set; }
+
+        /// <summary>
+        /// The chapters under this one, filled when the tree is built (TreeHelper.GenerateTree).
+        /// </summary>
+        public List<TeachingChapter> Children { get; set; } = new List<TeachingChapter>();
+
+        /// <summary>
+        /// The chapter above this one in the tree; null for a top-level node. Not stored.
+        /// </summary>
+        [JsonIgnore]
+        public TeachingChapter ParentNode
+        {
+            get { return parentNode; }
+            set { parentNode = value; }
+        }
+
+        [NonSerialized]
+        private TeachingChapter parentNode;
+
+        /// <summary>
+        /// 是否本人的教材（"1"/"0"，随查询目录请求发出；未设时按 "0"）
+        /// </summary>
+        public string IsOwner { get; set; }
+
+        /// <summary>
+        /// 本机是否已有该教材
+        /// </summary>
+        public bool IsLocalBook { get; set; }
 
         public TeachingChapter Clone()
         {

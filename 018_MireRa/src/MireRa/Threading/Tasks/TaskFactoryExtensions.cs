@@ -19,6 +19,14 @@ namespace MireRa.Threading.Tasks
             return factory.StartNew(s => action((TState)s), state);
         }
 
+        /// <summary>
+        /// StartNew on the given scheduler, with no cancellation and the default options.
+        /// </summary>
+        public static Task StartNew(this TaskFactory factory, Action action, TaskScheduler scheduler)
+        {
+            return factory.StartNew(action, CancellationToken.None, TaskCreationOptions.None, scheduler);
+        }
+
         public static Task StartNew<TState>(this TaskFactory factory, Action<TState> action, TState state, TaskScheduler scheduler)
         {
             return factory.StartNew(s => action((TState)s), state, CancellationToken.None, TaskCreationOptions.None, scheduler);
