@@ -1048,7 +1048,7 @@ namespace MireRa.ClassManager.ViewModel
 			{
 				return selectedClass;
 			}
-			private set
+			set
 			{
 				selectedClass = value;
 			}
