@@ -34,6 +34,9 @@ namespace CefSharp
         public bool Success { get; set; }
 
         public object Result { get; set; }
+
+        /// <summary>Why the script failed (when Success is false).</summary>
+        public string Message { get; set; }
     }
 
     /// <summary>Arguments of the FrameLoadEnd event, raised when a frame has finished loading.</summary>

@@ -19,6 +19,9 @@ namespace SocketProxy.ColaSocket.Client
 
         public IPEndPoint LocalEndPoint { get; private set; }
 
+        /// <summary>True while the server listens.</summary>
+        public bool IsStart => listener != null;
+
         /// <summary>Listens on every address at the given port (0 = any free port).</summary>
         public void StartReceive(int port)
         {
