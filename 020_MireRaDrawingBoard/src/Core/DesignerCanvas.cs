@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
+using MireRa.CommonUtils;
 using MireRa.DrawingBoard.Core.Model;
 using MireRa.DrawingBoard.Interface;
 using MireRa.DrawingBoard.Model.PlateControls;
@@ -256,6 +257,34 @@ namespace MireRa.DrawingBoard.Core
             UndoRedo.InsertObjectforUndoRedo(new List<ChangeRepresentationObject> { UndoRedo.PushInUndoForInsert(item) });
             IsChanged = true;
             return item;
+        }
+
+        /// <summary>
+        /// Shows a page of an embedded edux course (its canvas) on this page as one item of kind
+        /// Eduelement, filling the page; the item is not selected and no undo step is recorded.
+        /// </summary>
+        public DesignerItem CreateEduDesignerItem(DesignerCanvas eduCanvas)
+        {
+            DesignerItem item = new DesignerItem();
+            item.ChildTypeExtend = DesignerItemType.Eduelement;
+            item.Width = GlobalConstantCU.ViewboxWidth;
+            item.Height = GlobalConstantCU.ViewboxHeight;
+            item.Content = eduCanvas;
+            SetLeft(item, 0);
+            SetTop(item, 0);
+            Children.Add(item);
+            return item;
+        }
+
+        /// <summary>
+        /// The area an item covers on the canvas: its place and size, turned by its angle about
+        /// its centre.
+        /// </summary>
+        public Rect GetBoundingRectangle(DesignerItem item)
+        {
+            Rect rect = new Rect(GetLeft(item), GetTop(item), double.IsNaN(item.Width) ? item.ActualWidth : item.Width,
+                double.IsNaN(item.Height) ? item.ActualHeight : item.Height);
+            return new RotateTransform(item.ItemArrangementModel.RotateAngle, rect.X + rect.Width / 2, rect.Y + rect.Height / 2).TransformBounds(rect);
         }
 
         /// <summary>

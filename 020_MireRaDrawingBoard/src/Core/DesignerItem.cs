@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
@@ -7,6 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
+using System.Xml.Linq;
 using MireRa.DrawingBoard.BasicElements.Shapes.View;
 using MireRa.DrawingBoard.BasicElements.Shapes.ViewModel;
 using MireRa.DrawingBoard.Core.Model;
@@ -305,6 +308,35 @@ namespace MireRa.DrawingBoard.Core
         /// The item is being built from a page file.
         /// </summary>
         public bool IsItemLoad { get; set; }
+
+        /// <summary>
+        /// File name of the item's file (empty for items without one).
+        /// </summary>
+        public string Title
+        {
+            get { return Path.GetFileName(ImagePath ?? string.Empty); }
+        }
+
+        /// <summary>
+        /// Names of the item's show-up, stress and disappear animations ("无": none).
+        /// </summary>
+        public AnimationNameModel ItemAnimationNameModel { get; set; }
+
+        /// <summary>
+        /// Of a group item: each child's width, height, left and top as fractions of the group's
+        /// size, so the children follow when the group is resized.
+        /// </summary>
+        public Dictionary<DesignerItem, List<double>> OrgGroupScaleList { get; set; }
+
+        /// <summary>
+        /// Area the item covered on the page when it was grouped.
+        /// </summary>
+        public Rect ItemRect { get; set; }
+
+        /// <summary>
+        /// The item as last saved or loaded (page file element), to tell whether it changed since.
+        /// </summary>
+        public XElement LastRecordProperty { get; set; }
 
         #endregion
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using MireRa.CommonUtils.Logger;
 using Newtonsoft.Json;
@@ -15,6 +16,11 @@ namespace MireRa.CommonUtils
         public string TirName { get; set; }
 
         public TirCategory TirCategory { get; set; } = TirCategory.Other;
+
+        /// <summary>
+        /// Answer field an exercise of this package reports its answer in (NoSet: none).
+        /// </summary>
+        public AnswersCategory AnswersCategory { get; set; }
     }
 
     /// <summary>
@@ -28,8 +34,48 @@ namespace MireRa.CommonUtils
 
         public static TirManager Instance { get; } = new TirManager();
 
+        private readonly Dictionary<string, TirModel> tirs = new Dictionary<string, TirModel>(StringComparer.OrdinalIgnoreCase);
+
         private TirManager()
         {
+        }
+
+        /// <summary>
+        /// Registers the packages shipped with the program (each folder of Resources\Tir, described by
+        /// its tir.json) under their names; the main program calls it once at start-up.
+        /// </summary>
+        public void CreateTir()
+        {
+            string root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "Tir");
+            if (!Directory.Exists(root))
+            {
+                return;
+            }
+            foreach (string directory in Directory.GetDirectories(root))
+            {
+                TirModel model = GetResToolType(directory);
+                lock (tirs)
+                {
+                    tirs[model.TirName ?? Path.GetFileName(directory)] = model;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The registered package of that name (an exercise's question type); an unknown name gives a
+        /// package of category Other with no id.
+        /// </summary>
+        public TirModel GetTirByName(string name)
+        {
+            TirModel model;
+            lock (tirs)
+            {
+                if (name != null && tirs.TryGetValue(name, out model))
+                {
+                    return model;
+                }
+            }
+            return new TirModel { TirName = name };
         }
 
         /// <summary>

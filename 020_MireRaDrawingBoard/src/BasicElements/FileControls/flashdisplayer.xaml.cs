@@ -1105,6 +1105,14 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls
             }
         }
 
+        /// <summary>
+        /// As the play button: starts the movie when it is not playing, otherwise stops it.
+        /// </summary>
+        public void PlayOrStopByRemote()
+        {
+            PlayOrStopByRemote(IsNotPlaying);
+        }
+
         public void PlayOrStopByRemote(bool isplay)
         {
             // After a successful init the flag is toggled, not set from isplay.

@@ -559,6 +559,49 @@ namespace MireRa.DrawingBoard.Core.PageManager
         }
         #endregion
 
+        #region 版面设置
+        private string _backgroundMode = "无";
+        private System.Windows.Media.Color _backgroundColor = System.Windows.Media.Colors.White;
+        private string _watermarkMode = "无";
+        private string _watermarkPath = string.Empty;
+
+        /// <summary>
+        /// Fill of the course's pages: "无", "颜色填充" or "图片填充" (ColorTypes).
+        /// </summary>
+        public string BackgroundMode
+        {
+            get { return _backgroundMode; }
+            set { if (_backgroundMode != value) { _backgroundMode = value; OnPropertyChanged("BackgroundMode"); } }
+        }
+
+        public System.Windows.Media.Color BackgroundColor
+        {
+            get { return _backgroundColor; }
+            set { if (_backgroundColor != value) { _backgroundColor = value; OnPropertyChanged("BackgroundColor"); } }
+        }
+
+        /// <summary>
+        /// Watermark of the course's pages: "无", "文字水印" or "图片水印" (WatermarkTypes), and
+        /// its picture.
+        /// </summary>
+        public string WatermarkMode
+        {
+            get { return _watermarkMode; }
+            set { if (_watermarkMode != value) { _watermarkMode = value; OnPropertyChanged("WatermarkMode"); } }
+        }
+
+        public string WatermarkPath
+        {
+            get { return _watermarkPath; }
+            set { if (_watermarkPath != value) { _watermarkPath = value; OnPropertyChanged("WatermarkPath"); } }
+        }
+
+        /// <summary>
+        /// Videos of the course, written into its manifest.
+        /// </summary>
+        public ObservableCollection<CourseVideoModel> VideoList { get; } = new ObservableCollection<CourseVideoModel>();
+        #endregion
+
         /// <summary>
         /// This fails when no board is current. Every designer item with a releasable content is
         /// told to let go of its resources. Items are removed from the canvas only when

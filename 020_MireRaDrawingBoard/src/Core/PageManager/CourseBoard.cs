@@ -34,7 +34,7 @@ namespace MireRa.DrawingBoard.Core.PageManager
         /// <summary>
         /// The page's canvas (the name is spelled so by all its users).
         /// </summary>
-        public DesignerCanvas DesingerCanvas { get; private set; }
+        public DesignerCanvas DesingerCanvas { get; set; }
 
         /// <summary>
         /// Identity of the page in exercises, votes and the remote control.

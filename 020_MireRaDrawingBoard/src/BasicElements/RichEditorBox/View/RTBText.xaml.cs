@@ -1,14 +1,20 @@
 using MireRa.CommonUtils;
 using MireRa.DrawingBoard.Core;
+using MireRa.DrawingBoard.Interface;
+using System.IO;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using System.Windows.Markup;
+using System.Xml;
+using System.Xml.Linq;
 
 namespace MireRa.DrawingBoard.BasicElements.RichEditorBox.View
 {
     /// <summary>
     /// RTBText.xaml 的交互逻辑
     /// </summary>
-    public partial class RTBText : System.Windows.Controls.UserControl
+    public partial class RTBText : System.Windows.Controls.UserControl, IElementControl
     {
         /// <summary>
         /// Content placed into the box once, on the first Loaded where it is non-empty; later
@@ -32,6 +38,37 @@ namespace MireRa.DrawingBoard.BasicElements.RichEditorBox.View
         {
             InitializeComponent();
             this.Loaded += RTBText2_Loaded;
+        }
+
+        /// <summary>
+        /// A text item of the page: the rich text box alone (no bottom strip) is the content, at
+        /// least <paramref name="minWidth"/> x <paramref name="minHeight"/>.
+        /// </summary>
+        public RTBText(double minWidth, double minHeight) : this()
+        {
+            (Content as Grid).Children.Remove(rtb);
+            bottom.Visibility = Visibility.Collapsed;
+            Content = rtb;
+            rtb.MinWidth = minWidth;
+            rtb.MinHeight = minHeight;
+        }
+
+        /// <summary>
+        /// The text as a TextEditor element of the page file (the document as XAML).
+        /// </summary>
+        public XElement Save(XElement rawitem)
+        {
+            return new XElement("TextEditor", new XElement("TextContent", XamlWriter.Save(rtb.Document)));
+        }
+
+        /// <summary>
+        /// A new text item of this one's minimum size holding the text saved in <paramref name="item"/>.
+        /// </summary>
+        public IElementControl Load(XElement item, bool isEdited = false)
+        {
+            RTBText text = new RTBText(rtb.MinWidth, rtb.MinHeight);
+            text.rtb.Document = (FlowDocument)XamlReader.Load(XmlReader.Create(new StringReader(item.Element("TextContent").Value)));
+            return text;
         }
 
         private void rtb_SizeChanged(object sender, System.Windows.SizeChangedEventArgs e)
