@@ -5,7 +5,7 @@ using Common.Controls;
 
 namespace MireRa.Controls
 {
-    public class TUserControl : UserControl
+    public class TUserControl : UserControl, IView
     {
         public TUserControl()
         {
@@ -26,6 +26,11 @@ namespace MireRa.Controls
                 {
                     (this.DataContext as IWindowVM).Window = win;
                 }
+            }
+            // The view model reaches its view through View, as with the program's windows.
+            if (this.DataContext is IViewModel)
+            {
+                (this.DataContext as IViewModel).View = this;
             }
         }
 

@@ -12,7 +12,7 @@ using MireRa.Controls;
 using MireRa.Core;
 using MireRa.Core.Pipe;
 using MireRa.Model;
-using MireRa.Update;
+using MireRa.ClassManager.Model;
 using BelraTro.MireRa.Communication.Toolkit;
 using MireRa.Common;
 using MireRa.CommonUtils;
@@ -28,6 +28,7 @@ using MireRa.Modules.Minimize;
 using MireRa.Plugins;
 using MireRa.Services;
 using MireRa.Transports;
+using MireRa.TaskService;
 using MireRa.Framework;
 using MireRa.Modules.Main;
 using NamedPipeWrapper;
@@ -187,6 +188,11 @@ namespace MireRa
 
         public App()
         {
+            // The host of the application-wide events and services; the login window it builds is the
+            // one with the courseware selection (LauncherWindowEx).
+            var host = new AppHost();
+            host.Register<LauncherWindow, LauncherWindowEx>();
+            MireRa.Framework.AppContext.Current = host;
             // The handlers are hooked in the constructor so errors raised during OnStartup are
             // already caught.
             Logger.Log.Info("{0}{0}{1} 程序启动，当前版本: {2} {1}{0}{0}", Environment.NewLine, string.Empty.PadLeft(32, '*'), AppConfig.Get("Version"));
@@ -206,7 +212,7 @@ namespace MireRa
             if (InitializeUpdate()) return;
             CefSharpLoader.InitCefSharpRuntime();
             TaskEx.Run(new Action(BeginInitializeServices));
-            if (Core.AppConfig.Get<bool>("log", false)) { (new LoggingForm()).Show(); }
+            if (Core.AppConfig.Get<bool>("log", false)) { (new Quanevel.Common.Utility.Logger.LoggingForm()).Show(); }
             SetFontFamily();
             Core.BusinessEventManager.Register();
             GlobalConstantCU.InvalidateMeasure();

@@ -13,6 +13,12 @@ namespace MireRa.TaskService
     {
         public static bool IsConnectedToInternet { get; set; }
         /// <summary>
+        /// Address of the school's edge server, set by the main program after login when one is
+        /// found; its heartbeat is checked beside the cloud's.
+        /// </summary>
+        public static string EdgeServer { get; set; }
+        public static bool IsConnectedToEdgeServer { get; private set; }
+        /// <summary>
         /// Milliseconds; used as both the first delay and the repeat interval.
         /// </summary>
         private const int defaultPeriod = 4096;
@@ -78,8 +84,9 @@ namespace MireRa.TaskService
 
             // 检测所添加的业务域名联网状态
             IsConnectedToInternet = CheckConnection(domainHeartbeat);
+            IsConnectedToEdgeServer = !String.IsNullOrWhiteSpace(EdgeServer) && CheckConnection(EdgeServer.TrimEnd('/') + API_Heartbeat_HDDomain);
 
-            var e = new NetworkStateChangedEventArgs(IsConnectedToInternet);
+            var e = new NetworkStateChangedEventArgs(IsConnectedToInternet, IsConnectedToEdgeServer, System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable());
             // Compared by value through the overloaded operator. When Network.e is null the event
             // always fires.
             if (e != Network.e)
@@ -126,12 +133,24 @@ namespace MireRa.TaskService
         public bool IsConnectedToInternet { get; private set; }
 
         /// <summary>
+        /// Whether the school's edge server answers.
+        /// </summary>
+        public bool IsConnectedToEdgeServer { get; private set; }
+
+        /// <summary>
+        /// Whether this computer is on a network at all (a network card is up).
+        /// </summary>
+        public bool IsConnected { get; private set; }
+
+        /// <summary>
         /// 初始化网络状态改变参数接口
         /// </summary>
         /// <param name="isConnectedToInternet">判断是否联网</param>
-        public NetworkStateChangedEventArgs(bool isConnectedToInternet)
+        public NetworkStateChangedEventArgs(bool isConnectedToInternet, bool isConnectedToEdgeServer = false, bool isConnected = false)
         {
             this.IsConnectedToInternet = isConnectedToInternet;
+            this.IsConnectedToEdgeServer = isConnectedToEdgeServer;
+            this.IsConnected = isConnected || isConnectedToInternet || isConnectedToEdgeServer;
         }
 
 
@@ -145,7 +164,7 @@ namespace MireRa.TaskService
         {
             if ((object)a == (object)b) return true;
             if ((object)a == null || (object)b == null) return false;
-            return a.IsConnectedToInternet == b.IsConnectedToInternet;
+            return a.IsConnectedToInternet == b.IsConnectedToInternet && a.IsConnectedToEdgeServer == b.IsConnectedToEdgeServer && a.IsConnected == b.IsConnected;
         }
         /// <summary>
         /// 判断两个对象是否不相等

@@ -129,8 +129,6 @@ namespace MireRa.Tests
                 AnswerCardReceivers.Find = type => null;
             }
         }
-#if MIRERAAPP
-        // These go through MireRaApp.exe (define MIRERAAPP and reference MireRaApp.csproj once it builds).
 
         /// <summary>Serves one JSON reply per request on 127.0.0.1 and records the request bodies.</summary>
         private sealed class JsonServer : IDisposable
@@ -203,6 +201,5 @@ namespace MireRa.Tests
                 Assert.Equal(cloud.Url + "cloud", agent.Url);
             }
         }
-#endif
     }
 }

@@ -8,11 +8,12 @@ using MireRa.CommonUtils;
 using System.Windows.Threading;
 using System.ComponentModel;
 using System.Security;
+using Create = MireRa.Controls;
 
 namespace MireRa.Controls
 {
     [DefaultProperty("TitleContent"), ContentProperty("Content"), Localizability(LocalizationCategory.Ignore)]
-    public class InnerWindow : ContentControl, IWindow
+    public class InnerWindow : ContentControl, IWindow, IView
     {
         #region Dependency Property
 

@@ -1,5 +1,6 @@
 using MireRa.Core;
 using MireRa.NetTask;
+using MireRa.TaskService;
 using MireRa.Windows.Media.Imaging;
 using System;
 using System.Linq;
@@ -45,15 +46,15 @@ namespace MireRa.Controls
             // Subscribes on the first Load only.
             this.Loaded -= NetworkIcon_Loaded;
 
-            Core.Network.StateChanged += Network_StateChanged;
-            Core.Network.InvalidateState();
+            Network.StateChanged += Network_StateChanged;
+            Network.InvalidateState();
         }
 
         void NetworkIcon_Unloaded(object sender, RoutedEventArgs e)
         {
             this.Unloaded -= NetworkIcon_Unloaded;
 
-            Core.Network.StateChanged -= Network_StateChanged;
+            Network.StateChanged -= Network_StateChanged;
         }
 
         void Network_StateChanged(object sender, NetworkStateChangedEventArgs e)

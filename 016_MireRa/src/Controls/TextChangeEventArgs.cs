@@ -2,6 +2,8 @@ using System.Windows;
 
 namespace MireRa.Controls
 {
+    public delegate void TextChangeRoutedEventHandler(object sender, TextChangeEventArgs e);
+
     public class TextChangeEventArgs : RoutedEventArgs
     {
         #region Public Constructors

@@ -1,4 +1,5 @@
 using MireRa.Framework;
+using AppContext = MireRa.Framework.AppContext;
 using System;
 
 namespace MireRa.Core

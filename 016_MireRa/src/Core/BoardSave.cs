@@ -9,21 +9,17 @@ using System.Xml.Linq;
 using MireRa.DrawingBoard.BasicElements.FileControls;
 using MireRa.DrawingBoard.BasicElements.FileControls.FileInterface;
 using MireRa.DrawingBoard.Core;
+using MireRa.DrawingBoard.Core.PageManager;
 using MireRa.DrawingBoard.Core.Model;
-using MireRa.DrawingBoard.BasicElements.RichEditorBox.Model;
-using MireRa.DrawingBoard.BasicElements.RichEditorBox.ViewModel;
 using MireRa.DrawingBoard.BasicElements.RichEditorBox.View;
 using MireRa.DrawingBoard.BasicElements.Shapes.View;
-using MireRa.DrawingBoard.BasicElements.Shapes.Model;
 using MireRa.DrawingBoard.BasicElements.Shapes.ViewModel;
 using MireRa.DrawingBoard.Model.PlateControls;
 using MireRa.DrawingBoard.BasicElements.PlateControls.View;
 using MireRa.DrawingBoard.BasicElements.PlateControls.ViewModel;
 
-using MireRa.DrawingBoard.BasicElements.Shapes.FillMode;
 using MireRa.DrawingBoard.Model;
 using MireRa.DrawingBoard.BasicElements.FileControls.View;
-using MireRa.DrawingBoard.BasicElements.Buttons.View;
 using MireRa.DrawingBoard.Model.FileControls;
 using MireRa.DrawingBoard.Interface;
 using System.Drawing;
@@ -34,13 +30,9 @@ using System.Windows.Media.Imaging;
 using System.Xml;
 using System.Windows.Ink;
 using System.Xml.Serialization;
-using MireRa.DrawingBoard.BasicElements.Math.View;
 using MireRa.Common;
 using System.Windows.Controls;
-using MireRa.DrawingBoard.BasicElements.Tables.View;
 using MireRa.DrawingBoard.Model.RichEditorBox;
-using MireRa.DrawingBoard.BasicElements.PlateControls.PlateStyle;
-using MireRa.DrawingBoard.BasicElements.Tables.ViewModel;
 
 namespace MireRa.Core
 {

@@ -7,13 +7,14 @@ using MireRa.Modules.More;
 using MireRa.NetTask;
 using MireRa.Plugins.Pipe;
 using MireRa.RemoteControl;
-using MireRa.View;
+using MireRa.Core.Pipe;
 using NamedPipeWrapper;
 using System.Windows.Media;
 using System.Collections.Generic;
 using System.Text;
 using MireRa.Model;
 using MireRa.Plugins;
+using MireRa.View;
 
 namespace MireRa.Core
 {

@@ -59,7 +59,7 @@ namespace MireRa.Core
             // succeeds. Its result is discarded.
             Task.Factory.StartNew(()=> {
                 AppStart();
-            }, TaskScheduler.Default);
+            }, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.Default);
         }
 
 
@@ -183,7 +183,7 @@ namespace MireRa.Core
             string padCode = string.Empty;
             // The dictionary maps pad code to student id, so the pad code is found by value.
             // Returns null when the student has no pad code.
-            if (!ClassManager.Instance.StudentInteractiveIdDic.TryGetKey(stuId, out padCode))
+            if (!Net.ClassManager.Instance.StudentInteractiveIdDic.TryGetKey(stuId, out padCode))
             {
                 return null;
             }

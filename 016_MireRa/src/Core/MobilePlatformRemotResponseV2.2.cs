@@ -3,16 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading;
-using MireRa.CommonUtils.LocalManager;
 using MireRa.CommonUtils.Logger;
 using MireRa.CommonUtils.PopWindow;
 using MireRa.DrawingBoard.BasicElements.FileControls;
 using MireRa.DrawingBoard.BasicElements.FileControls.View;
-using MireRa.DrawingBoard.BasicElements.Media;
 using MireRa.DrawingBoard.Core;
 using MireRa.DrawingBoard.Core.Model;
 using MireRa.DrawingBoard.Core.PageManager;
-using MireRa.DrawingBoard.GraphUtils;
 using MireRa.Model;
 using MireRa.Model.Tools;
 using MireRa.Modules;
@@ -22,9 +19,6 @@ using MireRa.Modules.Minimize;
 using MireRa.Modules.WorkShow;
 using MireRa.RemoteControl;
 using MireRa.RemoteControl.Mark;
-using TeacherAssistant.CoursewareEditor.BasicElements.Designer.File;
-using TeacherAssistant.CoursewareEditor.BasicElements.Designer.File.Files;
-using TeacherAssistant.CoursewareEditor.Model.Properties;
 //PPT
 using MireRa.CommonUtils;
 using System.IO;
@@ -37,12 +31,7 @@ namespace MireRa.Core
     /// </summary>
     public partial class MobilePlatformRemotResponseV2
     {
-        public static MobilePlatformRemotResponseV2 Instance { get; set; }
         public static PPTController pptControl = new PPTController();
-        private static MobilePlatformRemotResponseV2 _instance = new MobilePlatformRemotResponseV2();
-
-        public MainWindow mainWindow { get; }
-        public BoardMainView boardMainView { get; }
 
         /// <summary>
         /// 获取标记程序的模式（教师端）

@@ -1,6 +1,3 @@
-using AnMo.MM;
-using MireRa.Core.EDU;
-using MireRa.Global;
 using MireRa.Interface;
 using MireRa.Modules.Main;
 using MireRa.Transports;
@@ -9,20 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using TeacherAssistant.CoursewareEditor.Core;
-using TeacherAssistant.CoursewareEditor.SaveAndLoad;
-using TeacherAssistant.CoursewareEditor.SaveAndLoad.Common;
-using TeacherAssistant.CoursewareEditor.Utils;
-using TeacherAssistant.CoursewareEditor.View.Pages;
-using TeacherAssistant.CoursewareEditor.Widget;
-using BelraTro.MireRa.Communication.Data.DataItem;
-using BelraTro.MireRa.Communication.Data.PIPServiceProxy;
-using BelraTro.MireRa.Communication.Data.PIPServiceProxy.ContentServiceEDU;
-using BelraTro.MireRa.Communication.Data.PIPServiceProxy.SchoolBasicSV;
-using BelraTro.MireRa.Communication.Toolkit.HttpService;
-using BelraTro.MireRa.Communication.Toolkits;
-using BelraTro.MireRa.Communication.Toolkits.LogService;
-using BelraTro.MireRa.Communication.Toolkits.PluginHelper;
 
 namespace MireRa.Core
 {
@@ -49,14 +32,7 @@ namespace MireRa.Core
         private long ticks = 0;
         private long ticks1 = 0;
 
-        public string preStuAnswermD5Hash;
-
-
         #endregion SocketFromMobile
-
-        private int sum = 0;
-
-        private int currentPage = 0;
 
         private static MobilePlatformRemotResponseV2 _instance;
         public static MobilePlatformRemotResponseV2 Instance

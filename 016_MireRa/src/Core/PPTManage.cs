@@ -11,7 +11,6 @@ using MireRa.CommonUtils;
 using MireRa.DrawingBoard.Core.PageManager;
 using PageManager = MireRa.DrawingBoard.Core.PageManager;
 using MireRa.CommonUtils.PopWindow;
-using TeacherAssistant.CoursewareEditor.CommonUtils;
 using MireRa.Controls;
 namespace MireRa.Core
 {

@@ -1,5 +1,4 @@
 using MireRa.Controls;
-using MireRa.Modules.FilterLayer;
 using MireRa.Modules.Minimize;
 using MireRa.Modules.Tools;
 using System;
@@ -621,8 +620,8 @@ namespace MireRa.Core
             {
                 // Groups are checked only when the window is created. On no groups, an error is
                 // shown and no window is registered.
-                if (Model.ClassModel.CurrentClass.Groups == null
-                    || Model.ClassModel.CurrentClass.Groups.Count == 0)
+                if (ClassModel.CurrentClass.Groups == null
+                    || ClassModel.CurrentClass.Groups.Count == 0)
                 {
                     MessageNotifier.Show("班级分组信息异常，请重新分组！", NotifyType.Error);
                     return;

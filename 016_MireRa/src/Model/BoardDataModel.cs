@@ -1,16 +1,11 @@
 using MireRa.Common;
 using MireRa.CommonUtils;
-using MireRa.CommonUtils.Enum;
 using MireRa.CommonUtils.Logger;
-using MireRa.CommonUtils.WebUriConfig;
 using MireRa.DrawingBoard.BasicElements.FileControls.View;
-using MireRa.DrawingBoard.BasicElements.Utilitys;
 using MireRa.DrawingBoard.Core;
-using MireRa.DrawingBoard.Core.Event;
 using MireRa.DrawingBoard.Core.Model;
 using MireRa.DrawingBoard.Core.PageManager;
-using MireRa.ViewModel;
-using MireRa.ViewModel.DrawingBoard.Template;
+using PageManager = MireRa.DrawingBoard.Core.PageManager;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Concurrent;
@@ -70,9 +65,9 @@ namespace MireRa.Model
 
                     // boardImageManager is not save, save now
                     if (!PageManager.Course.Instance.IsScale && !isInit)
-                        currentBoard.ByteBoard = MireRa.CommonUtils.Utils.GetJpgImagenew(mainWindow.boardMain.EditControl);
+                        currentBoard.ByteBoard = MireRa.CommonUtils.Utils.GetJpgImagenew(mainWindow.boardMain.EditControl, 60);
 
-                    string currentPageGuid = currentBoard.PageGuid;
+                    string currentPageGuid = currentBoard.PageGuid.ToString();
                     // While scaled, the current board is not taken from memory. It falls through
                     // to the file read below, which is forced for it even if it is not flagged as
                     // changed.
@@ -83,7 +78,7 @@ namespace MireRa.Model
                     for (int i = 0; i < PageManager.Course.Instance.BoardList.Count; i++)
                     {
                         CourseBoard courseBoard = PageManager.Course.Instance.BoardList[i];
-                        string pId = courseBoard.PageGuid;
+                        string pId = courseBoard.PageGuid.ToString();
                         // Boards without a guid get no entry, so the Index values in the
                         // dictionary can have gaps.
                         if (string.IsNullOrWhiteSpace(pId))
@@ -137,7 +132,7 @@ namespace MireRa.Model
                     // The stored index is BoardIndex minus one, matching the zero-based i used for
                     // Index. For example, BoardIndex 3 gives 2.
                     boardDataModel.CurrentBoardIndex = PageManager.Course.Instance.BoardIndex - 1;
-                    boardDataModel.CurrentBoardId = PageManager.Course.Instance.CurrentBoard.PageGuid;
+                    boardDataModel.CurrentBoardId = PageManager.Course.Instance.CurrentBoard.PageGuid.ToString();
                     return boardDataModel;
                 }
                 catch (Exception e)

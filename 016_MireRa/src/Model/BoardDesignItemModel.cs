@@ -1,10 +1,8 @@
-using MireRa.CommonUtils.Enum;
 using MireRa.Common;
 using MireRa.DrawingBoard.BasicElements.FileControls;
 using MireRa.DrawingBoard.Core;
 using MireRa.DrawingBoard.Core.Model;
 using MireRa.DrawingBoard.Core.PageManager;
-using MireRa.ViewModel;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Concurrent;
@@ -91,7 +89,7 @@ namespace MireRa.Model
                     return null;
                 }
 
-                CurrentBoardId = board.PageGuid;
+                CurrentBoardId = board.PageGuid.ToString();
 
                 PlayerStatus tempPlayerStatus;
                 bool tempIsFullScreen = false;

@@ -4,11 +4,6 @@ using System.Collections.ObjectModel;
 using Newtonsoft.Json;
 using System.Windows;
 using MireRa.CommonUtils;
-using MireRa.CommonUtils.GlobalConstant;
-using MireRa.ViewModel;
-using MireRa.ViewModel.TeacherWork;
-using static MireRa.ViewModel.TeacherWork.Order;
-using static MireRa.ViewModel.TeacherWork.SignIn;
 
 namespace MireRa.Model
 {

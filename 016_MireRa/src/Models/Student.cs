@@ -118,5 +118,11 @@ namespace MireRa.Models
             }
         }
         #endregion
+        #region 性别
+        /// <summary>
+        /// 性别
+        /// </summary>
+        public string Gender { get; set; }
+        #endregion
     }
 }

@@ -6,12 +6,15 @@ using MireRa.Common;
 using MireRa.CommonUtils;
 using MireRa.Device.AnswerCard;
 using MireRa.Framework;
+using AppContext = MireRa.Framework.AppContext;
 using MireRa.Framework.Events;
 using MireRa.Interface;
 using MireRa.NetTask;
 using MireRa.NetTask.Protocol;
 using MireRa.NetTask.RequestResponse;
 using MireRa.Model;
+using MireRa.ClassManager.Model;
+using BelraTro.MireRa.Communication.Toolkit.NetUtilities;
 using MireRa.Core;
 using BelraTro.MireRa.Communication.Data.Heartbeat;
 using BelraTro.MireRa.Communication.Data.Command;
@@ -340,7 +343,7 @@ namespace MireRa.Net
                     FullName = "公开课"
                 });
 
-                this.classModel._groups = new System.Collections.ObjectModel.ObservableCollection<GroupModel>();
+                this.classModel.Groups.Clear();
                 ClassModel.CurrentClass = this.classModel;
                 classModel = this.classModel;
             }

@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Windows;
 using BelraTro.MireRa.Communication.Data;
+using BelraTro.MireRa.Communication.Toolkit.Synchronization;
 using BelraTro.MireRa.Communication.Data.Command;
 using BelraTro.MireRa.Communication.Data.Heartbeat;
 
@@ -128,7 +129,7 @@ namespace MireRa.Net
                 //反馈监听的udp客户端
                 if (this.fileReceiveResultListener == null)
                 {
-                    this.fileReceiveResultListener = NetTask.Common.NetClientHelper.CreateUdpClient(System.Net.IPAddress.Any.ToString());
+                    this.fileReceiveResultListener = BelraTro.MireRa.Communication.Toolkit.Net.NetClientHelper.CreateUdpClient(System.Net.IPAddress.Any.ToString());
                     new Thread(() =>
                         {
                             StartListenFileSendResult();

@@ -1,6 +1,7 @@
 using System.Net;
 using MireRa.CommonUtils.Logger;
 using MireRa.NetTask;
+using BelraTro.MireRa.Communication.Toolkit.NetUtilities;
 
 namespace MireRa.Net
 {

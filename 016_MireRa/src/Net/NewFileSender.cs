@@ -3,7 +3,8 @@ namespace MireRa.Net
     using MireRa.CommonUtils;
     using MireRa.Core;
     using MireRa.NetTask;
-    using MireRa.NetTask.Common;
+    using BelraTro.MireRa.Communication.Toolkit.Synchronization;
+    using BelraTro.MireRa.Communication.Toolkit.Net;
     using System;
     using System.Collections.Generic;
     using System.IO;

@@ -8,6 +8,7 @@ using BelraTro.MireRa.Communication.Data;
 using BelraTro.MireRa.Communication.Data.ModuleData;
 using BelraTro.MireRa.Communication.Toolkit.Extension;
 using BelraTro.MireRa.Communication.Toolkit.Serialize;
+using BelraTro.MireRa.Communication.Toolkit.Synchronization;
 
 namespace MireRa.Net
 {

@@ -9,7 +9,6 @@ using System.Net.Sockets;
 using MireRa.Device;
 using BelraTro.MireRa.Communication.Toolkit.Extension;
 using System.Drawing.Imaging;
-using MireRa.CommonUtils.Convert;
 using System.Windows.Forms;
 using BelraTro.MireRa.Communication.Data.Command;
 using BelraTro.MireRa.Communication.Data.ModuleData;

@@ -7,7 +7,7 @@ using MireRa.NetTask;
 using MireRa.Common;
 using MireRa.Framework;
 using MireRa.Framework.Events;
-using MireRa.NetTask.Common.EncryptAndDecrypt;
+using BelraTro.MireRa.Communication.Toolkit.Encrypt;
 using BelraTro.MireRa.Communication.Data;
 using BelraTro.MireRa.Communication.Data.Command;
 using BelraTro.MireRa.Communication.Toolkit.Serialize;

@@ -1,7 +1,6 @@
 using MireRa.CommonUtils;
 using MireRa.CommonUtils.Logger;
 using MireRa.Core;
-using MireRa.Core.Operation;
 using MireRa.NetTask;
 using System;
 using System.Text;

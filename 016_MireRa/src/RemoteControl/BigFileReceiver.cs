@@ -1,5 +1,5 @@
 using MireRa.NetTask;
-using MireRa.NetTask.Common.EncryptAndDecrypt;
+using BelraTro.MireRa.Communication.Toolkit.Encrypt;
 using MireRa.RemoteControl;
 
 using System;

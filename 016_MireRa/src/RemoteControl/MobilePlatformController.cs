@@ -3,7 +3,6 @@ using System.Net.Sockets;
 using System.Net;
 using System.Threading;
 using System.Windows;
-using MireRa.NetTask.Common.Entities;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -18,13 +17,12 @@ using MireRa.Net;
 using MireRa.RemoteControl.Mark;
 using System.IO;
 using MireRa.RemoteControl.RemoteFile;
-using MireRa.NetTask.Common;
-using MireRa.NetTask.Common.EncryptAndDecrypt;
+using BelraTro.MireRa.Communication.Toolkit.Net;
+using BelraTro.MireRa.Communication.Toolkit.Encrypt;
 using MireRa.Model;
 using MireRa.NetTask;
 using Newtonsoft.Json;
 using MireRa.Core;
-using MireRa.PPTNET.File;
 
 namespace MireRa.RemoteControl
 {
@@ -1061,7 +1059,7 @@ namespace MireRa.RemoteControl
                     laterClient.TcpClient.Client.Send(
                         BitConverter.GetBytes(data.Length));
                     laterClient.TcpClient.Client.Send(data);
-                    encryptBytes = MireRa.NetTask.Common.EncryptAndDecrypt.XOREncryptAndDecryptHelper.Encrypt(data);
+                    encryptBytes = XOREncryptAndDecryptHelper.Encrypt(data);
                     laterClient.TcpClient.Client.Send(
                         BitConverter.GetBytes(encryptBytes.Length));
                     laterClient.TcpClient.Client.Send(encryptBytes);
@@ -1119,12 +1117,12 @@ namespace MireRa.RemoteControl
                             remoteControlClient.Client.Send(data);
                             break;
                         case EncryptMode.XOREncrypt:
-                            encryptBytes = NetTask.Common.EncryptAndDecrypt.XOREncryptAndDecryptHelper.Encrypt(data);
+                            encryptBytes = XOREncryptAndDecryptHelper.Encrypt(data);
                             remoteControlClient.Client.Send(BitConverter.GetBytes(encryptBytes.Length));
                             remoteControlClient.Client.Send(encryptBytes);
                             break;
                         case EncryptMode.DESEncrypt:
-                            encryptBytes = NetTask.Common.EncryptAndDecrypt.DESEncryptAndDecryptHelper.Encrypt(data,keyBytes,ivBytes);
+                            encryptBytes = DESEncryptAndDecryptHelper.Encrypt(data,keyBytes,ivBytes);
                             remoteControlClient.Client.Send(BitConverter.GetBytes(encryptBytes.Length));
                             remoteControlClient.Client.Send(encryptBytes);
                             break;
@@ -1321,7 +1319,7 @@ namespace MireRa.RemoteControl
                     cmd = Encoding.UTF8.GetString(cmdData);
                     break;
                 case EncryptMode.XOREncrypt:
-                    cmd = Encoding.UTF8.GetString(MireRa.NetTask.Common.EncryptAndDecrypt.XOREncryptAndDecryptHelper.Decrypt(cmdData));
+                    cmd = Encoding.UTF8.GetString(XOREncryptAndDecryptHelper.Decrypt(cmdData));
                     break;
                 default:
                     cmd = Encoding.UTF8.GetString(

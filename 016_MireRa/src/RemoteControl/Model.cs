@@ -170,7 +170,7 @@ namespace MireRa.RemoteControl
         /// 命令参数
         /// </summary>
         [JsonProperty("params")]
-        public object CommandParams { get; set; }
+        public dynamic CommandParams { get; set; }
     }
 
     /// <summary>

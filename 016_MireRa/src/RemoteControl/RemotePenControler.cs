@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using MireRa.Core;
 using ELBEBEX.Device.Pen;
 using MireRa.Net;
-using MireRa.Resource;
 using System.Windows;
 
 namespace MireRa.RemoteControl

@@ -47,7 +47,7 @@ namespace MireRa.RemoteControl
                         {
                             serverDir.Create();
                         }
-                        MireRa.NetTask.Common.IOCommonUtils.DirectoryCopy(nginxFilePath, serverBasePath);
+                        BelraTro.MireRa.Communication.Toolkit.IO.DirectoryHelper.DirectoryCopy(nginxFilePath, serverBasePath);
 
                         //拷贝完毕后，再次检查拷贝后的文件是否完整。
                         if (!CheckServerPath(serverBasePath))

@@ -4,7 +4,7 @@ using MireRa.EdgeServ;
 using MireRa.Model;
 using MireRa.Models;
 using MireRa.Models.Homework;
-using MireRa.Net.Http;
+using MireRa.ClassManager.Model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -205,7 +205,7 @@ namespace MireRa.Services
             {
                 // Serialized with default settings, so null query properties are sent as explicit
                 // JSON nulls.
-                return await httpClient.PostAsync<RequestResult<TResult>>(requestUri, JsonConvert.SerializeObject(queryParameters).ToString().ToStringContent(Encoding.UTF8, "application/json"), DeserializeCallback<TResult>);
+                return await httpClient.PostAsync<RequestResult<TResult>>(requestUri, new StringContent(JsonConvert.SerializeObject(queryParameters).ToString(), Encoding.UTF8, "application/json"), DeserializeCallback<TResult>);
             }
             catch (Exception ex)
             {

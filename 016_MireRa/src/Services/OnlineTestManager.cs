@@ -1,8 +1,7 @@
-using CommonUtils;
 using MireRa.CommonUtils;
 using MireRa.EdgeServ;
 using MireRa.Model;
-using MireRa.Model.Json;
+using MireRa.ClassManager.Model;
 using MireRa.Model.OnlineTest;
 using MireRa.Modules.OnlineTest;
 using Newtonsoft.Json;
@@ -10,7 +9,6 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MireRa.NetTask.Service;
 using MireRa.Core;
 
 

@@ -2,7 +2,6 @@ using MireRa.CommonUtils;
 using MireRa.EdgeServ;
 using MireRa.Model;
 using MireRa.Model.Resource;
-using MireRa.NetTask.Service;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
@@ -14,7 +13,6 @@ using System.Threading.Tasks;
 using System.Linq;
 using MireRa.Core;
 using MireRa.Modules;
-using CommonUtils;
 
 namespace MireRa.Services
 {

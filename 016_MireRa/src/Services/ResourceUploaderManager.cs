@@ -1,5 +1,6 @@
 using MireRa.CommonUtils;
 using MireRa.Framework;
+using AppContext = MireRa.Framework.AppContext;
 using MireRa.Framework.Events;
 using MireRa.Model;
 using MireRa.Transports;

@@ -20,6 +20,7 @@ using ICSharpCode.SharpZipLib.Zip;
 using MireRa.CommonUtils;
 using MireRa.CommonUtils.Trees;
 using MireRa.Core;
+using TeachingChapter = MireRa.TaskService.ClassroomTask.TeachingChapter;
 using MireRa.Interface;
 using MireRa.Model;
 using MireRa.Model.Login;
@@ -1660,7 +1661,7 @@ namespace MireRa.Services
                 ModuleStatisticsManager.ClearAll();
                 GlobalConstantCU.ClearAll();
                 this.UserCacheData = null;
-                Model.ClassModel.CurrentClass = null;
+                ClassModel.CurrentClass = null;
                 Instance.IsFirstLocalLogin = true;
                 IsOfflineLoginAction = false;
                 OffLineLoginTimes = 0;

@@ -1,5 +1,4 @@
 using MireRa.Core;
-using MireRa.CommonUtils.MahApps;
 using MireRa.Interface;
 using MireRa.Model;
 using MireRa.TerminalServices;
@@ -9,10 +8,8 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
 using System.Web.Security;
-using MireRa.AppLogs;
-using MireRa.Web;
+using TeachingChapter = MireRa.TaskService.ClassroomTask.TeachingChapter;
 using MireRa.CommonUtils;
-using CT=MireRa.CommonUtils.Network;
 using MireRa.CommonUtils.Trees;
 using MireRa.ClassManager.Model;
 using BelraTro.MireRa.Communication.Toolkit;
@@ -389,7 +386,7 @@ namespace MireRa.TerminalServices
             }
 
 
-            return AllChapterDict[id].Clone(); ;
+            return SerializableHelper.Clone(AllChapterDict[id]); ;
         }
 
         public IList<TeachingChapter> GetTeachingChapterTreeByRoot(TeachingChapter chapter)
@@ -450,7 +447,7 @@ namespace MireRa.TerminalServices
                 if (UserCacheData != null)
                 {
 
-                    return UserCacheData.ChapterDict.Values.ToList().Clone();
+                    return SerializableHelper.Clone(UserCacheData.ChapterDict.Values.ToList());
                 }
 
 

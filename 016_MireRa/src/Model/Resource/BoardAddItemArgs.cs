@@ -20,7 +20,7 @@ namespace MireRa.Model.Resource
         {
             get 
             {
-                var board = Course.Instance.BoardList.FirstOrDefault(b => b.PageGuid == BoardId);
+                var board = Course.Instance.BoardList.FirstOrDefault(b => b.PageGuid.ToString() == BoardId);
                 if (board != null)
                     return board;
                 else

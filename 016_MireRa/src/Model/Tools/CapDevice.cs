@@ -1,3 +1,4 @@
+using System;
 using MireRa.CommonUtils;
 
 namespace MireRa.Model.Tools

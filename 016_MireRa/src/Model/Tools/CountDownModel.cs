@@ -1,4 +1,5 @@
 using System.Windows.Media;
+using System;
 using MireRa.CommonUtils;
 
 namespace MireRa.Model.Tools

@@ -137,7 +137,7 @@ namespace MireRa.Model.Tools
         private bool GetImageStatus(DesignerItem item)
         {
             // Any state other than NotAdd counts as favourited.
-            return ResourceUploaderManager.GetResourceState(item.UpLoadPath) != ResourceState.NotAdd;
+            return ResourceUploaderManager.GetResourceState(item.UpLoadPath) != ResourceUploaderManager.ResourceUploaderState.None;
         }
         private void RotateLeft()
         {

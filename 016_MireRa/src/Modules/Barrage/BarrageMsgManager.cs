@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System;
 using MireRa.CommonUtils;
 using ELBEBEX.Device.Pen;
 

@@ -18,7 +18,6 @@ using MireRa.CommonUtils;
 using MireRa.Model;
 using MireRa.Model.InteractClassData;
 using System.Threading.Tasks;
-using MireRa.CommonUtils.Struct;
 using MireRa.Net;
 using BelraTro.MireRa.Communication.Toolkit;
 using BelraTro.MireRa.Communication.Data.TerminalData;

@@ -11,10 +11,7 @@ using MireRa.Modules.ClassroomStatistics.PieChart;
 using System.Windows.Threading;
 using MireRa.Framework;
 using MireRa.Model.ClassStatistics;
-using Microsoft.Expression.Drawing.Core.PathFigure;
 using MireRa.Transports;
-using MireRa.Modules.Params;
-using MireRa.Entity;
 using MireRa.Modules.InterVote;
 using MireRa.Modules.Authorization;
 

@@ -90,7 +90,8 @@ namespace MireRa.Modules.ClassroomStatistics
     {
         public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return base.Convert(value, targetType, parameter, culture);
+            // The base Convert is abstract, so the value passes through unchanged.
+            return value;
         }
     }
     [ValueConversion(typeof(object), typeof(string))]

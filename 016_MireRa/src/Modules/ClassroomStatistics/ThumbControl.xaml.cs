@@ -6,6 +6,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using MireRa.Common;
+using MireRa.Modules.GuidePages;
 
 namespace MireRa.Modules.ClassroomStatistics
 {

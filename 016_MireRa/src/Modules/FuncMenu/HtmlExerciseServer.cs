@@ -10,12 +10,12 @@ using MireRa.CommonUtils;
 using MireRa.Controls;
 using MireRa.DrawingBoard.BasicElements.FileControls;
 using MireRa.DrawingBoard.Core;
+using PageManager = MireRa.DrawingBoard.Core.PageManager;
 using MireRa.DrawingBoard.Core.Model;
 using MireRa.DrawingBoard.Core.PageManager;
 using MireRa.Modules.Main;
 using MireRa.Net;
 using MireRa.Core;
-using MireRa.Modules.Main.TopAreaControl;
 using MireRa.Model;
 using MireRa.CommonUtils.Logger;
 using Newtonsoft.Json.Linq;
@@ -320,11 +320,11 @@ namespace MireRa.Modules.FuncMenu
                 //开始发送
                 if (PageManager.Course.Instance.CurrentBoard.DesingerCanvas.H5IsMakeByTAuthor)
                 {
-                    InteractiveExamClient.Instance.Start(examFile, BelraTro.MireRa.Communication.Data.Command.ClassTestExamType.TAuthorH5);
+                    InteractiveExamClient.Instance.Start(examFile, BelraTro.MireRa.Communication.Data.Command.ClassTestExamType.H5Version2);
                 }
                 else
                 {
-                    InteractiveExamClient.Instance.Start(examFile, BelraTro.MireRa.Communication.Data.Command.ClassTestExamType.NormalH5);     // 发送 平板和电脑端的H5
+                    InteractiveExamClient.Instance.Start(examFile, BelraTro.MireRa.Communication.Data.Command.ClassTestExamType.H5Version1);     // 发送 平板和电脑端的H5
                 }
             }
             return IsZipSuccess;
@@ -665,7 +665,7 @@ namespace MireRa.Modules.FuncMenu
                         {
                             studentID = TAuthorResultData.studentid;
                             string uniqueCode = string.Empty;
-                            if (ClassManager.Instance.StudentInteractiveIdDic.TryGetValue(TAuthorResultData.studentid, out uniqueCode))
+                            if (Net.ClassManager.Instance.StudentInteractiveIdDic.TryGetValue(TAuthorResultData.studentid, out uniqueCode))
                             {
                                 studentID = uniqueCode;
                             }
@@ -695,7 +695,7 @@ namespace MireRa.Modules.FuncMenu
                         {
                             studentID = ToString(jsonObj["studentid"]);
                             string uniqueCode = string.Empty;
-                            if (ClassManager.Instance.StudentInteractiveIdDic.TryGetValue(studentID, out uniqueCode))
+                            if (Net.ClassManager.Instance.StudentInteractiveIdDic.TryGetValue(studentID, out uniqueCode))
                             {
                                 studentID = uniqueCode;
                             }

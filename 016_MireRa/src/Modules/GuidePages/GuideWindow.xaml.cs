@@ -4,16 +4,12 @@ using MireRa.Windows;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.Animation;
 using System.Windows.Media;
-using MireRa.Entities;
 using System.Timers;
 using System.Windows.Threading;
-using MireRa.Modules.MainRoom;
 using MireRa.Core;
 using System.Collections.Generic;
 using MireRa.Controls;
-using MireRa.Net.Framework;
 using System.Windows.Controls;
-using MireRa.NetTask.TaskMessage.New;
 
 namespace MireRa.Modules.GuidePages
 {

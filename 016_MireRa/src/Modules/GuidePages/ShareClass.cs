@@ -94,6 +94,39 @@ namespace MireRa.Modules.GuidePages
 
         }
 
+        /// <summary>
+        /// 创建水平移动动画（与 CeaterAnimation_Ymove 相同，沿 X 方向）
+        /// </summary>
+        internal static Storyboard CeaterAnimation_Xmove(DependencyObject element, double formX, double toX, double animationTime, double waitTime)
+        {
+            Storyboard storyBoard = new Storyboard();
+            if (waitTime > 0)
+            {
+                storyBoard.Children.Add(moveAnimationX(element, formX, formX, waitTime));
+            }
+            if (animationTime >= 0)
+            {
+                storyBoard.Children.Add(moveAnimationX(element, formX, toX, animationTime));
+            }
+            return storyBoard;
+        }
+
+        /// <summary>
+        /// x移动动画（从起点到指定位置），目标同 moveAnimationY：TransformGroup 第四项的 TranslateTransform
+        /// </summary>
+        static DoubleAnimationUsingKeyFrames moveAnimationX(DependencyObject element, double formX, double toX, double moveAnimationTime)
+        {
+            DoubleAnimationUsingKeyFrames moveAnimation = new DoubleAnimationUsingKeyFrames();
+            Storyboard.SetTarget(moveAnimation, element);
+            Storyboard.SetTargetProperty(moveAnimation, new PropertyPath("(0).(1)[3].(2)",
+                FrameworkElement.RenderTransformProperty,
+                TransformGroup.ChildrenProperty,
+                TranslateTransform.XProperty));
+            moveAnimation.KeyFrames.Add(new EasingDoubleKeyFrame(formX, KeyTime.FromTimeSpan(new TimeSpan(0, 0, 0, 0, 0))));
+            moveAnimation.KeyFrames.Add(new EasingDoubleKeyFrame(toX, KeyTime.FromTimeSpan(TimeSpan.FromMilliseconds(moveAnimationTime))));
+            return moveAnimation;
+        }
+
         #endregion
 
        

@@ -21,7 +21,6 @@ using MireRa.Modules.OnlineTest;
 using MireRa.Services;
 using MireRa.Threading.Tasks;
 using MireRa.Windows.Controls;
-using MireRa.Windows.Documents;
 
 namespace MireRa.Modules.Homework
 {

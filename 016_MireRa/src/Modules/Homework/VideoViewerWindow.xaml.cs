@@ -4,7 +4,7 @@ namespace MireRa.Modules.Homework
     using System.Windows;
     using System.Windows.Input;
     using System.Windows.Navigation;
-    using MireRa.CommonUtils.Commands;
+    using MireRa.CommonUtils;
     using MireRa.Models.Homework;
     using mshtml;
 

@@ -1,8 +1,6 @@
 using MireRa.Controls;
 using MireRa.DrawingBoard.Core;
-using MireRa.DrawingBoard.UIElements;
-using MireRa.Modules.FileTransport;
-using MireRa.OperateDataManage;
+using PageManager = MireRa.DrawingBoard.Core.PageManager;
 using Microsoft.Expression.Drawing.Core;
 using System;
 using System.Linq;
@@ -129,7 +127,7 @@ namespace MireRa.Modules.InterVote
 
                 // For YesOrNo, option 0 is right when the answer ends in "对". Any other text marks
                 // option 1 instead, so at least two options must exist.
-                if (StudentAnswerManage.Instance.CurrentQuestionType ==BelraTro.MireRa.Communication.Data.Command.QuestionTypes.YesOrNo)
+                if (StudentAnswerManage.Instance.CurrentQuestionType ==BelraTro.MireRa.Communication.Data.Command.QuestionTypes.TrueOrFalse)
                 {
                     if (rightAnswer.EndsWith("对"))
                     {

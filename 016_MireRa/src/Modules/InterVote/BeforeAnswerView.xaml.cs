@@ -1,8 +1,6 @@
 using MireRa.Common;
 using MireRa.CommonUtils;
 using MireRa.DrawingBoard.Core;
-using MireRa.DrawingBoard.OperateManage;
-using MireRa.DrawingBoard.UIElements;
 using Microsoft.Expression.Drawing.Core;
 using System;
 using System.Windows;
@@ -33,7 +31,7 @@ namespace MireRa.Modules.InterVote
         /// </summary>
         void BeforeAnswerView_Loaded(object sender, RoutedEventArgs e)
         {
-            vm.CurrentQuesType = QuestionTypes.Choice;
+            vm.CurrentQuesType = QuestionTypes.MultipleChoiceByLetter;
             vm.CurrentQuesOptionNum = 4;
         }
     }

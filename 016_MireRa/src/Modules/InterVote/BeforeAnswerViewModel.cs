@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Media;
 using MireRa.CommonUtils;
-using MireRa.OperateDataManage;
 using BelraTro.MireRa.Communication.Data.Command;
 using Utils = MireRa.CommonUtils.Utils;
 
@@ -26,7 +25,7 @@ namespace MireRa.Modules.InterVote
         private Brush _smallBoardImg = Brushes.White;
         private int _quesOptionNum = 4;
         private int _quesNum = 1;
-        private QuestionTypes currentQuesType = QuestionTypes.Choice;
+        private QuestionTypes currentQuesType = QuestionTypes.MultipleChoiceByLetter;
 
         /// <summary>
         /// 小白板背景图
@@ -100,7 +99,7 @@ namespace MireRa.Modules.InterVote
                 // Changing type always resets the option count: 2 for YesOrNo, 4 for the rest,
                 // discarding any count chosen earlier. The manager therefore receives the new
                 // count before the new type.
-                if (currentQuesType == QuestionTypes.YesOrNo)
+                if (currentQuesType == QuestionTypes.TrueOrFalse)
                 {
                     CurrentQuesOptionNum = 2;
                 }
@@ -145,7 +144,7 @@ namespace MireRa.Modules.InterVote
                                                // Options for other types stay in the range 2 to 6;
                                                // YesOrNo stays fixed at 2 because both buttons are
                                                // disabled.
-                                               return (CurrentQuesOptionNum > 2) && (CurrentQuesType != QuestionTypes.YesOrNo);
+                                               return (CurrentQuesOptionNum > 2) && (CurrentQuesType != QuestionTypes.TrueOrFalse);
                                            });
             }
         }
@@ -161,7 +160,7 @@ namespace MireRa.Modules.InterVote
                                            () =>
                                                {
                                                    //判断／单选／独立题目选项小于6
-                                                   return (CurrentQuesOptionNum < 6) && (CurrentQuesType != QuestionTypes.YesOrNo);
+                                                   return (CurrentQuesOptionNum < 6) && (CurrentQuesType != QuestionTypes.TrueOrFalse);
                                                });
             }
         }

@@ -1,3 +1,4 @@
+using System;
 using MireRa.CommonUtils;
 using System.Windows;
 using System.Windows.Controls;

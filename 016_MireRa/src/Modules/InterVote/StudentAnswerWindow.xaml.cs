@@ -2,6 +2,7 @@ using MireRa.CommonUtils.Logger;
 using MireRa.Controls;
 using MireRa.Core;
 using MireRa.DrawingBoard.Core;
+using PageManager = MireRa.DrawingBoard.Core.PageManager;
 using MireRa.Modules.Minimize;
 using MireRa.Net;
 using MireRa.RemoteControl;
@@ -158,8 +159,8 @@ namespace MireRa.Modules.InterVote
             StudentAnswerManage.Instance.AddSingleBoardVote(PageManager.Course.Instance.CurrentBoard.PageGuid, type, questionNum, quesOptinNum);
             BeginStudentAnswer(quesOptinNum);
             (answeringView.votingFront.DataContext as VotingFrontViewModel).ReSet();
-            (answeringView.votingFront.DataContext as VotingFrontViewModel).UpdateInfo(PageManager.Course.Instance.CurrentBoard.PageGuid);
-            (answeringView.votingBehind.DataContext as VotingBehindViewModel).UpdateInfo(PageManager.Course.Instance.CurrentBoard.PageGuid);
+            (answeringView.votingFront.DataContext as VotingFrontViewModel).UpdateInfo(PageManager.Course.Instance.CurrentBoard.PageGuid.ToString());
+            (answeringView.votingBehind.DataContext as VotingBehindViewModel).UpdateInfo(PageManager.Course.Instance.CurrentBoard.PageGuid.ToString());
         }
 
         /// <summary>
@@ -205,17 +206,17 @@ namespace MireRa.Modules.InterVote
                 {
                     return;
                 }
-                MireRa.Model.StudentModel _student = null;
+                StudentModel _student = null;
                 // PC terminals are matched by student ID and card terminals by card number. A vote
                 // from any other terminal type, or from an unknown student, finds no student and
                 // is ignored.
                 if (studentTerminalType == StudentTerminalType.WisdomTeachWinPC)
                 {
-                    _student = MireRa.Model.ClassModel.CurrentClass.StudentCollectionModel.GetStudent(stuId);
+                    _student = ClassModel.CurrentClass.StudentCollectionModel.GetStudent(stuId);
                 }
                 else if (studentTerminalType == StudentTerminalType.CardTeachWinPC)
                 {
-                    _student = MireRa.Model.ClassModel.CurrentClass.StudentCollectionModel.GetStudent(cardNumber);
+                    _student = ClassModel.CurrentClass.StudentCollectionModel.GetStudent(cardNumber);
                 }
 
 

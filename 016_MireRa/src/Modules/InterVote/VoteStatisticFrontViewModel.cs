@@ -62,7 +62,7 @@ namespace MireRa.Modules.InterVote
         /// <summary>
         /// 总人数
         /// </summary>
-        private double sumNum = MireRa.Model.ClassModel.CurrentClass.StudentCollectionModel.StudentInfo.Count;
+        private double sumNum = ClassModel.CurrentClass.StudentCollectionModel.StudentInfo.Count;
 
         /// <summary>
         /// 总人数

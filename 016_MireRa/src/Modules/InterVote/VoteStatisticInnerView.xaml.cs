@@ -3,9 +3,9 @@ using System.Collections.ObjectModel;
 
 namespace MireRa.Modules.InterVote
 {
-    public class VoteStatisticBehindViewModel : CommonUtils.ObservableObject
+    public class VoteStatisticBehindViewModel : ObservableObject
     {
-        private ObservableCollection<Model.StudentModel> sourceItems = new ObservableCollection<Model.StudentModel>();
+        private ObservableCollection<StudentModel> sourceItems = new ObservableCollection<StudentModel>();
 
         private string optionName = string.Empty;
 
@@ -115,7 +115,7 @@ namespace MireRa.Modules.InterVote
             }
         }
 
-        public ObservableCollection<Model.StudentModel> SourceItems
+        public ObservableCollection<StudentModel> SourceItems
         {
             get
             {
@@ -148,7 +148,7 @@ namespace MireRa.Modules.InterVote
             this.StudentCount = item.ResultDataList.Count;
             // The constructor copies the students, so later changes to ResultDataList do not
             // appear in SourceItems.
-            this.SourceItems = new ObservableCollection<Model.StudentModel>(item.ResultDataList);
+            this.SourceItems = new ObservableCollection<StudentModel>(item.ResultDataList);
         }
 
         public event Action OnReturnClick;

@@ -6,6 +6,7 @@ using MireRa.Model;
 using MireRa.Model.InterVote;
 using System;
 using System.Linq;
+using AppContext = MireRa.Framework.AppContext;
 
 namespace MireRa.Modules.InterVote
 {

@@ -9,6 +9,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
+using AppContext = MireRa.Framework.AppContext;
 
 namespace MireRa.Modules.InterVote
 {
@@ -17,12 +18,7 @@ namespace MireRa.Modules.InterVote
     /// </summary>
     public partial class VotingViewBehind : UserControl
     {
-        public VotingViewBehind()
-        {
-            InitializeComponent();
-            VotingBehindViewModel vm = new VotingBehindViewModel();
-            this.DataContext = vm;
-        }
+        // The constructor is in VotingViewBehind.2.xaml.cs.
     }
 
     /// <summary>

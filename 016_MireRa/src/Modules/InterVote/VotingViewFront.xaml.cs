@@ -14,14 +14,8 @@ namespace MireRa.Modules.InterVote
     /// </summary>
     public partial class VotingViewFront : UserControl
     {
-        /// <summary>
-        /// Hosts arc and img1, which VotingFrontViewModel drives directly to draw the progress
-        /// ring.
-        /// </summary>
-        public VotingViewFront()
-        {
-            InitializeComponent();
-        }
+        // Hosts arc and img1, which VotingFrontViewModel drives directly to draw the progress
+        // ring. The constructor is in VotingViewFront.2.xaml.cs.
     }
 
 

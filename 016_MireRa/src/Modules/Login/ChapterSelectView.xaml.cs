@@ -4,12 +4,14 @@ using MireRa.Controls;
 using MireRa.Core;
 using MireRa.Model;
 using MireRa.Services;
+using MireRa.Modules.Teaching;
 using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
+using TeachingChapter = MireRa.TaskService.ClassroomTask.TeachingChapter;
 
 namespace MireRa.Modules.Login
 {
@@ -41,7 +43,7 @@ namespace MireRa.Modules.Login
             this.treeView.SelectedItemChanged += this.TreeView_SelectedItemChanged;
             this.treeView.AddHandler(TeachingChapterTree.MouseDoubleClickEvent, new MouseButtonEventHandler(this.T_MouseDoubleClick));
             this.treeView.AddHandler(TeachingChapterTree.PreviewMouseDownEvent, new MouseButtonEventHandler(this.T_MouseDownClick));
-            this.treeView.AddHandler(TeachingChapterTree.ExpandedEvent, new RoutedEventHandler(this.TreeView_ExpandedChanged));
+            this.treeView.AddHandler(TreeViewItem.ExpandedEvent, new RoutedEventHandler(this.TreeView_ExpandedChanged));
 
             this.Loaded += (s, e) =>
              {
@@ -177,12 +179,12 @@ namespace MireRa.Modules.Login
                     // logged.
                     if (!AppConfig.IsOnline)
                     {
-                        Msg.ShowPrompt("加载章节失败!请检查网络!", CommonUtils.PopWindow.EMessageType.ERROR);
+                        new CommonUtils.PopWindow.MessageWindowAutoHide("加载章节失败!请检查网络!", CommonUtils.PopWindow.EMessageType.ERROR).Show();
                     }
                     else
                     {
                         Logger.Log.Error(ee.Error);
-                        Msg.ShowPrompt("加载章节失败!", CommonUtils.PopWindow.EMessageType.ERROR);
+                        new CommonUtils.PopWindow.MessageWindowAutoHide("加载章节失败!", CommonUtils.PopWindow.EMessageType.ERROR).Show();
                     }
                     if (this.LastBook != null)
                     {

@@ -22,6 +22,8 @@ using MireRa.Threading.Tasks;
 using MireRa.Windows;
 
 using Update;
+using TeachingChapter = MireRa.TaskService.ClassroomTask.TeachingChapter;
+using AppContext = MireRa.Framework.AppContext;
 
 namespace MireRa.Modules.Login
 {

@@ -11,6 +11,8 @@ using System.IO;
 using MireRa.Core;
 using MireRa.Framework.Events;
 using MireRa.Common;
+using AppContext = MireRa.Framework.AppContext;
+
 namespace MireRa.Modules.Login
 {
     public class LauncherWindowEx : LauncherWindow

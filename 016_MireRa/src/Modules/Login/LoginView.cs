@@ -1,7 +1,6 @@
 using MireRa.CommonUtils.Logger;
 using MireRa.Controls;
 using MireRa.Framework;
-using MireRa.Interface.CommonUtils;
 using MireRa.Model;
 using MireRa.Services;
 using Newtonsoft.Json.Linq;
@@ -10,7 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Linq;
 using MireRa.Modules.Login;
-using MireRa.Update.Download.Handler;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using System.Data;
 using System.Web;

@@ -13,11 +13,9 @@ using Newtonsoft.Json;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using System.Diagnostics;
-using MireRa.CommonUtils.Bll;
 using System.Collections.Generic;
 using MireRa.ClassManager;
 using MireRa.ClassManager.Model;
-using WPFBackgroundProgressIndicator;
 using MireRa.Interface;
 using MireRa.Core;
 using System.Timers;
@@ -27,11 +25,10 @@ using MireRa.Framework;
 using MireRa.CommonUtils;
 using MireRa.Modules.Minimize;
 using MireRa.Modules.Authorization;
-using MireRa.Services.UserManager;
 using MireRa;
 using MireRa.ClassManager.Locators;
-using MireRa.Core.Network.Info;
-
+using TeachingChapter = MireRa.TaskService.ClassroomTask.TeachingChapter;
+using AppContext = MireRa.Framework.AppContext;
 
 namespace MireRa.Modules.Login
 {
@@ -1670,7 +1667,7 @@ namespace MireRa.Modules.Login
                     if (list != null && list.Count > 0)
                     {
                         AppConfig.CurrentServerInfo = list.FirstOrDefault();
-                        MireRa.Core.Network.EdgeServer = AppConfig.CurrentServerInfo.LocationAddress;                     
+                        MireRa.TaskService.Network.EdgeServer = AppConfig.CurrentServerInfo.LocationAddress;                     
 
                         Logger.Log.Info("查询到边缘服务器：{0}", JsonConvert.SerializeObject(AppConfig.CurrentServerInfo));
                     }

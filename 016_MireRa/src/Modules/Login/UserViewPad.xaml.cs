@@ -11,14 +11,13 @@ using System.Windows.Media.Imaging;
 using MireRa.Common;
 using MireRa.CommonUtils;
 using MireRa.Controls;
-using MireRa.Federation;
 using MireRa.Framework;
 using MireRa.Interface;
 using MireRa.Modules.Login.NetworkCardsSelect;
 using MireRa.Net;
 using System.Windows.Interop;
 using System.Runtime.InteropServices;
-
+using AppContext = MireRa.Framework.AppContext;
 
 namespace MireRa.Modules.Login
 {
@@ -114,7 +113,7 @@ namespace MireRa.Modules.Login
         {
             NetInformation info = new NetInformation { NetDescriptionList = new NetDescriptionList() };
 
-            var networkInfos = LocalNetworkInfoHelper.GetAllNetworkInfoByIpv4();
+            var networkInfos = BelraTro.MireRa.Communication.Toolkit.NetUtilities.LocalNetworkExtendHelper.GetAllNetworkInfoByIpv4();
 
                 // No IPv4 adapter means NetStatus becomes Unaccessable and the list stays empty.
                 if (networkInfos.Count == 0)
@@ -122,7 +121,7 @@ namespace MireRa.Modules.Login
                     info.NetStatus = NetStatus.Unaccessable;
                 }
 
-            foreach (LocalNetworkInfo item in networkInfos)
+            foreach (var item in networkInfos)
             {
                 // An adapter with an SSID is listed as WLAN under its SSID; one without is listed
                 // as Ethernet under its NIC name.

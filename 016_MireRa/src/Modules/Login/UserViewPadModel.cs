@@ -1,6 +1,5 @@
 using System.Net.NetworkInformation;
 using MireRa.Common;
-using MireRa.CommonUtils.Input;
 using MireRa.Modules.Login.NetworkCardsSelect;
 
 namespace MireRa.Modules.Login

@@ -3,13 +3,11 @@ using System.Timers;
 using MireRa.ClassManager;
 using MireRa.Controls;
 using MireRa.Core;
-using TYDeviceSDK.Pen;
 using System.Windows;
 using System.IO;
 using MireRa.Modules;
 using MireRa.CommonUtils;
 using System.Threading;
-using MireRa.Exams;
 
 namespace MireRa.Modules.Login
 {

@@ -11,6 +11,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
+using AppContext = MireRa.Framework.AppContext;
 
 namespace MireRa.Modules.Login
 {

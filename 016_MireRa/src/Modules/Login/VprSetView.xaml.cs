@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using TYDeviceSDK.Pen;
 
 namespace MireRa.Modules.Login
 {

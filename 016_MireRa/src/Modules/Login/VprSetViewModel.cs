@@ -10,8 +10,6 @@ using MireRa.Framework;
 using MireRa.Core;
 using MireRa.Controls;
 using MireRa.Model;
-using MireRa.Pages;
-using MireRa.NetTask.Tasks;
 using MireRa.NetTask;
 using MireRa.DrawingBoard;
 using MireRa.ClassManager;
@@ -19,6 +17,7 @@ using MireRa.Interface;
 using MireRa.CommonUtils;
 using MireRa.Framework.Events;
 using System.IO;
+using AppContext = MireRa.Framework.AppContext;
 
 namespace MireRa.Modules.Login
 {

@@ -1,4 +1,3 @@
-using Microsoft.Runtime.CompilerServices;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -75,6 +75,23 @@ namespace MireRa.Modules.More
             }
         }
 
+        private bool _isSharing;
+        /// <summary>
+        /// 是否把所选学生的屏幕分享出去
+        /// </summary>
+        public bool IsSharing
+        {
+            get { return _isSharing; }
+            set
+            {
+                if (_isSharing != value)
+                {
+                    _isSharing = value;
+                    OnPropertyChanged("IsSharing");
+                }
+            }
+        }
+
         private double _controlWidth;
         public double ControlWidth
         {

@@ -20,7 +20,6 @@ using MireRa.Modules.Main;
 using System.Threading.Tasks;
 using MireRa.Model;
 using MireRa.Net;
-using MireRa.Plugins.Services;
 using System.Threading;
 using System.Windows.Threading;
 using BelraTro.MireRa.Communication.Data.Command;
@@ -467,15 +466,15 @@ namespace MireRa.Modules.More
                     App.Statistics.Behavior(ICModuleEnum.FileTransfer);
                     break;
                 case Features.StudentMonitor: // 学生演示
-                    MireRa.CommonUtils.GlobalConstantCU.clsassenumerator.Add(ClassroomStatisticsICModuleEnum.StuInviligation);
+                    MireRa.CommonUtils.GlobalConstantCU.clsassenumerator.Add(ClassroomStatisticsICModuleEnum.学生演示);
                     App.Statistics.Behavior(ICModuleEnum.StuInviligation);
                     break;
                 case Features.BarrageReviews: // 弹幕互动
-                    MireRa.CommonUtils.GlobalConstantCU.clsassenumerator.Add(ClassroomStatisticsICModuleEnum.BarrageReviews);
+                    MireRa.CommonUtils.GlobalConstantCU.clsassenumerator.Add(ClassroomStatisticsICModuleEnum.弹幕评论);
                     App.Statistics.Behavior(ICModuleEnum.BarrageReviews);
                     break;
                 case Features.ScreenBroadcast: // 屏幕广播
-                    MireRa.CommonUtils.GlobalConstantCU.clsassenumerator.Add(ClassroomStatisticsICModuleEnum.ScreenBoardCast);
+                    MireRa.CommonUtils.GlobalConstantCU.clsassenumerator.Add(ClassroomStatisticsICModuleEnum.屏幕广播);
                     App.Statistics.Behavior(ICModuleEnum.ScreenBoardCast);
                     break;
                 case Features.StudentLockScreen: // 锁定窗口

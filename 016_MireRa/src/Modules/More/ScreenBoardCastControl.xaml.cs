@@ -5,7 +5,6 @@ using MireRa.CommonUtils;
 using MireRa.Controls;
 using MireRa.Modules.Main;
 using MireRa.Net;
-using BelraTro.MireRa.Communication.Toolkit.Status;
 
 namespace MireRa.Modules.More
 {

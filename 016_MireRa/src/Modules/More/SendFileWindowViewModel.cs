@@ -12,7 +12,6 @@ using MireRa.Net;
 using MireRa.Model.More;
 using System.IO;
 using MireRa.CommonUtils.PopWindow;
-using MireRa.Net.Data;
 using OpenFileDialog = Microsoft.Win32.OpenFileDialog;
 using MireRa.Model;
 using BelraTro.MireRa.Communication.Data;
@@ -384,7 +383,7 @@ namespace MireRa.Modules.More
                     this.SendFileData.ToList().ForEach((f) =>
                     {
                         // Counted once per listed file, including files already finished.
-                        GlobalConstantCU.clsassenumerator.Add(ClassroomStatisticsICModuleEnum.发送文件次数);
+                        GlobalConstantCU.clsassenumerator.Add(ClassroomStatisticsICModuleEnum.文件传输);
 
                         if (!f.IsFinished)
                         {

@@ -12,11 +12,9 @@ using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using MireRa.RemoteAssistant;
 using System.Threading;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
-using MireRa.Net.RemoteSecretary;
 namespace MireRa.Modules.More
 {
 	public partial class ShareScreenWindow : Window, INotifyPropertyChanged

@@ -102,6 +102,7 @@ namespace MireRa.Modules.More
             // Throws InvalidOperationException when no class is current, so this window can only
             // be built while a class is open.
             this.InitializeContext(out this.students);
+            this.listStudents.ItemsSource = this.students;
             this.Management = new DelegateCommand(this.OnManagement);
             this.SwitchPopup = new DelegateCommand(this.OnSwitchPopup);
             this.OpenTerminalApp = new DelegateCommand<TerminalApp>(this.OnOpenTerminalApp);
@@ -196,7 +197,7 @@ namespace MireRa.Modules.More
 
         private void OnForceQuit()
         {
-            this.TerminalManagement(ClassManager.Instance.ResetStudent);
+            this.TerminalManagement(Net.ClassManager.Instance.ResetStudent);
         }
 
         private void OnLockScreen()
@@ -211,13 +212,13 @@ namespace MireRa.Modules.More
             }
             else
             {
-                this.TerminalManagement(studentIDs => RemoteController.LockScreen(false, studentIDs, LockScreenType.Restore));
+                this.TerminalManagement(studentIDs => RemoteController.LockScreen(false, studentIDs, LockScreenType.Default));
             }
         }
 
         private void OnBlackScreen()
         {
-            this.TerminalManagement(studentIDs => RemoteController.LockScreen(false, studentIDs, LockScreenType.Black));
+            this.TerminalManagement(studentIDs => RemoteController.LockScreen(false, studentIDs, LockScreenType.BlackScreen));
         }
 
         private void OnReboot()
@@ -227,7 +228,7 @@ namespace MireRa.Modules.More
 
         private void OnDesktop()
         {
-            this.TerminalManagement(studentIDs => ReserveModulesHelper.ControlTerminalDesktop(false, studentIDs, DesktopControlType.Show));
+            this.TerminalManagement(studentIDs => ReserveModulesHelper.ControlTerminalDesktop(false, studentIDs, DesktopControlType.RestoreDesktop));
         }
 
         private async void TerminalManagement(Action<List<string>> action)
@@ -323,13 +324,13 @@ namespace MireRa.Modules.More
             // changes nothing.
             Application.Current.Dispatcher.BeginInvoke((Action)(() =>
             {
-                if (MireRa.Model.ClassModel.CurrentClass != null)
+                if (ClassModel.CurrentClass != null)
                 {
-                    student = MireRa.Model.ClassModel.CurrentClass.StudentCollectionModel.GetStudent(cardNumber);
+                    student = ClassModel.CurrentClass.StudentCollectionModel.GetStudent(cardNumber);
                     if (student != null)
                     {
                         string id = student.Id;
-                        MireRa.Model.ClassModel.CurrentClass.StudentCollectionModel.SetStudentActivity(id, true);
+                        ClassModel.CurrentClass.StudentCollectionModel.SetStudentActivity(id, true);
                     }
                 }
             }));

@@ -5,7 +5,6 @@ using MireRa.Controls;
 using MireRa.Core;
 using MireRa.Model.OnlineTest;
 using MireRa.Services;
-using MireRa.Services.ClassMgr;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

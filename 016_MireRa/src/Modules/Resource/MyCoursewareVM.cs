@@ -5,28 +5,24 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using MireRa.ClassManager.Entities;
 using MireRa.CommonUtils;
 using MireRa.CommonUtils.Logger;
 using MireRa.CommonUtils.ManageMyCourseware;
-using MireRa.CommonUtils.NetService;
 using MireRa.CommonUtils.PopWindow;
 using MireRa.Core;
 using MireRa.Framework;
+using AppContext = MireRa.Framework.AppContext;
 using MireRa.Interface;
 using MireRa.Model;
 using MireRa.Model.Base;
 using System.Threading;
 using MireRa.Modules.Minimize;
 using System.IO;
-using MireRa.Modules.ResourcePackage;
 using MireRa.Model.Resource;
 using MireRa.Transports;
 using MireRa.Services;
 using MireRa.Common;
 using MireRa.ClassManager;
-using MireRa.CommonUtils.ManageMyResourcePackage;
-using MireRa.CommonUtils.ManageMyInformation;
 using Microsoft.Win32;
 
 namespace MireRa.Modules.Resource
@@ -550,7 +546,7 @@ namespace MireRa.Modules.Resource
             var list = cacheResourceDic.Values.ToList();
             foreach (var item in list)
             {
-                if (item.NetTask != null && item.NetTask.State == TaskState.Running)
+                if (item.NetTask != null && item.NetTask.State == TaskState.Working)
                 {
                     item.NetTask.Cancel();
                 }
@@ -804,7 +800,7 @@ namespace MireRa.Modules.Resource
         private void NetTask_StateChanged(INetTask arg1, TaskState arg2)
         {
             CoursewareModel mdl = arg1.Tag as CoursewareModel;
-            if (arg2 == TaskState.Running)
+            if (arg2 == TaskState.Working)
             {
                 mdl.IsDownloading = true;
             }
@@ -817,7 +813,7 @@ namespace MireRa.Modules.Resource
         private void NetTask_Completed(INetTask obj)
         {
             CoursewareModel mdl = obj.Tag as CoursewareModel;
-            if (obj.State == TaskState.Success)
+            if (obj.State == TaskState.Ended)
             {
                 mdl.ResIsExist = true;
                 // The download is recorded in the local store first, and then opened from the
@@ -826,7 +822,7 @@ namespace MireRa.Modules.Resource
 
                 OpenResource(mdl, (obj.TaskInfo as DownloadInfo).SaveFilePath, this.IsMinimized);
             }
-            else if (obj.State == TaskState.Failure)
+            else if (obj.State == TaskState.Error)
             {
                 var win = new ConfirmPopWindow(ConfirmMessageType.OK, "下载课件失败！", "关  闭");
                 win.ShowDialog();
@@ -995,7 +991,7 @@ namespace MireRa.Modules.Resource
                     Title = resource.Title
                 };
 
-                string localFilePath = MyCoursewareManager.CheckRes(resource.Id, MireRa.Model.ClassModel.CurrentClass.TeacherLoginInfo.TeacherId);
+                string localFilePath = MyCoursewareManager.CheckRes(resource.Id, ClassModel.CurrentClass.TeacherLoginInfo.TeacherId);
                 string res = string.Empty;
                 string fileName = string.Empty;
                 //如果本地没有找到此课件

@@ -1,4 +1,3 @@
-using MireRa.Core.Config;
 using System.Windows;
 using System.Windows.Controls;
 

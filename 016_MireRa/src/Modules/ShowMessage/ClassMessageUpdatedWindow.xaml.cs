@@ -8,8 +8,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using MireRa.Framework.Events;
 using MireRa.RemoteControl;
-using MireRa.Framework.ProxyServer;
-using MireRa.Modules.ClassMobileRemind.Control;
 using MireRa.Windows.Media.Imaging;
 
 namespace MireRa.Modules.ShowMessage

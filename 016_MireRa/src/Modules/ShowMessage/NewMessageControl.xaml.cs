@@ -4,10 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using MireRa.Framework.Events;
-using MireRa.Framework.Misc;
 using System.Windows.Threading;
-using MireRa.Utility;
-using MireRa.Modules.LoadCourseware.Control;
 
 namespace MireRa.Modules.ShowMessage
 {

@@ -243,7 +243,7 @@ namespace MireRa.Modules.StudentManage
                         {
                             // The pipe notice runs on a pool thread so connecting to the companion
                             // app does not hold up the close.
-                            Task.Factory.StartNew(NotifyRefreshClassList, TaskScheduler.Default);
+                            Task.Factory.StartNew(NotifyRefreshClassList, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.Default);
                             this.Close();
                         }
                         else

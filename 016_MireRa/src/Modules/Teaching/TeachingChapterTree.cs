@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using MireRa.Core;
 using MireRa.Controls.Trees;
 using MireRa.Model;
+using MireRa.TaskService.ClassroomTask;
 
 using ClassUser = MireRa.Model.User;
 

@@ -11,7 +11,6 @@ using MireRa.Controls;
 using MireRa.Core;
 using MireRa.Model;
 using MireRa.RemoteControl;
-using WPFBackgroundProgressIndicator;
 
 namespace MireRa.Modules.Tools
 {

@@ -6,7 +6,6 @@ using MireRa.CommonUtils;
 using MireRa.CommonUtils.Logger;
 using MireRa.CommonUtils.PopWindow;
 using MireRa.Core;
-using MireRa.Device.Camer;
 using MireRa.Model;
 using MireRa.Windows;
 

@@ -265,7 +265,7 @@ namespace MireRa.Modules.Tools
         private void Start()
         {
             btnStart.Content = "";
-            GlobalConstantCU.clsassenumerator.Add(ClassroomStatisticsICModuleEnum.RandomSelectStudent);
+            GlobalConstantCU.clsassenumerator.Add(ClassroomStatisticsICModuleEnum.随机挑人);
             if (students == null)
             {
                 (new MessageWindowAutoHide("当前组没有学生在线", EMessageType.Success)).Show();
@@ -375,7 +375,7 @@ namespace MireRa.Modules.Tools
                     var msg = JsonHelper.Serialize(extDatas);
                     // Reports the picked student's Id to the remote device before the statistics
                     // and the pick client are updated.
-                    var classStr = MobilePlatformController.Instance.NotifyRemoteController(Encoding.UTF8.GetBytes(msg), true);
+                    MobilePlatformController.Instance.NotifyRemoteController(Encoding.UTF8.GetBytes(msg), true);
 
                     this.CountSelectStudent(student);
 
@@ -605,7 +605,7 @@ namespace MireRa.Modules.Tools
                     CommandParams = new aw<string>("0")
                 };
                 var msg = JsonHelper.Serialize(extDatas);
-                var classStr = MobilePlatformController.Instance.NotifyRemoteController(Encoding.UTF8.GetBytes(msg), true);
+                MobilePlatformController.Instance.NotifyRemoteController(Encoding.UTF8.GetBytes(msg), true);
 
                 (new MessageWindowAutoHide("没有学生在线", EMessageType.Success)).Show();
             }

@@ -6,7 +6,6 @@ using MireRa.CommonUtils;
 using MireRa.CommonUtils.PopWindow;
 using MireRa.Model;
 using MireRa.Model.WorkShow;
-using MireRa.DrawingBoard.ViewModel;
 using MireRa.DrawingBoard.Core.Model;
 using System.Windows;
 using System.Windows.Media.Imaging;
@@ -132,7 +131,7 @@ namespace MireRa.Modules.WorkShow
         {
             if (this.WorkList.Count >= 6)
             {
-                MessageWindow messageWindow = new MessageWindowAutoHide("目前最多支持六个学生的作品对比！", EMessageType.Notice);
+                MessageWindowAutoHide messageWindow = new MessageWindowAutoHide("目前最多支持六个学生的作品对比！", EMessageType.Notice);
                 messageWindow.ShowDialog();
                 work.Writing.Isselect = false;
                 return;

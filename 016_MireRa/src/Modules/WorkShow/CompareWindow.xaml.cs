@@ -9,7 +9,6 @@ using System.Windows.Ink;
 using MireRa.Model.WorkShow;
 using MireRa.Modules.Minimize;
 using MireRa.Core;
-using MireRa.Service;
 
 namespace MireRa.Modules.WorkShow
 {
@@ -65,7 +64,7 @@ namespace MireRa.Modules.WorkShow
             }
             if (this.ViewModel.WorkList.Count == 0)
             {
-                MessageWindow messageWindow = new MessageWindowAutoHide("请至少选择一个作品！", EMessageType.Notice);
+                MessageWindowAutoHide messageWindow = new MessageWindowAutoHide("请至少选择一个作品！", EMessageType.Notice);
                 messageWindow.ShowDialog();
                 (this.Owner as WorkWindow).Activate();
                 return;

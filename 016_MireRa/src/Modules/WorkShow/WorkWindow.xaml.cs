@@ -9,10 +9,8 @@ using System.Collections.ObjectModel;
 using Newtonsoft.Json.Linq;
 using MireRa.Model.WorkShow;
 using MireRa.CommonUtils.PopWindow;
-using TeacherAssistant.CoursewareEditor.BasicElements.Control;
 using MireRa.Core;
-using Xceed.Wpf.Toolkit.Primitives;
-using MireRa.DrawingBoard.Core.MutiTouchSlideBehavior;
+using static MireRa.DrawingBoard.Core.MutiTouchSlideBehavior;
 using MireRa.RemoteControl;
 using MireRa.Modules.Minimize;
 

@@ -29,8 +29,8 @@ namespace MireRa.RemoteControl.Mark
         /// </summary>
         void Instance_CurrentBoardChanged(CourseBoard arg1, CourseBoard arg2)
         {
-            BoardMarkItem oldItem = cacheBoardMarkDataModel.DataList.FirstOrDefault(r => r.BoardId == arg1.PageGuid);
-            BoardMarkItem newItem = cacheBoardMarkDataModel.DataList.FirstOrDefault(r => r.BoardId == arg2.PageGuid);
+            BoardMarkItem oldItem = cacheBoardMarkDataModel.DataList.FirstOrDefault(r => r.BoardId == arg1.PageGuid.ToString());
+            BoardMarkItem newItem = cacheBoardMarkDataModel.DataList.FirstOrDefault(r => r.BoardId == arg2.PageGuid.ToString());
             if (BoardChanged != null)
             {
                 BoardChanged(oldItem, newItem);
@@ -126,9 +126,9 @@ namespace MireRa.RemoteControl.Mark
                     }
                 }));
 
-                string currentPageGuid = board.PageGuid;
+                string currentPageGuid = board.PageGuid.ToString();
 
-                boardMarkDataModel.CurrentBoardId = board.PageGuid;
+                boardMarkDataModel.CurrentBoardId = board.PageGuid.ToString();
                 // IndexOf gives -1 if the current board is not in BoardList.
                 boardMarkDataModel.CurrentBoardIndex = Course.Instance.BoardList.IndexOf(board);
                 boardMarkDataModel.Guid = App.CurrentClass.Guid.ToString();
@@ -136,7 +136,7 @@ namespace MireRa.RemoteControl.Mark
                 for (int i = 0; i < Course.Instance.BoardList.Count; i++)
                 {
                     CourseBoard b = Course.Instance.BoardList[i];
-                    string pageGuid = b.PageGuid;
+                    string pageGuid = b.PageGuid.ToString();
 
                     BoardMarkItem item = new BoardMarkItem();
                     item.BoardId = pageGuid;
@@ -184,7 +184,7 @@ namespace MireRa.RemoteControl.Mark
                 {
                     return null;
                 }
-                return cacheBoardMarkDataModel.DataList.FirstOrDefault(r => r.BoardId == board.PageGuid);
+                return cacheBoardMarkDataModel.DataList.FirstOrDefault(r => r.BoardId == board.PageGuid.ToString());
             }
             catch (Exception ex)
             {

@@ -10,10 +10,10 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
-using MireRa.Framework.Network;
+using SocketProxy;
 using MireRa.Modules.Tools.Mark;
 using MireRa.CommonUtils;
-using MireRa.Drawing;
+using SocketProxy.ColaSocket.Client;
 
 namespace MireRa.RemoteControl.Mark
 {

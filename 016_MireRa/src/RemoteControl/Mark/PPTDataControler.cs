@@ -1,6 +1,4 @@
 using MireRa.CommonUtils;
-using MireRa.Resource.SC.Event;
-using kakaJson;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -170,7 +168,7 @@ namespace MireRa.RemoteControl.Mark
             {
                 List<BoardMarkItem> models = new List<BoardMarkItem>();
 
-                List<string> images = PPTController.Instance.GetPPTPicture(1280);
+                List<string> images = PPTController.Instance.GetCurrentPPTPresentation().GetPPTPicture(1280);
 
                 for (int i = 0; i < images.Count; i++)
                 {

@@ -1,4 +1,5 @@
 using MireRa.CommonUtils;
+using SocketProxy.ColaSocket.Client;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using MireRa.CommonUtils.Encrypts;
+using SocketProxy;
 using MireRa.CommonUtils;
 using MireRa.CommonUtils.Logger;
 

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
-
+using SocketProxy;
 using MireRa.CommonUtils.Logger;
 using System.Net;
 using MireRa.CommonUtils;

@@ -5,11 +5,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 
-using DrawingBoard.Core;
 using MireRa.DrawingBoard.Core;
+using PageManager = MireRa.DrawingBoard.Core.PageManager;
 using MireRa.CommonUtils;
 using MireRa.Core;
-using MireRa.DrawingBoard.Core.PageElement;
 using MireRa.Controls;
 
 namespace MireRa.Modules.FuncMenu.InnerResultView

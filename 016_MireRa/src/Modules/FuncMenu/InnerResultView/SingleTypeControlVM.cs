@@ -6,7 +6,7 @@ namespace MireRa.Modules.FuncMenu.InnerResultView
     /// <summary>
     /// 类说明：单选题型右侧界面视图模型
     /// </summary>
-    public class SingleTypeControlVM : MireRa.CommonUtils.ObservableObject
+    public class SingleTypeControlVM : System.ObservableObject
     {
         #region << 成员变量 >>
 

@@ -5,10 +5,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using MireRa.Core;
-using TeacherAssistant;
-using TeacherAssistant.Logger;
-using MireRa.Framework.Base;
+using MireRa.CommonUtils.Logger;
 using MireRa.DrawingBoard.Core;
+using PageManager = MireRa.DrawingBoard.Core.PageManager;
 
 namespace MireRa.Modules.FuncMenu.InnerResultView
 {

@@ -1,25 +1,13 @@
-using HelperMethods;
 using MireRa.CommonUtils;
 using MireRa.DrawingBoard;
-using MireRa.Helper;
-using MireRa.Modules.FuncMenu.HelperMethods;
 using MireRa.Modules.FuncMenu.InnerResultView;
-using MireRa.Modules.FuncMenu.Views.Inte_MainFormTeach;
-using MireRa.Modules.OneClickTest.Helper;
-using MireRa.Modules.StudentResult.StuAnwserTest;
-using MireRa.Modules.StudentResult.Views;
-using MireRa.Modules.WLPUserControl;
-using MireRa.Plugins.ChatGroup;
 using MireRa.Transports;
-using MireRa.Transports.ScreenLoop;
 using NamedPipeWrapper;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using TeacherAssistant.CoursewareEditor.Core.Entity;
-using TeacherAssistant.CoursewareEditor.Core.Resource;
 using ELBEBEX.Device.Pen;
 
 namespace MireRa.Modules.FuncMenu.InnerResultView

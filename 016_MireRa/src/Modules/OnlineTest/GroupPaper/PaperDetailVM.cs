@@ -384,7 +384,7 @@ namespace MireRa.Modules.OnlineTest.GroupPaper
         {
             this.IsLoading = true;
             this.IsError = false;
-            AsyncHelper.DoAsync<List<Exercise>>(delegate
+            AsyncHelper.DoAsync<List<Exercise>>(delegate ()
             {
                 this.CurrentPaperDetail = OnlineTestManager.Instance.CompleteStatusAnalysis(paperId);
                 if (this.CurrentPaperDetail != null && this.CurrentPaperDetail.ExerciseAnalysis != null)
@@ -436,7 +436,7 @@ namespace MireRa.Modules.OnlineTest.GroupPaper
         {
             this.IsLoading = true;
             this.IsError = false;
-            AsyncHelper.DoAsync<AnswerSheetModel>(delegate
+            AsyncHelper.DoAsync<AnswerSheetModel>(delegate ()
             {
                 this.CurrentAnswerSheetDetail = OnlineTestManager.Instance.GetAnswerSheetDetail(paperId);
                 return this.CurrentAnswerSheetDetail;

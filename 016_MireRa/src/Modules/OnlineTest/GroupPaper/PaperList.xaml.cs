@@ -1,9 +1,6 @@
-using MireRa.Banck;
 using MireRa.CommonUtils;
-using MireRa.CommonUtils.Util;
 using MireRa.Model.OnlineTest;
 using MireRa.Services;
-using MireRa.View;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -12,7 +12,7 @@ namespace MireRa.Modules.Tools.Clock
     using RemoteControl;
     using System.Windows.Media;
     using System.Windows.Media.Animation;
-    using Controls;
+    using MireRa.Controls;
     /// <summary>
     /// NewCountDownWindow.xaml 的交互逻辑
     /// </summary>

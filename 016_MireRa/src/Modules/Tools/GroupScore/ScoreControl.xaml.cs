@@ -1,7 +1,5 @@
 using MireRa.Device;
-using MireRa.Properties;
 using MireRa.RemoteControl;
-using MireRa.UserControls;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

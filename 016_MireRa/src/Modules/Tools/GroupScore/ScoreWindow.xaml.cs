@@ -1,4 +1,5 @@
 using MireRa.CommonUtils;
+using MireRa.CommonUtils.JsonObject;
 using MireRa.Controls;
 using MireRa.Core;
 using MireRa.Core.Config;
@@ -7,7 +8,6 @@ using MireRa.Model;
 using MireRa.Modules;
 using MireRa.Net;
 using MireRa.NetTask;
-using MireRa.NetTask.Remote;
 using MireRa.RemoteControl;
 using System;
 using System.Collections.Generic;

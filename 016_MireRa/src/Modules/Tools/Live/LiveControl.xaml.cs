@@ -1,5 +1,4 @@
 using MireRa.Device;
-using MireRa.Properties;
 using MireRa.RemoteControl;
 using System;
 using System.IO;

@@ -4,9 +4,11 @@ using MireRa.CommonUtils.PopWindow;
 using MireRa.Controls;
 using MireRa.Core;
 using MireRa.Core.Config;
+using MireRa.Core.Pipe;
 using MireRa.Framework;
 using MireRa.Framework.Events;
 using MireRa.Interface;
+using MireRa.Ipc;
 using MireRa.Model;
 using MireRa.Plugins;
 using MireRa.Plugins.Pipe;
@@ -18,10 +20,11 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Media;
 using Client = MireRa.Plugins.Pipe.PipeClient;
+using AppContext = MireRa.Framework.AppContext;
 
 namespace MireRa.Modules.Tools.ScreenRecorder
 {
-    public class RecordTool
+    public class RecordTool : IIpcObserver
     {
         private string tempMP4 = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "temp1.mp4");
         private string filePath;                    //保存录制视频的路径
@@ -30,9 +33,11 @@ namespace MireRa.Modules.Tools.ScreenRecorder
         private int voiceType;                      //语音类型，麦克风、扬声器、全部
         private CounterWindow counterWindow;        //计时器窗口
         private string status; //Start, Pause, Save, Cancel
+        private Action<PipeMessage> stopCallback;   //录制程序保存成功后回调
 
         public RecordTool(string filePath)
         {
+            IpcChannelServer.Register(this);
 #pragma warning disable CS0612 // “IFuncAggregator”已过时:“”
             (AppContext.EventFacade as IFuncAggregator).AddFunc<string>(PluginFuncName.PluginFunc, ReceiveMessage); //参数为string，但是实际传的可以是一个PipeMessage对象
 #pragma warning restore CS0612 // “IFuncAggregator”已过时:“”
@@ -500,20 +505,26 @@ namespace MireRa.Modules.Tools.ScreenRecorder
         /// <returns></returns>
         public string PipeSendCmd(string command, string msg = "", Action<PipeMessage> callback = null)
         {
-            string result = string.Empty;
-            PipeMessage postData = new PipeMessage()
-            {
-                Id = PluginName.Record,
-                Message = msg,
-                Command = command
-            };
+            if (command == "Stop") stopCallback = callback;
+            IpcChannelServer.SendMessage(command == "Stop" ? IpcCommandType.录课_停止录制 : command == "Pause" ? IpcCommandType.录课_暂停录制 : command == "Continue" ? IpcCommandType.录课_继续录制 : IpcCommandType.录课_取消录制, msg);
+            return string.Empty;
+        }
 
-            Client client = new Client(PluginName.Record);
-            if (client.CanConnect)
+        public IpcModuleType IpcModuleType => IpcModuleType.录课;
+
+        /// <summary>
+        /// 录制程序经 IPC 回报：保存成功时执行停止回调，出错时按插件消息提示
+        /// </summary>
+        public void IpcNotify(IpcCommandType commandType, byte[] messageByte)
+        {
+            if (commandType == IpcCommandType.录课_保存成功)
             {
-                client.PushMessage(postData, callback);
+                stopCallback?.Invoke(null);
             }
-            return result;
+            else if (commandType == IpcCommandType.录课_录制出错)
+            {
+                ReceiveMessage(new PipeMessage { Id = PluginName.Record, Command = "Error", Message = Encoding.UTF8.GetString(messageByte) });
+            }
         }
     }
 }

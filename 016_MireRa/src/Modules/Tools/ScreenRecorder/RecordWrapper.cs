@@ -83,7 +83,7 @@ namespace MireRa.Modules.Tools.ScreenRecorder
                     {
                         rt = null;
                     }
-                    GlobalConstantCU.clsassenumerator.Add(ClassroomStatisticsICModuleEnum.Video);
+                    GlobalConstantCU.clsassenumerator.Add(ClassroomStatisticsICModuleEnum.录课);
                     App.Statistics.Behavior(ICModuleEnum.Record);
                 }
                 else

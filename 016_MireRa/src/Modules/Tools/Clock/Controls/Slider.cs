@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using MireRa.Modules.Tools.Clock.Controls.Primitives;
+using System.Windows.Controls.Primitives;
 
 namespace MireRa.Modules.Tools.Clock.Controls
 {

@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace MireRa.Controls
+{
+    /// <summary>
+    /// 按钮（本程序各窗口共用的基础控件）
+    /// </summary>
+    public class TButton : Button
+    {
+    }
+}

@@ -1,0 +1,113 @@
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using MireRa.DrawingBoard.Core;
+using MireRa.DrawingBoard.Core.Model;
+using MireRa.DrawingBoard.Core.PageManager;
+using MireRa.Ink;
+using MireRa.Model.Tools;
+
+namespace MireRa.Modules.Main
+{
+    /// <summary>
+    /// The board: the current page of the course (Course.Instance.CurrentBoard, its canvas of items)
+    /// under the ink canvas, with the right function panel, the bottom bar (tools, page turning,
+    /// minimize) and the item tool bar. EditControl is what is captured as the page's picture.
+    /// </summary>
+    public partial class BoardMainView : UserControl
+    {
+        /// <summary>
+        /// Whether the function panel is docked at the right edge (true) or the left; inherited by
+        /// the panels that share it (AddOwner).
+        /// </summary>
+        public static readonly DependencyProperty OnRightProperty = DependencyProperty.Register("OnRight", typeof(bool), typeof(BoardMainView),
+            new FrameworkPropertyMetadata(true, FrameworkPropertyMetadataOptions.Inherits));
+
+        public bool OnRight
+        {
+            get { return (bool)GetValue(OnRightProperty); }
+            set { SetValue(OnRightProperty, value); }
+        }
+
+        public BoardMainViewModel ViewModel { get; private set; }
+
+        public BoardMainView()
+        {
+            InitializeComponent();
+            ViewModel = new BoardMainViewModel(this);
+            DataContext = ViewModel;
+            designitemToolControl.DataContext = new DesignitemToolControlViewModel();
+            bottomFuncControl.BoardEditingModeChanged += ApplyEditingMode;
+            Course.Instance.CurrentBoardChanged += Course_CurrentBoardChanged;
+            if (Course.Instance.BoardCount == 0)
+            {
+                bottomFuncControl.turnPageControl.AddPage();
+            }
+            else
+            {
+                Course_CurrentBoardChanged(null, Course.Instance.CurrentBoard);
+            }
+            ApplyEditingMode(bottomFuncControl.BoardEditingMode);
+        }
+
+        private void Course_CurrentBoardChanged(CourseBoard lastBoard, CourseBoard currentBoard)
+        {
+            if (currentBoard == null) return;
+            canvasHost.Content = currentBoard.DesingerCanvas;
+            inkCanvas.ChangeBoard(lastBoard == null ? null : lastBoard.PageGuid.ToString(), currentBoard.PageGuid.ToString());
+        }
+
+        /// <summary>
+        /// Select leaves the items of the page to the pointer; Pen and the erasers go to the ink.
+        /// </summary>
+        private void ApplyEditingMode(BoardEditingMode mode)
+        {
+            inkCanvas.IsHitTestVisible = mode != BoardEditingMode.Select;
+            switch (mode)
+            {
+                case BoardEditingMode.Select:
+                    Course.Instance.EditingModeType = (int)EditingModeType.Select;
+                    break;
+                case BoardEditingMode.Pen:
+                    Course.Instance.EditingModeType = (int)EditingModeType.Ink;
+                    inkCanvas.EditingModeType = (int)EditingMode.DrawAndErase;
+                    break;
+                default:
+                    Course.Instance.EditingModeType = (int)EditingModeType.Erase;
+                    inkCanvas.EditingModeType = (int)EditingMode.Erase;
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// True when the current page has no item, no ink and no background of its own.
+        /// </summary>
+        public bool IsCanvasEmpty()
+        {
+            var board = Course.Instance.CurrentBoard;
+            if (board == null) return true;
+            return !board.DesingerCanvas.Children.OfType<DesignerItem>().Any()
+                && inkCanvas.CurrentStrokes.Count == 0
+                && !board.IsChangedBackground;
+        }
+
+        /// <summary>
+        /// True when the current page was edited or holds anything.
+        /// </summary>
+        public bool IsCanvasChanged()
+        {
+            var board = Course.Instance.CurrentBoard;
+            return board != null && (board.DesingerCanvas.IsChanged || !IsCanvasEmpty());
+        }
+
+        /// <summary>
+        /// A click on the bare page: drops the item selection and closes the page thumbnails.
+        /// </summary>
+        public void DesingerCanvas_OnCanvasClick()
+        {
+            var board = Course.Instance.CurrentBoard;
+            if (board != null) board.DesingerCanvas.SetNoneSelect();
+            bottomFuncControl.turnPageControl.PopupThumbnail.IsOpen = false;
+        }
+    }
+}

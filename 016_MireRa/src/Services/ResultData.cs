@@ -1,0 +1,31 @@
+namespace MireRa.Services
+{
+    /// <summary>
+    /// 应答数据 {"list": ...}
+    /// </summary>
+    public class bx<T>
+    {
+        public bx(T list)
+        {
+            this.list = list;
+        }
+
+        public T list { get; set; }
+    }
+
+    /// <summary>
+    /// 应答数据 {"list": ..., "pageInfo": ...}
+    /// </summary>
+    public class bw<T1, T2>
+    {
+        public bw(T1 list, T2 pageInfo)
+        {
+            this.list = list;
+            this.pageInfo = pageInfo;
+        }
+
+        public T1 list { get; set; }
+
+        public T2 pageInfo { get; set; }
+    }
+}

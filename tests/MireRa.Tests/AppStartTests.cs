@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Specialized;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using MireRa.Core;
+using MireRa.Core.Pipe;
+using MireRa.Framework;
+using MireRa.Interface;
+using MireRa.Modules.Authorization;
+using Xunit;
+using AppContext = MireRa.Framework.AppContext;
+
+namespace MireRa.Tests
+{
+    /// <summary>
+    /// The main program's start-up services (App.OnStartup / BeginInitializeServices), without its windows.
+    /// </summary>
+    public class AppStartTests
+    {
+        private static readonly string LicenceServer;
+        private static string LicenceRequest;
+
+        // The licence server stands on this machine and refuses every licence; AppConfig reads its URL once,
+        // so the setting is made before AppConfig is first used.
+        static AppStartTests()
+        {
+            var listener = new HttpListener();
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            LicenceServer = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+            probe.Stop();
+            listener.Prefixes.Add(LicenceServer);
+            listener.Start();
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    var ctx = listener.GetContext();
+                    using (var reader = new StreamReader(ctx.Request.InputStream))
+                        LicenceRequest = ctx.Request.Url.AbsolutePath + " " + reader.ReadToEnd();
+                    var body = Encoding.UTF8.GetBytes("{\"result\":\"100001\",\"resultDesc\":\"授权码无效\"}");
+                    ctx.Response.OutputStream.Write(body, 0, body.Length);
+                    ctx.Response.Close();
+                }
+            }) { IsBackground = true }.Start();
+
+            NameValueCollection settings = ConfigurationManager.AppSettings;
+            typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(settings, false);
+            settings["AuthDomain"] = LicenceServer.TrimEnd('/');
+            settings["LicenceValidate2"] = "/licence/validate2";
+
+            if (AppContext.Current == null)
+                AppContext.Current = new AppHost();
+        }
+
+        [Fact]
+        public void StatisticsEventIsCountedForTheModule()
+        {
+            BusinessEventManager.Register();
+            int Count() => ModuleStatisticsManager.Instance.ModuleStatList
+                .Where(m => m.UserId == string.Empty).SelectMany(m => m.StatisticsInfoList)
+                .Where(i => i.WidgetId == (int)ICModuleEnum.Minimize_Show).Sum(i => i.Count);
+            int before = Count();
+
+            // App.Statistics.Behavior(...) as the modules report a use.
+            AppContext.EventFacade.GetEvent<ModuleStatisticsEvent>().Behavior(ICModuleEnum.Minimize_Show);
+
+            Assert.Equal(before + 1, Count());
+        }
+
+        [Fact]
+        public void RefusedLicenceSyncLeavesProgramUnauthorized()
+        {
+            AppConfig.IsActive = true;
+
+            Authority3DES.Instance.RemoteSync();
+
+            Assert.StartsWith("/licence/validate2 ", LicenceRequest);
+            Assert.Contains("machineCode", LicenceRequest);
+            Assert.True(Authority3DES.Instance.IsVerified);
+            Assert.Null(Authority3DES.Instance.Auth);
+            Assert.False(AppConfig.IsActive);
+            Assert.Equal(0, AppConfig.MaxClientCount);
+        }
+
+        [Fact]
+        public void MainPipeAnswersWhileStarted()
+        {
+            // The pen host stays alive while this pipe answers.
+            ICPipeService.Start();
+            try
+            {
+                Assert.True(new PipeClientService(PipeNames.MireRaPipeName).CanConnect);
+            }
+            finally
+            {
+                ICPipeService.Stop();
+            }
+        }
+    }
+}
