@@ -215,6 +215,7 @@ namespace MireRa
             if (Core.AppConfig.Get<bool>("log", false)) { (new Quanevel.Common.Utility.Logger.LoggingForm()).Show(); }
             SetFontFamily();
             Core.BusinessEventManager.Register();
+            Core.KeyboardMonitor.Instance.Register();
             GlobalConstantCU.InvalidateMeasure();
             InitializeEditionTypeBehavior();
             Log.Info("开始显示最小化窗口");

@@ -1212,6 +1212,7 @@ namespace MireRa.RemoteControl
             {
                 StartNetworkMonitor();
                 StartListen();
+                StartRemotePen();
                 if (!RtmpLiveHelper.IsStartupServer)
                 {
                     RtmpLiveHelper.StartupServer();
