@@ -1,11 +1,8 @@
 using System;
-using System.Collections.Specialized;
-using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using MireRa.Core;
@@ -26,8 +23,7 @@ namespace MireRa.Tests
         private static readonly string LicenceServer;
         private static string LicenceRequest;
 
-        // The licence server stands on this machine and refuses every licence; AppConfig reads its URL once,
-        // so the setting is made before AppConfig is first used.
+        // The licence server stands on this machine and refuses every licence.
         static AppStartTests()
         {
             var listener = new HttpListener();
@@ -50,10 +46,9 @@ namespace MireRa.Tests
                 }
             }) { IsBackground = true }.Start();
 
-            NameValueCollection settings = ConfigurationManager.AppSettings;
-            typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(settings, false);
-            settings["AuthDomain"] = LicenceServer.TrimEnd('/');
-            settings["LicenceValidate2"] = "/licence/validate2";
+            // The test host's settings name no licence server, so the URL the program builds from them
+            // (AuthDomain + LicenceValidate2) is set here.
+            typeof(AppConfig).GetField("LicenceValidate2").SetValue(null, LicenceServer + "licence/validate2");
 
             if (AppContext.Current == null)
                 AppContext.Current = new AppHost();
