@@ -158,7 +158,7 @@ namespace MireRa.Components
         {
             if (_allOpsCursor == null)
             {
-                var ss = Application.GetResourceStream(new Uri("pack://application:,,,/MireRa;Component/Images/Cur2.cur", UriKind.RelativeOrAbsolute));
+                var ss = Application.GetResourceStream(new Uri("pack://application:,,,/MireRaApp;component/Images/Cur2.cur", UriKind.RelativeOrAbsolute));
                 _allOpsCursor = new Cursor(ss.Stream);
             }
 

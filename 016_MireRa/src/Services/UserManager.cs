@@ -1631,7 +1631,7 @@ namespace MireRa.Services
         {
             try
             {
-                var fileStream = Application.GetResourceStream(new Uri("/MireRa;Component/Images/Login/New/登录.默认头像.png", UriKind.Relative)).Stream;
+                var fileStream = Application.GetResourceStream(new Uri("/MireRaApp;component/Images/Login/New/登录.默认头像.png", UriKind.Relative)).Stream;
                 byte[] img = new byte[fileStream.Length];
                 fileStream.Read(img, 0, img.Length);
                 return img;

@@ -124,7 +124,7 @@ namespace MireRa.Modules.FuncMenu
                 FuncModel model = new FuncModel();
                 model.Title = "发   送  ";
                 model.Tag = 1;
-                model.ImagePath = "/MireRa;component/Images/FuncMenu/发送练习.tiff";
+                model.ImagePath = "/MireRaApp;component/Images/FuncMenu/发送练习.tiff";
                 model.FuncCommand = new DelegateCommand(() =>
                 {
                     this.PushInteractiveExam(item, htmlPath);
@@ -138,7 +138,7 @@ namespace MireRa.Modules.FuncMenu
                     FuncModel model = new FuncModel();
                     model.Title = "发   送  ";
                     model.Tag = 1;
-                    model.ImagePath = "/MireRa;component/Images/FuncMenu/发送练习.tiff";
+                    model.ImagePath = "/MireRaApp;component/Images/FuncMenu/发送练习.tiff";
                     model.FuncCommand = new DelegateCommand(() =>
                     {
                         this.PushInteractiveExam(item, htmlPath);
@@ -150,7 +150,7 @@ namespace MireRa.Modules.FuncMenu
                     FuncModel model1 = new FuncModel();
                     model1.Title = "查看进度";
                     model1.Tag = 2;
-                    model1.ImagePath = "/MireRa;component/Images/FuncMenu/查看进度.tiff"; ;
+                    model1.ImagePath = "/MireRaApp;component/Images/FuncMenu/查看进度.tiff"; ;
                     model1.FuncCommand = new DelegateCommand(() =>
                     {
                         CurrentTestModel.CurrentTestState = TestState.Testing;
@@ -161,7 +161,7 @@ namespace MireRa.Modules.FuncMenu
                     FuncModel model2 = new FuncModel();
                     model2.Title = "结束练习";
                     model2.Tag = 3;
-                    model2.ImagePath = "/MireRa;component/Images/FuncMenu/结束练习.tiff";
+                    model2.ImagePath = "/MireRaApp;component/Images/FuncMenu/结束练习.tiff";
                     model2.FuncCommand = new DelegateCommand(() =>
                     {
                         this.EndExerciseEvent();
@@ -175,7 +175,7 @@ namespace MireRa.Modules.FuncMenu
                     FuncModel model1 = new FuncModel();
                     model1.Title = "查看结果";
                     model1.Tag = 2;
-                    model1.ImagePath = "/MireRa;component/Images/FuncMenu/查看结果.tiff"; ;
+                    model1.ImagePath = "/MireRaApp;component/Images/FuncMenu/查看结果.tiff"; ;
                     model1.FuncCommand = new DelegateCommand(() =>
                     {
                         this.ShowInterCoursewarWin();
@@ -185,7 +185,7 @@ namespace MireRa.Modules.FuncMenu
                     FuncModel model2 = new FuncModel();
                     model2.Title = "再次练习";
                     model2.Tag = 3;
-                    model2.ImagePath = "/MireRa;component/Images/FuncMenu/再次练习.tiff";
+                    model2.ImagePath = "/MireRaApp;component/Images/FuncMenu/再次练习.tiff";
                     model2.FuncCommand = new DelegateCommand(() =>
                     {
                         this.PushInteractiveExam(item, htmlPath);
@@ -221,7 +221,7 @@ namespace MireRa.Modules.FuncMenu
                 FuncModel funcModel = new FuncModel();
                 funcModel.Title = "发   送  ";
                 funcModel.Tag = 1;
-                funcModel.ImagePath = "/MireRa;component/Images/FuncMenu/发送练习.tiff";
+                funcModel.ImagePath = "/MireRaApp;component/Images/FuncMenu/发送练习.tiff";
                 funcModel.FuncCommand = new DelegateCommand(() =>
                 {
                     this.PushInteractiveExam(item, htmlPath);
@@ -235,7 +235,7 @@ namespace MireRa.Modules.FuncMenu
                     FuncModel funcModel = new FuncModel();
                     funcModel.Title = "发   送  ";
                     funcModel.Tag = 1;
-                    funcModel.ImagePath = "/MireRa;component/Images/FuncMenu/发送练习.tiff";
+                    funcModel.ImagePath = "/MireRaApp;component/Images/FuncMenu/发送练习.tiff";
                     funcModel.FuncCommand = new DelegateCommand(() =>
                     {
                         this.PushInteractiveExam(item, htmlPath);
@@ -247,7 +247,7 @@ namespace MireRa.Modules.FuncMenu
                     FuncModel funcModelReSend = new FuncModel();
                     funcModelReSend.Title = "结束练习";
                     funcModelReSend.Tag = 1;
-                    funcModelReSend.ImagePath = "/MireRa;component/Images/FuncMenu/结束练习（174x66）1.tiff";
+                    funcModelReSend.ImagePath = "/MireRaApp;component/Images/FuncMenu/结束练习（174x66）1.tiff";
                     funcModelReSend.FuncCommand = new DelegateCommand(() =>
                     {
                         this.EndExerciseEvent(1);
@@ -262,7 +262,7 @@ namespace MireRa.Modules.FuncMenu
                     FuncModel funcModel = new FuncModel();
                     funcModel.Title = "发   送  ";
                     funcModel.Tag = 1;
-                    funcModel.ImagePath = "/MireRa;component/Images/FuncMenu/发送练习.tiff";
+                    funcModel.ImagePath = "/MireRaApp;component/Images/FuncMenu/发送练习.tiff";
                     funcModel.FuncCommand = new DelegateCommand(() =>
                     {
                         this.PushInteractiveExam(item, htmlPath);

@@ -20,12 +20,12 @@ namespace MireRa.Modules.GuidePages
     {
 
         Random random = new Random();
-        public string ConStr = "/MireRa;Component/Images/GuidePages";
+        public string ConStr = "/MireRaApp;component/Images/GuidePages";
 
         public GuideWindow()
         {
             InitializeComponent();
-            Icon = new BitmapImage(new Uri("pack://application:,,,/MireRa;Component/Images/Icon.ico"));
+            Icon = new BitmapImage(new Uri("pack://application:,,,/MireRaApp;component/Images/Icon.ico"));
         }
 
         private Color GetRandomColor()

@@ -109,7 +109,7 @@ namespace MireRa.Modules.GuidePages
             }
             // Page 2, for example, loads Images/GuidePages/New/2.png. The image then fades back
             // from 0.4 to 1 over 600 ms.
-            Source = string.Format("/MireRa;Component/Images/GuidePages/New/{0}.png", Index);
+            Source = string.Format("/MireRaApp;component/Images/GuidePages/New/{0}.png", Index);
 
                 #region 和动画
             DoubleAnimation tindex_NumDobuleAnimation2 = new DoubleAnimation();

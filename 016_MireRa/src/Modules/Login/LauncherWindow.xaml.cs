@@ -44,7 +44,7 @@ namespace MireRa.Modules.Login
             userView.Visibility = Visibility.Hidden;
             gridUserView.Children.Add(userView);
 
-            Icon = new BitmapImage(new Uri("pack://application:,,,/MireRa;Component/Images/Icon.ico"));
+            Icon = new BitmapImage(new Uri("pack://application:,,,/MireRaApp;component/Images/Icon.ico"));
 
             txtInfo.Text = "互动课堂 v" + UpdateService.VersionText;
             if ((ConfigurationManager.AppSettings["ConfigType"] ?? string.Empty) == "测试")

@@ -79,14 +79,14 @@ namespace MireRa.Modules.Login
                 {
                     txtScreen.Text = "正在同屏...";
                     txtScreen.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#00b904"));
-                    imgScreen.Source = new BitmapImage(new Uri("pack://application:,,,/MireRa;component/Images/LoginPad/同步图标 开启 26x26.png", UriKind.Absolute));
+                    imgScreen.Source = new BitmapImage(new Uri("pack://application:,,,/MireRaApp;component/Images/LoginPad/同步图标 开启 26x26.png", UriKind.Absolute));
                     txtStatus.Text = "关闭";
                 }
                 else
                 {
                     txtScreen.Text = "同屏已关闭";
                     txtScreen.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#616161"));
-                    imgScreen.Source = new BitmapImage(new Uri("pack://application:,,,/MireRa;component/Images/LoginPad/同步图标 关闭 26x26.png", UriKind.Absolute));
+                    imgScreen.Source = new BitmapImage(new Uri("pack://application:,,,/MireRaApp;component/Images/LoginPad/同步图标 关闭 26x26.png", UriKind.Absolute));
                     txtStatus.Text = "开启";
                 }
                 

@@ -113,7 +113,7 @@ namespace MireRa.Modules.More
             }
         }
         bool allFinished = false;
-        ImageSource _openimg = new BitmapImage(new Uri(@"pack://application:,,,/MireRa;Component/Images/UpdateIcon/文件激活.png", UriKind.RelativeOrAbsolute));
+        ImageSource _openimg = new BitmapImage(new Uri(@"pack://application:,,,/MireRaApp;component/Images/UpdateIcon/文件激活.png", UriKind.RelativeOrAbsolute));
         public ImageSource OpenImg
         {
             get

@@ -93,7 +93,7 @@ namespace MireRa.Modules.More
         }
 
 
-        private static readonly Uri baseUri = new Uri("pack://application:,,,/MireRa;component/Images/More/", UriKind.Absolute);
+        private static readonly Uri baseUri = new Uri("pack://application:,,,/MireRaApp;component/Images/More/", UriKind.Absolute);
 
         public StudentRollcallWindow()
         {

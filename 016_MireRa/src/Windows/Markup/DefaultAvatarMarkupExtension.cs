@@ -11,7 +11,7 @@ namespace MireRa.Windows.Markup
     internal sealed class DefaultAvatarMarkupExtension : MarkupExtension
     {
         private const string DEFAULT_AVATAR_URI =
-            "pack://application:,,,/MireRa;component/Images/Login/New/登录.默认头像.png";
+            "pack://application:,,,/MireRaApp;component/Images/Login/New/登录.默认头像.png";
 
         public DefaultAvatarMarkupExtension()
         {

@@ -473,7 +473,7 @@ namespace MireRa.Modules.Tools.Clock
 
         private Stream GetResourceStream(string fileName)
         {
-            return Application.GetResourceStream(new Uri("/MireRa;component/Modules/Tools/Clock/" + AFD_ROOT + "/" + fileName, UriKind.Relative)).Stream;
+            return Application.GetResourceStream(new Uri("/MireRaApp;component/Modules/Tools/Clock/" + AFD_ROOT + "/" + fileName, UriKind.Relative)).Stream;
         }
 
         private String GetResourceLocalPath(String fileName)

@@ -195,7 +195,7 @@ namespace MireRa.Modules.Tools.GroupScore
         // 评分数量
         public int _score = -1;
         // 评分图标
-        public string _scoreImage = "/MireRa;component/Images/GroupScore/评分样式/小红花105x105.png";
+        public string _scoreImage = "/MireRaApp;component/Images/GroupScore/评分样式/小红花105x105.png";
         // 评分颜色
         public string _scoreColor = "#e2e2e2";
 
@@ -528,11 +528,11 @@ namespace MireRa.Modules.Tools.GroupScore
         {
             if ((int)value <= 0)
             {
-                return new BitmapImage(new Uri(@"pack://application:,,,/MireRa;Component/Images/GroupScore/小红花（0个时候的状态）.png"));
+                return new BitmapImage(new Uri(@"pack://application:,,,/MireRaApp;component/Images/GroupScore/小红花（0个时候的状态）.png"));
             }
             else
             {
-                return new BitmapImage(new Uri(@"pack://application:,,,/MireRa;Component/Images/GroupScore/小红花.png"));
+                return new BitmapImage(new Uri(@"pack://application:,,,/MireRaApp;component/Images/GroupScore/小红花.png"));
             }
         }
 

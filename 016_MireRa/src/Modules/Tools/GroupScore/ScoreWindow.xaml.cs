@@ -619,7 +619,7 @@ namespace MireRa.Modules.Tools.GroupScore
             // dicScoreImage, or this line or the lookup throws.
             int tag = int.Parse(string.IsNullOrEmpty(str) ? "0" : str);
 
-            source = string.Format("/MireRa;component/Images/GroupScore/评分样式/{0}105x105.png", dicScoreImage[tag]);
+            source = string.Format("/MireRaApp;component/Images/GroupScore/评分样式/{0}105x105.png", dicScoreImage[tag]);
 
             foreach (var item in scoreControlList)
             {
@@ -632,7 +632,7 @@ namespace MireRa.Modules.Tools.GroupScore
                 {
                     // Class group models get a 24x24 image of the same award, while the tiles get
                     // the 105x105 one.
-                    item.FlowerImage = string.Format("/MireRa;component/Images/More/评分/{0}24x24.png", dicScoreImage[tag]);
+                    item.FlowerImage = string.Format("/MireRaApp;component/Images/More/评分/{0}24x24.png", dicScoreImage[tag]);
                 }
             }
 

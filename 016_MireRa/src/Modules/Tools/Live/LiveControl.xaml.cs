@@ -40,7 +40,7 @@ namespace MireRa.Modules.Tools.Live
         {
             this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             InitializeComponent();
-            this.Icon = new BitmapImage(new Uri("pack://application:,,,/MireRa;Component/Images/Icon.ico"));
+            this.Icon = new BitmapImage(new Uri("pack://application:,,,/MireRaApp;component/Images/Icon.ico"));
             this.Loaded += LiveControl_Loaded;
         }
 

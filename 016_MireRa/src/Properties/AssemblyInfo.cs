@@ -1,0 +1,4 @@
+using System.Windows;
+
+// TWindow, InnerWindow and TPasswordBox take their default templates from Themes/Generic.xaml.
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
