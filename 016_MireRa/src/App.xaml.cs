@@ -235,6 +235,8 @@ namespace MireRa
             ICPipeService.Stop();
             ICPenServiceController.Current.Stop();
             PluginPipeServer.Instance.Stop();
+            // The board's session (LAN classroom, phone remote and its live server) opened by MinWindow.OnMaximize.
+            GlobalMethod.Exit();
             UserManager.Instance.LoginOut();
             CefSharpLoader.Shutdown();
             MireRa.Core.KeyboardMonitor.Instance.UnRegister();

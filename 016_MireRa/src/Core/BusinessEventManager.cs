@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using MireRa.Common;
 using MireRa.Controls;
 using MireRa.Framework.Events;
 using MireRa.Interface;
@@ -20,6 +21,10 @@ namespace MireRa.Core
             AppContext.EventFacade.GetEvent<ModuleStatisticsEvent>().Subscribe(OnModuleStatistics, ThreadOption.PublisherThread, true);
             // Libraries that cannot reach the program's notifier (PPT, video) show their tips through it.
             AppContext.EventFacade.AddFuncT<string, bool>("NotifierShow", ShowNotifier);
+            // The class heartbeat and the teacher commands multicast to the class go on to the pen host
+            // (off the sending thread, whose pulse a missing host would otherwise hold up for a second).
+            AppContext.EventFacade.GetEvent<TeacherHeartbeatDataEvent>().Subscribe(ICPenServiceController.Current.SendTeacherHeartbeatData, ThreadOption.BackgroundThread, true);
+            AppContext.EventFacade.GetEvent<TeacherCommandDataEvent>().Subscribe(ICPenServiceController.Current.SendTeacherCommandData, ThreadOption.BackgroundThread, true);
         }
 
         private static void OnModuleStatistics(ModuleStatisticsArgs args)

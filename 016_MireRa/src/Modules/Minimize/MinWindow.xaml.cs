@@ -105,6 +105,8 @@ namespace MireRa.Modules.Minimize
                 // The lesson's classroom on the LAN (the student tablets) and the phone remote run
                 // from the opening of the board (ClassManager takes the anonymous class when none is set).
                 Net.ClassManager.Instance.Start();
+                Net.ClassManager.Instance.LocalNetworkStateChangedNotify += ICPenServiceController.Current.ChangedNetworkState;
+                Net.ClassManager.Instance.StartNetMonitor();
                 MobilePlatformController.Instance.Start();
             }
             board.Restore();
