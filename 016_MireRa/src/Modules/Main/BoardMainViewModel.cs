@@ -4,12 +4,16 @@ using System.IO;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using MireRa.Common;
 using MireRa.CommonUtils;
 using MireRa.Core;
 using MireRa.DrawingBoard.BasicElements.FileControls;
 using MireRa.DrawingBoard.Core.Model;
 using MireRa.DrawingBoard.Core.PageManager;
+using MireRa.Framework.Events;
 using MireRa.Model;
+using MireRa.Model.Resource;
+using MireRa.Modules.Resource;
 
 namespace MireRa.Modules.Main
 {
@@ -35,6 +39,53 @@ namespace MireRa.Modules.Main
         public BoardMainViewModel(BoardMainView view)
         {
             this.view = view;
+            MireRa.Framework.AppContext.EventFacade.GetEvent<InsertEduxEvent>().Subscribe(InsertEdux, ThreadOption.UIThread);
+        }
+
+        /// <summary>
+        /// Inserts a courseware file (InsertEduxEvent): an .edux is unpacked into the course's Edu
+        /// folder and embedded, one page of it per board page; a PPT becomes slide pages; any other
+        /// file is an item at the drop point.
+        /// </summary>
+        public void InsertEdux(BoardAddItemArgs args)
+        {
+            string ext = (args.Ext ?? string.Empty).TrimStart('.').ToLower();
+            if (ext == "edux")
+            {
+                string eduName = "Edu\\" + Guid.NewGuid().ToString("N");
+                string eduPath = Path.Combine(Course.Instance.RootPath, Course.Instance.WorkingPath, eduName);
+                ZiplibHelper.UnZip(args.FileName, eduPath, MyCoursewareVM.EduxFileKey);
+                Edu.Instance.ImprotEdu(eduPath);
+                Course.Instance.EduPath.Add(eduName);
+                int eduIndex = Edu.Instance.CourseList.Count;
+                bool isNotEmpty = !view.IsCanvasEmpty();
+                for (int i = 0; i < Edu.Instance.CourseList[eduIndex - 1].PageList.Count; i++)
+                {
+                    if (isNotEmpty) view.bottomFuncControl.turnPageControl.AddPage();
+                    isNotEmpty = true;
+                    CourseBoard board = Course.Instance.CurrentBoard;
+                    board.EduIndex = eduIndex;
+                    board.EduPageIndex = i + 1;
+                    board.DesingerCanvas.CreateEduDesignerItem(Edu.Instance.CourseList[eduIndex - 1].PageList[i].DesignerCanvas);
+                }
+            }
+            else if (ext == "ppt" || ext == "pptx")
+            {
+                new PPTManage(args.FileName).Exportppt(args.ResId);
+            }
+            else
+            {
+                var canvas = args.DropBoard.DesingerCanvas;
+                DesignerItemType itemType = DesignerItemType.Other;
+                string source = args.FileName;
+                string fileName = null;
+                UIElement element = FileControlFactory.GetFileControl(args.FileName, ref itemType, ref source, ref fileName, BoardSave.GetInstance(Course.Instance).resourcepath);
+                if (element == null) return;
+                canvas.designerItemType = itemType;
+                var item = canvas.CreateDesignerItem(element);
+                System.Windows.Controls.Canvas.SetLeft(item, args.DropPoint.X);
+                System.Windows.Controls.Canvas.SetTop(item, args.DropPoint.Y);
+            }
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace MireRa.Modules.Resource
 {
     public class MyCoursewareVM : ViewModelBase
     {
-        private const string EduxFileKey = "EDUX_FILE_KEY";
+        internal const string EduxFileKey = "EDUX_FILE_KEY";
 
         private ICoursewareAgent coursewareAgent;
 
