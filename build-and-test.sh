@@ -10,4 +10,5 @@ if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null || ! command
 fi
 export MONO_IOMAP=all
 dotnet build MireRa.sln -nologo -v q
-xvfb-run -a dotnet test tests/MireRa.Tests/MireRa.Tests.csproj --no-build -nologo
+# -noreset: Mono probes the display once and closes it; a resetting Xvfb refuses the next connection.
+xvfb-run -a -s "-screen 0 1280x1024x24 -noreset" dotnet test tests/MireRa.Tests/MireRa.Tests.csproj --no-build -nologo

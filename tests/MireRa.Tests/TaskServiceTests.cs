@@ -12,22 +12,23 @@ using Xunit;
 
 namespace MireRa.Tests
 {
-    public class TaskServiceTests : IDisposable
+    public class TaskServiceTests
     {
         private static readonly string RunPath = Path.GetDirectoryName(typeof(ConfigHelper).Assembly.Location);
-        private readonly TestCmsServer server = new TestCmsServer();
+        // Kept for the whole run: the connectivity timer keeps polling its heartbeat, and a dead server would
+        // report offline and pause every transfer of later tests.
+        private static readonly TestCmsServer server = new TestCmsServer();
 
-        public TaskServiceTests()
+        static TaskServiceTests()
         {
             // The service reads the course server (heartbeat) from the main program's config beside it.
             File.WriteAllText(Path.Combine(RunPath, "MireRaApp.exe.config"),
                 "<configuration><appSettings><add key=\"HDDomain\" value=\"" + server.Url.TrimEnd('/') + "\" /></appSettings></configuration>");
-            Network.IsConnectedToInternet = true;
         }
 
-        public void Dispose()
+        public TaskServiceTests()
         {
-            server.Dispose();
+            Network.IsConnectedToInternet = true;
         }
 
         [Fact]
@@ -65,7 +66,7 @@ namespace MireRa.Tests
             if (File.Exists(saved)) File.Delete(saved);
             // The first connectivity check of the start (which reloads saved uploads) is let through first.
             var online = new ManualResetEventSlim();
-            EventHandler<NetworkStateChangedEventArgs> onChanged = (s, e) => online.Set();
+            EventHandler<NetworkStateChangedEventArgs> onChanged = (s, e) => { if (e.IsConnectedToInternet) online.Set(); };
             Network.StateChanged += onChanged;
             NetTaskService.Start();
             try
