@@ -87,7 +87,7 @@ namespace MireRa.Core
             }
         }
         
-        private static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
+        internal static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
             try
             {

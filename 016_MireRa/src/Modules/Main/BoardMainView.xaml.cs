@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -6,6 +7,7 @@ using MireRa.DrawingBoard.Core.Model;
 using MireRa.DrawingBoard.Core.PageManager;
 using MireRa.Ink;
 using MireRa.Model.Tools;
+using MireRa.RemoteControl;
 
 namespace MireRa.Modules.Main
 {
@@ -48,6 +50,9 @@ namespace MireRa.Modules.Main
                 Course_CurrentBoardChanged(null, Course.Instance.CurrentBoard);
             }
             ApplyEditingMode(bottomFuncControl.BoardEditingMode);
+            // The phone taking or losing the remote control is noticed on the board.
+            MobilePlatformController.Instance.RemoteControlMessgaeUpdate += (type, message) =>
+                Dispatcher.BeginInvoke((Action)(() => classMessage.ShowMessageUpdate(type, message)));
         }
 
         private void Course_CurrentBoardChanged(CourseBoard lastBoard, CourseBoard currentBoard)

@@ -102,6 +102,8 @@ namespace MireRa.Modules.Minimize
                 GlobalMethod.InitCreatDirFolder(App.User != null ? App.User.UserId : GlobalConstant.FolderName_UnknowUser);
                 board = new MainWindow();
                 board.Show();
+                // Until GlobalMethod.Exit ends the session, a crash is reported and the lesson files cleared.
+                AppDomain.CurrentDomain.UnhandledException += GlobalMethod.CurrentDomain_UnhandledException;
                 // The lesson's classroom on the LAN (the student tablets) and the phone remote run
                 // from the opening of the board (ClassManager takes the anonymous class when none is set).
                 Net.ClassManager.Instance.Start();
