@@ -5,6 +5,8 @@ using MireRa.CommonUtils;
 using MireRa.Core;
 using MireRa.Modules.Main;
 using MireRa.Modules.Minimize;
+using MireRa.Modules.More;
+using MireRa.RemoteControl;
 
 namespace MireRa
 {
@@ -13,7 +15,7 @@ namespace MireRa
     /// back the floating MinWindow and restoring it hides that again; closing it only minimizes it,
     /// except for ForceClose (before an update is installed) and the program's exit.
     /// </summary>
-    public partial class MainWindow : Window, IBoardWindow
+    public partial class MainWindow : Window, IBoardWindow, IWindowControllable
     {
         private bool forceClose;
 
@@ -80,6 +82,30 @@ namespace MireRa
         {
             forceClose = true;
             Close();
+        }
+
+        /// <summary>
+        /// Board commands of the pen and the phone remote.
+        /// </summary>
+        public void ResponseToControl(LocalWindowOperCommandData remoteControllerCommand)
+        {
+            if (remoteControllerCommand == null)
+            {
+                return;
+            }
+
+            switch (remoteControllerCommand.Command)
+            {
+                case LocalWindowOperType.StartTeacherScreenShare:
+                    MoreMenu.Request(Features.ScreenBroadcast, true);
+                    return;
+                case LocalWindowOperType.StopTeacherScreenShare:
+                    MoreMenu.Request(Features.ScreenBroadcast, false);
+                    return;
+                case LocalWindowOperType.SendBoardToAllStudents:
+                    Net.ClassManager.Instance.PostBoard(boardMain.ViewModel.GetCurrentBorad());
+                    return;
+            }
         }
 
         private void MainWindow_StateChanged(object sender, EventArgs e)

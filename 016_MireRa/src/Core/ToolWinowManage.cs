@@ -173,6 +173,23 @@ namespace MireRa.Core
         }
 
         /// <summary>
+        /// 打开高拍仪
+        /// </summary>
+        public void OpenPhoto()
+        {
+            App.Statistics.Behavior(ICModuleEnum.高拍仪);
+            Window win = GetWindow("高拍仪");
+            if (win == null)
+            {
+                win = CreateWindow<PhotoWindow>(false);
+                AddWindow("高拍仪", win);
+                win.Closed += (a, b) => RemoveWindow("高拍仪");
+            }
+            win.Show();
+            win.Activate();
+        }
+
+        /// <summary>
         /// 打开计时器
         /// </summary>
         public void OpenClock()

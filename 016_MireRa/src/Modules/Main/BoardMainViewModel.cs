@@ -40,6 +40,30 @@ namespace MireRa.Modules.Main
         {
             this.view = view;
             MireRa.Framework.AppContext.EventFacade.GetEvent<InsertEduxEvent>().Subscribe(InsertEdux, ThreadOption.UIThread);
+            MireRa.Framework.AppContext.EventFacade.GetEvent<CapOneShootEvent>().Subscribe(InsertCapImage, ThreadOption.UIThread);
+            MireRa.Framework.AppContext.EventFacade.GetEvent<CapCutEvent>().Subscribe(InsertCapCut, ThreadOption.UIThread);
+        }
+
+        /// <summary>
+        /// A document camera picture (CapOneShootEvent): on a new page unless the page shown is
+        /// still blank.
+        /// </summary>
+        public void InsertCapImage(CupImg img)
+        {
+            AddResourseImg(new DisplayImg { Path = img.Path }, view.IsCanvasChanged() ? AddInWhichPage.NewPage : AddInWhichPage.Current, null, SourceCategory.cameraupload);
+        }
+
+        /// <summary>
+        /// A region cut from the document camera view (CapCutEvent), put on the page shown.
+        /// </summary>
+        public void InsertCapCut(ScreenShotModel model)
+        {
+            using (var stream = new MemoryStream())
+            {
+                model.CurrentBitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
+                string path = ImageTool.GetInstanse().SaveImgFile(stream.ToArray());
+                AddResourseImg(new DisplayImg { Path = path }, AddInWhichPage.Current, null, SourceCategory.Cutscreen);
+            }
         }
 
         /// <summary>

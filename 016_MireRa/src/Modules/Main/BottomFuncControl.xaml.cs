@@ -57,5 +57,10 @@ namespace MireRa.Modules.Main
         {
             BoardEditingMode = BoardEditingMode.Eraser;
         }
+
+        private void btnPhoto_Click(object sender, RoutedEventArgs e)
+        {
+            MireRa.Core.ToolWinowManage.Instance.OpenPhoto();
+        }
     }
 }
