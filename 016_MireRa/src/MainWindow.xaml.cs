@@ -6,6 +6,7 @@ using MireRa.Core;
 using MireRa.Modules.Main;
 using MireRa.Modules.Minimize;
 using MireRa.Modules.More;
+using MireRa.Modules.Tools.ScreenRecorder;
 using MireRa.RemoteControl;
 
 namespace MireRa
@@ -101,6 +102,18 @@ namespace MireRa
                     return;
                 case LocalWindowOperType.StopTeacherScreenShare:
                     MoreMenu.Request(Features.ScreenBroadcast, false);
+                    return;
+                case LocalWindowOperType.OpenRecordVideo:
+                    RecordWrapper.GetInstance().Start();
+                    return;
+                case LocalWindowOperType.ResumeRecordVideo:
+                    RecordWrapper.GetInstance().Continue();
+                    return;
+                case LocalWindowOperType.PauseRecordVideo:
+                    RecordWrapper.GetInstance().Pause();
+                    return;
+                case LocalWindowOperType.SaveRecordVideo:
+                    RecordWrapper.GetInstance().Save();
                     return;
                 case LocalWindowOperType.SendBoardToAllStudents:
                     Net.ClassManager.Instance.PostBoard(boardMain.ViewModel.GetCurrentBorad());
