@@ -101,7 +101,7 @@ namespace MireRa.Modules.Login
             switch (v)
             {
                 case VprStatus.ToPre:
-                    this.GotoPreView();
+                    this.Init(); // shows the pre panel and starts voice-print again
                     break;
                 case VprStatus.ToReg:
                     this.GotoRegView();
