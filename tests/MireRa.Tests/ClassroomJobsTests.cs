@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -59,6 +60,27 @@ namespace MireRa.Tests
             {
                 MireRa.Ipc.TcpClient.Instance.DisConnect();
                 TcpServer.Instance.Stop();
+            }
+        }
+
+        // The board's opening runs NetStartHelper first: the classroom takes an address of this machine, and the
+        // multicast groups the students join carry its last octet.
+        [Fact]
+        public void ClassroomStartTakesAnAddressOfThisMachineForItsGroups()
+        {
+            var hostIp = GlobalNetworkParameter.HostIpInUse;
+            try
+            {
+                GlobalNetworkParameter.HostIpInUse = string.Empty;
+                Assert.True(NetStartHelper.Startup());
+                string ip = GlobalNetworkParameter.HostIpInUse;
+                Assert.Contains(ip, System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces()
+                    .SelectMany(n => n.GetIPProperties().UnicastAddresses).Select(a => a.Address.ToString()));
+                Assert.Equal(ip.Split('.')[3], NetAddress.CommandGroupIp.Split('.')[2]);
+            }
+            finally
+            {
+                GlobalNetworkParameter.HostIpInUse = hostIp;
             }
         }
 

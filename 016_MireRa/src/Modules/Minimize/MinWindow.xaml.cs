@@ -106,9 +106,13 @@ namespace MireRa.Modules.Minimize
                 AppDomain.CurrentDomain.UnhandledException += GlobalMethod.CurrentDomain_UnhandledException;
                 // The lesson's classroom on the LAN (the student tablets) and the phone remote run
                 // from the opening of the board (ClassManager takes the anonymous class when none is set).
-                Net.ClassManager.Instance.Start();
-                Net.ClassManager.Instance.LocalNetworkStateChangedNotify += ICPenServiceController.Current.ChangedNetworkState;
-                Net.ClassManager.Instance.StartNetMonitor();
+                // NetStartHelper picks the LAN address the classroom runs on (loopback without a network).
+                if (Net.NetStartHelper.Startup())
+                {
+                    Net.ClassManager.Instance.Start();
+                    Net.ClassManager.Instance.LocalNetworkStateChangedNotify += ICPenServiceController.Current.ChangedNetworkState;
+                    Net.ClassManager.Instance.StartNetMonitor();
+                }
                 MobilePlatformController.Instance.Start();
             }
             board.Restore();
