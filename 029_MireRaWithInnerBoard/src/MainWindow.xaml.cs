@@ -17,7 +17,7 @@ using MireRa.DrawingBoard.Core.PageManager;
 using MireRa.DrawingBoard.Model.FileControls;
 using MireRa.Modules.Tools;
 using MireRa.WithInnerBoard.Controls;
-using MireRa.WithInnerBoard.Model;
+using MireRa.Model;
 using PropertyChanged;
 
 namespace MireRa.WithInnerBoard

@@ -1,6 +1,6 @@
 using MireRa.CommonUtils;
 using MireRa.CommonUtils.Logger;
-using MireRa.WithInnerBoard.Model;
+using MireRa.Model;
 using System;
 using System.Windows;
 using System.Windows.Controls;
