@@ -261,7 +261,7 @@ namespace MireRa.SystemManager
 					// name, with the app's own file mapped to its display name. This must match
 					// the name passed to NetFwAddApps.
 					string name = FileVersionInfo.GetVersionInfo(executablePath).FileDescription;
-					if (name == null)
+					if (string.IsNullOrWhiteSpace(name))
 						name = System.IO.Path.GetFileName(executablePath);
 					if (name == "MireRaApp.exe" || name == "MireRaApp")
 						name = "互动课堂";
@@ -292,7 +292,7 @@ namespace MireRa.SystemManager
 				if (RuleCount > 0)
 				{
 					string name = FileVersionInfo.GetVersionInfo(executablePath).FileDescription;
-					if (name == null)
+					if (string.IsNullOrWhiteSpace(name))
 						name = System.IO.Path.GetFileName(executablePath);
 					if (name == "MireRaApp.exe" || name == "MireRaApp")
 						name = "互动课堂";

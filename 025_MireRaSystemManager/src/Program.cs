@@ -61,13 +61,13 @@ namespace MireRa.SystemManager
         }
 
         /// <summary>
-        /// The rule name FireWallHelper.ClearNetFwRule looks rules up by: the file description, else the file
-        /// name, with the main program shown as "互动课堂".
+        /// The rule name FireWallHelper.ClearNetFwRule looks rules up by: the file description, else (none or blank)
+        /// the file name, with the main program shown as "互动课堂".
         /// </summary>
         private static string GetRuleName(string executablePath)
         {
             string name = FileVersionInfo.GetVersionInfo(executablePath).FileDescription;
-            if (name == null)
+            if (string.IsNullOrWhiteSpace(name))
                 name = System.IO.Path.GetFileName(executablePath);
             if (name == "MireRaApp.exe" || name == "MireRaApp")
                 name = "互动课堂";

@@ -1,6 +1,8 @@
 // Stand-in for the Windows Firewall COM objects (HNetCfg.FwMgr, HNetCfg.FwPolicy2, HNetCfg.FWRule,
 // HNetCfg.FwAuthorizedApplication, HNetCfg.FwOpenPort): one firewall held in memory per process (static lists),
-// switched on in every profile, so what a caller adds is found by later queries in the same process.
+// switched on in every profile, so what a caller adds is found by later queries in the same process. The rule, port
+// and application objects hold each property of their interface; the other members no caller uses throw
+// NotSupportedException.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,15 +12,23 @@ using System.Runtime.InteropServices;
 namespace NetFwTypeLib
 {
     /// <summary>
-    /// Finds the stand-in class for a firewall ProgID. Type.GetTypeFromProgID cannot be used: Mono has no COM
-    /// (it throws NotImplementedException), and on Windows it would give the real COM class, which does not
-    /// implement these plain interfaces. Like Type.GetTypeFromProgID, an unknown ProgID gives null.
+    /// Finds the class for a firewall ProgID: the system's COM class where it has one (Windows), else the stand-in
+    /// (Mono has no COM: there Type.GetTypeFromProgID throws NotImplementedException). Like Type.GetTypeFromProgID,
+    /// an unknown ProgID gives null.
     /// </summary>
     public static class NetFwProgID
     {
         public static Type GetTypeFromProgID(string progID)
         {
-            return typeof(NetFwProgID).Assembly.GetTypes().FirstOrDefault(t =>
+            Type system = null;
+            try
+            {
+                system = Type.GetTypeFromProgID(progID);
+            }
+            catch (NotImplementedException)
+            {
+            }
+            return system ?? typeof(NetFwProgID).Assembly.GetTypes().FirstOrDefault(t =>
                 t.GetCustomAttributes(typeof(ProgIdAttribute), false).Cast<ProgIdAttribute>()
                     .Any(a => string.Equals(a.Value, progID, StringComparison.OrdinalIgnoreCase)));
         }
@@ -52,6 +62,8 @@ namespace NetFwTypeLib
         {
             lock (Items) Items.Add(item);
         }
+
+        public int Count => throw new NotSupportedException();
     }
 
     internal class OpenPorts : StoreList<INetFwOpenPort>, INetFwOpenPorts
@@ -60,6 +72,8 @@ namespace NetFwTypeLib
         {
             lock (Items) Items.RemoveAll(p => p.Port == portNumber && p.Protocol == ipProtocol);
         }
+
+        public INetFwOpenPort Item(int portNumber, NET_FW_IP_PROTOCOL_ ipProtocol) => throw new NotSupportedException();
     }
 
     internal class AuthorizedApplications : StoreList<INetFwAuthorizedApplication>, INetFwAuthorizedApplications
@@ -68,6 +82,8 @@ namespace NetFwTypeLib
         {
             lock (Items) Items.RemoveAll(a => string.Equals(a.ProcessImageFileName, imageFileName, StringComparison.OrdinalIgnoreCase));
         }
+
+        public INetFwAuthorizedApplication Item(string imageFileName) => throw new NotSupportedException();
     }
 
     internal class Rules : StoreList<INetFwRule>, INetFwRules
@@ -82,6 +98,8 @@ namespace NetFwTypeLib
                     Items.RemoveAt(index);
             }
         }
+
+        public INetFwRule Item(string name) => throw new NotSupportedException();
     }
 
     [ProgId("HNetCfg.FwMgr")]
@@ -97,6 +115,14 @@ namespace NetFwTypeLib
         }
         public INetFwOpenPorts GloballyOpenPorts => FirewallStore.Ports;
         public INetFwAuthorizedApplications AuthorizedApplications => FirewallStore.Apps;
+
+        int INetFwProfile.Type => throw new NotSupportedException();
+        bool INetFwProfile.ExceptionsNotAllowed { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+        bool INetFwProfile.NotificationsDisabled { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+        bool INetFwProfile.UnicastResponsesToMulticastBroadcastDisabled { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+        object INetFwProfile.RemoteAdminSettings => throw new NotSupportedException();
+        object INetFwProfile.IcmpSettings => throw new NotSupportedException();
+        object INetFwProfile.Services => throw new NotSupportedException();
     }
 
     [ProgId("HNetCfg.FwPolicy2")]
@@ -108,6 +134,16 @@ namespace NetFwTypeLib
             set { lock (FirewallStore.Profiles) FirewallStore.Profiles[profileType] = value; }
         }
         public INetFwRules Rules => FirewallStore.Rules;
+
+        int INetFwPolicy2.CurrentProfileTypes => throw new NotSupportedException();
+        object INetFwPolicy2.get_ExcludedInterfaces(NET_FW_PROFILE_TYPE2_ profileType) => throw new NotSupportedException();
+        void INetFwPolicy2.set_ExcludedInterfaces(NET_FW_PROFILE_TYPE2_ profileType, object interfaces) => throw new NotSupportedException();
+        bool INetFwPolicy2.get_BlockAllInboundTraffic(NET_FW_PROFILE_TYPE2_ profileType) => throw new NotSupportedException();
+        void INetFwPolicy2.set_BlockAllInboundTraffic(NET_FW_PROFILE_TYPE2_ profileType, bool block) => throw new NotSupportedException();
+        bool INetFwPolicy2.get_NotificationsDisabled(NET_FW_PROFILE_TYPE2_ profileType) => throw new NotSupportedException();
+        void INetFwPolicy2.set_NotificationsDisabled(NET_FW_PROFILE_TYPE2_ profileType, bool disabled) => throw new NotSupportedException();
+        bool INetFwPolicy2.get_UnicastResponsesToMulticastBroadcastDisabled(NET_FW_PROFILE_TYPE2_ profileType) => throw new NotSupportedException();
+        void INetFwPolicy2.set_UnicastResponsesToMulticastBroadcastDisabled(NET_FW_PROFILE_TYPE2_ profileType, bool disabled) => throw new NotSupportedException();
     }
 
     [ProgId("HNetCfg.FWRule")]
@@ -120,6 +156,18 @@ namespace NetFwTypeLib
         public string InterfaceTypes { get; set; }
         public int Profiles { get; set; }
         public int Protocol { get; set; }
+
+        public string Description { get; set; }
+        public string ServiceName { get; set; }
+        public string LocalPorts { get; set; }
+        public string RemotePorts { get; set; }
+        public string LocalAddresses { get; set; }
+        public string RemoteAddresses { get; set; }
+        public string IcmpTypesAndCodes { get; set; }
+        public int Direction { get; set; }
+        public object Interfaces { get; set; }
+        public string Grouping { get; set; }
+        public bool EdgeTraversal { get; set; }
     }
 
     [ProgId("HNetCfg.FwAuthorizedApplication")]
@@ -128,6 +176,10 @@ namespace NetFwTypeLib
         public string Name { get; set; }
         public string ProcessImageFileName { get; set; }
         public bool Enabled { get; set; }
+
+        public int IpVersion { get; set; }
+        public NET_FW_SCOPE_ Scope { get; set; }
+        public string RemoteAddresses { get; set; }
     }
 
     [ProgId("HNetCfg.FwOpenPort")]
@@ -138,5 +190,8 @@ namespace NetFwTypeLib
         public NET_FW_IP_PROTOCOL_ Protocol { get; set; }
         public NET_FW_SCOPE_ Scope { get; set; }
         public bool Enabled { get; set; }
+
+        public int IpVersion { get; set; }
+        public string RemoteAddresses { get; set; }
     }
 }

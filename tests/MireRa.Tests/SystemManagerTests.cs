@@ -10,11 +10,11 @@ namespace MireRa.Tests
         [Fact]
         public void FireWallAdd_AddsOneRuleForTheUnescapedPath()
         {
-            // The main program's file gets the rule name ClearNetFwRule looks for.
+            // The main program's file (its description blank, as the build writes it) gets the rule name ClearNetFwRule looks for.
             string dir = Path.Combine(Path.GetTempPath(), "sysmgr-" + Guid.NewGuid().ToString("N"), "with space");
             Directory.CreateDirectory(dir);
             string path = Path.Combine(dir, "MireRaApp.exe");
-            File.WriteAllBytes(path, new byte[0]);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MireRaApp.exe"), path);
             string[] args = { "-fireWallAdd", Uri.EscapeDataString(path) };
 
             Assert.Equal(0, Program.Main(args));

@@ -99,9 +99,9 @@ namespace MireRa.Core
         public static void NetFwAddPorts(string name, int port, string protocol)
         {
             //取得防火墙管理对象
-            INetFwMgr se = (INetFwMgr)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwMgr"));
+            INetFwMgr se = (INetFwMgr)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwMgr"));
             //创建端口对象
-            INetFwOpenPort o = (INetFwOpenPort)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwOpenPort"));
+            INetFwOpenPort o = (INetFwOpenPort)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwOpenPort"));
             // Any protocol other than "TCP", in any letter case, opens a UDP port. The scope is
             // all computers.
             o.Name = name;
@@ -148,9 +148,9 @@ namespace MireRa.Core
         {
             // Entries are matched by image path, ignoring case. An existing entry is only
             // re-enabled, and its name is kept.
-            INetFwMgr objNetFwMgr = (INetFwMgr)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwMgr"));
+            INetFwMgr objNetFwMgr = (INetFwMgr)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwMgr"));
             INetFwAuthorizedApplication objFwApp = (INetFwAuthorizedApplication)Activator
-                .CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwAuthorizedApplication"));
+                .CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwAuthorizedApplication"));
             objFwApp.Name = name;
             objFwApp.ProcessImageFileName = executablePath;
             objFwApp.Enabled = true;
@@ -175,7 +175,7 @@ namespace MireRa.Core
         {
             // Here the comparison is case-sensitive, so only exactly "TCP" removes a TCP port; any
             // other string removes the UDP entry.
-            INetFwMgr fw = (INetFwMgr)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwMgr"));
+            INetFwMgr fw = (INetFwMgr)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwMgr"));
             if (protocol == "TCP")
                 fw.LocalPolicy.CurrentProfile.GloballyOpenPorts.Remove(port, NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_TCP);
             else
@@ -188,7 +188,7 @@ namespace MireRa.Core
         /// <param name="executablePath">完全限定路径</param>
         public static void NetFwDelApps(string executablePath)
         {
-            INetFwMgr fw = (INetFwMgr)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwMgr"));
+            INetFwMgr fw = (INetFwMgr)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwMgr"));
             fw.LocalPolicy.CurrentProfile.AuthorizedApplications.Remove(executablePath);
         }
 
@@ -199,7 +199,7 @@ namespace MireRa.Core
         public static bool NetFwExists(string executablePath)
         {
             // True when an entry exists for the path, even if it is disabled.
-            var netFwMgr = (INetFwMgr)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwMgr"));
+            var netFwMgr = (INetFwMgr)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwMgr"));
             return NetFwSearch(netFwMgr, executablePath) != null;
         }
 
@@ -209,14 +209,14 @@ namespace MireRa.Core
         /// <returns></returns>
         public static bool NetFwEnable()
         {
-            var netFwMgr = (INetFwMgr)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwMgr"));
+            var netFwMgr = (INetFwMgr)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwMgr"));
             // Checks only the current profile, through the older firewall manager API.
             return netFwMgr.LocalPolicy.CurrentProfile.FirewallEnabled;
         }
 
         public static INetFwAuthorizedApplication NetFwSearch(string executablePath)
         {
-            var netFwMgr = (INetFwMgr)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwMgr"));
+            var netFwMgr = (INetFwMgr)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwMgr"));
             return NetFwSearch(netFwMgr, executablePath);
         }
 
@@ -285,7 +285,7 @@ namespace MireRa.Core
         /// </summary>
         private static bool NetFwAllow()
         {
-            var fwPolicy2 = (INetFwPolicy2)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwPolicy2"));
+            var fwPolicy2 = (INetFwPolicy2)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwPolicy2"));
 
             if (fwPolicy2 == null)
             {
