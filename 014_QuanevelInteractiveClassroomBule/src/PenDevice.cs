@@ -1,5 +1,5 @@
-// Stand-in for the Bluetooth pens the host drives (their receivers and pages): no pen is ever found, so no pad has a
-// page and the teacher's data reaches no pen.
+// Stand-in for the Bluetooth pens the host drives (their receivers and pages): a fixed page size; no pen is ever found,
+// so no pad has a page and the teacher's data reaches no pen.
 namespace Quanevel.InteractiveClassroom.BuletoothPen.ICPenHost
 {
     public class PenDevice

@@ -1,6 +1,6 @@
 // Stand-in for the Flash Player ActiveX control wrapper (AxShockwaveFlashObjects.AxShockwaveFlash), with the
 // members the drawing board's FlashPlayer and AdobeFlashPlayer use. It is a plain WinForms control: no Flash
-// runtime is loaded, a movie is only remembered, it never plays, and it reports one frame, fully loaded.
+// runtime is loaded, a movie is only remembered, it never plays, and it reports no frames and nothing loaded.
 using System.ComponentModel;
 using System.Windows.Forms;
 
@@ -24,7 +24,7 @@ namespace AxShockwaveFlashObjects
         /// <summary>Number of frames of the movie.</summary>
         public int TotalFrames
         {
-            get { return 1; }
+            get { return 0; }
         }
 
         /// <summary>Frame shown.</summary>
@@ -41,7 +41,7 @@ namespace AxShockwaveFlashObjects
 
         public int PercentLoaded()
         {
-            return 100;
+            return 0;
         }
 
         public void GotoFrame(int frameNumber)

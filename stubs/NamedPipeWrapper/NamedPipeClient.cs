@@ -19,7 +19,6 @@ namespace NamedPipeWrapper
         private readonly string _pipeName;
         private readonly string _serverName;
         private readonly ManualResetEvent _connected = new ManualResetEvent(false);
-        private readonly ManualResetEvent _disconnected = new ManualResetEvent(false);
         private volatile NamedPipeConnection<TRead, TWrite> _connection;
         private volatile bool _closedExplicitly;
 
@@ -27,8 +26,6 @@ namespace NamedPipeWrapper
         public bool AutoReconnect { get; set; } = true;
 
         public event ConnectionMessageEventHandler<TRead, TWrite> ServerMessage;
-        public event ConnectionEventHandler<TRead, TWrite> Disconnected;
-        public event PipeExceptionEventHandler Error;
 
         public NamedPipeClient(string pipeName, string serverName = ".")
         {
@@ -54,29 +51,9 @@ namespace NamedPipeWrapper
             _connection?.Close();
         }
 
-        public void WaitForConnection()
-        {
-            _connected.WaitOne();
-        }
-
         public bool WaitForConnection(int millisecondsTimeout)
         {
             return _connected.WaitOne(millisecondsTimeout);
-        }
-
-        public bool WaitForConnection(TimeSpan timeout)
-        {
-            return _connected.WaitOne(timeout);
-        }
-
-        public void WaitForDisconnection()
-        {
-            _disconnected.WaitOne();
-        }
-
-        public bool WaitForDisconnection(int millisecondsTimeout)
-        {
-            return _disconnected.WaitOne(millisecondsTimeout);
         }
 
         private void Connect()
@@ -95,11 +72,10 @@ namespace NamedPipeWrapper
                     stream.Dispose();
                     stream = null;
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     stream.Dispose();
                     stream = null;
-                    Error?.Invoke(e);
                     Thread.Sleep(500);
                 }
             }
@@ -107,10 +83,8 @@ namespace NamedPipeWrapper
                 return;
             var connection = new NamedPipeConnection<TRead, TWrite>(stream);
             connection.ReceiveMessage += (c, message) => ServerMessage?.Invoke(c, message);
-            connection.Error += e => Error?.Invoke(e);
             connection.Disconnected += OnDisconnected;
             _connection = connection;
-            _disconnected.Reset();
             _connected.Set();
             connection.Open();
             if (_closedExplicitly)
@@ -120,8 +94,6 @@ namespace NamedPipeWrapper
         private void OnDisconnected(NamedPipeConnection<TRead, TWrite> connection)
         {
             _connected.Reset();
-            _disconnected.Set();
-            Disconnected?.Invoke(connection);
             if (AutoReconnect && !_closedExplicitly)
                 Start();
         }

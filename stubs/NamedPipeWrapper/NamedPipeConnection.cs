@@ -25,7 +25,6 @@ namespace NamedPipeWrapper
         private int _closed;
 
         public readonly int Id;
-        public string Name { get; }
         public bool IsConnected => _closed == 0 && _stream.IsConnected;
 
         public event ConnectionEventHandler<TRead, TWrite> Disconnected;
@@ -35,7 +34,6 @@ namespace NamedPipeWrapper
         internal NamedPipeConnection(PipeStream stream)
         {
             Id = Interlocked.Increment(ref _lastId);
-            Name = "Client " + Id;
             _stream = stream;
         }
 

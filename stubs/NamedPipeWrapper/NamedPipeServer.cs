@@ -1,5 +1,5 @@
 // Small replacement for the NamedPipeWrapper library: a server that accepts any number of clients on one pipe
-// name, raises their messages and can push a message to all of them.
+// name and raises their messages.
 using System;
 using System.Collections.Generic;
 using System.IO.Pipes;
@@ -21,8 +21,6 @@ namespace NamedPipeWrapper
         private NamedPipeServerStream _listening;
         private volatile bool _running;
 
-        public event ConnectionEventHandler<TRead, TWrite> ClientConnected;
-        public event ConnectionEventHandler<TRead, TWrite> ClientDisconnected;
         public event ConnectionMessageEventHandler<TRead, TWrite> ClientMessage;
         public event PipeExceptionEventHandler Error;
 
@@ -35,15 +33,6 @@ namespace NamedPipeWrapper
         {
             _running = true;
             new Thread(Listen) { IsBackground = true, Name = "NamedPipeServer " + _pipeName }.Start();
-        }
-
-        /// <summary>Sends the object to every connected client.</summary>
-        public void PushMessage(TWrite message)
-        {
-            NamedPipeConnection<TRead, TWrite>[] connections;
-            lock (_connections) connections = _connections.ToArray();
-            foreach (var connection in connections)
-                connection.PushMessage(message);
         }
 
         public void Stop()
@@ -95,10 +84,8 @@ namespace NamedPipeWrapper
                 connection.Disconnected += c =>
                 {
                     lock (_connections) _connections.Remove(c);
-                    ClientDisconnected?.Invoke(c);
                 };
                 lock (_connections) _connections.Add(connection);
-                ClientConnected?.Invoke(connection);
                 connection.Open();
             }
         }

@@ -34,19 +34,14 @@ namespace WPFInterop.Interop
         /// <summary>A key went down in the hosted control.</summary>
         public event System.Windows.Forms.KeyEventHandler FormKeyDownEvent;
 
-        /// <summary>Whether the host window is open.</summary>
-        public bool IsShown { get; private set; }
-
         /// <summary>Opens the host window over this element.</summary>
         public void Show()
         {
-            IsShown = true;
         }
 
         /// <summary>Closes the host window.</summary>
         public void Close()
         {
-            IsShown = false;
         }
 
         /// <summary>Lets the hosted control take input or not.</summary>
