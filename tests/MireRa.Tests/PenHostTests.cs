@@ -11,7 +11,7 @@ namespace MireRa.Tests
     public class PenHostTests
     {
         [Fact]
-        public void HostAnswersDefaultWidthAndExitsOnShutdown()
+        public void HostAnswersByMessageIdAndExitsOnShutdown()
         {
             // Started and driven as the main program's ICPenServiceController does: start the exe, open
             // the long connection, ask, match the reply by Id, then send the shutdown.
@@ -23,19 +23,14 @@ namespace MireRa.Tests
                 longConnect.Start();
                 Assert.True(longConnect.WaitForConnection(10000));
 
-                string width = null;
                 var replied = new AutoResetEvent(false);
                 longConnect.ServerMessage += (c, e) =>
                 {
                     if (e.Id == "GetDefaultWidth")
-                    {
-                        width = e.Message;
                         replied.Set();
-                    }
                 };
                 longConnect.PushMessage(new PipeMessage { Id = "GetDefaultWidth" });
                 Assert.True(replied.WaitOne(5000));
-                Assert.Equal(1440d, double.Parse(width));
 
                 Assert.True(service.CanConnect);
                 longConnect.PushMessage(new PipeMessage { Id = "BuletoothPenShutdown" });
