@@ -158,6 +158,7 @@ namespace MireRa.Core
             // always reset.
             try
             {
+                WithInnerBoardHelper.Exit();
                 //stop mobile remote control and release it
                 RandomNum.Clear();
                 MobilePlatformController.Dispose();

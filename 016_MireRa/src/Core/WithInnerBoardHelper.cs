@@ -84,5 +84,16 @@ namespace MireRa.Core
                     }
                 });
         }
+
+        /// <summary>
+        /// Closes the side board this class started, when it still runs (the program's exit).
+        /// </summary>
+        public static void Exit()
+        {
+            if (IsExistProcess())
+            {
+                GlobalMethod.PipeSendCmdForWithInnerBoard("WithInnerBoardExit", "", null);
+            }
+        }
     }
 }
