@@ -116,6 +116,10 @@ namespace MireRa.Modules.Minimize
                 MobilePlatformController.Instance.Start();
             }
             board.Restore();
+            // The courseware chosen at login (LauncherWindowEx) opens on the board, once.
+            var courseware = Application.Current.Properties["CoursewarePathInner"] as string;
+            Application.Current.Properties.Remove("CoursewarePathInner");
+            if (!string.IsNullOrEmpty(courseware)) Edu.Instance.OpenEdu(courseware);
             Hide();
         }
 
