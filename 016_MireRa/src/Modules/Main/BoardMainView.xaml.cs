@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Input;
+using ELBEBEX.Device.Pen;
 using MireRa.DrawingBoard.Core;
 using MireRa.DrawingBoard.Core.Model;
 using MireRa.DrawingBoard.Core.PageManager;
@@ -53,6 +57,7 @@ namespace MireRa.Modules.Main
             // The phone taking or losing the remote control is noticed on the board.
             MobilePlatformController.Instance.RemoteControlMessgaeUpdate += (type, message) =>
                 Dispatcher.BeginInvoke((Action)(() => classMessage.ShowMessageUpdate(type, message)));
+            StartPenInk();
         }
 
         private void Course_CurrentBoardChanged(CourseBoard lastBoard, CourseBoard currentBoard)
@@ -113,6 +118,78 @@ namespace MireRa.Modules.Main
             var board = Course.Instance.CurrentBoard;
             if (board != null) board.DesingerCanvas.SetNoneSelect();
             bottomFuncControl.turnPageControl.PopupThumbnail.IsOpen = false;
+        }
+
+        /// <summary>
+        /// The stroke the dot pen is writing on the page shown; null between strokes.
+        /// </summary>
+        private Stroke penStroke;
+
+        /// <summary>
+        /// The board page standing for each page of the dot pen's paper.
+        /// </summary>
+        private readonly Dictionary<ulong, CourseBoard> penPages = new Dictionary<ulong, CourseBoard>();
+
+        /// <summary>
+        /// The dot pen's writing (PenManager, started by App) is drawn on the board page standing
+        /// for its paper page and each finished stroke saved for that page. Once the board turns
+        /// to another page, the pen's stroke ends there and its next point turns the board back
+        /// (ResetPage).
+        /// </summary>
+        private void StartPenInk()
+        {
+            PenManager.Instance.NewPenPoints += points => Dispatcher.Invoke((Action)(() => DrawPenPoints(points)));
+            PenManager.Instance.PageSwitched += (penId, pageId) => Dispatcher.Invoke((Action)(() => TurnToPenPage(penId, pageId)));
+            Course.Instance.CurrentBoardChanged += (last, current) =>
+            {
+                penStroke = null;
+                PenManager.Instance.ResetPage();
+            };
+        }
+
+        /// <summary>
+        /// Draws the pen's points, scaled from its paper (the book size of the pen's current
+        /// configuration) to the board; the pen-up that ends a batch ends the stroke and saves it.
+        /// </summary>
+        private void DrawPenPoints(List<PenPointModel> points)
+        {
+            var config = PenManager.Instance.CurrentPen.CurrentConfig;
+            double scale = Math.Min(EditControl.ActualWidth / config.BookWidth, EditControl.ActualHeight / config.BookHeight);
+            var stylusPoints = new StylusPointCollection(points.Where(p => !p.IsEnd).Select(p => new Point(p.X * scale, p.Y * scale)));
+            if (stylusPoints.Count > 0 && penStroke == null)
+            {
+                penStroke = new CustomStroke(stylusPoints, inkCanvas.InkCanvas.DefaultDrawingAttributes.Clone());
+                inkCanvas.AddInnerStroke(penStroke);
+            }
+            else
+            {
+                inkCanvas.AddInnerPoint(stylusPoints);
+            }
+            if (points.Last().IsEnd && penStroke != null)
+            {
+                inkCanvas.EndInnerStroke();
+                PenManager.Instance.SaveStroke(penStroke.Clone());
+                penStroke = null;
+            }
+        }
+
+        /// <summary>
+        /// The pen went to another page of its paper: the board turns to the page standing for it
+        /// or, the first time, takes a new page (the page shown while it is empty) and shows the
+        /// strokes saved for that paper page.
+        /// </summary>
+        private void TurnToPenPage(string penId, ulong pageId)
+        {
+            CourseBoard board;
+            if (penPages.TryGetValue(pageId, out board) && Course.Instance.BoardList.Contains(board))
+            {
+                bottomFuncControl.turnPageControl.RemotoStepToPage(true, Course.Instance.BoardList.IndexOf(board) + 1);
+                return;
+            }
+            if (!IsCanvasEmpty()) bottomFuncControl.turnPageControl.AddPage();
+            penPages[pageId] = Course.Instance.CurrentBoard;
+            var strokes = PenManager.Instance.GetStrokes(penId, pageId);
+            if (strokes != null) inkCanvas.AddStrokes(new StrokeCollection(strokes.Select(s => new CustomStroke(s.StylusPoints, s.DrawingAttributes))));
         }
     }
 }
