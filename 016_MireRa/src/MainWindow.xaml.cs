@@ -1,8 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
 using MireRa.CommonUtils;
 using MireRa.Core;
+using MireRa.Ink;
+using MireRa.Ipc;
 using MireRa.Modules.Main;
 using MireRa.Modules.Minimize;
 using MireRa.Modules.More;
@@ -24,6 +29,7 @@ namespace MireRa
         {
             InitializeComponent();
             StateChanged += MainWindow_StateChanged;
+            BoardFunctions.Listen(BoardFunctionActions(), action => Dispatcher.BeginInvoke(action));
         }
 
         public BoardMainView BoardView
@@ -119,6 +125,78 @@ namespace MireRa
                     Net.ClassManager.Instance.PostBoard(boardMain.ViewModel.GetCurrentBorad());
                     return;
             }
+        }
+
+        /// <summary>
+        /// The action of each board function's control, by the IpcFuncType the integration SDK names it with
+        /// (BoardFunctions). The SDK's 常用工具, 光荣榜, 自定义工具, 资源, 抢答, 检测, 添加全屏图片, 排刷笔 and 印章笔 name no
+        /// function of the board.
+        /// </summary>
+        private Dictionary<IpcFuncType, Action> BoardFunctionActions()
+        {
+            var board = boardMain;
+            var bottom = board.bottomFuncControl;
+            var pages = bottom.turnPageControl;
+            var panel = (RightFuncControlVM)board.rightFuncControl.DataContext;
+            var more = board.rightFuncControl.moreMenu;
+            // The right panel's and More menu's buttons run nothing while the panel is disabled.
+            Func<ICommand, Action> onPanel = command => () =>
+            {
+                if (panel.IsPanelEnabled && command.CanExecute(null)) command.Execute(null);
+            };
+            return new Dictionary<IpcFuncType, Action>
+            {
+                { IpcFuncType.新建白板, () => Press(pages.btnAdd) },
+                { IpcFuncType.白板保存, board.SaveBoard },
+                { IpcFuncType.上一页, () => Press(pages.btnPrevious) },
+                { IpcFuncType.下一页, () => Press(pages.btnNext) },
+                { IpcFuncType.鼠标, () => Press(bottom.btnSelect) },
+                { IpcFuncType.铅笔, () => board.SetPen(PenStyle.NormalPen) },
+                { IpcFuncType.荧光笔, () => board.SetPen(PenStyle.HighlighterPen) },
+                { IpcFuncType.毛笔, () => board.SetPen(PenStyle.CaptionPen) },
+                { IpcFuncType.镭射笔, () => board.SetPen(PenStyle.LaserPen) },
+                { IpcFuncType.纹理笔, () => board.SetPen(PenStyle.TexturePen) },
+                { IpcFuncType.擦笔迹, () => board.SetEraser(EraserStyle.SingleEraser) },
+                { IpcFuncType.擦对象, () => board.SetEraser(EraserStyle.InstanceEraser) },
+                { IpcFuncType.圈选擦除, () => board.SetEraser(EraserStyle.CircleEraser) },
+                { IpcFuncType.全部擦除, board.ClearAll },
+                { IpcFuncType.撤销, board.Undo },
+                { IpcFuncType.恢复, board.Redo },
+                { IpcFuncType.桌面, () => Press(bottom.BtnMinimize) },
+                { IpcFuncType.计时器, onPanel(panel.ClockCommand) },
+                { IpcFuncType.随机挑人, onPanel(panel.SelectStudentCommand) },
+                { IpcFuncType.屏幕截图, board.ScreenShot },
+                { IpcFuncType.小组评分, onPanel(panel.GroupScoreCommand) },
+                { IpcFuncType.聚光灯, () => ToolWinowManage.Instance.OpenSpotLight() },
+                { IpcFuncType.随写板, board.SideBoard },
+                { IpcFuncType.分组挑人, onPanel(panel.GroupSelectCommand) },
+                { IpcFuncType.高拍仪, () => Press(bottom.btnPhoto) },
+                { IpcFuncType.录课_开启, () => RecordWrapper.GetInstance().Start() },
+                { IpcFuncType.录课_关闭, () => RecordWrapper.GetInstance().Save() },
+                { IpcFuncType.发送板书, () => Net.ClassManager.Instance.PostBoard(board.ViewModel.GetCurrentBorad()) },
+                { IpcFuncType.作品观摩, onPanel(panel.WorkShowCommand) },
+                { IpcFuncType.答题, onPanel(panel.StuAnswerCommand) },
+                { IpcFuncType.课堂投票, onPanel(panel.StuAnswerCommand) },
+                { IpcFuncType.更多, () => { if (panel.IsPanelEnabled) MoreMenu.Open.Execute(board.rightFuncControl.btnMore, more); } },
+                { IpcFuncType.学生点名, onPanel(more.StudentRollcall) },
+                { IpcFuncType.文件传输, onPanel(more.FileTransfer) },
+                { IpcFuncType.学生演示, onPanel(more.StudentDemonstrate) },
+                { IpcFuncType.弹幕评论, onPanel(more.BarrageReviews) },
+                { IpcFuncType.屏幕广播, onPanel(more.ScreenBroadcast) },
+                // The menu's lock button turns the lock over.
+                { IpcFuncType.学生锁屏, () => { if (!more.IsLockedStudentScreen) onPanel(more.StudentLockScreen)(); } },
+                { IpcFuncType.学生解锁, () => { if (more.IsLockedStudentScreen) onPanel(more.StudentLockScreen)(); } },
+                { IpcFuncType.平板关机, onPanel(more.StudentShutdown) },
+                { IpcFuncType.添加资源, board.AddResource },
+            };
+        }
+
+        /// <summary>
+        /// Runs a bar button's Click as a click on it does.
+        /// </summary>
+        private static void Press(ButtonBase button)
+        {
+            button.RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
         }
 
         private void MainWindow_StateChanged(object sender, EventArgs e)

@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using MireRa.Core;
 using MireRa.Ipc;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace MireRa.Tests
@@ -84,6 +87,38 @@ namespace MireRa.Tests
             finally
             {
                 domain.DoCallBack(() => IpcServer.Stop());
+            }
+        }
+
+        // IpcIntegration.Execute sends nothing without its key server's authorization, so the SDK's message is fired
+        // here as Execute sends it; the board's dispatch runs the action the board registered for the value.
+        [Fact]
+        public void IntegrationCommandReachesTheBoardAction()
+        {
+            var domain = AppDomain.CreateDomain("integration", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(ExecuteUndo);
+                Assert.Equal("撤销", domain.GetData("result"));
+            }
+            finally { AppDomain.Unload(domain); }
+        }
+
+        private static void ExecuteUndo()
+        {
+            var ran = new BlockingCollection<string>();
+            if (!IpcServer.Start().Wait(15000)) return;
+            try
+            {
+                BoardFunctions.Listen(new Dictionary<IpcFuncType, Action> { { IpcFuncType.撤销, () => ran.Add("撤销") } }, action => action());
+                IpcIntegration.Execute(IpcFuncType.撤销);
+                IpcChannel.FireEventAsync(IpcCommand.外部集成_客户端, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new IpcFuncData(IpcFuncType.撤销, ""))));
+                if (ran.TryTake(out var action, 5000) && !ran.TryTake(out _, 1000)) AppDomain.CurrentDomain.SetData("result", action);
+            }
+            finally
+            {
+                MireRa.Ipc.TcpClient.Instance.DisConnect();
+                IpcServer.Stop();
             }
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 using MireRa.DrawingBoard.Core;
 using MireRa.DrawingBoard.Core.Model;
 using MireRa.DrawingBoard.Core.PageManager;
@@ -114,5 +115,129 @@ namespace MireRa.Modules.Main
             if (board != null) board.DesingerCanvas.SetNoneSelect();
             bottomFuncControl.turnPageControl.PopupThumbnail.IsOpen = false;
         }
+
+        #region 白板功能
+        /// <summary>
+        /// The pen's colours and widths on the pen's popup; the pen's and phone's presets 1-3
+        /// (SetDrawingPenColor1-3, SetDrwaingPenWidth1-3) pick them in this order.
+        /// </summary>
+        public static readonly Color[] PenColors = { Colors.Black, Color.FromRgb(0xff, 0x11, 0x00), Color.FromRgb(0x00, 0x7a, 0xff) };
+
+        public static readonly double[] PenWidths = { 2, 4, 8 };
+
+        /// <summary>
+        /// One step of the board's zoom in (its inverse zooms out).
+        /// </summary>
+        public const double ZoomStep = 1.25;
+
+        public void SetPen(PenStyle pen)
+        {
+            bottomFuncControl.BoardEditingMode = BoardEditingMode.Pen;
+            inkCanvas.PenType = (int)pen;
+        }
+
+        /// <summary>
+        /// The pen's width as seen on screen, also while the board is zoomed.
+        /// </summary>
+        public void SetPenWidth(double width)
+        {
+            inkCanvas.DrawingThickness = width / inkCanvas.Scale;
+        }
+
+        public void SetEraser(EraserStyle eraser)
+        {
+            bottomFuncControl.BoardEditingMode = BoardEditingMode.Eraser;
+            inkCanvas.EraserType = (int)eraser;
+        }
+
+        /// <summary>
+        /// Clears the current page: its ink and its items.
+        /// </summary>
+        public void ClearAll()
+        {
+            inkCanvas.Clear();
+            Course.Instance.ClearcurrentBoard(true);
+        }
+
+        /// <summary>
+        /// Undoes the last step of the items of the page while Select is the tool, else the last step of the ink.
+        /// </summary>
+        public void Undo()
+        {
+            if (bottomFuncControl.BoardEditingMode == BoardEditingMode.Select)
+                Course.Instance.CurrentBoard.DesingerCanvas.UndoRedo.Undo(1);
+            else
+                inkCanvas.Undo();
+        }
+
+        public void Redo()
+        {
+            if (bottomFuncControl.BoardEditingMode == BoardEditingMode.Select)
+                Course.Instance.CurrentBoard.DesingerCanvas.UndoRedo.Redo(1);
+            else
+                inkCanvas.Do();
+        }
+
+        /// <summary>
+        /// Saves the board as courseware in the course's folder, while the course allows it.
+        /// </summary>
+        public void SaveBoard()
+        {
+            if (Course.Instance.CanSave)
+            {
+                Core.BoardSave.GetInstance(Course.Instance).SavePages();
+            }
+        }
+
+        /// <summary>
+        /// A file from disk on the current page, inserted as a courseware file is (InsertEduxEvent).
+        /// </summary>
+        public void AddResource()
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog { Title = "添加资源", Filter = "所有文件|*.*" };
+            if (dialog.ShowDialog() == true)
+            {
+                Core.Edu.Instance.OpenEdu(dialog.FileName);
+            }
+        }
+
+        /// <summary>
+        /// Cuts the desktop onto the current page: the board steps aside while the cut window covers the screen.
+        /// </summary>
+        public void ScreenShot()
+        {
+            var window = Window.GetWindow(this);
+            var shot = new Tools.ScreenShotWindow { Left = 0, Top = 0, Width = SystemParameters.PrimaryScreenWidth, Height = SystemParameters.PrimaryScreenHeight };
+            shot.toolPanel.Visibility = Visibility.Visible;
+            shot.Shoted += ViewModel.InsertCapCut;
+            window.Hide();
+            shot.ShowDialog();
+            window.Show();
+        }
+
+        /// <summary>
+        /// Opens the side board over the board window.
+        /// </summary>
+        public void SideBoard()
+        {
+            Core.WithInnerBoardHelper.Show(Window.GetWindow(this));
+        }
+
+        /// <summary>
+        /// Zooms the page and its ink by factor (Course.Scale, which the page follows); the ink keeps the pen's size on
+        /// screen.
+        /// </summary>
+        public void Zoom(double factor)
+        {
+            Course.Instance.Scale *= factor;
+            inkCanvas.Zoom(factor);
+        }
+
+        public void ResetZoom()
+        {
+            Course.Instance.Scale = 1;
+            inkCanvas.ResetScale(1);
+        }
+        #endregion
     }
 }

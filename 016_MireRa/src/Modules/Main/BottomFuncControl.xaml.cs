@@ -51,16 +51,51 @@ namespace MireRa.Modules.Main
         private void btnPen_Click(object sender, RoutedEventArgs e)
         {
             BoardEditingMode = BoardEditingMode.Pen;
+            popPen.IsOpen = true;
         }
 
         private void btnEraser_Click(object sender, RoutedEventArgs e)
         {
             BoardEditingMode = BoardEditingMode.Eraser;
+            popEraser.IsOpen = true;
         }
 
         private void btnPhoto_Click(object sender, RoutedEventArgs e)
         {
             MireRa.Core.ToolWinowManage.Instance.OpenPhoto();
+        }
+
+        /// <summary>
+        /// A board function the integration SDK names too (its IpcFuncType in Tag).
+        /// </summary>
+        private void Function_Click(object sender, RoutedEventArgs e)
+        {
+            MireRa.Core.BoardFunctions.Run((MireRa.Ipc.IpcFuncType)((FrameworkElement)sender).Tag);
+        }
+
+        private void PenColor_Click(object sender, RoutedEventArgs e)
+        {
+            App.BoardWindow.BoardView.inkCanvas.FillColor = (System.Windows.Media.Color)((FrameworkElement)sender).DataContext;
+        }
+
+        private void PenWidth_Click(object sender, RoutedEventArgs e)
+        {
+            App.BoardWindow.BoardView.SetPenWidth((double)((FrameworkElement)sender).DataContext);
+        }
+
+        private void ZoomIn_Click(object sender, RoutedEventArgs e)
+        {
+            App.BoardWindow.BoardView.Zoom(BoardMainView.ZoomStep);
+        }
+
+        private void ZoomOut_Click(object sender, RoutedEventArgs e)
+        {
+            App.BoardWindow.BoardView.Zoom(1 / BoardMainView.ZoomStep);
+        }
+
+        private void ResetZoom_Click(object sender, RoutedEventArgs e)
+        {
+            App.BoardWindow.BoardView.ResetZoom();
         }
     }
 }
