@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
@@ -12,6 +13,7 @@ using MireRa.Modules.Main;
 using MireRa.Modules.Minimize;
 using MireRa.Modules.More;
 using MireRa.Modules.Tools.ScreenRecorder;
+using MireRa.Modules.WorkShow;
 using MireRa.RemoteControl;
 
 namespace MireRa
@@ -123,6 +125,40 @@ namespace MireRa
                     return;
                 case LocalWindowOperType.SendBoardToAllStudents:
                     Net.ClassManager.Instance.PostBoard(boardMain.ViewModel.GetCurrentBorad());
+                    return;
+                // The pen opens the teaching tool bar (the board with its bars) before it zooms the board.
+                case LocalWindowOperType.OpenTeachingToolBar:
+                    Restore();
+                    return;
+                case LocalWindowOperType.ZomInBoard:
+                    boardMain.Zoom(BoardMainView.ZoomStep);
+                    return;
+                case LocalWindowOperType.ZoomOutBoard:
+                    boardMain.Zoom(1 / BoardMainView.ZoomStep);
+                    return;
+                case LocalWindowOperType.RestoreBoardSize:
+                    boardMain.ResetZoom();
+                    return;
+                case LocalWindowOperType.SetDrawingPenColor1:
+                case LocalWindowOperType.SetDrawingPenColor2:
+                case LocalWindowOperType.SetDrawingPenColor3:
+                    boardMain.inkCanvas.FillColor = BoardMainView.PenColors[remoteControllerCommand.Command - LocalWindowOperType.SetDrawingPenColor1];
+                    return;
+                case LocalWindowOperType.SetDrwaingPenWidth1:
+                case LocalWindowOperType.SetDrwaingPenWidth2:
+                case LocalWindowOperType.SetDrwaingPenWidth3:
+                    boardMain.SetPenWidth(BoardMainView.PenWidths[remoteControllerCommand.Command - LocalWindowOperType.SetDrwaingPenWidth1]);
+                    return;
+                // While the work window shows a work zoomed it turns that work's pages instead.
+                case LocalWindowOperType.LeftNavigate:
+                    if (!Application.Current.Windows.OfType<MessageNotifiShowWindow>().Any()) Press(boardMain.bottomFuncControl.turnPageControl.btnPrevious);
+                    return;
+                case LocalWindowOperType.RightNavigate:
+                    if (!Application.Current.Windows.OfType<MessageNotifiShowWindow>().Any()) Press(boardMain.bottomFuncControl.turnPageControl.btnNext);
+                    return;
+                // An open timer window takes the command itself.
+                case LocalWindowOperType.OpenCountdownTimer:
+                    if (ToolWinowManage.Instance.GetWindow("计时器") == null) ToolWinowManage.Instance.OpenClock();
                     return;
             }
         }
