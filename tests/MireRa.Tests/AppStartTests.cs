@@ -74,6 +74,8 @@ namespace MireRa.Tests
         {
             AppConfig.IsActive = true;
 
+            // BeginInitializeServices' steps in order: the pen (PenManager.Init builds it) has no driver here.
+            new ELBEBEX.Device.Pen.Impl.N2Impl();
             Authority3DES.Instance.RemoteSync();
 
             Assert.StartsWith("/licence/validate2 ", LicenceRequest);

@@ -210,14 +210,22 @@ namespace ELBEBEX.Device.Pen.Impl
             _configList = N2Config.GetConfigList();
             _penIdList = new List<string>();
 
-            SetOnPenConnected(ptagOnPenConnected);
-            SetOnPenRequestPassword(ptagOnPenRequestPassword);
-            SetOnPenDisconnected(ptagOnPenDisconnected);
-            SetOnNewCoordinate(ptagOnNewCoordinate);
-            SetOnPenDown(ptagOnPenDown);
-            SetOnPenUp(ptagOnPenUp);
+            try
+            {
+                SetOnPenConnected(ptagOnPenConnected);
+                SetOnPenRequestPassword(ptagOnPenRequestPassword);
+                SetOnPenDisconnected(ptagOnPenDisconnected);
+                SetOnNewCoordinate(ptagOnNewCoordinate);
+                SetOnPenDown(ptagOnPenDown);
+                SetOnPenUp(ptagOnPenUp);
 
-            StartPenCOMMStream();
+                StartPenCOMMStream();
+            }
+            catch (DllNotFoundException ex)
+            {
+                // Without the pen driver no pen ever connects.
+                Log.Error(ex.ToString());
+            }
         }
 
         #endregion
