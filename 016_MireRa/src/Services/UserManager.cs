@@ -810,7 +810,7 @@ namespace MireRa.Services
                             var clientInterfaceInfo = listClientInterfaceInfo[0];
                             this.CurrentLoginUrl = clientInterfaceInfo.AAM_url + EndPath;
                             string loginUrl = this.CurrentLoginUrl;
-                            userInfo = this.GetPlatFormUserInfo(userName, getPwdByEncryptType(password, "normal"), Nation_LoginPlatformCode, loginUrl);
+                            userInfo = this.GetPlatFormUserInfo(userName, getPwdByEncryptType(password, "normal"), Nation_LoginPlatformCode, loginUrl, clientInterfaceInfo.AAM_url);
                             userInfo.PassWord = password;
                             userInfo.UserLogoDomain = clientInterfaceInfo.Userlogodomain;
                             userInfo.PlatformData = new PlantForm() { LoginPlantFormCode = "000000", PlantFormUrl = clientInterfaceInfo.AAM_url };
