@@ -70,6 +70,27 @@ namespace MireRa.Tests
         }
 
         [Fact]
+        public void StatisticsAreSyncedEverySyncInterval()
+        {
+            var manager = ModuleStatisticsManager.Instance;
+            var interval = typeof(ModuleStatisticsManager).GetField("SyncInterval", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            object minutes = interval.GetValue(manager);
+            interval.SetValue(manager, 0);
+            try
+            {
+                manager.StartMonitor();
+                manager.Behavior(null, ICModuleEnum.Minimize_Show);
+
+                // Sync moves the counts out of memory into the upload's backup file.
+                Assert.True(SpinWait.SpinUntil(() => manager.ModuleStatList.Count == 0, 10000));
+            }
+            finally
+            {
+                interval.SetValue(manager, minutes);
+            }
+        }
+
+        [Fact]
         public void RefusedLicenceSyncLeavesProgramUnauthorized()
         {
             AppConfig.IsActive = true;

@@ -134,10 +134,15 @@ namespace MireRa.Core
         private void OnSync()
         {
             // Runs for the life of the process. Every 3 s it writes the whole list, but only if
-            // Behavior marked new data.
+            // Behavior marked new data; every SyncInterval it starts an upload (Sync).
             while (true)
             {
                 Thread.Sleep(SaveInterval);
+                if (Environment.TickCount - TrySaveFileTickCount >= SyncInterval)
+                {
+                    TrySaveFileTickCount = Environment.TickCount;
+                    Sync();
+                }
                 //如果没有新的统计数据,跳过本次循环
                 if (!CanTryToSaveFile)
                     continue;
