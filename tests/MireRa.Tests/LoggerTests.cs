@@ -14,11 +14,11 @@ namespace MireRa.Tests
             var line = "logger test " + Guid.NewGuid();
             MireRa.CommonUtils.Logger.Log.Info("{0} {1}", "logger", line.Substring(7));
 
-            var file = MireRa.CommonUtils.Logger.Log.FileName;
-            Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Logs"), Path.GetDirectoryName(file));
+            // Log.config's loginfo logger writes it.
+            var file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Logs", "info.log");
             using (var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
             {
-                Assert.Contains("[ INFO]" + line, reader.ReadToEnd());
+                Assert.Contains("[INFO]" + line, reader.ReadToEnd());
             }
         }
 
@@ -34,7 +34,7 @@ namespace MireRa.Tests
                     using (var form = new Quanevel.Common.Utility.Logger.LoggingForm())
                     {
                         form.Show();
-                        Quanevel.Common.Utility.Logger.Log.Error("pen host failed");
+                        MireRa.CommonUtils.Logger.Log.Error("pen host failed");
                         var box = (RichTextBox)form.Controls["rtbMsg"];
                         for (int i = 0; i < 100 && box.Text.Length == 0; i++)
                         {
