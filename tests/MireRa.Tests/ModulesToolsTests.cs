@@ -84,6 +84,16 @@ namespace MireRa.Tests
                 beforePrevious = previous;
                 previous = index;
             }
+
+            // The last two picks of five are 0 and 1, then the group has two students online.
+            while (previous + beforePrevious != 1)
+            {
+                beforePrevious = previous;
+                previous = GlobalMethod.GetDifferentNum(5);
+            }
+            var pick = System.Threading.Tasks.Task.Run(() => GlobalMethod.GetDifferentNum(2));
+            Assert.True(pick.Wait(5000));
+            Assert.Equal(beforePrevious, pick.Result);
         }
 
         [Fact]

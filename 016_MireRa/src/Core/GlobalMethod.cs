@@ -366,9 +366,14 @@ namespace MireRa.Core
         {
             // Returns a value in [0, count) that differs from the last two returned. With count 2
             // it differs from the last one only, and with count 1 it is always 0. The history is
-            // static and cleared only by Exit. If the history already holds every value below
-            // count, for example after a call with a larger count, the loop never ends.
+            // static and cleared only by Exit. A history left by a call with a larger count is first
+            // cut to this count's size, so a value below count is always free.
             var index = 0;
+            // History size is min(2, count - 1): count 5 keeps 2, count 2 keeps 1, count 1 keeps
+            // none.
+            int num = count > 2 ? 2 : count-1;
+            while (RandomNum.Count > Math.Max(num, 0))
+                RandomNum.RemoveAt(0);
             Random _random = new Random();
             do
             {
@@ -376,9 +381,6 @@ namespace MireRa.Core
                 
             }while (RandomNum.Contains(index));
             RandomNum.Add(index);
-            // History size is min(2, count - 1): count 5 keeps 2, count 2 keeps 1, count 1 keeps
-            // none.
-            int num = count > 2 ? 2 : count-1;
             if (RandomNum.Count > num)
                 RandomNum.RemoveAt(0);
             return index;
