@@ -66,6 +66,13 @@ namespace MireRa.Tests
         // The board's opening runs NetStartHelper first: the classroom takes an address of this machine, and the
         // multicast groups the students join carry its last octet.
         [Fact]
+        public void RecorderFindsNoMicrophoneWithoutFFmpeg()
+        {
+            // RecordTool.CheckAudioDevice asks before it launches the recorder; ffmpeg.exe does not ship here.
+            Assert.Equal("", FFmpegTool.GetInVoiceName());
+        }
+
+        [Fact]
         public void ClassroomStartTakesAnAddressOfThisMachineForItsGroups()
         {
             var hostIp = GlobalNetworkParameter.HostIpInUse;

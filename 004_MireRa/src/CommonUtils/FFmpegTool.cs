@@ -63,6 +63,8 @@ namespace MireRa.CommonUtils
         private static List<string> GetAudioDevices()
         {
             var names = new List<string>();
+            // Without ffmpeg.exe beside the program no device is found, as with no microphone.
+            if (!File.Exists(FFmpegExe)) return names;
             bool isAudio = false;
             ExcuteProcess(FFmpegExe, "-hide_banner -list_devices true -f dshow -i dummy", (s, e) =>
             {
