@@ -242,6 +242,7 @@ namespace MireRa
             MireRa.Core.KeyboardMonitor.Instance.UnRegister();
             PreventScreenSleep.Stop();
             AnswerCardServer.GetInstance().StopCKServer();
+            PenManager.Instance.Close();
         }
 
         private void TaskScheduler_UnobservedTaskException(object sender, UnobservedTaskExceptionEventArgs e)

@@ -572,7 +572,7 @@ namespace MireRa.Services
                 {
                     pwdparam = this.getPwdByEncryptType(password, clientInterfaceInfo[0].SecretType);
                 }
-                var tempUser = this.GetPlatFormUserInfo(userName, pwdparam, this.PlatFormList[0].LoginPlantFormCode, this.CurrentLoginUrl);
+                var tempUser = this.GetPlatFormUserInfo(userName, pwdparam, this.PlatFormList[0].LoginPlantFormCode, this.CurrentLoginUrl, clientInterfaceInfo[0].AAM_url);
                 tempUser.PlatformData = this.PlatFormList[0];
                 tempUser.PlatformCode = this.PlatFormList[0].LoginPlantFormCode;
                 tempUser.ClientCurrentInterfaceInfo = clientInterfaceInfo[0];
