@@ -46,6 +46,8 @@ namespace MireRa.Modules.Main
             designitemToolControl.DataContext = new DesignitemToolControlViewModel();
             bottomFuncControl.BoardEditingModeChanged += ApplyEditingMode;
             Course.Instance.CurrentBoardChanged += Course_CurrentBoardChanged;
+            // A new board's course (its save, its inserted .edux) lives under the program's Intelligent folder.
+            if (string.IsNullOrEmpty(Course.Instance.RootPath)) Course.Instance.RootPath = MireRa.Core.GlobalConstant.RootPath;
             if (Course.Instance.BoardCount == 0)
             {
                 bottomFuncControl.turnPageControl.AddPage();
