@@ -20,6 +20,9 @@ namespace WindowsServiceHost
         public ICService()
         {
             InitializeComponent();
+            // The host of the framework's events and functions, as MireRaApp.exe's App has; the task service
+            // registers on it what 006's uploads ask ("ConfigParam").
+            MireRa.Framework.AppContext.Current = new MireRa.Framework.AppHost();
         }
 
         protected override void OnStart(string[] args)

@@ -193,6 +193,8 @@ namespace MireRa
             var host = new AppHost();
             host.Register<LauncherWindow, LauncherWindowEx>();
             MireRa.Framework.AppContext.Current = host;
+            // 006's uploads read their settings (IsExistEdgeServ) through the host's "ConfigParam".
+            host.EventFacade.AddFuncT<string, string>("ConfigParam", AppConfig.GetConfigParam);
             // The handlers are hooked in the constructor so errors raised during OnStartup are
             // already caught.
             Logger.Log.Info("{0}{0}{1} 程序启动，当前版本: {2} {1}{0}{0}", Environment.NewLine, string.Empty.PadLeft(32, '*'), AppConfig.Get("Version"));

@@ -64,16 +64,21 @@ namespace MireRa.Tests
             PluginsManager.Instance.PluginModuleList.Add(plugin);
             string saved = Path.Combine(RunPath, "Task\\ResumeTask\\UploadTask.dat");
             if (File.Exists(saved)) File.Delete(saved);
+            // The service's host (ICService makes it); the upload asks it whether the school's edge server is there.
+            if (MireRa.Framework.AppContext.Current == null)
+                MireRa.Framework.AppContext.Current = new MireRa.Framework.AppHost();
+            Network.EdgeServer = server.Url;
             // The first connectivity check of the start (which reloads saved uploads) is let through first.
             var online = new ManualResetEventSlim();
-            EventHandler<NetworkStateChangedEventArgs> onChanged = (s, e) => { if (e.IsConnectedToInternet) online.Set(); };
+            EventHandler<NetworkStateChangedEventArgs> onChanged = (s, e) => { if (e.IsConnectedToInternet && e.IsConnectedToEdgeServer) online.Set(); };
             Network.StateChanged += onChanged;
             NetTaskService.Start();
             try
             {
                 Assert.True(online.Wait(10000));
                 Thread.Sleep(500);
-                var setting = new ClassroomSettings { CreateFidUrl = server.Url + "fid", FileResumeUrl = server.Url + "resume", UncompletedFilesUrl = server.Url + "uncompleted", UploadClassroomUrl = server.Url + "classroom" };
+                // Only the edge server's addresses answer: the upload goes there when the service says it is up.
+                var setting = new ClassroomSettings { Edge_CreateFidUrl = server.Url + "fid", Edge_FileResumeUrl = server.Url + "resume", Edge_UncompletedFilesUrl = server.Url + "uncompleted", UploadClassroomUrl = server.Url + "classroom" };
                 var args = new ClassroomTaskArgs
                 {
                     FilePath = lesson, ClassId = "c1", ClassName = "Class 1", Setting = setting,
@@ -93,6 +98,7 @@ namespace MireRa.Tests
             finally
             {
                 Network.StateChanged -= onChanged;
+                Network.EdgeServer = null;
                 NetTaskService.Stop();
                 PluginsManager.Instance.PluginModuleList.Remove(plugin);
             }
