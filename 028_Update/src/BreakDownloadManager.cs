@@ -66,6 +66,10 @@ namespace Update
         public void Init(string fromUrl, string localFolder,string md5)
         {
             this._localFolder = localFolder;
+            // A package starts from nothing: only its own saved state below resumes it, not the
+            // progress of a package this manager downloaded before.
+            this.TotalSize = 0;
+            this._downloadLength = 0;
             var path = fromUrl.Substring(fromUrl.LastIndexOf('=') + 1);
             this.LocalPath = System.IO.Path.Combine(localFolder,path);
             if(!Directory.Exists(localFolder)){

@@ -75,12 +75,15 @@ namespace Update
             }
         }
 
+        private static string _currentVersion;
+
         /// <summary>
-        /// 当前版本号（app.config 的 Version）
+        /// 当前版本号（app.config 的 Version；服务静默更新时设为主程序配置的 Version）
         /// </summary>
         public static string CurrentVersion
         {
-            get { return ConfigurationManager.AppSettings["Version"] ?? string.Empty; }
+            get { return _currentVersion ?? ConfigurationManager.AppSettings["Version"] ?? string.Empty; }
+            set { _currentVersion = value; }
         }
 
         /// <summary>
@@ -245,18 +248,26 @@ namespace Update
         {
             try
             {
-                Process.Start(new ProcessStartInfo
-                {
-                    UseShellExecute = false,
-                    WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
-                    FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Updater.exe")
-                });
+                StartUpdater();
                 ShutdownApp();
             }
             catch (Exception ex)
             {
                 Log.Error(ex, "启动更新程序出错");
             }
+        }
+
+        /// <summary>
+        /// 启动程序目录下的 Updater.exe 安装已下载的更新（服务静默更新时只启动它）
+        /// </summary>
+        public static void StartUpdater()
+        {
+            Process.Start(new ProcessStartInfo
+            {
+                UseShellExecute = false,
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
+                FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Updater.exe")
+            });
         }
 
         private static void ShutdownApp()

@@ -128,6 +128,43 @@ namespace MireRa.Tests
         }
 
         [Fact]
+        public void ServiceUpdatesAtItsMinuteAndStartsTheInstaller()
+        {
+            var bin = AppDomain.CurrentDomain.BaseDirectory;
+            var config = Path.Combine(Path.GetDirectoryName(typeof(MireRa.TaskService.Common.ConfigHelper).Assembly.Location), "MireRaApp.exe.config");
+            var kept = File.Exists(config) ? File.ReadAllText(config) : null;
+            var installer = Path.Combine(bin, "Updater.exe");
+            var ran = Path.Combine(bin, "updater-ran");
+            File.Delete(ran);
+            if (Directory.Exists(Path.Combine(bin, "download"))) Directory.Delete(Path.Combine(bin, "download"), true);
+            // The installer stand-in marks that it was started.
+            File.WriteAllText(installer, "#!/bin/sh\necho ran > updater-ran\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + installer).WaitForExit();
+            using (var server = new UpdateServer(MakePackage()))
+            {
+                server.Check = CheckJson("0");
+                if (DateTime.Now.Second >= 59) Thread.Sleep(1500);
+                // The program's config names the update server and the minute of the silent update.
+                File.WriteAllText(config, "<configuration><appSettings>"
+                    + "<add key=\"HDDomain\" value=\"" + server.Url.TrimEnd('/') + "\" /><add key=\"GetCheckNewUrl\" value=\"/check\" />"
+                    + "<add key=\"GetNewVersionFilesUrl\" value=\"/info\" /><add key=\"GetUpgradeZipFileUrl\" value=\"/zip\" />"
+                    + "<add key=\"SlientUpdateTime\" value=\"" + DateTime.Now.ToString("HH:mm") + "\" /></appSettings></configuration>");
+                try
+                {
+                    new WindowsServiceHost.SilentUpdate.SlientUpdateMain().StartTimer();
+
+                    Assert.True(SpinWait.SpinUntil(() => File.Exists(ran), 15000));
+                    Assert.Equal(1, server.ZipRequests);
+                }
+                finally
+                {
+                    if (kept != null) File.WriteAllText(config, kept); else File.Delete(config);
+                    File.Delete(installer);
+                }
+            }
+        }
+
+        [Fact]
         public void BreakDownloadResumesWithRangeAndRestartsOnMd5Mismatch()
         {
             var zip = MakePackage();

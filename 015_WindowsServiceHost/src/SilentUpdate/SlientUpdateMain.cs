@@ -1,16 +1,19 @@
 using MireRa.TaskService.Common;
 using System;
+using System.Diagnostics;
 using System.Threading;
+using Update;
 
 namespace WindowsServiceHost.SilentUpdate
 {
     /// <summary>
     /// Timer of the silent self-update: once a minute it compares the time of day with the main
     /// program's SlientUpdateTime ("HH:mm", which the program keeps in MireRaApp.exe.config from its
-    /// server) and at that minute the update is due. The update itself is the updater's (028's
-    /// UpdateService, written elsewhere); here the due time is logged.
+    /// server). At that minute, while MireRaApp.exe isn't running, the updater (028's UpdateService)
+    /// checks the update server that MireRaApp.exe.config names and downloads the package, and
+    /// Updater.exe beside the program installs it.
     /// </summary>
-    public class SlientUpdateMain
+    public class SlientUpdateMain : IUpdateApp
     {
         /// <summary>
         /// Static so that the timer lives on after OnStart drops this instance.
@@ -19,6 +22,8 @@ namespace WindowsServiceHost.SilentUpdate
 
         public void StartTimer()
         {
+            UpdateService.RegisterApp(this);
+            UpdateService.CheckStateChangedEvent += UpdateService_CheckStateChangedEvent;
             timer = new Timer(OnTimer, null, 0, 60 * 1000);
         }
 
@@ -30,11 +35,78 @@ namespace WindowsServiceHost.SilentUpdate
                 if (setting != null && setting.Value == DateTime.Now.ToString("HH:mm"))
                 {
                     Log1.Info("静默更新时间到：" + setting.Value);
+                    if (IsAppRunning())
+                    {
+                        Log1.Info("互动课堂正在运行，不静默更新");
+                        return;
+                    }
+                    // Checked anew each time, for the program's version (not the service's).
+                    UpdateService.CleanVersion();
+                    UpdateService.CurrentVersion = Get("Version");
+                    UpdateService.CheckAndDownload();
                 }
             }
             catch (Exception ex)
             {
                 Log1.Error(ex, "静默更新检查出错");
+            }
+        }
+
+        private void UpdateService_CheckStateChangedEvent(UpdateService.CheckStateType state)
+        {
+            Log1.Info("静默更新：" + state);
+            // The package is downloaded and unpacked; the installer runs unless the program was started meanwhile.
+            if (state != UpdateService.CheckStateType.Downloaded || IsAppRunning()) return;
+            try
+            {
+                UpdateService.StartUpdater();
+                Log1.Info("静默更新：已启动 Updater.exe");
+            }
+            catch (Exception ex)
+            {
+                Log1.Error(ex, "启动更新程序出错");
+            }
+        }
+
+        private static bool IsAppRunning()
+        {
+            return Process.GetProcessesByName("MireRaApp").Length > 0;
+        }
+
+        private static string Get(string key)
+        {
+            var setting = ConfigHelper.MireRaConfiguration.AppSettings.Settings[key];
+            return setting == null ? null : setting.Value;
+        }
+
+        /// <summary>
+        /// The service has no user: it asks as the program does before anyone has logged in.
+        /// </summary>
+        public string UserId
+        {
+            get { return "undefined"; }
+        }
+
+        public string PlatformCode
+        {
+            get { return "undefined"; }
+        }
+
+        /// <summary>
+        /// The update server's addresses, built from MireRaApp.exe.config as App builds them from its config.
+        /// </summary>
+        public UpdateCfg UpdateCfg
+        {
+            get
+            {
+                return new UpdateCfg
+                {
+                    SoftType = Get("SoftType"),
+                    NewVersionUrl = Get("HDDomain") + Get("GetCheckNewUrl"),
+                    GetSoftUpdateInfoUrl = Get("HDDomain") + Get("GetNewVersionFilesUrl"),
+                    UpgradeFlag = Get("UpgradeFlag"),
+                    UpgradeZipFileUrl = Get("HDDomain") + Get("GetUpgradeZipFileUrl")
+                };
             }
         }
     }
