@@ -21,9 +21,8 @@ namespace MireRa.TaskService
 
         public static void Start()
         {
-            // 006's uploads read their settings (IsExistEdgeServ) through the host's "ConfigParam": the edge
-            // server's state is the connectivity check's, any other name the service's config.
-            MireRa.Framework.AppContext.EventFacade.AddFuncT<string, string>("ConfigParam", name => name == "IsExistEdgeServ" ? Network.IsConnectedToEdgeServer.ToString() : Common.ConfigHelper.Get<string>(name, null));
+            // 006's uploads read IsExistEdgeServ through the host's "ConfigParam": the connectivity check's edge server state.
+            MireRa.Framework.AppContext.EventFacade.AddFuncT<string, string>("ConfigParam", name => name == "IsExistEdgeServ" ? Network.IsConnectedToEdgeServer.ToString() : null);
             TaskPipeService.PipeMessageEvent += TaskPipeService_PipeMessageEvent;
             TaskPipeService.Start();
             // Starts a connectivity check now rather than waiting for the first timer tick.
