@@ -31,10 +31,11 @@ namespace WindowsServiceHost.SilentUpdate
         {
             try
             {
-                var setting = ConfigHelper.MireRaConfiguration.AppSettings.Settings["SlientUpdateTime"];
-                if (setting != null && setting.Value == DateTime.Now.ToString("HH:mm"))
+                var settings = ConfigHelper.MireRaConfiguration.AppSettings.Settings;
+                var time = Get(settings, "SlientUpdateTime");
+                if (time == DateTime.Now.ToString("HH:mm"))
                 {
-                    Log1.Info("静默更新时间到：" + setting.Value);
+                    Log1.Info("静默更新时间到：" + time);
                     if (IsAppRunning())
                     {
                         Log1.Info("互动课堂正在运行，不静默更新");
@@ -42,7 +43,7 @@ namespace WindowsServiceHost.SilentUpdate
                     }
                     // Checked anew each time, for the program's version (not the service's).
                     UpdateService.CleanVersion();
-                    UpdateService.CurrentVersion = Get("Version");
+                    UpdateService.CurrentVersion = Get(settings, "Version");
                     UpdateService.CheckAndDownload();
                 }
             }
@@ -73,9 +74,9 @@ namespace WindowsServiceHost.SilentUpdate
             return Process.GetProcessesByName("MireRaApp").Length > 0;
         }
 
-        private static string Get(string key)
+        private static string Get(System.Configuration.KeyValueConfigurationCollection settings, string key)
         {
-            var setting = ConfigHelper.MireRaConfiguration.AppSettings.Settings[key];
+            var setting = settings[key];
             return setting == null ? null : setting.Value;
         }
 
@@ -99,13 +100,15 @@ namespace WindowsServiceHost.SilentUpdate
         {
             get
             {
+                var settings = ConfigHelper.MireRaConfiguration.AppSettings.Settings;
+                string domain = Get(settings, "HDDomain");
                 return new UpdateCfg
                 {
-                    SoftType = Get("SoftType"),
-                    NewVersionUrl = Get("HDDomain") + Get("GetCheckNewUrl"),
-                    GetSoftUpdateInfoUrl = Get("HDDomain") + Get("GetNewVersionFilesUrl"),
-                    UpgradeFlag = Get("UpgradeFlag"),
-                    UpgradeZipFileUrl = Get("HDDomain") + Get("GetUpgradeZipFileUrl")
+                    SoftType = Get(settings, "SoftType"),
+                    NewVersionUrl = domain + Get(settings, "GetCheckNewUrl"),
+                    GetSoftUpdateInfoUrl = domain + Get(settings, "GetNewVersionFilesUrl"),
+                    UpgradeFlag = Get(settings, "UpgradeFlag"),
+                    UpgradeZipFileUrl = domain + Get(settings, "GetUpgradeZipFileUrl")
                 };
             }
         }
