@@ -38,14 +38,7 @@ namespace MireRa.WithInnerBoard
             using (var stream = new MemoryStream())
             {
                 bitmap.Save(stream, ImageFormat.Png);
-                stream.Position = 0;
-                var image = new BitmapImage();
-                image.BeginInit();
-                image.CacheOption = BitmapCacheOption.OnLoad;
-                image.StreamSource = stream;
-                image.EndInit();
-                image.Freeze();
-                return image;
+                return MireRa.CommonUtils.Utils.GetThumbnailImage(stream.ToArray(), 0, 0);
             }
         }
     }

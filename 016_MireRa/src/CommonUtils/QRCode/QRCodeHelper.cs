@@ -2,7 +2,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Windows.Media;
-using System.Windows.Media.Imaging;
 using QRCoder;
 
 namespace MireRa.CommonUtils.QRCode
@@ -35,14 +34,7 @@ namespace MireRa.CommonUtils.QRCode
                     g.DrawImage(modules, margin * scaleX, margin * scaleY, modules.Width * scaleX, modules.Height * scaleY);
                 }
                 bitmap.Save(stream, ImageFormat.Png);
-                stream.Position = 0;
-                var image = new BitmapImage();
-                image.BeginInit();
-                image.CacheOption = BitmapCacheOption.OnLoad;
-                image.StreamSource = stream;
-                image.EndInit();
-                image.Freeze();
-                return image;
+                return Utils.GetThumbnailImage(stream.ToArray(), 0, 0);
             }
         }
     }
