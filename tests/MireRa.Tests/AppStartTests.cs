@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -105,6 +106,17 @@ namespace MireRa.Tests
             Assert.Null(Authority3DES.Instance.Auth);
             Assert.False(AppConfig.IsActive);
             Assert.Equal(0, AppConfig.MaxClientCount);
+        }
+
+        [Fact]
+        public void ProgramsLoadingThe32BitDllsRun32Bit()
+        {
+            foreach (var program in new[] { typeof(AppConfig).Assembly, typeof(MireRa.CommonUtils.FFmpegTool).Assembly })
+            {
+                program.ManifestModule.GetPEKind(out var kinds, out _);
+                // Mono reports a 32-bit preferred program as Required32Bit.
+                Assert.True((kinds & (PortableExecutableKinds.Preferred32Bit | PortableExecutableKinds.Required32Bit)) != 0, program.GetName().Name);
+            }
         }
 
         [Fact]
