@@ -149,6 +149,11 @@ namespace MireRa
                 case LocalWindowOperType.SetDrwaingPenWidth3:
                     boardMain.SetPenWidth(BoardMainView.PenWidths[remoteControllerCommand.Command - LocalWindowOperType.SetDrwaingPenWidth1]);
                     return;
+                // The pen connecting or disconnecting is noticed on the board.
+                case LocalWindowOperType.BluePenConnected:
+                case LocalWindowOperType.BluePenDisconnected:
+                    boardMain.classMessage.ShowNewPenSendMessageUpdate(remoteControllerCommand.Command, "蓝牙笔已连接");
+                    return;
                 // While the work window shows a work zoomed it turns that work's pages instead.
                 case LocalWindowOperType.LeftNavigate:
                     if (!Application.Current.Windows.OfType<MessageNotifiShowWindow>().Any()) Press(boardMain.bottomFuncControl.turnPageControl.btnPrevious);
