@@ -161,9 +161,9 @@ namespace MireRa
                 case LocalWindowOperType.RightNavigate:
                     if (!Application.Current.Windows.OfType<MessageNotifiShowWindow>().Any()) Press(boardMain.bottomFuncControl.turnPageControl.btnNext);
                     return;
-                // An open timer window takes the command itself.
+                // OpenClock opens the timer, brings a minimized one back and shows an open one.
                 case LocalWindowOperType.OpenCountdownTimer:
-                    if (ToolWinowManage.Instance.GetWindow("计时器") == null) ToolWinowManage.Instance.OpenClock();
+                    ToolWinowManage.Instance.OpenClock();
                     return;
             }
         }
