@@ -157,6 +157,9 @@ namespace MireRa.Modules.Main
         private void DrawPenPoints(List<PenPointModel> points)
         {
             var config = PenManager.Instance.CurrentPen.CurrentConfig;
+            // A note none of the configurations lists (or a first touch without coordinates) has no
+            // configuration; its pen-up batch draws nothing.
+            if (config == null) return;
             double scale = Math.Min(EditControl.ActualWidth / config.BookWidth, EditControl.ActualHeight / config.BookHeight);
             var stylusPoints = new StylusPointCollection(points.Where(p => !p.IsEnd).Select(p => new Point(p.X * scale, p.Y * scale)));
             if (stylusPoints.Count > 0 && penStroke == null)
