@@ -160,6 +160,11 @@ namespace MireRa.Modules.Tools.ScreenRecorder
             Log.Info("record:start status," + status);
             if (string.IsNullOrEmpty(status))
             {
+                //音频设备提示中选择不继续时，不开始录制
+                if (!CheckAudioDevice())
+                {
+                    return false;
+                }
                 status = "Start";
             }
             else
@@ -170,7 +175,6 @@ namespace MireRa.Modules.Tools.ScreenRecorder
             counterWindow.Show();
             counterWindow.OverTimeNotify += RecordWrapper.GetInstance().SaveNotify;
             counterWindow.Closed += CounterWindow_Closed;
-            CheckAudioDevice();
             int b = string.IsNullOrEmpty(voiceCmd) ? 0 : (voiceCmd.Contains("virtual-audio-capturer") ? 2 : 1);
             Point p = FFmpegTool.GetScreenSize();
             string argsFormat = $"{b} \"{tempMP4}\" {FFmpegTool.FPS} {FFmpegTool.RATE} 0 0 {(int)p.X} {(int)p.Y} \"{Convert.ToBase64String(Encoding.UTF8.GetBytes(voiceCmd))}\"";
