@@ -539,7 +539,6 @@ namespace MireRa.WithInnerBoard
                 {
                     itemControl.DataContext = model;
                 }
-                FileControlFactory.SetFileParent(temp, designItem, type);
                 // Switches to select mode so the newly placed picture can be moved at once.
                 this.CurrentBoardEditingMode = BoardEditingMode.Select;
             }

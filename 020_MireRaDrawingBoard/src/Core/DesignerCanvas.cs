@@ -7,8 +7,10 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using MireRa.CommonUtils;
+using MireRa.DrawingBoard.BasicElements.FileControls;
 using MireRa.DrawingBoard.Core.Model;
 using MireRa.DrawingBoard.Interface;
+using MireRa.DrawingBoard.Model.FileControls;
 using MireRa.DrawingBoard.Model.PlateControls;
 
 namespace MireRa.DrawingBoard.Core
@@ -197,7 +199,8 @@ namespace MireRa.DrawingBoard.Core
         }
 
         /// <summary>
-        /// As CreateDesignerItem, for a file: the item remembers the file and where it came from.
+        /// As CreateDesignerItem, for a file: the item remembers the file and where it came from,
+        /// and its control is set up as a loaded one is (parent item, FileModel with the file).
         /// </summary>
         public DesignerItem CreateDesignerItem(UIElement element, string path, SourceCategory sourceCategory)
         {
@@ -205,6 +208,12 @@ namespace MireRa.DrawingBoard.Core
             item.ImagePath = path;
             item.UpLoadPath = path;
             item.SourceCategory = sourceCategory;
+            FileControlFactory.SetFileParent(element, item, item.ChildTypeExtend);
+            Control fileControl = element as Control;
+            if (fileControl != null)
+            {
+                fileControl.DataContext = new FileModel { SourcePath = path };
+            }
             SelectionService.SelectItem(item);
             return item;
         }

@@ -106,7 +106,7 @@ namespace MireRa.Modules.Main
                 UIElement element = FileControlFactory.GetFileControl(args.FileName, ref itemType, ref source, ref fileName, BoardSave.GetInstance(Course.Instance).resourcepath);
                 if (element == null) return;
                 canvas.designerItemType = itemType;
-                var item = canvas.CreateDesignerItem(element);
+                var item = canvas.CreateDesignerItem(element, source, SourceCategory.Layer);
                 System.Windows.Controls.Canvas.SetLeft(item, args.DropPoint.X);
                 System.Windows.Controls.Canvas.SetTop(item, args.DropPoint.Y);
             }
