@@ -126,6 +126,10 @@ namespace MireRa
                 case LocalWindowOperType.SendBoardToAllStudents:
                     Net.ClassManager.Instance.PostBoard(boardMain.ViewModel.GetCurrentBorad());
                     return;
+                // The phone's pictures (their bytes) go on the page shown.
+                case LocalWindowOperType.UploadImageData:
+                    MobilePlatformRemotResponseV2.Instance.Instance_ImageUploaded((List<byte[]>)remoteControllerCommand.CommandParams.ImageDatas);
+                    return;
                 // The pen opens the teaching tool bar (the board with its bars) before it zooms the board.
                 case LocalWindowOperType.OpenTeachingToolBar:
                     Restore();

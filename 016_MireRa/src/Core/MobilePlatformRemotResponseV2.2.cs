@@ -130,7 +130,7 @@ namespace MireRa.Core
             }
         }
 
-        private void Instance_ImageUploaded(List<byte[]> listobj)
+        public void Instance_ImageUploaded(List<byte[]> listobj)
         {
             List<DisplayImg> listPath = new List<DisplayImg>();
             for (int i = 0; i < listobj.Count; i++)
