@@ -264,6 +264,11 @@ namespace MireRa.Modules.Main
         {
             if (Course.Instance.CanSave)
             {
+                // The save writes each page's CourseBoard.Strokes: the page shown takes the canvas's ink, the others
+                // what ChangeBoard stored for them in StrokeManager; the shown page's undo lists are made current again.
+                foreach (var page in Course.Instance.BoardList)
+                    page.Strokes = new StrokeCollection(page == Course.Instance.CurrentBoard ? inkCanvas.CurrentStrokes : StrokeManager.Instance.GetPage(page.PageGuid.ToString()).CurrentStrokes);
+                StrokeManager.Instance.GetPage(Course.Instance.CurrentBoard.PageGuid.ToString());
                 Core.BoardSave.GetInstance(Course.Instance).SavePages();
             }
         }
