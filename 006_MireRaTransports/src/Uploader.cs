@@ -253,6 +253,9 @@ namespace MireRa.Transports
                 }
                 mainThread = new Thread(new ThreadStart(() => { Upload(); }));
                 mainThread.IsBackground = true;
+                // Working from here on, so a Pause before the worker gets there (a restored task
+                // is Paused) still stops it.
+                State = TaskState.Working;
                 mainThread.Start();
 
             }

@@ -1,12 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using MireRa.Core.Pipe;
+using MireRa.Core.Transports;
 using MireRa.TaskService;
 using MireRa.TaskService.ClassroomTask;
 using MireRa.TaskService.Common;
 using MireRa.TaskService.Plugins;
+using MireRa.Transports;
 using Newtonsoft.Json;
 using Xunit;
 
@@ -72,6 +76,7 @@ namespace MireRa.Tests
             var online = new ManualResetEventSlim();
             EventHandler<NetworkStateChangedEventArgs> onChanged = (s, e) => { if (e.IsConnectedToInternet && e.IsConnectedToEdgeServer) online.Set(); };
             Network.StateChanged += onChanged;
+            int before = server.Requests.Length;
             NetTaskService.Start();
             try
             {
@@ -87,8 +92,8 @@ namespace MireRa.Tests
                 };
                 NetTaskService.PushMessage(PipeNames.TaskServicePipeName, "Uploader_ClassroomTask", JsonConvert.SerializeObject(args));
 
-                Assert.True(TestCmsServer.WaitUntil(() => server.Requests.Any(r => r.StartsWith("POST /classroom")), 30000));
-                string registration = server.Requests.First(r => r.StartsWith("POST /classroom")).Substring("POST /classroom ".Length);
+                Assert.True(TestCmsServer.WaitUntil(() => server.Requests.Skip(before).Any(r => r.StartsWith("POST /classroom")), 30000));
+                string registration = server.Requests.Skip(before).First(r => r.StartsWith("POST /classroom")).Substring("POST /classroom ".Length);
                 var body = Newtonsoft.Json.Linq.JObject.Parse(registration);
                 Assert.Equal("F1", (string)body["resourceId"]);
                 Assert.Equal("Fractions", (string)body["chapterName"]);
@@ -101,6 +106,69 @@ namespace MireRa.Tests
                 Network.EdgeServer = null;
                 NetTaskService.Stop();
                 PluginsManager.Instance.PluginModuleList.Remove(plugin);
+            }
+        }
+
+        [Fact]
+        public void SavedLessonUploadRestoredAtStartAndAgainWhenOnlineIsSentOnce()
+        {
+            string lesson = Path.Combine(Path.GetTempPath(), "mirera-lesson-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(lesson, "Videos"));
+            byte[] video = new byte[150000];
+            new Random(2).NextBytes(video);
+            File.WriteAllBytes(Path.Combine(lesson, "Videos", "board.mp4"), video);
+            if (MireRa.Framework.AppContext.Current == null)
+                MireRa.Framework.AppContext.Current = new MireRa.Framework.AppHost();
+            string saved = Path.Combine(RunPath, "Task\\ResumeTask\\UploadTask.dat");
+            if (File.Exists(saved)) File.Delete(saved);
+
+            // A check of its own first, so that no connectivity change left by an earlier test fires during this one.
+            var online = new ManualResetEventSlim();
+            EventHandler<NetworkStateChangedEventArgs> onChanged = (s, e) => { if (e.IsConnectedToInternet) online.Set(); };
+            Network.StateChanged += onChanged;
+            Network.InvalidateState();
+            Assert.True(online.Wait(10000));
+            Network.StateChanged -= onChanged;
+            Thread.Sleep(500);
+
+            // The lesson as the service's Stop leaves it: paused, and saved as SaveUploads writes it.
+            var setting = new ClassroomSettings { CreateFidUrl = server.Url + "fid", FileResumeUrl = server.Url + "resume", UncompletedFilesUrl = server.Url + "uncompleted", UploadClassroomUrl = server.Url + "classroom" };
+            var info = new ClassroomTaskInfo().Create(lesson, Guid.NewGuid().ToString(), "Fractions", "c1", "Class 1",
+                new User { Personid = "u1", Name = "Teacher", PlatformData = new PlantForm { LoginPlantFormCode = "p1" } },
+                new TeachingChapter { ChapterId = "ch1", ChapterName = "Fractions" }, setting);
+            info.State = TaskState.Paused;
+            Directory.CreateDirectory(Path.GetDirectoryName(saved));
+            File.WriteAllText(saved, JsonConvert.SerializeObject(new List<UploaderInfo> { info }));
+
+            // The worker asks "ConfigParam" before it reaches Working (the service's first answer takes about 90 ms);
+            // here the answer waits until the online event's restore has taken out the task the start restored.
+            Uploader first = null;
+            var restoredAgain = new ManualResetEventSlim();
+            Action<INetTask> onRemoved = t => { if (t == first) restoredAgain.Set(); };
+            UploadManager.Instance.Removed += onRemoved;
+            MireRa.Framework.AppContext.EventFacade.AddFuncT<string, string>("ConfigParam", name => { restoredAgain.Wait(); return null; });
+            int before = server.Requests.Length;
+            try
+            {
+                NetTaskStoreManager.Start();
+                first = UploadManager.Instance.TaskList.Single();
+                // The first online event, the heartbeat answering at once.
+                Network.InvalidateState();
+
+                Assert.True(restoredAgain.Wait(10000));
+                Assert.True(TestCmsServer.WaitUntil(() => UploadManager.Instance.TaskList.Count == 1 && UploadManager.Instance.TaskList[0] != first
+                    && UploadManager.Instance.TaskList[0].State == TaskState.Ended, 30000));
+                var sent = server.Requests.Skip(before).ToList();
+                var chunks = sent.Where(r => r.StartsWith("POST /resume")).Select(r => Regex.Match(r, "name=\"filePos\"\r\n\r\n(\\d+)").Groups[1].Value).ToList();
+                Assert.Equal(3, chunks.Distinct().Count());
+                Assert.Equal(chunks.Distinct(), chunks);
+                Assert.Single(sent, r => r.StartsWith("POST /classroom"));
+            }
+            finally
+            {
+                UploadManager.Instance.Removed -= onRemoved;
+                MireRa.Framework.AppContext.EventFacade.Remove("ConfigParam");
+                UploadManager.Instance.Clear();
             }
         }
 
