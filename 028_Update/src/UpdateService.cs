@@ -133,8 +133,8 @@ namespace Update
         }
 
         /// <summary>
-        /// 检查强制更新：服务器要求强制更新时提示用户（不可跳过），下载完成后自动安装并退出程序；
-        /// 返回 true 表示程序不再继续启动
+        /// 检查强制更新：服务器要求强制更新时提示用户（不可跳过），关闭提示程序也不退出，下载完成后自动安装并退出程序，
+        /// 下载或安装出错也退出程序（下次启动再次强制更新）；返回 true 表示程序不再继续启动
         /// </summary>
         public static bool CheckForceUpdate()
         {
@@ -144,6 +144,7 @@ namespace Update
             }
             Log.Info("强制更新到版本：" + Config.versionCode);
             _installWhenDownloaded = true;
+            CheckStateChangedEvent += state => { if (state == CheckStateType.Error) ShutdownApp(); };
             try
             {
                 ShowForceUpdateMessage();
@@ -158,6 +159,8 @@ namespace Update
 
         private static void ShowForceUpdateMessage()
         {
+            // 提示是程序唯一的窗口：关闭它不结束程序，由安装或出错时的 ShutdownApp 结束
+            Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
             LocalMessageBoxShow.ShowWithoutWaiting("更新提示", "发现新版本 " + GetVersionText(Config.versionCode) + "，需要更新后才能使用。正在下载更新，完成后将自动安装。\n" + Config.updateContent);
         }
 
@@ -181,7 +184,7 @@ namespace Update
                 CheckState = CheckStateType.PreDownload;
                 DownloadManager.Init(_app.UpdateCfg.UpgradeZipFileUrl + "?packageId=" + Config.packageId, DownloadFolder, Config.packageMd5);
                 DownloadManager.StartDownload();
-            });
+            }).ContinueWith(t => { Log.Error(t.Exception, "下载更新包出错"); CheckState = CheckStateType.Error; }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
         /// <summary>
@@ -254,6 +257,7 @@ namespace Update
             catch (Exception ex)
             {
                 Log.Error(ex, "启动更新程序出错");
+                if (_installWhenDownloaded) ShutdownApp();
             }
         }
 
