@@ -230,7 +230,7 @@ namespace MireRa.Modules.Login
                 // closes the dialog.
                 if (launcherWindow.ShowingAsDialog())
                 {
-                    launcherWindow.DialogResult = dialogResult;
+                    ((Window)launcherWindow).DialogResult = dialogResult;
                 }
                 else
                 {
@@ -377,7 +377,7 @@ namespace MireRa.Modules.Login
             // a dialog.
             if (this.ShowingAsDialog())
             {
-                this.DialogResult = false;
+                ((Window)this).DialogResult = false;
             }
             else
             {
