@@ -496,38 +496,6 @@ namespace MireRa.WithInnerBoard
             {
                 DesignerCanvas canvas = MireRa.DrawingBoard.Core.PageManager.Course.Instance.CurrentBoard.DesingerCanvas;
                 canvas.designerItemType = type;
-                if (type == DesignerItemType.Image)
-                {
-                    double toolWidth = GlobalConstantCU.ViewboxWidth;
-                    double toolHeight = GlobalConstantCU.ViewboxHeight;
-                    var realSourceSize = MireRa.Windows.Media.Imaging.BitmapImageUtilities.GetPixelSize(sourPath, true);
-                    // 以图片原始尺寸显示
-                    if (realSourceSize.Width < toolWidth && realSourceSize.Height < toolHeight)
-                    {
-                        (temp as UserControl).Width = realSourceSize.Width;
-                        (temp as UserControl).Height = realSourceSize.Height;
-
-                    }
-                    // 缩小到合适尺寸
-                    else
-                    {
-                        // Larger images are fitted to the view box minus a 150-unit margin on the
-                        // limiting side, keeping the aspect ratio. For example, on a 1920×1080
-                        // box, a 3000×1000 image (ratio 3) gets width 1770 and height 590, before
-                        // Scale is applied.
-                        double realRatio = (double)realSourceSize.Width / realSourceSize.Height;
-                        if (realRatio > toolWidth / toolHeight)
-                        {
-                            (temp as UserControl).Width = (toolWidth - 150) * GlobalConstantCU.Scale;
-                            (temp as UserControl).Height = (toolWidth - 150) / realRatio * GlobalConstantCU.Scale;
-                        }
-                        else
-                        {
-                            (temp as UserControl).Width = (toolHeight - 150) * realRatio * GlobalConstantCU.Scale;
-                            (temp as UserControl).Height = (toolHeight - 150) * GlobalConstantCU.Scale;
-                        }
-                    }
-                }
                 var designItem = canvas.CreateDesignerItem(temp, sourPath, SourceCategory.Layer);
                 FileModel model = new FileModel();
                 model.IntelliScale = false;

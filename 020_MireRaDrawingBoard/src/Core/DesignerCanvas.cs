@@ -200,10 +200,43 @@ namespace MireRa.DrawingBoard.Core
 
         /// <summary>
         /// As CreateDesignerItem, for a file: the item remembers the file and where it came from,
-        /// and its control is set up as a loaded one is (parent item, FileModel with the file).
+        /// and its control is set up as a loaded one is (parent item, FileModel with the file); a
+        /// picture takes its pixel size, fitted to the view box.
         /// </summary>
         public DesignerItem CreateDesignerItem(UIElement element, string path, SourceCategory sourceCategory)
         {
+            if (designerItemType == DesignerItemType.Image)
+            {
+                double toolWidth = GlobalConstantCU.ViewboxWidth;
+                double toolHeight = GlobalConstantCU.ViewboxHeight;
+                var realSourceSize = MireRa.Windows.Media.Imaging.BitmapImageUtilities.GetPixelSize(path, true);
+                // 以图片原始尺寸显示
+                if (realSourceSize.Width < toolWidth && realSourceSize.Height < toolHeight)
+                {
+                    (element as UserControl).Width = realSourceSize.Width;
+                    (element as UserControl).Height = realSourceSize.Height;
+
+                }
+                // 缩小到合适尺寸
+                else
+                {
+                    // Larger images are fitted to the view box minus a 150-unit margin on the
+                    // limiting side, keeping the aspect ratio. For example, on a 1920×1080
+                    // box, a 3000×1000 image (ratio 3) gets width 1770 and height 590, before
+                    // Scale is applied.
+                    double realRatio = (double)realSourceSize.Width / realSourceSize.Height;
+                    if (realRatio > toolWidth / toolHeight)
+                    {
+                        (element as UserControl).Width = (toolWidth - 150) * GlobalConstantCU.Scale;
+                        (element as UserControl).Height = (toolWidth - 150) / realRatio * GlobalConstantCU.Scale;
+                    }
+                    else
+                    {
+                        (element as UserControl).Width = (toolHeight - 150) * realRatio * GlobalConstantCU.Scale;
+                        (element as UserControl).Height = (toolHeight - 150) * GlobalConstantCU.Scale;
+                    }
+                }
+            }
             DesignerItem item = CreateDesignerItemNoSelected(element);
             item.ImagePath = path;
             item.UpLoadPath = path;

@@ -36,7 +36,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls.View.FFmpegVideo
             PlayerVM.ExitFullScreenAction = ExitFullScreen;
             PlayerVM.SetPlayImgVisibleAction = () => SetPlayImgVisible();
             PlayerVM.PropertyChanged += PlayerVM_PropertyChanged;
-            DataContext = PlayerVM;
+            LayoutRoot.DataContext = PlayerVM;
             LoadResource();
             Loaded += (s, e) => LoadResource();
         }
