@@ -6,9 +6,11 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using MireRa.ClassManager.Locators;
 using MireRa.ClassManager.Model;
 using MireRa.ClassManager.Services;
+using MireRa.ClassManager.ViewModel;
 using Xunit;
 
 namespace MireRa.Tests
@@ -173,6 +175,70 @@ namespace MireRa.Tests
                 Assert.Equal(new[] { "p1", "p2" }, students.Select(s => s.Id));
                 Assert.Equal(new[] { "张三", "李四" }, students.Select(s => s.Name));
             }
+        }
+
+        // The class server's classes, read through the program's own settings (bin/MireRaApp.exe.config, built from
+        // 016_MireRa/App.config) with ClassDomain set to this server, as App.xaml.cs sets it from the platform.
+        [Fact]
+        public async Task OnlineClasses_AreReadFromTheClassServerTheShippedSettingsName()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string classDomain = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string configPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+            XDocument config = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MireRaApp.exe.config"));
+            config.Descendants("add").Single(a => (string)a.Attribute("key") == "ClassDomain").SetAttributeValue("value", classDomain);
+            config.Save(configPath);
+            AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
+            setup.ConfigurationFile = configPath;
+            AppDomain domain = AppDomain.CreateDomain("classes", null, setup);
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add(classDomain + "/");
+                listener.Start();
+                Task server = Task.Run(() =>
+                {
+                    HttpListenerContext context = listener.GetContext();
+                    bool classes = context.Request.Url.AbsolutePath == "/api/studentGetClassesUrl";
+                    byte[] reply = Encoding.UTF8.GetBytes("{\"result\":\"000000\",\"data\":{\"content\":\"{\\\"classlist\\\":[{\\\"classId\\\":\\\"c1\\\",\\\"className\\\":\\\"七年级一班\\\"}]}\"}}");
+                    context.Response.StatusCode = classes ? 200 : 404;
+                    context.Response.OutputStream.Write(reply, 0, classes ? reply.Length : 0);
+                    context.Response.Close();
+                });
+                try
+                {
+                    domain.DoCallBack(LoadOnlineClasses);
+                    await server;
+                    Assert.Equal("c1 七年级一班", domain.GetData("classes"));
+                }
+                finally
+                {
+                    AppDomain.Unload(domain);
+                    File.Delete(configPath);
+                }
+            }
+        }
+
+        private static void LoadOnlineClasses()
+        {
+            var agent = new TeacherServiceAgent();
+            agent.Initialize("t1", Path.Combine(Path.GetTempPath(), "unused.Dat"), "session1", "p1", null, "lp1");
+            ClassModel classItem = Assert.Single(agent.GetOnlineClasses().Classs);
+            AppDomain.CurrentDomain.SetData("classes", classItem.Id + " " + classItem.Name);
+        }
+
+        // StudentManagerView lists SelectedClass.Students, so a class click must tell the binding.
+        [Fact]
+        public void SelectedClass_TellsTheStudentListOfTheClassClicked()
+        {
+            StudentMangerViewModel vm = ViewModelLocator.GetInstance().StudentMangerViewModel;
+            var changed = new List<string>();
+            vm.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+
+            vm.SelectedClass = NewClass(1);
+
+            Assert.Contains("SelectedClass", changed);
         }
     }
 }

@@ -1051,6 +1051,7 @@ namespace MireRa.ClassManager.ViewModel
 			set
 			{
 				selectedClass = value;
+				RaisePropertyChanged("SelectedClass");
 			}
 		}
 

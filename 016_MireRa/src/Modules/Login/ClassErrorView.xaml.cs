@@ -40,7 +40,7 @@ namespace MireRa.Modules.Login
                 ClassCollection classes = null;
                 try
                 {
-                    classes = StudentManger.GetInstance().GetClasssByLoad(user, UserManager.Instance.ClassList, realStuQuery, AppConfig.IsOnline) as ClassCollection;
+                    classes = StudentManger.GetInstance().GetClasssByLoad1(user, UserManager.Instance.ClassList, realStuQuery, AppConfig.IsOnline) as ClassCollection;
                 }
                 catch (Exception ex)
                 {
