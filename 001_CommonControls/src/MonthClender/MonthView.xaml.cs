@@ -96,7 +96,7 @@ namespace Common.Controls.MonthClender
                 InitTestData();
         }
 
-        System.Globalization.Calendar sysCal = _cultureInfo.Calendar;
+        System.Globalization.Calendar sysCal = new GregorianCalendar();
 
         List<Inner.TaskBoxItem> Items;
 
