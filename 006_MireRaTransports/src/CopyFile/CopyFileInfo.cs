@@ -24,8 +24,9 @@ namespace MireRa.Transports.CopyFile
         {
             get
             {
-                // Fraction in 0..1; an empty source gives totalSize 0 and this throws
-                // DivideByZeroException.
+                // Fraction in 0..1; an empty source gives totalSize 0 and counts as complete.
+                if (totalSize == 0)
+                    return 1.0;
                 return Convert.ToDouble(Convert.ToDecimal(position) / Convert.ToDecimal(totalSize));
             }
         }
