@@ -101,7 +101,7 @@ namespace MireRa.Transports
         }
         /// <summary>
         /// The flag bits are only examined after the call has already returned false; every branch
-        /// except the last yields the same "connected" text.
+        /// except the first yields the same "unavailable" text.
         /// </summary>
         internal static string NetWork()
         {
@@ -114,15 +114,15 @@ namespace MireRa.Transports
             }
             else if ((Desc & INTERNET_CONNECTION_LAN) > 0)
             {
-                mesgs = "网络连接正常!";
+                mesgs = "网络连接不可用!";
             }
             else if ((Desc & INTERNET_CONNECTION_MODEM) > 0)
             {
-                mesgs = "网络连接正常!";
+                mesgs = "网络连接不可用!";
             }
             else if ((Desc & INTERNET_CONNECTION_PROXY) > 0)
             {
-                mesgs = "网络连接正常!";
+                mesgs = "网络连接不可用!";
             }
             else
             {
