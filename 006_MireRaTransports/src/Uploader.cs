@@ -245,9 +245,11 @@ namespace MireRa.Transports
             {
                 if (mainThread != null)
                 {
-                    if (mainThread.ThreadState == ThreadState.Running)
+                    if (mainThread.IsAlive)
                     {
+                        State = TaskState.Paused;
                         mainThread.Abort();
+                        mainThread.Join();
                     }
                     mainThread = null;
                 }
@@ -340,8 +342,13 @@ namespace MireRa.Transports
                 }
                 else
                 {
-                    // If the server no longer lists this FId, UploadFileInfo becomes null.
+                    // If the server no longer lists this FId, UploadFileInfo becomes null and a
+                    // new one is created.
                     UpdateUploadFileInfo();
+                    if (this.UploadFileInfo == null)
+                    {
+                        CreateUploadFileInfo();
+                    }
 
                 }
                 RaiseChanged();
@@ -507,7 +514,7 @@ namespace MireRa.Transports
                     string strData = string.Format("userId={0}", this.UserId);
                     var fids = new JObject();
                     fids.Add("fids", "[" + this.UploadFileInfo.FId + "]");
-                    var data = HttpHelper.HttpPost(this.CMS_UncompletedFilesUrl, strData, 5000, "application/json;charset=utf-8", false);
+                    var data = HttpHelper.HttpPost(this.CMS_DeleteUncompleteFiles, fids.ToString(), 5000, "application/json;charset=utf-8", false);
                 }
                 catch (Exception ex)
                 {
@@ -589,7 +596,7 @@ namespace MireRa.Transports
             if (State == TaskState.Paused)
             {
                 Logger.Log.Debug("强制暂停");
-                mainThread.Abort();
+                Thread.CurrentThread.Abort();
             }
             // An empty file (FileLength 0) is reported as failure, not success.
             if (this.UploadFileInfo.FilePos == this.UploadFileInfo.FileLength && this.UploadFileInfo.FileLength != 0)
