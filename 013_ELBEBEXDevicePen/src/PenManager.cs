@@ -290,9 +290,9 @@ namespace ELBEBEX.Device.Pen
                 }
 
                 // Strokes are filed under the page of the latest writing point, not the page they
-                // were drawn on; while no point has arrived they stay in the list and are written
-                // later.
-                if (strokeList.Count > 0 && _previousPenPoint != null)
+                // were drawn on; while no point has arrived or no pen is connected they stay in the
+                // list and are written later.
+                if (strokeList.Count > 0 && _previousPenPoint != null && IsConnected)
                 {
                     PenDAL.Add(CurrentPenId, _previousPenPoint.PageId, strokeList);
                     strokeList.Clear();
