@@ -172,11 +172,12 @@ namespace MireRa.Controls.Drawing
                     // removed after it.
                     Task.Factory.StartNew(() =>
                     {
-                        customStroke = new CustomStrokeMaobi(e.Stroke.StylusPoints);
-                        customStroke.StrokeWidth = (thickness / 6.0) * 10.0;
+                        CustomStrokeMaobi maobiStroke = new CustomStrokeMaobi(e.Stroke.StylusPoints);
+                        maobiStroke.StrokeWidth = (thickness / 6.0) * 10.0;
+                        customStroke = maobiStroke;
                         this.Dispatcher.BeginInvoke(new Action(() =>
                             {
-                                this.Strokes.Add(customStroke);
+                                this.Strokes.Add(maobiStroke);
                                 this.Strokes.Remove(e.Stroke);
                             }));
                     });
@@ -210,8 +211,8 @@ namespace MireRa.Controls.Drawing
         }
 
         /// <summary>
-        /// dic holds one stroke per extra touch id. Once it holds more than 11 entries, down, move
-        /// and up are all ignored.
+        /// dic holds one stroke per extra touch id that is down. While it holds more than 11
+        /// entries, down and move are ignored and up only drops its entry.
         /// </summary>
         static int MAX_StrokeCount = 11;
         /// <summary>
@@ -220,7 +221,7 @@ namespace MireRa.Controls.Drawing
         public static int MAX_SpcCount = 6;
         protected override void OnPreviewTouchDown(TouchEventArgs e)
         {
-            if (EditingModeType == EditingModeType.Erase)
+            if (EditingModeType == EditingModeType.Erase || EditingModeType == EditingModeType.Select)
             {
                 return;
             }
@@ -283,7 +284,7 @@ namespace MireRa.Controls.Drawing
             if (EditingModeType == EditingModeType.Erase)
             { return; }
             if (dic.Count > MAX_StrokeCount)
-            { return; }
+            { dic.Remove(e.TouchDevice.Id); return; }
             if (deviceid == e.TouchDevice.Id)
             {
                 return;
@@ -293,6 +294,7 @@ namespace MireRa.Controls.Drawing
                 // Tapers the stroke this touch drew before capture is released.
                 AdaptStroke(e.TouchDevice.Id);
             }
+            dic.Remove(e.TouchDevice.Id);
 
             e.TouchDevice.Capture(null);//释放捕获
             e.Handled = true;
