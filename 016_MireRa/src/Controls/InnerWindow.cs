@@ -82,7 +82,7 @@ namespace MireRa.Controls
 
         public string Title
         {
-            get { return this.GetValue(TitleProperty).ToString(); }
+            get { return this.GetValue(TitleProperty) as string; }
             set { this.SetValue(TitleProperty, value); }
         }
         #region IWindow Members
@@ -168,7 +168,7 @@ namespace MireRa.Controls
         {
             if (window == null)
             {
-                window = Create.TWindow.AllOpenedWindow.LastOrDefault(r => (object)r == window) as IWindow;
+                window = Create.TWindow.AllOpenedWindow.LastOrDefault() as IWindow;
             }
 
             if (window != null)
@@ -183,7 +183,7 @@ namespace MireRa.Controls
             }
             else
             {
-                // Reached when no host window was found by name and none was passed in.
+                // Reached when no host window was passed in and no window is open to host it.
                 throw new System.ApplicationException("调用InnerWindow出错！参数错误！");
             }
         }
