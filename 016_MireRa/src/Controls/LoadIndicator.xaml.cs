@@ -19,6 +19,12 @@ namespace MireRa.Controls
 
         private static LoadIndicator loadIndicator;
 
+        private static readonly object syncRoot = new object();
+
+        private static bool isShowing;
+
+        private static bool closeRequested;
+
         #endregion
 
         #region Instance
@@ -56,7 +62,7 @@ namespace MireRa.Controls
         {
             this.Dispatcher.ShutdownFinished -= Dispatcher_ShutdownFinished;
 
-            lock (TextProperty)
+            lock (syncRoot)
             {
                 loadIndicator = null;
             }
@@ -68,19 +74,46 @@ namespace MireRa.Controls
 
         internal static void Show(string text = DEFAULT_TEXT)
         {
-            if (loadIndicator == null)
+            lock (syncRoot)
+            {
+                if (isShowing)
+                {
+                    // A Show after a Close that came before the window was made keeps the pending one.
+                    if (loadIndicator == null)
+                    {
+                        closeRequested = false;
+                    }
+                    return;
+                }
+                isShowing = true;
+                closeRequested = false;
+            }
             {
                 var thread = new Thread(state =>
                 {
                     try
                     {
-                        lock (TextProperty)
+                        LoadIndicator indicator;
+                        lock (syncRoot)
                         {
-                            (loadIndicator = new LoadIndicator((string)state)).ShowDialog();
+                            if (closeRequested)
+                            {
+                                return;
+                            }
+                            loadIndicator = indicator = new LoadIndicator((string)state);
                         }
+                        indicator.ShowDialog();
                     }
                     catch (Exception)
                     { }
+                    finally
+                    {
+                        lock (syncRoot)
+                        {
+                            loadIndicator = null;
+                            isShowing = false;
+                        }
+                    }
                 })
                 {
                     Name = "Load Indicator",
@@ -93,13 +126,17 @@ namespace MireRa.Controls
 
         internal static void Close()
         {
-            if (loadIndicator == null)
+            lock (syncRoot)
             {
-                return;
+                closeRequested = true;
+                if (loadIndicator == null)
+                {
+                    return;
+                }
+                // Can be called from any thread. It only queues the shutdown on the indicator's own
+                // dispatcher.
+                loadIndicator.Dispatcher.BeginInvokeShutdown(DispatcherPriority.Normal);
             }
-            // Can be called from any thread. It only queues the shutdown on the indicator's own
-            // dispatcher.
-            loadIndicator.Dispatcher.BeginInvokeShutdown(DispatcherPriority.Normal);
         }
 
         #endregion
