@@ -1204,7 +1204,7 @@ namespace MireRa.Core
             // The default organization must match the organization identifier below.
             xmlstr.AppendLine("<organizations default=\"DMCE\">");
             xmlstr.AppendLine("<organization identifier=\"DMCE\">");
-            xmlstr.AppendLine("<title>" + TheCourse.CourseName + "</title>");
+            xmlstr.AppendLine("<title>" + System.Security.SecurityElement.Escape(TheCourse.CourseName) + "</title>");
             xmlstr.AppendLine("<AppVersion>" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString() + "</AppVersion>");
             xmlstr.AppendLine("<SoftWareVersion>" + AppConfig.SoftwareVersion + "</SoftWareVersion>");
 
