@@ -128,10 +128,13 @@ namespace NetFwTypeLib
     [ProgId("HNetCfg.FwPolicy2")]
     public class NetFwPolicy2 : INetFwPolicy2
     {
-        public bool this[NET_FW_PROFILE_TYPE2_ profileType]
+        public bool get_FirewallEnabled(NET_FW_PROFILE_TYPE2_ profileType)
         {
-            get { lock (FirewallStore.Profiles) return FirewallStore.Profiles[profileType]; }
-            set { lock (FirewallStore.Profiles) FirewallStore.Profiles[profileType] = value; }
+            lock (FirewallStore.Profiles) return FirewallStore.Profiles[profileType];
+        }
+        public void set_FirewallEnabled(NET_FW_PROFILE_TYPE2_ profileType, bool enabled)
+        {
+            lock (FirewallStore.Profiles) FirewallStore.Profiles[profileType] = enabled;
         }
         public INetFwRules Rules => FirewallStore.Rules;
 

@@ -2,7 +2,6 @@
 // 015, 016, 025), as COM interfaces with their Guids. Each interface lists its vtable in netfw.h's order up to the
 // last member a caller uses; the slots before it that nobody calls are declared only to keep that order.
 using System.Collections;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 namespace NetFwTypeLib
@@ -114,8 +113,8 @@ namespace NetFwTypeLib
     {
         int CurrentProfileTypes { get; }
         /// <summary>Whether the firewall is on for the given profile (the type library's FirewallEnabled).</summary>
-        [IndexerName("FirewallEnabled")]
-        bool this[NET_FW_PROFILE_TYPE2_ profileType] { get; set; }
+        bool get_FirewallEnabled(NET_FW_PROFILE_TYPE2_ profileType);
+        void set_FirewallEnabled(NET_FW_PROFILE_TYPE2_ profileType, bool enabled);
         object get_ExcludedInterfaces(NET_FW_PROFILE_TYPE2_ profileType);
         void set_ExcludedInterfaces(NET_FW_PROFILE_TYPE2_ profileType, object interfaces);
         bool get_BlockAllInboundTraffic(NET_FW_PROFILE_TYPE2_ profileType);

@@ -292,8 +292,8 @@ namespace MireRa.Core
                 return false;
             }
             //无法开启防火墙，升级获得无渠道，不能设置信任
-            if (fwPolicy2[NET_FW_PROFILE_TYPE2_.NET_FW_PROFILE2_PRIVATE]
-                || fwPolicy2[NET_FW_PROFILE_TYPE2_.NET_FW_PROFILE2_PUBLIC])
+            if (fwPolicy2.get_FirewallEnabled(NET_FW_PROFILE_TYPE2_.NET_FW_PROFILE2_PRIVATE)
+                || fwPolicy2.get_FirewallEnabled(NET_FW_PROFILE_TYPE2_.NET_FW_PROFILE2_PUBLIC))
             {
                 return false;
             }
