@@ -250,22 +250,22 @@ namespace MireRa.Core
                 try
                 {
                     List<ModuleStatModel> uploadlist = new List<ModuleStatModel>();
-                    //将本地文件读取到内存，并和内存中的数据合并，然后保存到本地另一个文件中,并且将本地读取的统计文件清空
-                    if (File.Exists(FileBakSavePath))
-                    {
-                        var filelist = GetStatisticsFile(FileBakSavePath);
-                        uploadlist = Merge(ModuleStatList, filelist);
-                    }
-                    else
-                    {
-                        uploadlist = Merge(ModuleStatList, new List<ModuleStatModel>());
-                    }
-                    // Nothing in memory or backup: files are left as they are.
-                    if (uploadlist.Count == 0)
-                        return;
-                    //保存合并的数据
                     lock (FileLockObj)
                     {
+                        //将本地文件读取到内存，并和内存中的数据合并，然后保存到本地另一个文件中,并且将本地读取的统计文件清空
+                        if (File.Exists(FileBakSavePath))
+                        {
+                            var filelist = GetStatisticsFile(FileBakSavePath);
+                            uploadlist = Merge(ModuleStatList, filelist);
+                        }
+                        else
+                        {
+                            uploadlist = Merge(ModuleStatList, new List<ModuleStatModel>());
+                        }
+                        // Nothing in memory or backup: files are left as they are.
+                        if (uploadlist.Count == 0)
+                            return;
+                        //保存合并的数据
                         var json = JsonConvert.SerializeObject(uploadlist);
                         File.WriteAllText(FileBakSavePath, json);
 
@@ -356,7 +356,7 @@ namespace MireRa.Core
             {
                 foreach (var info in stat.StatisticsInfoList)
                 {
-                    var key = (stat.UserId + "|" + info.WidgetId + "|" + info.CourseNum) ?? "";
+                    var key = (info.UserId + "|" + info.WidgetId + "|" + info.CourseNum) ?? "";
 
                     if (!dic.ContainsKey(key))
                     {
