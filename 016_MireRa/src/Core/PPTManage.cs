@@ -82,6 +82,7 @@ namespace MireRa.Core
             }
             //获取ppt页面数
             int packageBoardCount = pp.Slides.Count;
+            pp.Close();
             //当前白板为空
             if (App.BoardWindow.BoardView.IsCanvasEmpty())
             {
@@ -196,6 +197,7 @@ namespace MireRa.Core
             catch (Exception ex)
             {
                 GlobalConstant.IsImporting = false;
+                result = false;
                 Log.Error(ex);
             }
             return result;
