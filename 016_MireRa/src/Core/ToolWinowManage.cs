@@ -212,6 +212,7 @@ namespace MireRa.Core
                 clockWindow.Closed += (a, b) =>
                 {
                     RemoveWindow("计时器");
+                    dctMinimizeWidth.Remove((Window)a);
                     clockWindow.OnMinmizeTrans -= ClockWindow_OnMinmizeTrans;
                     clockWindow.OnMaximizeTrans -= ClockWindow_OnMaximizeTrans;
                     clockWindow.OnRestoreTrans -= ClockWindow_OnRestoreTrans;
@@ -278,6 +279,7 @@ namespace MireRa.Core
             this.recordWindow.OnMinmizeTrans += RecordWindow_OnMinmizeTrans;
             this.recordWindow.OnRestoreTrans += RecordWindow_OnRestoreTrans;
             this.recordWindow.OnMaximizeTrans += RecordWindow_OnMaximizeTrans;
+            this.recordWindow.Closed += (a, b) => dctMinimizeWidth.Remove((Window)a);
         }
 
         /// <summary>
