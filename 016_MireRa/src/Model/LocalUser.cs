@@ -458,7 +458,7 @@ namespace MireRa.Model
         /// 上课开始时间，String类型
         /// </summary>
         private String _startTime;
-        [JsonProperty("startTime")]
+        [JsonIgnore]
         public String StartTime
         {
             get { return _startTime; }
@@ -495,7 +495,7 @@ namespace MireRa.Model
         /// 服务器时间，String类型
         /// </summary>
         private String _serverTime;
-        [JsonProperty("nowTime")]
+        [JsonIgnore]
         public String ServerTime
         {
             get { return _serverTime; }
