@@ -29,7 +29,7 @@ namespace MireRa.Model.Tools
         /// </summary>
         public ZoomOutNew zo;
         /// <summary>
-        /// Favourite state and upload path at the moment the preview first showed an image.
+        /// Favourite state and upload path when the preview first showed an image, or after the last save.
         /// SetResourceStatus compares against these to decide between upload and cancel.
         /// </summary>
         private bool isFirstFavorate;
@@ -70,7 +70,7 @@ namespace MireRa.Model.Tools
                     zo.OnSetImage += zo_OnSetImage;
                     zo.OnGetImageFavStatus += Zo_OnGetImageFavStatus;
                     zo.PreviewMouseLeftButtonDown += zo_PreviewMouseLeftButtonDown;
-                    // Baseline favourite snapshot, taken before Show so later changes compare
+                    // Baseline favourite snapshot, taken before Show so the first change compares
                     // against the state at open.
                     zo._viewModel.IsFavorate = GetImageStatus(item);
                     isFirstFavorate = zo._viewModel.IsFavorate;
@@ -208,6 +208,8 @@ namespace MireRa.Model.Tools
                         
                 }
             }
+            isFirstFavorate = isFavorate;
+            _firstPath = item.UpLoadPath;
         }
 
         private bool IsitemOutofBoard(DesignerItem item)
