@@ -574,8 +574,8 @@ namespace MireRa.Model
         /// Reads through PlatformData. The change notice for this property and AreaName comes only
         /// from the PlatformData setter.
         /// </summary>
-        public string AreaId { get { return PlatformData.LoginPlantFormCode; } }
-        public string AreaName { get { return PlatformData.PlantFormName; } }
+        public string AreaId { get { return PlatformData == null ? null : PlatformData.LoginPlantFormCode; } }
+        public string AreaName { get { return PlatformData == null ? null : PlatformData.PlantFormName; } }
 
         /// <summary>
         /// 班级ID 
