@@ -142,6 +142,7 @@ namespace MireRa.Modules.Barrage
                 {
                     return;
                 }
+                isStuMsg = value;
                 OnPropertyChanged("IsStuMsg");
             }
         }
