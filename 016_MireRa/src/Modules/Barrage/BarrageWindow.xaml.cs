@@ -211,7 +211,10 @@ namespace MireRa.Modules.Barrage
                     Content = msg,
                     IsWelcomeTip = false
                 };
-                BarrageMsgQueue.Enqueue(tempModel);
+                lock (BarrageMsgQueue)
+                {
+                    BarrageMsgQueue.Enqueue(tempModel);
+                }
                 CountBarrage(stuModel, e.Msg, true);
                 BarrageMsgManager.Instance.NewBarrageMsg = tempModel;
 
@@ -281,7 +284,11 @@ namespace MireRa.Modules.Barrage
             if (BarrageMsgQueue.Count > 0)
             {
                 int index = 1;
-                var model = BarrageMsgQueue.Dequeue();
+                BarrageMsgModel model;
+                lock (BarrageMsgQueue)
+                {
+                    model = BarrageMsgQueue.Dequeue();
+                }
                 if (null != model)
                 {
                     // Waits, polling every 50 ms, while the lanes hold more than MaxNumOnShow
@@ -459,7 +466,10 @@ namespace MireRa.Modules.Barrage
                     Content = "测试消息",
                     IsWelcomeTip = false
                 }; ;
-                BarrageMsgQueue.Enqueue(tempModel);
+                lock (BarrageMsgQueue)
+                {
+                    BarrageMsgQueue.Enqueue(tempModel);
+                }
                 BarrageMsgManager.Instance.NewBarrageMsg = tempModel;
                 this.Dispatcher.Invoke(new Action(delegate
                 {
