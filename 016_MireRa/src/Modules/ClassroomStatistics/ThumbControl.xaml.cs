@@ -232,9 +232,9 @@ namespace MireRa.Modules.ClassroomStatistics
         /// </summary>
         private void changePos()
         {
-            // Local width, shadowing the field; the completion handlers place the content using
-            // the field.
-            double pageWidth = canvasPageContent.ActualWidth;
+            // Width is read again and stored in the field, which the completion handlers also use
+            // to place the content.
+            pageWidth = canvasPageContent.ActualWidth;
             pageCount = (int)Math.Ceiling((double)StudentDataList.Count / num);
             double pageLeft = Canvas.GetLeft(wrapPanelPages);
             // Resting Left of the current page, e.g. page 3 with width 800 gives -1600. A Left
