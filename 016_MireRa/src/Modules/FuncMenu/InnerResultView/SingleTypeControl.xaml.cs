@@ -38,7 +38,7 @@ namespace MireRa.Modules.FuncMenu.InnerResultView
             else
             {
                 //过滤出结束作答且答案正确的集合
-                List<TestAnswerResult> rights = singleBoardTest.TestAnswerResult.Where(x => x.IsSubmit && x.Selected == singleBoardTest.RightAnswer).OrderBy(x => x.Finishtime).ToList();
+                List<TestAnswerResult> rights = singleBoardTest.TestAnswerResult.Where(x => x.IsSubmit && x.Selected.ToUpper() == singleBoardTest.RightAnswer).OrderBy(x => x.Finishtime).ToList();
                 //正确率
                 double rightPercent = Math.Round(1.0 * rights.Count / singleBoardTest.OnLineCount, 2);
                 singleBoardTest.RightPercent = Math.Round(rightPercent * 100) + "%";
@@ -72,9 +72,9 @@ namespace MireRa.Modules.FuncMenu.InnerResultView
                 BarChart1.myDataChart1.SelectedIndex = xAxisText.Index;
                 //分数最高范围
                 vm.CurrentXAxisText = xAxisText;
-                // This lists submitted students whose Selected equals the bar's letter, earliest
-                // Finishtime first. A bar click applies the same filter.
-                vm.CurrentTestAnswerResult = vm.CurrentSingleBoardTestModel.TestAnswerResult.Where(x => x.IsSubmit && x.Selected == xAxisText.Label).OrderBy(x => x.Finishtime).ToList();
+                // This lists submitted students whose upper-cased Selected equals the bar's letter,
+                // earliest Finishtime first. A bar click applies the same filter.
+                vm.CurrentTestAnswerResult = vm.CurrentSingleBoardTestModel.TestAnswerResult.Where(x => x.IsSubmit && x.Selected.ToUpper() == xAxisText.Label).OrderBy(x => x.Finishtime).ToList();
             }
             else
             {
@@ -92,7 +92,7 @@ namespace MireRa.Modules.FuncMenu.InnerResultView
             if (xAxisText == null) return;
             //选择的区间数据
             vm.CurrentXAxisText = xAxisText;
-            vm.CurrentTestAnswerResult = vm.CurrentSingleBoardTestModel.TestAnswerResult.FindAll(x => x.IsSubmit && x.Selected == xAxisText.Label).OrderBy(x => x.Finishtime).ToList();
+            vm.CurrentTestAnswerResult = vm.CurrentSingleBoardTestModel.TestAnswerResult.FindAll(x => x.IsSubmit && x.Selected.ToUpper() == xAxisText.Label).OrderBy(x => x.Finishtime).ToList();
         }
 
         /// <summary>
