@@ -55,10 +55,10 @@ namespace MireRa.Modules.FuncMenu.InnerResultView
             }
             set
             {
-                // The field starts as an empty list rather than null, so this first comparison has
-                // a receiver. Only a new list instance counts as a change; edits to the held list
+                // The field starts as an empty list, and the static comparison also accepts null.
+                // Only a new list instance counts as a change; edits to the held list
                 // raise no notification.
-                if (!currentTestAnswerResult.Equals(value))
+                if (!Object.Equals(currentTestAnswerResult, value))
                 {
                     currentTestAnswerResult = value;
                     OnPropertyChanged("CurrentTestAnswerResult");
