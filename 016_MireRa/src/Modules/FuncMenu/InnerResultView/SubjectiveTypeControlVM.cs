@@ -35,8 +35,8 @@ namespace MireRa.Modules.FuncMenu.InnerResultView
             set
             {
                 // List equality is by reference, so a new list with the same items still notifies.
-                // A null value makes the next assignment throw.
-                if (!currentTestAnswerResult.Equals(value))
+                // A null value is accepted and compared safely.
+                if (!Object.Equals(currentTestAnswerResult, value))
                 {
                     currentTestAnswerResult = value;
                     OnPropertyChanged("CurrentTestAnswerResult");
