@@ -20,7 +20,7 @@ namespace MireRa.Modules.FuncMenu.InnerResultView
     {
         private SingleBoardTestModel currentSingleBoardTestModel;
         /// <summary>
-        /// Starts as an empty list so the setter's Equals call has an instance to run on.
+        /// Starts as an empty list.
         /// </summary>
         private List<TestAnswerResult> currentTestAnswerResult = new List<TestAnswerResult>();
         private XAxisText currentXAxisText;
@@ -48,7 +48,7 @@ namespace MireRa.Modules.FuncMenu.InnerResultView
             {
                 // List equality here is by reference. Reassigning the same instance after changing
                 // it in place raises no notification, so assign a new list to refresh bound views.
-                if (!currentTestAnswerResult.Equals(value))
+                if (!Equals(currentTestAnswerResult, value))
                 {
                     currentTestAnswerResult = value;
                     OnPropertyChanged("CurrentTestAnswerResult");
