@@ -57,6 +57,7 @@ namespace MireRa.Modules.GuidePages
             if (animationTime >= 0)
             {
                 var timeAnimation = moveAnimationY(element, formY, toY, animationTime);
+                timeAnimation.BeginTime = TimeSpan.FromMilliseconds(Math.Max(waitTime, 0));
                 storyBoard.Children.Add(timeAnimation);
             }
 
