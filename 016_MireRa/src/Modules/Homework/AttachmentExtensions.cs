@@ -66,6 +66,7 @@ namespace MireRa.Modules.Homework
 			#region VARIABLE DECLARATIONS
 
 			var localFileName = attachment.GetLocalFileName();
+			var partFileName = localFileName + ".part";
 			var size = attachment.Size;
 
 			#endregion
@@ -80,9 +81,9 @@ namespace MireRa.Modules.Homework
 				// 等待动画结束
 				SpinWait.SpinUntil(Animating, 128);
 
-				var src = await httpClient.GetStreamAsync(attachment.FileUrl1);
 				var cancelled = false;
-				using (var dst = new FileStream(localFileName, FileMode.Create, FileAccess.ReadWrite, FileShare.Read))
+				using (var src = await httpClient.GetStreamAsync(attachment.FileUrl1))
+				using (var dst = new FileStream(partFileName, FileMode.Create, FileAccess.ReadWrite, FileShare.Read))
 				{
 					var received = 0;
 					var totalReceived = 0.0;
@@ -107,10 +108,12 @@ namespace MireRa.Modules.Homework
 					if (cancelled == true)
 					{
 						attachment.Percent = 0.0;
-						DeleteUnfinished(localFileName);
+						DeleteUnfinished(partFileName);
 					}
 					else if (attachment.Percent >= 1.0)
 					{
+						File.Delete(localFileName);
+						File.Move(partFileName, localFileName);
 						attachment.Percent = 1.0;
 						attachment.FileState = attachment.IsSelected ? FileState.Selected : FileState.Downloaded;
 						attachment.LocalFileName = localFileName;
@@ -119,7 +122,7 @@ namespace MireRa.Modules.Homework
 					{
 						attachment.Percent = 0.0;
 						attachment.FileState = FileState.Failed;
-						DeleteUnfinished(localFileName);
+						DeleteUnfinished(partFileName);
 					}
 				}
 			}
@@ -129,7 +132,7 @@ namespace MireRa.Modules.Homework
 				{
 					attachment.Percent = 0.0;
 					attachment.FileState = FileState.Failed;
-					DeleteUnfinished(localFileName);
+					DeleteUnfinished(partFileName);
 				}
 
 				Log.Warning(string.Format("附件“{0}”下载失败：{1}", attachment.FileUrl1, ex.ToString()));
