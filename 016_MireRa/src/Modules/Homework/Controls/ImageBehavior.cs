@@ -229,8 +229,9 @@ namespace MireRa.Modules.Homework.Controls
             }
             catch (Exception ex)
             {
-                if (task.Result != null && task.Result.Item2 != null)
+                if (!task.IsFaulted && task.Result != null && task.Result.Item2 != null)
                 {
+                    task.Result.Item2.Dispose();
                     File.Delete(task.Result.Item2.Name);
                 }
 
