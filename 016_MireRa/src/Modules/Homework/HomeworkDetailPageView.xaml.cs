@@ -540,6 +540,7 @@ namespace MireRa.Modules.Homework
                 }
 
                 View = CollectionViewSource.GetDefaultView(students);
+                View.GroupDescriptions.Clear();
                 View.GroupDescriptions.Add(new StudentGroupNameDescription(CreateGroupMapping()));
             }
         }
