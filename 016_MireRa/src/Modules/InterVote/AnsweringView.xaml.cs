@@ -24,8 +24,8 @@ namespace MireRa.Modules.InterVote
 
             et = new EffectTurn(this);
             this.Content = votingFront;
-            // Handlers are wired on Loaded, not in the constructor. Init only uses +=, so every
-            // Loaded or direct Init call adds another copy of each handler.
+            // Handlers are wired on Loaded, not in the constructor. Init removes each handler before
+            // adding it, so repeated Loaded or direct Init calls keep a single copy of each handler.
             this.Loaded += AnsweringView_Loaded;
         }
 
@@ -36,10 +36,14 @@ namespace MireRa.Modules.InterVote
 
         public void Init()
         {
+            (votingFront.DataContext as VotingFrontViewModel).OnCloseClick -= AnsweringViewModel_OnCloseClick;
             (votingFront.DataContext as VotingFrontViewModel).OnCloseClick += AnsweringViewModel_OnCloseClick;
+            (votingFront.DataContext as VotingFrontViewModel).OnStopAnswer -= AnsweringViewModel_OnStopAnswer;
             (votingFront.DataContext as VotingFrontViewModel).OnStopAnswer += AnsweringViewModel_OnStopAnswer;
+            (votingFront.DataContext as VotingFrontViewModel).OnViewDetail -= AnsweringViewModel_OnViewDetail;
             (votingFront.DataContext as VotingFrontViewModel).OnViewDetail += AnsweringViewModel_OnViewDetail;
 
+            (votingBehind.DataContext as VotingBehindViewModel).OnReturnClick -= AnsweringViewModel_OnReturnClick;
             (votingBehind.DataContext as VotingBehindViewModel).OnReturnClick += AnsweringViewModel_OnReturnClick;
         }
 
