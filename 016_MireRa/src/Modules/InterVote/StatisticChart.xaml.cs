@@ -88,6 +88,7 @@ namespace MireRa.Modules.InterVote
         private void StatisticChart_Loaded(object sender, RoutedEventArgs e)
         {
             //图表数据填充
+            this.Loaded -= StatisticChart_Loaded;
             Init(this.StatisticGrid);
         }
 
