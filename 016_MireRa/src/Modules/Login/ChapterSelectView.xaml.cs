@@ -91,8 +91,13 @@ namespace MireRa.Modules.Login
                 i = 0;
                 var obj = e.OriginalSource as FrameworkElement;
                 var chapter = obj.DataContext as TeachingChapter;
+                if (chapter == null)
+                {
+                    return;
+                }
 
                 this.tch = chapter;
+                this.chosenByPress = true;
                 this.Close();
                 if (ChapterSelected != null)
                 {
@@ -100,6 +105,8 @@ namespace MireRa.Modules.Login
                 }
             }
         }
+
+        private bool chosenByPress;
 
         TeachingChapter tch;
         public ICommand SureCommand { get; private set; }
@@ -200,8 +207,16 @@ namespace MireRa.Modules.Login
 
         private void T_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
+            if (this.chosenByPress)
+            {
+                return;
+            }
             var obj = e.OriginalSource as FrameworkElement;
             var chapter = obj.DataContext as TeachingChapter;
+            if (chapter == null)
+            {
+                return;
+            }
 
             this.tch = chapter;
             this.Close();
