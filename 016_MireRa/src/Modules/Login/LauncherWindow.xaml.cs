@@ -117,7 +117,11 @@ namespace MireRa.Modules.Login
                 // shown inside the login view first.
                 userView.Visibility = Visibility.Hidden;
                 loginView.Visibility = Visibility.Visible;
-                vprLoginView.Visibility = Visibility.Hidden;
+                if (vprLoginView.Visibility == Visibility.Visible)
+                {
+                    vprLoginView.Visibility = Visibility.Hidden;
+                    vprLoginView.Release();
+                }
 
                 var loginViewModel = this.loginView.DataContext as LoginViewModel;
                 var userCache = UserManager.Instance.UserCacheData;
@@ -146,7 +150,11 @@ namespace MireRa.Modules.Login
             {
                 userView.Visibility = Visibility.Visible;
                 loginView.Visibility = Visibility.Hidden;
-                vprLoginView.Visibility = Visibility.Hidden;
+                if (vprLoginView.Visibility == Visibility.Visible)
+                {
+                    vprLoginView.Visibility = Visibility.Hidden;
+                    vprLoginView.Release();
+                }
 
                 UserManager.Instance.UpdateStudentInfo();
                 AssociateBookManager.Instance.UpdateLocalTextBooksInfo();
