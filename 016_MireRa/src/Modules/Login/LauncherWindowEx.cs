@@ -60,6 +60,7 @@ namespace MireRa.Modules.Login
                         {
                             //目标路径
                             CoursePath = Path.Combine(GlobalConstant.MyCouserwarePath,courswarer.Id, Path.GetFileNameWithoutExtension(courswarer.FileName) + ".edux");
+                            Directory.CreateDirectory(Path.GetDirectoryName(CoursePath));
                             File.Copy(str, CoursePath, true);
                             if (courswarer.Extension != "edux")
                             {
