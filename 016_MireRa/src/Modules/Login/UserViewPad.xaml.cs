@@ -184,6 +184,12 @@ namespace MireRa.Modules.Login
         {
             netGrid.DataContext = netInformation;
 
+            // Restores the subscription dropped on unload, without doubling the one made in the
+            // constructor.
+            AppContext.EventFacade.GetEvent<SreenDisplayEvent>().Unsubscribe(SetControlStatus);
+            SetControlStatus(AppContext.EventFacade.Func<bool>("GetProjectionDisplayAvailable"));
+            AppContext.EventFacade.GetEvent<SreenDisplayEvent>().Subscribe(SetControlStatus);
+
             // Created once per load. Unloaded sets it to null, so the next load builds a new one.
             // 3000 ms is one adapter refresh every 3 s.
             if (timer == null)
