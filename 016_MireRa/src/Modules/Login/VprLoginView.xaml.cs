@@ -20,6 +20,8 @@ namespace MireRa.Modules.Login
 
         private string basePath = AppDomain.CurrentDomain.BaseDirectory;
 
+        private readonly ManualResetEvent loadDone = new ManualResetEvent(true);
+
         public VprLoginView()
         {
             this.InitializeComponent();
@@ -52,6 +54,7 @@ namespace MireRa.Modules.Login
         public void Init()
         {
             GotoPreView();
+            loadDone.Reset();
             System.Threading.ThreadPool.QueueUserWorkItem((o) =>
             {
                 bool ieVpr = VPRTool.Init();
@@ -78,7 +81,14 @@ namespace MireRa.Modules.Login
                 // Stored users are loaded on this pool thread after the panel switch is queued, on
                 // both success and failure. Loading can still be running when the panel changes.
                 string vprSettingFile = Path.Combine(this.basePath, "Users\\Vpr.Dat");
-                DatEx.LoadDataInfo("VprUser", vprSettingFile);
+                try
+                {
+                    DatEx.LoadDataInfo("VprUser", vprSettingFile);
+                }
+                finally
+                {
+                    loadDone.Set();
+                }
             });
         }
 
@@ -90,6 +100,7 @@ namespace MireRa.Modules.Login
             System.Threading.ThreadPool.QueueUserWorkItem((o) =>
             {
                 string vprSettingFile = Path.Combine(this.basePath, "Users\\Vpr.Dat");
+                loadDone.WaitOne();
                 DatEx.SaveDataInfo("VprUser", vprSettingFile);
             });
 
