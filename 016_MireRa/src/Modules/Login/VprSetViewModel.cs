@@ -243,6 +243,13 @@ namespace MireRa.Modules.Login
                                 Notify(VprSetStatus.ToCapSuccess);
                             }));
                         }
+                        else
+                        {
+                            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                            {
+                                Notify(VprSetStatus.ToCapFailed);
+                            }));
+                        }
                         #endregion
                     }
                     else
