@@ -204,7 +204,17 @@ namespace MireRa.Modules.Main
             this.IsSending = true;
             // Both arguments are built on the UI thread before the task starts, so paging or
             // changing groups during the send does not change what is sent.
-            await this.SendCore(this.GetSelectedBoardData(), this.GetSelectedStudentIDs());
+            try
+            {
+                await this.SendCore(this.GetSelectedBoardData(), this.GetSelectedStudentIDs());
+            }
+            catch (Exception)
+            {
+                // A failed send unlocks the window and keeps the selection so it can be sent again.
+                this.IsSending = false;
+                CommandManager.InvalidateRequerySuggested();
+                return;
+            }
             this.IsSending = false;
             // Empties the stored selection so CanSend stays false until groups are chosen again.
             this.selectedGroups.Clear();
