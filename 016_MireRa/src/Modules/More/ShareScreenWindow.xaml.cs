@@ -184,6 +184,11 @@ namespace MireRa.Modules.More
 			// copied into the bitmap.
 			Dispatcher.Invoke(new Action(() =>
 			{
+				if (this.image == null)
+				{
+					return;
+				}
+
 				// The back buffer matches one size, so a new bitmap is made only on the first
 				// frame or when the size changes.
 				if (this._imageSource == null || this._currentBmpWidth != width || this._currentBmpHeight != height)
@@ -195,6 +200,7 @@ namespace MireRa.Modules.More
 					this._imageSourceRect = new Int32Rect(0, 0, this._currentBmpWidth, this._currentBmpHeight);
 
 					BindingOperations.ClearBinding(this, SourceProperty);
+					this._isFirstUpdate = true;
 				}
 
 				if (this._isFirstUpdate)
