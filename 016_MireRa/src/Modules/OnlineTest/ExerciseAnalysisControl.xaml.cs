@@ -24,9 +24,12 @@ namespace MireRa.Modules.OnlineTest
 
         private void ExerciseAnalysisControl_Loaded(object sender, RoutedEventArgs e)
         {
-            // Loaded fires again whenever the control is re-added to the visual tree, so unhooking
-            // it keeps one browser per control.
-            this.Loaded -= new RoutedEventHandler(this.ExerciseAnalysisControl_Loaded);
+            // Loaded fires again whenever the control is re-added to the visual tree, so a browser
+            // is only created when none is live.
+            if (this.Browser != null)
+            {
+                return;
+            }
             // The DataContext must already be an ExerciseAnalysisControlVM, or the vm calls below
             // throw.
             this.vm = (this.DataContext as ExerciseAnalysisControlVM);
@@ -40,9 +43,11 @@ namespace MireRa.Modules.OnlineTest
 
         private void ExerciseAnalysisControl_Unloaded(object sender, RoutedEventArgs e)
         {
-            // Unhooking stops a second Unloaded from reaching the browser after it has been set to
-            // null.
-            this.Unloaded -= new RoutedEventHandler(this.ExerciseAnalysisControl_Unloaded);
+            // A second Unloaded must not reach the browser after it has been set to null.
+            if (this.Browser == null)
+            {
+                return;
+            }
             this.Browser.RemoveImageShowInWPF();
             this.Browser.Dispose();
             this.Browser = null;
