@@ -362,6 +362,7 @@ namespace MireRa.Modules.OnlineTest
                             ConfirmPopWindow popWindow = new ConfirmPopWindow(ConfirmMessageType.Error, "下载资源失败！", "关  闭");
                             popWindow.ShowDialog();
                         }));
+                        return;
                     }
                     finally
                     {
@@ -492,6 +493,11 @@ namespace MireRa.Modules.OnlineTest
                     Logger.Log.Error("写入html异常:" + ex); return;
                 }
 
+                if (_frameLoadEndHandler != null)
+                {
+                    Browser.FrameLoadEnd -= _frameLoadEndHandler;
+                    _frameLoadEndHandler = null;
+                }
                 Browser.Address = "file:///" + localHtmlFile;
 
 
@@ -605,6 +611,13 @@ namespace MireRa.Modules.OnlineTest
                         }
 
                         analysis = AddAnalyResList(ex, analysis);
+                    }
+                    else
+                    {
+                        analysis = analysis.Replace("$ANSWER$", "");
+                        analysis = analysis.Replace("$ANALYSIS$", "");
+                        analysis = analysis.Replace("$VIDEOS$", "");
+                        analysis = analysis.Replace("$AUDIOS$", "");
                     }
                 }
                 else
@@ -727,7 +740,11 @@ namespace MireRa.Modules.OnlineTest
                 }
 
 
-                Browser.FrameLoadEnd += (s, e) =>
+                if (_frameLoadEndHandler != null)
+                {
+                    Browser.FrameLoadEnd -= _frameLoadEndHandler;
+                }
+                _frameLoadEndHandler = (s, e) =>
                 {
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
@@ -738,6 +755,7 @@ namespace MireRa.Modules.OnlineTest
 
                     }));
                 };
+                Browser.FrameLoadEnd += _frameLoadEndHandler;
 
                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
@@ -747,6 +765,8 @@ namespace MireRa.Modules.OnlineTest
         }
 
 
+
+        private EventHandler<FrameLoadEndEventArgs> _frameLoadEndHandler;
 
         private TestUpdateData testUpdateData = new TestUpdateData();
         private void UpdateHtmlData(Exercise ex)
