@@ -316,6 +316,7 @@ namespace MireRa.Modules.OnlineTest.GroupPaper
                 catch (Exception ex)
                 {
                     Logger.Log.Error("写入html异常:" + ex);
+                    this.LoadingFailed();
                     return;
                 }
                 this.Browser.FrameLoadEnd -= new EventHandler<CefSharp.FrameLoadEndEventArgs>(this.Browser_FrameLoadEnd);
@@ -348,6 +349,7 @@ namespace MireRa.Modules.OnlineTest.GroupPaper
                     catch (Exception ex)
                     {
                         Logger.Log.Error("写入data异常:" + ex);
+                        this.LoadingFailed();
                         return;
                     }
                     this.Browser.FrameLoadEnd -= new EventHandler<CefSharp.FrameLoadEndEventArgs>(this.Browser_FrameLoadEnd);
@@ -357,8 +359,10 @@ namespace MireRa.Modules.OnlineTest.GroupPaper
                     Logger.Log.Info("Browser.NavigateTo: " + this.lastHtml);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.Log.Error("加载答题卡页面时出错!", ex);
+                this.LoadingFailed();
             }
         }
 
