@@ -25,6 +25,11 @@ namespace MireRa.Modules.Resource
 
             var chapterRoot = UserManager.Instance.GetAllRootTeachingChapter().FirstOrDefault(r => r.TextbookId == textbookId);
             var chapter = UserManager.Instance.GetTeachingChapterByRoot(chapterRoot, App.User).FirstOrDefault(r => r.ChapterId == chapterId);
+            if (chapter == null)
+            {
+                CommonUtils.Msg.ShowError("章节未设置!");
+                throw new ApplicationException("章节未设置!");
+            }
             //取班级
             var lastClasses = ClassManager.StudentManger.GetInstance().GetClasssByLoad(App.User, AppConfig.IsOnline);
             // Only a null list is reported, logged and thrown here. An empty list falls through to
