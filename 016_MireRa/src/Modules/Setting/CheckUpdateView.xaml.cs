@@ -35,7 +35,24 @@ namespace MireRa.Modules.Setting
                 CheckState(Update.UpdateService.CheckState);
                 Update.UpdateService.DownloadManager.ProgressChanged += DownloadManager_ProgressChanged;
                 Update.UpdateService.CheckStateChangedEvent += UpdateService_CheckStateChangedEvent;
+                this.Loaded += CheckUpdateView_Loaded;
+                this.Unloaded += CheckUpdateView_Unloaded;
             }
+        }
+
+        private void CheckUpdateView_Loaded(object sender, RoutedEventArgs e)
+        {
+            Update.UpdateService.DownloadManager.ProgressChanged -= DownloadManager_ProgressChanged;
+            Update.UpdateService.CheckStateChangedEvent -= UpdateService_CheckStateChangedEvent;
+            CheckState(Update.UpdateService.CheckState);
+            Update.UpdateService.DownloadManager.ProgressChanged += DownloadManager_ProgressChanged;
+            Update.UpdateService.CheckStateChangedEvent += UpdateService_CheckStateChangedEvent;
+        }
+
+        private void CheckUpdateView_Unloaded(object sender, RoutedEventArgs e)
+        {
+            Update.UpdateService.DownloadManager.ProgressChanged -= DownloadManager_ProgressChanged;
+            Update.UpdateService.CheckStateChangedEvent -= UpdateService_CheckStateChangedEvent;
         }
         /// <summary>
         /// Removing a handler that was never added does nothing, so this is harmless when the
