@@ -81,10 +81,10 @@ namespace MireRa.Modules.StudentManage
                         // The overlay is hidden here only when the view model is already loaded.
                         // Otherwise InitData shows its own overlay and hides it when loading
                         // finishes.
-                        if (StudentMangerViewModel.Instance.IsLoaded &&
-                            StudentMangerViewModel.Instance.Teacher.Classs != null)
+                        if (StudentMangerViewModel.Instance.IsLoaded)
                         {
-                            if (StudentMangerViewModel.Instance.Teacher.Classs.Count > 0)  //当前登录用户是否有班级信息
+                            if (StudentMangerViewModel.Instance.Teacher.Classs != null &&
+                                StudentMangerViewModel.Instance.Teacher.Classs.Count > 0)  //当前登录用户是否有班级信息
                             {
                                 ThreadPool.QueueUserWorkItem((state) => {
 
