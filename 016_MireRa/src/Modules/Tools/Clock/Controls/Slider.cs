@@ -29,7 +29,7 @@ namespace MireRa.Modules.Tools.Clock.Controls
 		/// </summary>
 		private static readonly DependencyProperty ScrollableWidthCoreProperty =
 		   DependencyProperty.Register("ScrollableWidthCore", typeof(double), typeof(Slider),
-		   new PropertyMetadata(default(double)));
+		   new PropertyMetadata(default(double), OnScrollableWidthCoreChanged));
 
 		private static readonly DependencyProperty HorizontalOffsetCoreProperty =
 		   DependencyProperty.Register("HorizontalOffsetCore", typeof(double), typeof(Slider),
@@ -157,6 +157,14 @@ namespace MireRa.Modules.Tools.Clock.Controls
 
 		#region 事件处理函数
 
+		/// <summary>当可滚动宽度改变时，按当前值同步滚动位置。</summary>
+		private static void OnScrollableWidthCoreChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			Slider slider = (Slider)d;
+			Double offset = (slider.Value - slider.Minimum) / (slider.Maximum - slider.Minimum) * (Double)e.NewValue;
+			slider.scrollViewer.ScrollToHorizontalOffset(offset);
+		}
+
 		/// <summary>当滚动位置改变时。</summary>
 		private static void OnHorizontalOffsetCoreChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
@@ -206,8 +214,8 @@ namespace MireRa.Modules.Tools.Clock.Controls
 			//将视图的值转换到滚动位置
 			Double offset = (value - minimum) / (maximum - minimum) * scrollableWidth;
 			ScrollViewer viewer = ((Slider)d).scrollViewer;
-			// The viewer is null until the template is applied, so values set earlier do not
-			// scroll.
+			// The viewer is null until the template is applied, so values set earlier are
+			// scrolled to once the scrollable width is known.
 			if (viewer != null)
 			{
 				viewer.ScrollToHorizontalOffset(offset);
