@@ -268,9 +268,11 @@ namespace MireRa.Modules.Tools.GroupScore
                 return;
             }
 
-            // New tiles copy the first tile's award image so every group shows the same icon. This
-            // needs scoreControlList to hold at least one tile.
-            var tempModel = new ScoreModel { Order = stackPanel.Children.Count + 1, Score = 0, ScoreImage = scoreControlList[0].Model.ScoreImage };
+            // New tiles copy the first tile's award image so every group shows the same icon. When
+            // no tile exists yet, the model keeps its default image.
+            var tempModel = new ScoreModel { Order = stackPanel.Children.Count + 1, Score = 0 };
+            if (scoreControlList.Count > 0)
+                tempModel.ScoreImage = scoreControlList[0].Model.ScoreImage;
 
             var scoreControl = new ScoreControl(SetGroupScoreItem, tempModel, new Thickness(12, 0, 0, 0), false);
 
@@ -402,6 +404,8 @@ namespace MireRa.Modules.Tools.GroupScore
 
             for (var i = 0; i < ClassModel.CurrentClass.Groups.Count; i++)
             {
+                if (ClassModel.CurrentClass.Groups[i] == null)
+                    continue;
                 string temp = ClassModel.CurrentClass.Groups[i].Id;
                 string temp1 = string.Empty;
                 // A group whose Id has no entry in GroupIdDic is left out of the command, and its
@@ -412,7 +416,7 @@ namespace MireRa.Modules.Tools.GroupScore
                     groupInfo1.Name = ClassModel.CurrentClass.Groups[i].Name;
                     // Relies on scoreControlList[i] lining up with Groups[i]; tiles and class
                     // groups are matched only by position.
-                    groupInfo1.Score = scoreControlList[i].Model.Score;
+                    groupInfo1.Score = scoreControlList.Count < (i + 1) ? 0 : scoreControlList[i].Model.Score;
                     groupInfo1.Id = temp1;
                     groupInfos1.Add(groupInfo1);
 
