@@ -196,6 +196,8 @@ namespace MireRa.Modules.Tools
                     }
                 }
             }
+
+            dispatcherTimer.Stop();
         }
 
         #region 远程遥控
@@ -263,6 +265,7 @@ namespace MireRa.Modules.Tools
         /// </summary>
         void GroupSelectWindow_OnClosed(object sender, EventArgs e)
         {
+            dispatcherTimer?.Stop();
             for(int i = 0; i<lg.Count; i++)
             {
                 lg[i].IsGSSelecting = false;
