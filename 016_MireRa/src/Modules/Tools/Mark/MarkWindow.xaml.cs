@@ -53,7 +53,6 @@ namespace MireRa.Modules.Tools.Mark
             mousePanel.PreviewMouseLeftButtonDown += MousePanel_MouseDown;
             mousePanel.PreviewMouseMove += MousePanel_MouseMove;
             mousePanel.PreviewMouseLeftButtonUp += MousePanel_MouseLeftButtonUp;
-            MouseInfoEvent += MainWindow_MouseInfoEvent;
             this.Closed += MarkWindow_Closed;
 
             var os = Environment.OSVersion.Version;
@@ -702,6 +701,7 @@ namespace MireRa.Modules.Tools.Mark
                 using (var imageStream = new System.IO.MemoryStream())
                 {
                     bitmapEncoder.Save(imageStream);
+                    imageStream.Position = 0;
                     int targetImageWidth = rect.Width;
                     int targetImageHeight = rect.Height;
                     // Wider images are scaled down to 1280 px, keeping the aspect ratio with
