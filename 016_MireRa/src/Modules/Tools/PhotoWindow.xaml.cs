@@ -306,7 +306,7 @@ namespace MireRa.Modules.Tools
             // Converts device pixels to WPF units. For example, one 1920-pixel screen at 150%
             // scaling gives 1920 / 1280 = 1.5, so a rectangle top at 900 becomes Top 600. Only Top
             // and Left are divided; Width and Height are used as they are.
-            double zoomScale = System.Windows.Forms.SystemInformation.VirtualScreen.Width / SystemParameters.PrimaryScreenWidth;
+            double zoomScale = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width / SystemParameters.PrimaryScreenWidth;
             screenShot.Top = rect.Top / zoomScale;
             screenShot.Left = rect.Left / zoomScale;
             screenShot.Width = rect.Width;
