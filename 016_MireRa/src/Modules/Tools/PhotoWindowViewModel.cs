@@ -552,7 +552,8 @@ namespace MireRa.Modules.Tools
                         //判断如果实物展示或预览状态时
                         if (IsPlaying)
                         {
-                            if (value.DevicesMonikerString == videoSource.Source)
+                            var currentSource = videoSource;
+                            if (currentSource != null && value.DevicesMonikerString == currentSource.Source)
                             {
                                 //播放设备与摄像头设备一致时，则不需要停止播放
                                 return;
