@@ -783,7 +783,7 @@ namespace MireRa.Modules.Tools
             {
                 if (groups != null && groups.Count > 0)
                 {
-                    var selectgroup = groups[0];
+                    var selectgroup = (listGroup.SelectedItem as GroupModel) ?? groups[0];
                     if (selectgroup != null)
                     {
                         var students = GetStudentsFromGroup(selectgroup);
