@@ -129,6 +129,8 @@ namespace MireRa.Modules.Tools.ScreenRecorder
         /// </summary>
         public void Save()
         {
+            RecordTool saving = rt;
+            rt = null;
             Task.Factory.StartNew(() =>
             {
                 Log.Info("record:save click");
@@ -138,10 +140,10 @@ namespace MireRa.Modules.Tools.ScreenRecorder
                     {
                         return;
                     }
-                    if (rt != null)
+                    if (saving != null)
                     {
                         Log.Info("record:RecordTool.StopRecord()");
-                        rt.StopRecord(false);
+                        saving.StopRecord(false);
                         App.Current.Dispatcher.Invoke(new Action(() =>
                         {
                             if (App.BoardWindow != null && (App.BoardWindow as MainWindow).WindowState != System.Windows.WindowState.Minimized)
@@ -149,11 +151,14 @@ namespace MireRa.Modules.Tools.ScreenRecorder
                                 App.BoardWindow.Restore();
                             }
                         }));
-                        rt = null;
+                        saving = null;
                     }
                     App.Default.Dispatcher.Invoke(new Action(() =>
                     {
-                        IsStarted = IsRecording = false;
+                        if (rt == null)
+                        {
+                            IsStarted = IsRecording = false;
+                        }
                     }));
                 }
                 catch (Exception ex)
@@ -162,7 +167,7 @@ namespace MireRa.Modules.Tools.ScreenRecorder
                 }
                 finally
                 {
-                    rt = null;
+                    saving = null;
                 }
             });
         }
