@@ -262,9 +262,12 @@ namespace MireRa.Modules.WorkShow
             CacheCompareTask.Clear();
             CompareTask.Clear();
             CompareTaskinit();
-            // The lookup needs _compareMode to be 2, 4 or 6, the only keys that CompareTaskinit
-            // adds.
-            CompareTask = CacheCompareTask[_compareMode];
+            // The lookup runs only when _compareMode is 2, 4 or 6, the only keys that
+            // CompareTaskinit adds.
+            if (CacheCompareTask.ContainsKey(_compareMode))
+            {
+                CompareTask = CacheCompareTask[_compareMode];
+            }
             foreach (var sqsa in Answers)
             {
                 sqsa.Isselect = false;
