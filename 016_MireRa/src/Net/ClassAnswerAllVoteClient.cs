@@ -128,6 +128,7 @@ namespace MireRa.Net
                         foreach (VoteType type in Enum.GetValues(typeof(VoteType)))
                         {
                             if (voteType.HasFlag(type)
+                                && type != VoteType.None
                                 && type != VoteType.A
                                 && type != VoteType.B)
                             {
