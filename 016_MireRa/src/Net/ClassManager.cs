@@ -1170,7 +1170,7 @@ namespace MireRa.Net
 
                     LocalNetworkStateChangedType newState = LocalNetworkStateChangedType.OnConnected;
 
-                    if (IPAddress.Loopback.ToString().Equals(GlobalNetworkParameter.HostIpInUse))
+                    if (IPAddress.Loopback.ToString().Equals(formerHostIp))
                     {
                         newState = LocalNetworkStateChangedType.OnConnected;
                     }
