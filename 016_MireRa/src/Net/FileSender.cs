@@ -232,9 +232,9 @@ namespace MireRa.Net
 
                 if (this.postFileDataThread != null)
                 {
-                    // Only a Running or Suspended thread is aborted and its reference cleared; in
-                    // any other state the field is left as is.
-                    if (this.postFileDataThread.ThreadState == ThreadState.Running || this.postFileDataThread.ThreadState == ThreadState.Suspended)
+                    // Only a live thread is aborted and its reference cleared; in any other state
+                    // the field is left as is.
+                    if (this.postFileDataThread.IsAlive)
                     {
                         this.postFileDataThread.Abort();
                         this.postFileDataThread = null;
@@ -294,12 +294,12 @@ namespace MireRa.Net
                     bool isAllFinished = true;
                     // Progress is looked up by the file's position in the model. A position with
                     // no entry shows 0 percent and 0 speed.
-                    for (byte index = 0; index < this.model.Count; index++)
+                    for (int index = 0; index < this.model.Count; index++)
                     {
-                        if (this.netFileSender.DicFileProcess.IsExsit(index))
+                        if (this.netFileSender.DicFileProcess.IsExsit((byte)index))
                         {
                             // Progress values are fractions from 0 to 1.
-                            double process = this.netFileSender.DicFileProcess[index] * 100;
+                            double process = this.netFileSender.DicFileProcess[(byte)index] * 100;
                             //MEMO:去传输大小除以传输时间得到传输速度
                             this.model[index].SendSpeed = System.Math.Round((((process - this.model[index].Percent) * this.model[index].FileSize) / 100000),2);
                             this.model[index].Percent = process;
