@@ -450,7 +450,7 @@ namespace MireRa.Net
                     }
                     catch
                     {
-                        //nothing to do
+                        examFileDataInfo = null;
                     }
                     if (examFileDataInfo != null
                         && !existMD5InHexes.Contains(examFileDataInfo.MD5InHex))
