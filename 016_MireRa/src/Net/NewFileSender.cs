@@ -115,6 +115,10 @@ namespace MireRa.Net
                         info = new FileSendInfo(fileMD5, netDataID);
                         this.fileSendInfoDic.Add(fileMD5, info);
                     }
+                    else
+                    {
+                        this.multiUdpSender.ResumeBlockTransfer(info.FileNetDataID);
+                    }
                     info.FileSendStatusDic.Add(fileManagerID, false);
                     FileInfo fi = new FileInfo(filePath);
                     this.filetransferCommand.FilesInfo.Add(new FileSendItem2 { Id = fileManagerID, IsPause = false, Name = fi.Name, Size = fi.Length, NetDataId = info.FileNetDataID, Md5 = info.FileMD5 });
