@@ -200,6 +200,8 @@ namespace MireRa.Net
                     if (screenShow == null) { Thread.Sleep(3); continue; }
 
                     if (screenShow.DataContent == null || screenShow.DataContent.Length == 0) { Thread.Sleep(3); continue; }
+                    NewStudentScreenShower shower = netStudentScreenShower;
+                    if (shower == null) { break; }
                     using (MemoryStream netTask = new MemoryStream(screenShow.DataContent, 0, screenShow.DataContent.Length))
                     {
                         switch (screenShow.DataProtocol)
@@ -213,11 +215,11 @@ namespace MireRa.Net
                                 // While paused, info and data packets are dropped rather than
                                 // held, so resuming continues with later packets only.
                                 if (isPauseShare) { break; }
-                                netStudentScreenShower.ReceiveDataForDevice(netTask.ToArray(), true);
+                                shower.ReceiveDataForDevice(netTask.ToArray(), true);
                                 break;
                             case 1009://学生屏幕数据
                                 if (isPauseShare) { break; }
-                                netStudentScreenShower.ReceiveDataForDevice(netTask.ToArray(), false);
+                                shower.ReceiveDataForDevice(netTask.ToArray(), false);
                                 break;
                             case 1008://停止学生屏幕共享
                             default:
@@ -252,7 +254,9 @@ namespace MireRa.Net
                     decodeParams = reader.ReadBytes(lengthOfDecodeParams);
 
                     Log.Info("Start ShareScreen with Init Params,DecodeWidth:" + imageWidth + ",DecodeWidth:" + imageHeight + ",Fps:" + fps);
-                    hasValidParam = netStudentScreenShower.Init(imageWidth, imageHeight, decodeParams);
+                    NewStudentScreenShower shower = netStudentScreenShower;
+                    if (shower == null) { return; }
+                    hasValidParam = shower.Init(imageWidth, imageHeight, decodeParams);
 
                     // Sharing starts only if the decoder initialised and parameter bytes were
                     // read.
@@ -273,11 +277,13 @@ namespace MireRa.Net
 
         private void StartShareScreen()
         {
+            NewStudentScreenShower shower = netStudentScreenShower;
+            if (shower == null) { return; }
             // Removing before adding keeps a single subscription however often sharing is started.
-            netStudentScreenShower.StudentShowerScreenDecoded -= OnShareScreenDecoded;
-            netStudentScreenShower.StudentShowerScreenDecoded += OnShareScreenDecoded;
+            shower.StudentShowerScreenDecoded -= OnShareScreenDecoded;
+            shower.StudentShowerScreenDecoded += OnShareScreenDecoded;
             // The size passed is width × height × 4, e.g. 1280 × 720 gives 3,686,400.
-            netStudentScreenShower.Start(imageWidth * imageHeight * 4);
+            shower.Start(imageWidth * imageHeight * 4);
             isStartShareScreen = true;
         }
 
