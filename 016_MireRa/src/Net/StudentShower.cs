@@ -354,8 +354,8 @@ namespace MireRa.Net
                 {
                     #region 包判断
 
-                    // The packet must extend past the 100-byte id field.
-                    if (data == null || data.Length <= PACKET_ID_HEAD_LENGTH)
+                    // The packet must hold the 100-byte id field and the 2-byte packet id.
+                    if (data == null || data.Length < PACKET_ID_HEAD_LENGTH + 2)
                     {
                         Thread.Sleep(3);
                         continue;
