@@ -326,7 +326,12 @@ namespace MireRa.RemoteControl
                     while (receiveUnitLength < tcpPackageHeaderLength)
                     {
                         retryCount++;
-                        receiveUnitLength += this.tcpReceiver.Client.Receive(packageHeader, receiveUnitLength, tcpPackageHeaderLength - receiveUnitLength, SocketFlags.None);
+                        int headerReceivedLength = this.tcpReceiver.Client.Receive(packageHeader, receiveUnitLength, tcpPackageHeaderLength - receiveUnitLength, SocketFlags.None);
+                        if (headerReceivedLength == 0)
+                        {
+                            break;
+                        }
+                        receiveUnitLength += headerReceivedLength;
                     }
                     if (receiveUnitLength != tcpPackageHeaderLength)
                     {
@@ -375,7 +380,7 @@ namespace MireRa.RemoteControl
                                     operationInterval / 1000,
                                     this.fileInfo.TotalByteCount / 1024,
                                     this.fileInfo.FinishedByteCount,
-                                    this.fileInfo.FinishedByteCount / operationInterval / 1.024,
+                                    this.fileInfo.FinishedByteCount / Math.Max(operationInterval, 1) / 1.024,
                                     ssidInUse
                                     ));
                                 this.Stop();
@@ -406,7 +411,7 @@ namespace MireRa.RemoteControl
                             this.Report(string.Format("BigFileReceiver文件 => 接收文件完毕，本次传输时间为{0}s, 视频大小：{1}kb，平均速度：{2}KB/s，运行网络：{3}",
                                 operationInterval / 1000, 
                                 this.fileInfo.TotalByteCount / 1024,
-                                this.fileInfo.FinishedByteCount / operationInterval / 1.024,
+                                this.fileInfo.FinishedByteCount / Math.Max(operationInterval, 1) / 1.024,
                                 ssidInUse
                                 ));
                             this.Stop();
@@ -417,6 +422,11 @@ namespace MireRa.RemoteControl
                 }
                 catch (Exception ex)
                 {
+                    BigFileInfo currentFileInfo = this.fileInfo;
+                    if (currentFileInfo == null)
+                    {
+                        break;
+                    }
                     int operationInterval = Environment.TickCount - operationStartTickCount;
                     string ssidInUse = MireRa.NetTask.GlobalNetworkParameter.HostSsidInUse;
                     if (string.IsNullOrEmpty(ssidInUse))
@@ -426,9 +436,9 @@ namespace MireRa.RemoteControl
                     Report(string.Format("BigFileReceiver文件 => 接收文件终止：{0}，本次传输时间为{1}s, 应发字节总数：{2}kb，实发字节数：{3}kb，平均速度：{4}KB/s，运行网络：{5}", 
                         ex.Message, 
                         operationInterval / 1000,
-                        this.fileInfo.TotalByteCount / 1024, 
-                        this.fileInfo.FinishedByteCount / 1024,
-                        this.fileInfo.FinishedByteCount / operationInterval / 1.024,
+                        currentFileInfo.TotalByteCount / 1024, 
+                        currentFileInfo.FinishedByteCount / 1024,
+                        currentFileInfo.FinishedByteCount / Math.Max(operationInterval, 1) / 1.024,
                         ssidInUse
                         ), ex);
                     Stop();
