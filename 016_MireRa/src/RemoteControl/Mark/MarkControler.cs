@@ -176,12 +176,16 @@ namespace MireRa.RemoteControl.Mark
                         operationReceiverServer = null;
                     }
 
-                    this.DataControler.BoardChanged -= DataControler_BoardChanged;
-                    // Taken now, because the queued window action runs after DataControler has
-                    // been set to null.
-                    BoardMarkItem board = this.DataControler.GetCurrentBoardMark();
-                    this.DataControler.Dispose();
-                    this.DataControler = null;
+                    BoardMarkItem board = null;
+                    if (this.DataControler != null)
+                    {
+                        this.DataControler.BoardChanged -= DataControler_BoardChanged;
+                        // Taken now, because the queued window action runs after DataControler has
+                        // been set to null.
+                        board = this.DataControler.GetCurrentBoardMark();
+                        this.DataControler.Dispose();
+                        this.DataControler = null;
+                    }
                     App.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         if (MarkWindow != null)
