@@ -295,7 +295,9 @@ namespace MireRa.RemoteControl
                                     if (IsTheSameTcpClient(remoteControlClient, tcpClient))
                                     {
                                         isAlive = true;
+                                        System.Net.Sockets.TcpClient oldClient = remoteControlClient;
                                         remoteControlClient = tcpClient;
+                                        oldClient.Close();
                                         isRemoteConnected = true;
                                         isRemoteOperating = false;
                                         StartRemoteControl(true);
@@ -1487,11 +1489,12 @@ namespace MireRa.RemoteControl
                         {
                             break;
                         }
+                        System.Net.Sockets.TcpClient currentClient = remoteControlClient;
                         try
                         {
                             #region 接收到空的数据包与非空包处理
                             byte[] headBytes = new byte[packageHeadLength];
-                            int haveGotLength = remoteControlClient.Client.Receive(headBytes
+                            int haveGotLength = currentClient.Client.Receive(headBytes
                                 , 0
                                 , packageHeadLength
                                 , SocketFlags.None);
@@ -1550,7 +1553,7 @@ namespace MireRa.RemoteControl
                                 }
                                 else
                                 {
-                                    byte[] cmdBytes = ReceiveCommandBytes(remoteControlClient.Client, bytesLength);
+                                    byte[] cmdBytes = ReceiveCommandBytes(currentClient.Client, bytesLength);
                                     if (cmdBytes == null)
                                     {
                                         Report("MobilePlatformController文件 => 移动端主动关闭了连接");
@@ -1569,12 +1572,18 @@ namespace MireRa.RemoteControl
                                 //SocketException (0x80004005): 您的主机中的软件中止了一个已建立的连接
                                 Report(string.Format("MobilePlatformController文件 => 接收数据失败:{0}, 错误码:{1}", exSocket.Message, exSocket.ErrorCode));
                             }
-                            StopRemoteControl();
+                            if (currentClient == remoteControlClient)
+                            {
+                                StopRemoteControl();
+                            }
                         }
                         catch (Exception ex)
                         {
                             Report(string.Format("MobilePlatformController文件 => 接收数据失败:{0}", ex.Message));
-                            StopRemoteControl();
+                            if (currentClient == remoteControlClient)
+                            {
+                                StopRemoteControl();
+                            }
                         }
                     }
                 }
@@ -1862,17 +1871,19 @@ namespace MireRa.RemoteControl
             }
             #endregion 推送画笔内容
             #region 推送附加信息
+            object boardDesignItemModelList = null;
             Application.Current.Dispatcher.Invoke((Action)delegate ()
             {
-                TeacherNotifyCommandData notifyInfo = new TeacherNotifyCommandData
-                {
-                    Command = TeacherNotifyOperType.NotifyBoardAdditionlContent,
-                    CommandParams = new { BoardDesignItemModelList = BoardDesignItemModel.GetBoardDesignItemModelList() }
-                };
-
-                string json = JsonHelper.Serialize(notifyInfo);
-                SynNotifyRemoteController(Encoding.UTF8.GetBytes(json), true);
+                boardDesignItemModelList = BoardDesignItemModel.GetBoardDesignItemModelList();
             }, null);
+            TeacherNotifyCommandData notifyInfo = new TeacherNotifyCommandData
+            {
+                Command = TeacherNotifyOperType.NotifyBoardAdditionlContent,
+                CommandParams = new { BoardDesignItemModelList = boardDesignItemModelList }
+            };
+
+            string json = JsonHelper.Serialize(notifyInfo);
+            SynNotifyRemoteController(Encoding.UTF8.GetBytes(json), true);
             #endregion 推送附加信息
         }
 
