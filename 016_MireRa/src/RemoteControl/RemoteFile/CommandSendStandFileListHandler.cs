@@ -84,7 +84,7 @@ namespace MireRa.RemoteControl.RemoteFile
         private void Session_Closed(SocketSession obj)
         {
             obj.Closed -= Session_Closed;
-            if (obj.CloseReason != SocketCloseReason.None)
+            if (obj.CloseReason != SocketCloseReason.None && fileInfoList != null)
             {
                 fileInfoList.IsError = obj.CloseReason != SocketCloseReason.ConnectionReset;
                 fileInfoList.IsCancelled = (obj.CloseReason == SocketCloseReason.ConnectionReset);
