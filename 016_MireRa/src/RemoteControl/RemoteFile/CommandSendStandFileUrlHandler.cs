@@ -121,6 +121,10 @@ namespace MireRa.RemoteControl.RemoteFile
                                         System.Threading.Thread.Sleep(0);
                                     }
                                 }
+                                if (sumCount != totalBytes)
+                                {
+                                    isOk = false;
+                                }
                                 stream.Close();
                             }
                             webResponse.Close();
