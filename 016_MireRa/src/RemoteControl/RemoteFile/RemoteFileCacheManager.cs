@@ -144,7 +144,7 @@ namespace MireRa.RemoteControl.RemoteFile
             {
                 Directory.CreateDirectory(dir);
             }
-            return Path.Combine(dir, filename);
+            return Path.Combine(dir, Path.GetFileName(filename));
         }
 
         /// <summary>
