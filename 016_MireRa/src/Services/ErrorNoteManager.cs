@@ -136,8 +136,7 @@ namespace MireRa.Services
 
         #region "工具方法"
         /// <summary>
-        /// Pairs are joined in dictionary enumeration order, and values are inserted as they are,
-        /// without URL encoding.
+        /// Pairs are joined in dictionary enumeration order, and values are URL encoded as UTF-8.
         /// </summary>
         private static string parseParameters(Dictionary<string, string> parameters)
         {
@@ -146,7 +145,7 @@ namespace MireRa.Services
             {
                 foreach (KeyValuePair<string, string> item in parameters)
                 {
-                    result += item.Key + "=" + item.Value + "&";
+                    result += item.Key + "=" + HttpUtility.UrlEncode(item.Value, Encoding.UTF8) + "&";
                 }
                 // Drops the trailing separator, so "a=1&b=2&" becomes "a=1&b=2".
                 result = result.LastIndexOf("&") == result.Length - 1 ? result.Substring(0, result.Length - 1) : result;
