@@ -103,9 +103,9 @@ namespace MireRa.ClassManager.Model
         public string PenNumber {
             get { return _pendNumber; }
             set {
-                // Assigning null is accepted once, after which the next assignment throws because
-                // the stored value is null.
-                if (!_pendNumber.Equals(value)) {
+                // Assigning null is accepted, and later assignments still work when the stored
+                // value is null.
+                if (!string.Equals(_pendNumber, value)) {
          
 
                     _pendNumber = value;
