@@ -184,7 +184,7 @@ namespace MireRa.ClassManager.ViewModel
                     if (!IsNew)
                     {
                         CancelEdit();
-                        NewStudents.Clear();
+                        NewStudentsCount = 0;
                     }
                 });
             }
