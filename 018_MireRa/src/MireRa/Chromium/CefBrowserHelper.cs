@@ -28,8 +28,13 @@ namespace MireRa.Chromium
                     code = code.Replace(decode[i], encode[i]);
                 }
 
-                // Finds the first occurrence of the name as plain text anywhere in the string.
+                // Finds the first occurrence of the name that starts a parameter and is followed by '='.
                 int index = code.IndexOf(pName);
+                while (index >= 0 && !((index == 0 || code[index - 1] == '&' || code[index - 1] == '?')
+                    && (index + pName.Length == code.Length || code[index + pName.Length] == '=')))
+                {
+                    index = code.IndexOf(pName, index + 1);
+                }
                 if (index < 0)
                 {
                     return null;
