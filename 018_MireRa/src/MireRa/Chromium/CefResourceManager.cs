@@ -59,13 +59,16 @@ namespace MireRa.Chromium
             // Tries the given Uri first, then one rebuilt from its string as RelativeOrAbsolute,
             // matching how entries loaded from disk were created.
             Uri relativeUri = new Uri(uri.ToString(), UriKind.RelativeOrAbsolute);
-            if (ImageResourceDict.ContainsKey(uri))
+            lock (lockObj)
             {
-                return ImageResourceDict[uri];
-            }
-            else if(ImageResourceDict.ContainsKey(relativeUri))
-            {
-                return ImageResourceDict[relativeUri];
+                if (ImageResourceDict.ContainsKey(uri))
+                {
+                    return ImageResourceDict[uri];
+                }
+                else if(ImageResourceDict.ContainsKey(relativeUri))
+                {
+                    return ImageResourceDict[relativeUri];
+                }
             }
             return null;
         }
