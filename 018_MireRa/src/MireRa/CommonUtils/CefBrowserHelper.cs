@@ -91,9 +91,9 @@ namespace MireRa.CommonUtils
                         {
                             if (tempName == pName)
                                 continue;
-                            // IndexOf finds the first occurrence only; a later matching "&name" at
-                            // this position is not recognised and is copied into the value.
-                            if (str.IndexOf("&"+tempName) == startIndex)
+                            // The search starts at this position, so only an "&name" beginning
+                            // exactly here counts as a separator.
+                            if (str.IndexOf("&"+tempName, startIndex) == startIndex)
                             {
                                 flag = true;
                                 break;
