@@ -92,15 +92,17 @@ namespace MireRa.CommonUtils
             //如果在字典中没有找到的话，格式可能为www.baidu.com/img/dong_f4154e6508cc0d60c0e7cecf1bf7b37b.gif
             //这里要通过ToString再生成一个不带协议头的Uri，然后再尝试获取一遍
             Uri strUri = new Uri(uri.ToString(), UriKind.RelativeOrAbsolute);
-            // The dictionary is read here without taking lockObj, while SetFileUri writes under
-            // it.
-            if(ImageResourceDict.ContainsKey(uri))
+            // The dictionary is read here under lockObj, the same lock SetFileUri writes under.
+            lock (lockObj)
             {
-                return ImageResourceDict[uri];
-            }
-            if(ImageResourceDict.ContainsKey(strUri))
-            {
-                return ImageResourceDict[strUri];
+                if(ImageResourceDict.ContainsKey(uri))
+                {
+                    return ImageResourceDict[uri];
+                }
+                if(ImageResourceDict.ContainsKey(strUri))
+                {
+                    return ImageResourceDict[strUri];
+                }
             }
             return null;
         }
