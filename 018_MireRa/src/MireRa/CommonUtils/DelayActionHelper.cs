@@ -55,8 +55,8 @@ namespace MireRa.CommonUtils {
             }
             lock (LockObj) {
                 ObjList[key].Action = action;
+                ObjList[key].Sources.Enqueue(obj);
             }
-            ObjList[key].Sources.Enqueue(obj);
         }
 
         /// <summary>
@@ -80,10 +80,12 @@ namespace MireRa.CommonUtils {
                     if (result) {
                         model.Action?.Invoke(converter);
                     }
-                    // Cleared after every drain, so queued values fire only once; the next
+                    // Cleared after a drain that leaves nothing queued, so queued values fire only once; the next
                     // DelayAction call sets the action again.
                     lock (LockObj) {
-                        model.Action = null;
+                        if (model.Sources.IsEmpty) {
+                            model.Action = null;
+                        }
                     }
                 }
             }
