@@ -185,7 +185,10 @@ namespace MireRa.CommonUtils
                 DrawingGroup cdg = _currentDrawingGroup.Clone();
                 _currentDrawingGroup = new DrawingGroup();
                 _currentDrawingGroup.Children.Add(cdg);
-                _currentDrawingGroup.Children.Add(drawing);
+                if (drawing != null)
+                {
+                    _currentDrawingGroup.Children.Add(drawing);
+                }
             }
             return _currentDrawingGroup;
         }
@@ -359,11 +362,11 @@ namespace MireRa.CommonUtils
                     else
                     {
                         // Drawing goes to the UI thread asynchronously; the previous point is read
-                        // when that work runs, by which time it may already be updated.
+                        // before the work is queued.
+                        Point previousPoint = new Point(device.currentX, device.currentY);
                         Application.Current.Dispatcher.BeginInvoke(new Action(() => {
                             var dv = new DrawingVisual();
                             DrawingContext dc = dv.RenderOpen();
-                            Point previousPoint = new Point(device.currentX, device.currentY);
                             dc.DrawLine(p, previousPoint, currentPoint);
                             dc.Close();
                             this._currentDrawingGroup.Children.Add(dv.Drawing);
