@@ -53,7 +53,7 @@ namespace MireRa.CommonUtils
 
         public static void SetIsFirstItem(DependencyObject obj, bool value)
         {
-            obj.SetValue(IsFirstItemProperty, value);
+            obj.SetValue(IsFirstItemPropertyKey, value);
         }
 
         private static readonly DependencyPropertyKey IsLastItemPropertyKey =
@@ -68,7 +68,7 @@ namespace MireRa.CommonUtils
 
         public static void SetIsLastItem(DependencyObject obj, bool value)
         {
-            obj.SetValue(IsLastItemProperty, value);
+            obj.SetValue(IsLastItemPropertyKey, value);
         }
     }
 }
