@@ -22,7 +22,7 @@ namespace MireRa.CommonUtils.LocalDbManage
         //mp3，wav，wma，m4a
         //tir，tir1
         //swf
-        private static string[] Exts_Image = { "JPG", "BMP", "PNG", "GIF" };
+        private static string[] Exts_Image = { "JPG", "JPEG", "BMP", "PNG", "GIF" };
         private static string[] Exts_Doc = { "DOC", "DOCX", "XLS", "XLSX", "PPT", "PPTX", "TXT", "PDF" };
         public static string[] Exts_Video = { "FLV", "AVI", "WMV", "MP4", "ASF" };
         public static string[] Exts_Audio = { "MP3", "WMA", "WAV", "M4A" };
