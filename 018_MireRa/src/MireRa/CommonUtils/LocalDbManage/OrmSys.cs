@@ -113,13 +113,13 @@ namespace MireRa.CommonUtils.LocalDbManage
         }
 
         /// <summary>
-        /// Uses the class's short name as the table name, e.g. "A.B.Lesson" becomes "Lesson",
-        /// ignoring TableOrmAttribute.TableName.
+        /// Uses TableOrmAttribute.TableName as the table name, or the class's short name when it is
+        /// empty, e.g. "A.B.Lesson" becomes "Lesson".
         /// </summary>
         public static List<T> Serialize<T>() where T : class, new()
         {
-            var typeName = typeof(T).ToString();
-            var tableName = typeName.Substring(typeName.LastIndexOf('.') + 1, typeName.Length - typeName.LastIndexOf('.') - 1);
+            var attr = (TableOrmAttribute)Attribute.GetCustomAttribute(typeof(T), typeof(TableOrmAttribute));
+            var tableName = attr != null && !string.IsNullOrEmpty(attr.TableName) ? attr.TableName : typeof(T).Name;
             var dt = SqlLiteHelper.ExecuteDataTable($"select * from {tableName} ");
             return Serialize<T>(dt);
         }
