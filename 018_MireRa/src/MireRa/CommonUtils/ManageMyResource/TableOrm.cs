@@ -108,7 +108,7 @@ namespace MireRa.CommonUtils.ManageMyResource
         {
             var files = new List<string>();
             var values = new List<string>();
-            ColumnOrms.Where(x => !x.Column.IsAutoAdd || !x.Column.IsEntityKey).ToList().ForEach(x =>
+            ColumnOrms.Where(x => !x.Column.IsAutoAdd).ToList().ForEach(x =>
             {
                 //字符串 为 null 并且 DefaultString 为空时 则落库NULL字段值
                 if (x.GetValue(data) != null || !string.IsNullOrWhiteSpace(x.Column.DefaultString))
