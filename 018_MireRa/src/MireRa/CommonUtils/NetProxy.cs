@@ -248,7 +248,7 @@ namespace MireRa.CommonUtils
                 }
                 IsAdd = true;
                 builder.Append("password=");
-                builder.Append(password);
+                builder.Append(Uri.EscapeDataString(password));
             }
             else
             {
@@ -609,7 +609,7 @@ namespace MireRa.CommonUtils
                 }
                 IsAdd = true;
                 builder.Append("keywords=");
-                builder.Append(keywords);
+                builder.Append(Uri.EscapeDataString(keywords));
             }
             
             if (currentpage != -1)
