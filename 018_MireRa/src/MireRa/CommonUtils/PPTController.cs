@@ -1150,9 +1150,12 @@ namespace MireRa.CommonUtils
         {
             // Both lists are cleared and rebuilt on each call; any reference taken from them
             // earlier is cleared too.
-            PPTList.Clear();
-            PPTList_Show.Clear();
-            EnumWindows(EnumWindow_GetPPTWindow, ""); //统计Process的资源管理器里所有窗口
+            lock (ob)
+            {
+                PPTList.Clear();
+                PPTList_Show.Clear();
+                EnumWindows(EnumWindow_GetPPTWindow, ""); //统计Process的资源管理器里所有窗口
+            }
         }
         #endregion 刷新所有PPT窗口
 
