@@ -100,7 +100,7 @@ namespace MireRa.CommonUtils
         /// </summary>
         private void WorkThreadEntry()
         {
-            while (this.isRunning)
+            while (this.isRunning && object.ReferenceEquals(this.workThread, Thread.CurrentThread))
             {/* // 得到执行开始时间 */
                 int beginTimePoint = System.Environment.TickCount;
                 try
