@@ -1467,6 +1467,7 @@ namespace MireRa.CommonUtils
             catch (Exception ex)
             {
                 Logger.Log.Error("创建图片对象异常：" + ex);
+                bitmapImage = null;
             }
             return bitmapImage;
         }
