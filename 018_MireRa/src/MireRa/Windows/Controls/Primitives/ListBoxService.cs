@@ -104,10 +104,10 @@ namespace MireRa.Windows.Controls.Primitives
             {
                 bool isAllSelected = listBox.SelectedItems.Count == listBox.Items.Count;
 
-                // A single-item change that completes or breaks full selection updates the guard
-                // first, so the callback does not unselect everything when one item is deselected.
+                // A change that completes (one item added) or breaks (any items removed) full selection
+                // updates the guard first, so the callback does not unselect everything when items are deselected.
                 if (isAllSelected && e.AddedItems.Count == 1) SetCanUnselectAll(listBox, true);
-                else if (!isAllSelected && e.RemovedItems.Count == 1) SetCanUnselectAll(listBox, false);
+                else if (!isAllSelected && e.RemovedItems.Count > 0) SetCanUnselectAll(listBox, false);
 
                 listBox.SetCurrentValue(IsSelectedAllProperty, isAllSelected);
             }
