@@ -13,7 +13,7 @@ namespace MireRa.Windows.Controls
         {
             // The item itself is the resource key, looked up from the container outward. A missing
             // key yields null, so the default template is used.
-            return (DataTemplate)((FrameworkElement)container).TryFindResource(item);
+            return item == null ? null : (DataTemplate)((FrameworkElement)container).TryFindResource(item);
         }
     }
 }
