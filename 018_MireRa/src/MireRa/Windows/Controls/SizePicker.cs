@@ -244,12 +244,12 @@ namespace MireRa.Windows.Controls
 
                 if (edgeFlags.Contains(EdgeFlags.Bottom)) height += e.VerticalChange;
 
-                // The size is held between minSize and the control's current size.
+                // The size is held between minSize and the room from the offset to the control's edge.
                 if (width < minSize) AdjustedWidth = minSize;
-                else AdjustedWidth = Math.Min(width, ActualWidth);
+                else AdjustedWidth = Math.Min(width, ActualWidth - Math.Max(0, offsetX));
 
                 if (height < minSize) AdjustedHeight = minSize;
-                else AdjustedHeight = Math.Min(height, ActualHeight);
+                else AdjustedHeight = Math.Min(height, ActualHeight - Math.Max(0, offsetY));
             }
 
             ConstrainToBounds(offsetX, offsetY);
