@@ -109,7 +109,7 @@ namespace MireRa.Windows.Ink
             memoryStream?.Close();
             memoryStream = null;
             drawingVisual = null;
-            inkCanvas = null;
+            AssociatedObject.Visual = null;
             base.OnDetaching();
         }
         private void OnDataChanged(object newValue)
@@ -142,7 +142,7 @@ namespace MireRa.Windows.Ink
                                 // to a full replacement.
                                 if (strokes.Count >= count && count > 0)
                                 {
-                                    for (int i = 0; i < lastDataChangedCounts.Count() - 1; i++)
+                                    for (int i = 0; i < lastDataChangedCounts.Count(); i++)
                                     {
                                         if (strokes[i].StylusPoints.Count != lastDataChangedCounts[i])
                                         {
