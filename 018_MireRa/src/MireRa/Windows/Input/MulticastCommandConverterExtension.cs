@@ -54,9 +54,9 @@ namespace MireRa.Windows.Input
                     }
                     return false;
                 case CanExecuteMode.First:
-                    // With no commands, null is passed on and the call throws
-                    // NullReferenceException.
-                    return CanExecute(this.commands.FirstOrDefault(), parameter);
+                    // With no commands, First returns false.
+                    var first = this.commands.FirstOrDefault();
+                    return first != null && CanExecute(first, parameter);
                 default:
                     throw new NotSupportedException();
             }
