@@ -29,10 +29,10 @@ namespace MireRa.Windows.Media.Imaging
         /// </summary>
         static ImageSourceService()
         {
-            // The static constructor sets this process-wide for all ServicePointManager
-            // connections, replacing whatever the process had set, the first time this type is
-            // used.
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+            // The static constructor adds TLS 1.2 process-wide for all ServicePointManager
+            // connections, keeping whatever the process had set, the first time this type is
+            // used; the system default is left as it is.
+            if (ServicePointManager.SecurityProtocol != 0) ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls12;
         }
         /// <summary>
         /// 获取当前图像要设置的依赖属性。
@@ -132,7 +132,7 @@ namespace MireRa.Windows.Media.Imaging
                 // Nothing is applied until Property names a target property. For a source that is
                 // not downloading, Property must therefore be set before Original. SetCurrentValue
                 // leaves existing bindings on the target in place.
-                if (sender is ImageSource image && target.GetProperty() is DependencyProperty property)
+                if (ReferenceEquals(target.GetOriginal(), source) && sender is ImageSource image && target.GetProperty() is DependencyProperty property)
                 {
                     target.SetCurrentValue(property, image);
                 }
