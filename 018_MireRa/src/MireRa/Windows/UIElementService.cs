@@ -277,14 +277,14 @@ namespace MireRa.Windows
                 var newValue = e.NewValue as bool[];
                 if (newValue != null)
                 {
-                    // Each changed device writes the flag in turn, so the last changed index wins;
-                    // for example, with old [T,F,F] and new [F,T,F], the mouse index is unchanged,
-                    // the stylus sets true, and the result is true.
+                    // Any changed device rewrites the flag as true when any device is over;
+                    // for example, with old [T,F,F] and new [F,T,F], the stylus is over, and the
+                    // result is true.
                     for (int i = 0; i < 3; i++)
                     {
                         if (oldValue[i] != newValue[i])
                         {
-                            if (newValue[i])
+                            if (newValue.Contains(true))
                             {
                                 d.SetValue(AreAnyDeviceOverPropertyKey, BooleanBoxes.TrueBox);
                             }
