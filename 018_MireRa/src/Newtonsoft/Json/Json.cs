@@ -100,6 +100,10 @@ namespace Newtonsoft.Json
                 {
                     return i != 0 ? BooleanBoxes.TrueBox : BooleanBoxes.FalseBox;
                 }
+                else if (value is bool b)
+                {
+                    return b ? BooleanBoxes.TrueBox : BooleanBoxes.FalseBox;
+                }
                 else
                     return BooleanBoxes.FalseBox;
             }
