@@ -290,9 +290,8 @@ namespace Sqlite
 
         public void Put(string key, byte[] bytes)
         {
-            // Plain insert: putting an existing key throws on the primary key instead of replacing
-            // the data.
-            _db.Insert(new ObjectModel(key, bytes));
+            // Insert or replace: putting an existing key replaces the stored data.
+            _db.Connection.InsertOrReplace(new ObjectModel(key, bytes));
         }
 
         public void Delete(string key)
