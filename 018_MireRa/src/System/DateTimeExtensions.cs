@@ -35,9 +35,9 @@ namespace System
         /// <returns></returns>
         public static DateTime SecondsToDateTime(this long seconds)
         {
-            // Adds the seconds to a local 1970 converted once at today's offset, so DST changes
-            // between then and the target are not applied.
-            return TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1)).AddSeconds(seconds);
+            // Adds the seconds to the UTC epoch, then converts to local time using the offset
+            // in effect at the target date.
+            return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(seconds).ToLocalTime();
         }
     }
 }
