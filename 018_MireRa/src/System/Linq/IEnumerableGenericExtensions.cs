@@ -223,7 +223,7 @@ namespace System.Linq
             // Indexes come from single bytes (0 to 255) taken modulo the number of alternatives.
             // Only the first 256 alternatives can ever be picked, and at most 256 new items are
             // drawn.
-            int length = Math.Min(alternativesCount, Math.Min(256, count));
+            int length = Math.Min(alternatives.Take(256).Except(results, comparer).Count(), Math.Min(256, count));
             using (RandomNumberGenerator random = RandomNumberGenerator.Create())
             {
                 // Four bytes per wanted item give spare draws to cover repeats. The buffer is
@@ -239,9 +239,9 @@ namespace System.Linq
                         // Example: byte 200 with 7 alternatives picks index 200 % 7 = 4. ElementAt
                         // re-enumerates alternatives when it is not a list.
                         TSource item = alternatives.ElementAt(randomNumber % alternativesCount);
-                        // Reserved items and earlier picks are skipped. List.Contains compares
-                        // them with the default equality of TSource.
-                        if (results.Contains(item))
+                        // Reserved items and earlier picks are skipped. Contains compares
+                        // them with comparer.
+                        if (results.Contains(item, comparer))
                             continue;
 
                         results.Add(item);
