@@ -13,6 +13,10 @@ namespace MireRa.DrawingBoard.BasicElements.BasicControl
         /// </summary>
         protected override void OnTextInput(TextCompositionEventArgs e)
         {
+            if (!this.Selection.IsEmpty)
+            {
+                this.Selection.Text = string.Empty;
+            }
             var forward = this.CaretPosition.GetInsertionPosition(LogicalDirection.Forward);
             // The Run is inserted at the caret immediately, even when neither data context matches
             // and the font is left unset.
