@@ -21,6 +21,8 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls {
 
         private int _total;
 
+        private string _stoppedMovie;
+
         private AxShockwaveFlash axShockwaveFlash;
 
         /// <summary>
@@ -171,6 +173,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls {
         public void LoadMovie(string strPath) {
             try {
                 this.FlashPlayerLoad();
+                _isDispose = false;
                 // InitSuccess is set before the movie is assigned, so a failing assignment resets
                 // it to false.
                 _initSuccess = true;
@@ -184,6 +187,9 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls {
 
         public void Play() {
             try {
+                if (this.axShockwaveFlash == null && _stoppedMovie != null) {
+                    LoadMovie(_stoppedMovie);
+                }
                 if (this.axShockwaveFlash != null) {
                     _isDispose = false;
                     axShockwaveFlash.ScaleMode = 0;
@@ -199,10 +205,12 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls {
             try {
                 if (this.axShockwaveFlash != null && !_isDispose) {
                     // Stop also disposes the hosted control. The flag makes a repeated Stop do
-                    // nothing until Play clears it.
+                    // nothing until Play or LoadMovie clears it.
                     _isDispose = true;
+                    _stoppedMovie = axShockwaveFlash.Movie;
                     axShockwaveFlash.Stop();
                     axShockwaveFlash.Dispose();
+                    axShockwaveFlash = null;
                 }
             }
             catch (Exception ex) {
@@ -272,6 +280,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls {
             // After Clear, only the CurrentFrameNum getter, Play and Stop check for a null
             // control. The other members expect it to exist.
             axShockwaveFlash = null;
+            _stoppedMovie = null;
         }
 
         public void AllowFullScreen() {
