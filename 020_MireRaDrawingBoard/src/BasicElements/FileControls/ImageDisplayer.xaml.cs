@@ -387,9 +387,10 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls {
         }
 
         private static object CoerceAngle(DependencyObject d, object baseValue) {
-            // Negative angles fold onto their absolute value, then round down to a right angle:
-            // 135 gives 90, 400 gives 0, -100 gives 90.
-            var num = Math.Abs((double) baseValue % 360);
+            // Negative angles wrap into the range 0 to 360, then round down to a right angle:
+            // 135 gives 90, 400 gives 0, -100 gives 180.
+            var num = (double) baseValue % 360;
+            if(num < 0) num += 360;
             if(num >= 270) return 270.0;
             if(num >= 180) return 180.0;
             if(num >= 90) return 90.0;
