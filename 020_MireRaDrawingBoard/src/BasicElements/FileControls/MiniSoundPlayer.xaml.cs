@@ -320,6 +320,8 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls
             SwitchStatus(false);
             this.timeSlider.Value = 0;
             this.timeShower.CurrentTime = 0;
+            if (mediaPlayerMain != null)
+                mediaPlayerMain.Position = TimeSpan.Zero;
             // Loop mode starts the clip again through the same path as a play click.
             if (isloop)
                 AutoPlayMode(false);
