@@ -200,12 +200,19 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls
             /// </summary>
             public async void InitializeEditorAsync()
             {
-                var chromium = scriptHost.Chromium;
-                var context = await NetPadService.GetCodeAsync(scriptHost.UserID, scriptHost.RealName);
-                // JsonConvert.ToString yields a quoted, escaped JS string literal. The flag is
-                // written as lowercase true/false because C# bool prints "True".
-                chromium.ExecuteScriptAsync(
-                        $"netPad.initializeEditor({JsonConvert.ToString(context)}, {(scriptHost.AllowEdit ? "true" : "false")}, {scriptHost.ID});");
+                try
+                {
+                    var chromium = scriptHost.Chromium;
+                    var context = await NetPadService.GetCodeAsync(scriptHost.UserID, scriptHost.RealName);
+                    // JsonConvert.ToString yields a quoted, escaped JS string literal. The flag is
+                    // written as lowercase true/false because C# bool prints "True".
+                    chromium.ExecuteScriptAsync(
+                            $"netPad.initializeEditor({JsonConvert.ToString(context)}, {(scriptHost.AllowEdit ? "true" : "false")}, {scriptHost.ID});");
+                }
+                catch (Exception ex)
+                {
+                    Log.Error("初始化“网络画板”编辑器时发生错误：", ex);
+                }
             }
 
             /// <summary>
@@ -332,7 +339,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls
 
                 designerItem.Width = tempRect.Width;
                 designerItem.Height = tempRect.Height;
-                min_ZIndex = designerItem.ItemArrangementModel.ZIndex;
+                designerItem.ItemArrangementModel.ZIndex = min_ZIndex;
 
                 #region 大小及层级设置同比例
                 // Records the tile size of 300×342 back into the model.
