@@ -62,7 +62,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls.View
 
         private string getFileName(string path)
         {
-            string name = System.IO.Path.GetFileName(path);
+            string name = System.IO.Path.GetFileName(path) ?? string.Empty;
             if (name.LastIndexOf("@") > 0)
             {
                 return name.Substring(0, name.LastIndexOf("@")) + System.IO.Path.GetExtension(path);
@@ -80,7 +80,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls.View
         {
             string iconPath = "../../Images/ResourceUpload/ResType/{0}.png";
             string extension = System.IO.Path.GetExtension(fileName);
-            switch (extension.ToUpper().TrimStart('.'))
+            switch ((extension ?? string.Empty).ToUpper().TrimStart('.'))
             {
                 case "TXT":
                     return new BitmapImage(new Uri(string.Format(iconPath, "txt"), UriKind.Relative));
