@@ -384,6 +384,11 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls
                
                 // Every start builds a fresh FlashPlayer and swaps it into Host1, so each play
                 // reloads MediaSource instead of resuming the previous instance.
+                if (mainflashplayer != null)
+                {
+                    mainflashplayer.Stop();
+                    mainflashplayer.Clear();
+                }
                 mainflashplayer = new FlashPlayer();
 
                 //先判断mainplayer是否初始化成功。
@@ -431,6 +436,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls
         {
             mainflashplayer.Stop();
             SwitchStatus(false);
+            IsNotPlaying = true;
         }
         /// <summary>
         /// 重播按钮
@@ -464,6 +470,10 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls
 
             // Zoom uses the smaller of the two ratios. For example, 400x300 to 800x450 gives 2 and
             // 1.5, so the zoom is 150.
+            if (oldsize.Width == 0 || oldsize.Height == 0)
+            {
+                return;
+            }
             double wr = newsize.Width / oldsize.Width;
             double hr = newsize.Height / oldsize.Height;
 
@@ -657,12 +667,15 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls
         #endregion
         private void dragThumb_PreviewMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            // Playback starts only when stopped, but the flag flips either way.
+            // Playback starts only when stopped, and the flag changes only then.
             if (IsNotPlaying)
             {
                 this.SwitchStatus(true);
+                if (mainflashplayer.InitSuccess)
+                {
+                    IsNotPlaying = false;
+                }
             }
-            IsNotPlaying = !IsNotPlaying;
         }
 
         public void Selected()
@@ -1115,11 +1128,11 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls
 
         public void PlayOrStopByRemote(bool isplay)
         {
-            // After a successful init the flag is toggled, not set from isplay.
+            // After a successful init the flag is set from isplay.
             SwitchStatus(isplay);
             if (mainflashplayer.InitSuccess)
             {
-                IsNotPlaying = !IsNotPlaying;
+                IsNotPlaying = !isplay;
             }
         }
         /// <summary>
