@@ -146,7 +146,7 @@ namespace MireRa.DrawingBoard.BasicElements.PlateControls.View
 
                             mainRichTextBox.SetValue(Block.TextAlignmentProperty, alignment);
 
-                            mainRichTextBox.Document = (FlowDocument)XamlReader.Load(XmlReader.Create(new StringReader(propertyItem.Element("Content").Value)));
+                            mainRichTextBox.Document = (FlowDocument)LoadDocumentXaml(propertyItem.Element("Content").Value);
 
                             if (item.Attribute("IsPlateControlCopy").Value == "false" && item.Attribute("IsPresent") != null && item.Attribute("IsPresent").Value == "false")
                             {
@@ -196,7 +196,7 @@ namespace MireRa.DrawingBoard.BasicElements.PlateControls.View
                             }
                             else
                             {
-                                viewModel.PlateControlModel.TextFontModel = (FontModel)XamlReader.Load(XmlReader.Create(new StringReader(propertyItem.Element("FontModel").Value)));
+                                viewModel.PlateControlModel.TextFontModel = (FontModel)LoadDocumentXaml(propertyItem.Element("FontModel").Value);
                             }
 
                             if (propertyItem.Element("StylesItemModels") != null)
@@ -205,7 +205,7 @@ namespace MireRa.DrawingBoard.BasicElements.PlateControls.View
                             }
                             else
                             {
-                                viewModel.PlateControlModel.StylesItemModel = (StylesItemModel)XamlReader.Load(XmlReader.Create(new StringReader(propertyItem.Element("StylesItemModel").Value)));
+                                viewModel.PlateControlModel.StylesItemModel = (StylesItemModel)LoadDocumentXaml(propertyItem.Element("StylesItemModel").Value);
                             }
 
                             uc.Content = newPlateTextControl;
@@ -225,7 +225,7 @@ namespace MireRa.DrawingBoard.BasicElements.PlateControls.View
                                 }
                                 else
                                 {
-                                    viewModel.PlateControlModel.TextFontModel = (FontModel)XamlReader.Load(XmlReader.Create(new StringReader(propertyItem.Element("FontModel").Value)));
+                                    viewModel.PlateControlModel.TextFontModel = (FontModel)LoadDocumentXaml(propertyItem.Element("FontModel").Value);
                                 }
                                 uc.Content = newPlateFileControl;
                             }
@@ -241,6 +241,51 @@ namespace MireRa.DrawingBoard.BasicElements.PlateControls.View
             uc.DataContext = viewModel;
 
             return uc;
+        }
+
+        internal static object LoadDocumentXaml(string xaml)
+        {
+            using (XmlReader xmlReader = XmlReader.Create(new StringReader(xaml)))
+            using (System.Xaml.XamlXmlReader xamlReader = new System.Xaml.XamlXmlReader(xmlReader, XamlReader.GetWpfSchemaContext()))
+            {
+                System.Xaml.XamlNodeList nodes = new System.Xaml.XamlNodeList(xamlReader.SchemaContext);
+                while (xamlReader.Read())
+                {
+                    if (xamlReader.NodeType == System.Xaml.XamlNodeType.StartObject && !IsAllowedDocumentType(xamlReader.Type))
+                    {
+                        throw new XamlParseException("Type not allowed in document content.");
+                    }
+                    if (xamlReader.NodeType == System.Xaml.XamlNodeType.StartMember && xamlReader.Member == System.Xaml.XamlLanguage.FactoryMethod)
+                    {
+                        throw new XamlParseException("Directive not allowed in document content.");
+                    }
+                    nodes.Writer.WriteNode(xamlReader);
+                }
+                nodes.Writer.Close();
+                return XamlReader.Load(nodes.GetReader());
+            }
+        }
+
+        private static bool IsAllowedDocumentType(System.Xaml.XamlType xamlType)
+        {
+            Type t = xamlType == null ? null : xamlType.UnderlyingType;
+            if (t == null || t.Namespace == null)
+            {
+                return false;
+            }
+            if (t.IsPrimitive || t == typeof(string) || t == typeof(NullExtension) || t == typeof(FontModel) || t == typeof(StylesItemModel))
+            {
+                return true;
+            }
+            if (t.Namespace == "System.Windows")
+            {
+                return t != typeof(ResourceDictionary);
+            }
+            if (t.Namespace == "System.Windows.Controls")
+            {
+                return t != typeof(Frame) && t != typeof(WebBrowser);
+            }
+            return t.Namespace == "System.Windows.Documents" || t.Namespace == "System.Windows.Media" || t.Namespace.StartsWith("System.Windows.Media.", StringComparison.Ordinal);
         }
 
         /// <summary>
