@@ -295,7 +295,7 @@ namespace MireRa.DrawingBoard.BasicElements.SelectPage
                 CurrentIndex = pageIndex / ButtonCount + 1;
             }
             int selectIndex = pageIndex - (CurrentIndex - 1) * ButtonCount - 1;
-            if (selectIndex < 0 || selectIndex > 3)
+            if (selectIndex < 0 || selectIndex >= ButtonCount)
             {
                 SetButton();
             }
