@@ -31,7 +31,7 @@ namespace MireRa.DrawingBoard.BasicElements.Shapes.View
             CommonShape cs = new CommonShape();
             cs.Data.ShapeModel.ShapeGraph = Data.ShapeModel.ShapeGraph;
             cs.Data.ShapeModel.ShapeFill = Data.ShapeModel.ShapeFill;
-            cs.Data.ShapeModel.ShapeFont = Data.ShapeModel.ShapeFont;
+            cs.Data.ShapeModel.ShapeFont = Data.ShapeModel.ShapeFont == null ? null : (FontModel)XamlReader.Load(XmlReader.Create(new StringReader(XamlWriter.Save(Data.ShapeModel.ShapeFont))));
             cs.Data.ShapeModel.ShapeOpacity = Data.ShapeModel.ShapeOpacity;
             cs.Data.ShapeModel.ShapeStroke = Data.ShapeModel.ShapeStroke;
             cs.Data.ShapeModel.ShapeStrokeDashArray = Data.ShapeModel.ShapeStrokeDashArray;
@@ -174,22 +174,22 @@ namespace MireRa.DrawingBoard.BasicElements.Shapes.View
 
             _shape.Data.ShapeModel.ShapeFont = new FontModel();
             _shape.Data.ShapeModel.ShapeFont = (FontModel)XamlReader.Load(XmlReader.Create(new StringReader(ele.Element("ShapeFont").Value)));
-            _shape.Data.ShapeModel.ShapeOpacity = double.Parse((String)ele.Element("ShapeOpacity"));
+            _shape.Data.ShapeModel.ShapeOpacity = (double)ele.Element("ShapeOpacity");
 
             BrushConverter cvt = new BrushConverter();
             _shape.Data.ShapeModel.ShapeFill = (Brush)cvt.ConvertFromString((String)ele.Element("ShapeFill"));
 
             _shape.Data.ShapeModel.ShapeStroke = (Brush)cvt.ConvertFromString((String)ele.Element("ShapeStroke"));
             _shape.Data.ShapeModel.ShapeGraph = Geometry.Parse(((String)ele.Element("ShapeGraph")));
-            _shape.Data.ShapeModel.TextMaxWidth = double.Parse((String)ele.Element("TextMaxWidth"));
-            _shape.Data.ShapeModel.WritingWidth = double.Parse((String)ele.Element("WritingWidth"));
-            _shape.Data.ShapeModel.TextWidth = double.Parse((String)ele.Element("TextWidth"));
-            _shape.Data.ShapeModel.TextMaxHeight = double.Parse((String)ele.Element("TextMaxHeight"));
+            _shape.Data.ShapeModel.TextMaxWidth = (double)ele.Element("TextMaxWidth");
+            _shape.Data.ShapeModel.WritingWidth = (double)ele.Element("WritingWidth");
+            _shape.Data.ShapeModel.TextWidth = (double)ele.Element("TextWidth");
+            _shape.Data.ShapeModel.TextMaxHeight = (double)ele.Element("TextMaxHeight");
 
-            _shape.Data.WidthCoefficient = double.Parse((String)ele.Element("WidthCoefficient"));
-            _shape.Data.HeightCoefficient = double.Parse((String)ele.Element("HeightCoefficient"));
-            _shape.Data.LeftCoefficient = double.Parse((String)ele.Element("LeftCoefficient"));
-            _shape.Data.TopCoefficient = double.Parse((String)ele.Element("TopCoefficient"));
+            _shape.Data.WidthCoefficient = (double)ele.Element("WidthCoefficient");
+            _shape.Data.HeightCoefficient = (double)ele.Element("HeightCoefficient");
+            _shape.Data.LeftCoefficient = (double)ele.Element("LeftCoefficient");
+            _shape.Data.TopCoefficient = (double)ele.Element("TopCoefficient");
 
             if (ele.Element("ShapeStrokeDashCap") != null)
             {
@@ -203,7 +203,7 @@ namespace MireRa.DrawingBoard.BasicElements.Shapes.View
             _shape.Data.ShapeModel.TextMargn = (Thickness)XamlReader.Load(XmlReader.Create(new StringReader(ele.Element("TextMargn").Value)));
             
             _shape.Data.ShapeModel.ShapeStrokeDashArray = (DoubleCollection)XamlReader.Load(XmlReader.Create(new StringReader(ele.Element("ShapeStrokeDashArray").Value)));
-            _shape.Data.ShapeModel.ShapeStrokeThickness = double.Parse((String)ele.Element("ShapeStrokeThickness"));
+            _shape.Data.ShapeModel.ShapeStrokeThickness = (double)ele.Element("ShapeStrokeThickness");
             _shape.DataContext = _shape.Data;
 
             string isTextVisitble = (string)ele.Element("IsTextVisitble");
