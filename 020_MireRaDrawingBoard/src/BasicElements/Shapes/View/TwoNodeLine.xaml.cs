@@ -357,7 +357,7 @@ namespace MireRa.DrawingBoard.BasicElements.Shapes.View
         private void Thumb_DragDelta(object sender, System.Windows.Controls.Primitives.DragDeltaEventArgs e)
         {
             DesignerCanvas designerCanvas = VisualTreeHelper.GetParent(Data.Item) as DesignerCanvas;
-            if (Data.Item != null && Data.Item.CanCopy && !isCopying && !Data.Item.IsLock)
+            if (Data.Item != null && designerCanvas != null && Data.Item.CanCopy && !isCopying && !Data.Item.IsLock)
             {
                 try
                 {
@@ -451,7 +451,7 @@ namespace MireRa.DrawingBoard.BasicElements.Shapes.View
             BrushConverter brushConverter = new BrushConverter();
             control.Data.LineModel.LineStroke = (Brush)brushConverter.ConvertFromString((string)rawitem.Element("LineStroke"));
             control.Data.LineModel.LineGraph = Geometry.Parse((string)rawitem.Element("LineGraph"));
-            control.Data.LineModel.LineOpacity = double.Parse((string)rawitem.Element("LineOpacity"));
+            control.Data.LineModel.LineOpacity = double.Parse((string)rawitem.Element("LineOpacity"), System.Globalization.CultureInfo.InvariantCulture);
             string hasArrowOne = (string)rawitem.Element("HasArrowOne");
             string hasArrowTwo = (string)rawitem.Element("HasArrowTwo");
             if (hasArrowOne == "1")
@@ -462,10 +462,10 @@ namespace MireRa.DrawingBoard.BasicElements.Shapes.View
             {
                 control.Data.LineModel.LineGraph_Arrow_2 = Geometry.Parse((string)rawitem.Element("LineGraph_Arrow_2"));
             }
-            control.Data.LineModel.Point1_X = double.Parse((string)rawitem.Element("Point1_X"));
-            control.Data.LineModel.Point1_Y = double.Parse((string)rawitem.Element("Point1_Y"));
-            control.Data.LineModel.Point2_X = double.Parse((string)rawitem.Element("Point2_X"));
-            control.Data.LineModel.Point2_Y = double.Parse((string)rawitem.Element("Point2_Y"));
+            control.Data.LineModel.Point1_X = double.Parse((string)rawitem.Element("Point1_X"), System.Globalization.CultureInfo.InvariantCulture);
+            control.Data.LineModel.Point1_Y = double.Parse((string)rawitem.Element("Point1_Y"), System.Globalization.CultureInfo.InvariantCulture);
+            control.Data.LineModel.Point2_X = double.Parse((string)rawitem.Element("Point2_X"), System.Globalization.CultureInfo.InvariantCulture);
+            control.Data.LineModel.Point2_Y = double.Parse((string)rawitem.Element("Point2_Y"), System.Globalization.CultureInfo.InvariantCulture);
             // Older data without a dash cap falls back to Flat.
             if (rawitem.Element("LineStrokeDashCap") != null)
             {
@@ -477,7 +477,7 @@ namespace MireRa.DrawingBoard.BasicElements.Shapes.View
                 control.Data.LineModel.LineStrokeDashCap = PenLineCap.Flat;
             }
             control.Data.LineModel.LineStrokeDashArray = ParseDoubleCollection(rawitem.Element("LineStrokeDashArray").Value);
-            control.Data.LineModel.LineStrokeThickness = double.Parse((string)rawitem.Element("LineStrokeThickness"));
+            control.Data.LineModel.LineStrokeThickness = double.Parse((string)rawitem.Element("LineStrokeThickness"), System.Globalization.CultureInfo.InvariantCulture);
             control.DataContext = control.Data;
             return control;
         }
