@@ -2,6 +2,7 @@ using MireRa.DrawingBoard.Core;
 using MireRa.DrawingBoard.Model;
 using MireRa.DrawingBoard.Model.Shape;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
@@ -157,9 +158,9 @@ namespace MireRa.DrawingBoard.BasicElements.Shapes.ViewModel
                     string shapeName = "M ";
                     foreach (Point point in hotPoints)
                     {
-                        // Point.ToString follows the current culture. Geometry.Parse expects a
+                        // Point.ToString is given the invariant culture. Geometry.Parse expects a
                         // comma between X and Y and a dot for decimals, so these must agree.
-                        shapeName += point.ToString() + " ";
+                        shapeName += point.ToString(CultureInfo.InvariantCulture) + " ";
                     }
                     shapeName += "Z";
                     ShapeModel.ShapeGraph = Geometry.Parse(shapeName);
