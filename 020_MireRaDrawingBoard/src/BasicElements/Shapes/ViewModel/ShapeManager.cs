@@ -250,9 +250,8 @@ namespace MireRa.DrawingBoard.BasicElements.Shapes.ViewModel
             if (string.Empty == shapeName || null == canvas)
                 return;
 
-            // This line list has no "虚线", unlike the lists in GetPosition and DrawComplete, so a
-            // click-placed "虚线" is built as a common shape.
-            if (shapeName == "直线" || shapeName == "单箭头" || shapeName == "双箭头" || shapeName == "贝塞尔单箭头" || shapeName == "贝塞尔双箭头" || shapeName == "弧线")
+            // This line list matches the lists in GetPosition and DrawComplete.
+            if (shapeName == "直线" || shapeName == "虚线" || shapeName == "单箭头" || shapeName == "双箭头" || shapeName == "贝塞尔单箭头" || shapeName == "贝塞尔双箭头" || shapeName == "弧线")
             {
                 var twoNodeLine = new TwoNodeLine(canvas, shapeName);
                 canvas.designerItemType = DesignerItemType.Line;
