@@ -56,16 +56,22 @@ namespace MireRa.DrawingBoard.BasicElements.Text
             }
             if (string.IsNullOrEmpty(this.Text))
             {
-                // This path has no null check: a template without tbHint throws when focus is
+                // A template without tbHint leaves the hint unset when focus is
                 // lost.
                 TextBlock tbHint = this.Template.FindName("tbHint", this) as TextBlock;
-                tbHint.Text = this.Hint;
+                if (tbHint != null)
+                {
+                    tbHint.Text = this.Hint;
+                }
             }
             else
             {
                 TextBlock tbHint = this.Template.FindName("tbHint", this) as TextBlock;
                 // Any text clears the hint, so the hint and the text never show together.
-                tbHint.Text = "";
+                if (tbHint != null)
+                {
+                    tbHint.Text = "";
+                }
             }
             base.OnLostKeyboardFocus(e);
         }
