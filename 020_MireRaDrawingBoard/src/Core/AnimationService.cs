@@ -142,6 +142,11 @@ namespace MireRa.DrawingBoard.Core
             var lst = ListAnimationModel;
             // The comparer drops models that share an AnimationIndex, so only the first model of
             // each group survives before renumbering.
+            var indexes = lst.Select(q => q.AnimationIndex).Distinct().ToList();
+            foreach (var am in lst)
+            {
+                am.AnimationIndex = indexes.IndexOf(am.AnimationIndex) + 1;
+            }
             lst = lst.Distinct(new List_User_DistinctBy_AnimationIndex()).ToList();
             lst = ChangedIndex(lst);
             return lst;
@@ -230,24 +235,23 @@ namespace MireRa.DrawingBoard.Core
                 {
                     foreach (var item in lstDesItem)
                     {
-                        var s = ListAnimationModel.Where(q => q.AnimationItem.Equals(item));
-                        // Later groups shift down by the number of models this item had, measured
-                        // from the highest index the item used; AnimationIndex, the next free
-                        // index, shifts by the same count.
-                        if (s.ToList().Count > 0)
-                        {
-                            int animationIndex = s.ToList().Count;
-                            foreach (var am in ListAnimationModel.Where(q => q.AnimationIndex > s.ToList().Max(n => n.AnimationIndex)).ToList())
-                            {
-                                am.AnimationIndex = am.AnimationIndex - animationIndex;
-                            }
-                            AnimationIndex = AnimationIndex - animationIndex;
-                        }
-
-
-                        // Removal happens after the shift because the shift reads the item's
-                        // models to find their highest index.
+                        var s = ListAnimationModel.Where(q => q.AnimationItem.Equals(item)).ToList();
+                        // Each group the item used that is left empty shifts later groups down by
+                        // one, and AnimationIndex, the next free index, shifts with it.
                         ListAnimationModel.RemoveAll(t => t.AnimationItem.Equals(item));
+                        if (s.Count > 0)
+                        {
+                            foreach (int index in s.Select(n => n.AnimationIndex).Distinct().OrderByDescending(n => n).ToList())
+                            {
+                                if (ListAnimationModel.Any(q => q.AnimationIndex == index))
+                                    continue;
+                                foreach (var am in ListAnimationModel.Where(q => q.AnimationIndex > index).ToList())
+                                {
+                                    am.AnimationIndex = am.AnimationIndex - 1;
+                                }
+                                AnimationIndex = AnimationIndex - 1;
+                            }
+                        }
 
 
                         // Clearing Content releases the item's visual so the forced collection can
@@ -395,9 +399,13 @@ namespace MireRa.DrawingBoard.Core
                 }
                 else if (currentItemBeginIndex == 0)
                 {
-                    // At 0 the index wraps using the model count, not the group count, so it
-                    // differs from the last group when a group holds several models.
-                    currentItemBeginIndex = ListAnimationModel.Count - 2;
+                    // At 0 the index wraps to the last group; with no groups nothing is done.
+                    currentItemBeginIndex = GetAnimationGroupCount() - 1;
+                    if (currentItemBeginIndex < 0)
+                    {
+                        currentItemBeginIndex = 0;
+                        return;
+                    }
                 }
 
                 if (IsComplete)
@@ -527,11 +535,12 @@ namespace MireRa.DrawingBoard.Core
             //将剩余的删除之后 重排
             if (isRemove)
             {
-                // Renumbers by list position, so each remaining model gets its own index and
-                // former groups are split into single-model steps.
+                // Renumbers the remaining groups from 1 in their existing order, keeping models
+                // that shared an index together.
+                var indexes = ListAnimationModel.Select(q => q.AnimationIndex).Distinct().OrderBy(n => n).ToList();
                 for (int i = 0; i < ListAnimationModel.Count; i++)
                 {
-                    ListAnimationModel[i].AnimationIndex = i + 1;
+                    ListAnimationModel[i].AnimationIndex = indexes.IndexOf(ListAnimationModel[i].AnimationIndex) + 1;
                 }
             }
         }
