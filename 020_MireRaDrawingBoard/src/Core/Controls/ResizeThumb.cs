@@ -109,6 +109,7 @@ namespace MireRa.DrawingBoard.Core.Controls
                                 break;
                         }
 
+                        deltaHorizontal = 0;
                         switch (HorizontalAlignment)
                         {
                             case System.Windows.HorizontalAlignment.Left:
@@ -123,6 +124,7 @@ namespace MireRa.DrawingBoard.Core.Controls
 
                         // With fixed proportions the vertical change drives both axes: a 200 by
                         // 100 item dragged down 10 at the top gets width 190 and height 95.
+                        scaleProportion = 1;
                         if (item.IsFixScale)
                         {
                             deltaHorizontal = deltaVertical;
