@@ -103,7 +103,18 @@ public sealed class DesignerElement : FrameworkElement
         if (self.IsLoaded)
             ((DesignerElement)d).OnChildChanged((UIElement)e.OldValue, (UIElement)e.NewValue);
         else
+        {
+            if (e.OldValue is UIElement oldChild)
+            {
+                if (oldChild is IRemovable removable) removable.Removed -= self.Removable_Removed;
+                var adorner = oldChild.FindParent<DesignerElementAdorner>();
+                if (adorner != null && VisualTreeHelper.GetParent(adorner) is AdornerLayer layer) layer.Remove(adorner);
+                self.RemoveLogicalChild(oldChild);
+            }
+
+            self.Loaded -= AdornedControl_Loaded;
             self.Loaded += AdornedControl_Loaded;
+        }
     }
 }
 
