@@ -277,13 +277,13 @@ namespace MireRa.DrawingBoard.Core
             }
             else if (isRBLVertexContained) //The left vertex of the rect is in mainrect
             {
-                width = subRect.TopRight.X - mainRect.BottomLeft.X;
-                height = mainRect.BottomLeft.Y - subRect.TopRight.Y;
+                width = mainRect.BottomRight.X - subRect.BottomLeft.X;
+                height = subRect.BottomLeft.Y - mainRect.TopLeft.Y;
             }
             else if (isLBLVertexContained) //The right vertex is in
             {
-                width = mainRect.TopRight.X - subRect.BottomLeft.X;
-                height = subRect.BottomLeft.Y - mainRect.TopRight.Y;
+                width = subRect.TopRight.X - mainRect.TopLeft.X;
+                height = mainRect.BottomLeft.Y - subRect.TopRight.Y;
             }
             else if (subRect.X > mainRect.X && subRect.Y < mainRect.Y //Click on the line to totally surround
                 && subRect.X + subRect.Width < mainRect.X + mainRect.Width
