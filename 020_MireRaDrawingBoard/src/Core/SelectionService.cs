@@ -158,6 +158,10 @@ namespace MireRa.DrawingBoard.Core
                 if (!(item as DesignerItem).IsLock)
                 {
                     item.IsSelected = true;
+                    if ((item as DesignerItem).ChildTypeExtend == DesignerItemType.Image)
+                    {
+                        designerCanvas.SelectedCount += 1;
+                    }
                     if ((item as DesignerItem).ChildTypeExtend == DesignerItemType.Image && (item as DesignerItem).Content != null)
                     {
                         ((((item as DesignerItem).Content as UserControl).DataContext) as FileModel).IsSelected = true;
