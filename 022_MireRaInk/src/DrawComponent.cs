@@ -690,8 +690,8 @@ namespace MireRa.Ink
 
         internal void OnRecognizeTextPenCallback()
         {
-            // Removes every stroke sent for text recognition in a single call.
-            currentStrokes.Remove(recognizeStrokes);
+            // Removes every stroke sent for text recognition that is still present, in a single call.
+            currentStrokes.Remove(new StrokeCollection(recognizeStrokes.Where(s => currentStrokes.Contains(s))));
             recognizeStrokes.Clear();
         }
     }
