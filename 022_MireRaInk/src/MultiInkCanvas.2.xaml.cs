@@ -344,6 +344,8 @@ namespace MireRa.Ink
                     System.Uri resourceLocater = new System.Uri(element.SetEraserImageByScreenWidth(System.Windows.Forms.SystemInformation.VirtualScreen.Width), System.UriKind.RelativeOrAbsolute);
                     System.Windows.Resources.StreamResourceInfo streamInfo = Application.GetResourceStream(resourceLocater);
                     element.Cursor = new Cursor(streamInfo.Stream);
+                    if (element.DrawComponent != null && (element.EraserType == 1 || element.EraserType == 2))
+                        EraserTypePropertyChangedCallback(element, new DependencyPropertyChangedEventArgs(EraserTypeProperty, element.EraserType, element.EraserType));
                     element.InkCanvas.Visibility = Visibility.Collapsed;
                     System.GC.Collect();
                     break;
@@ -538,6 +540,7 @@ namespace MireRa.Ink
         private void InkCanvas_StrokeCollected(object sender, InkCanvasStrokeCollectedEventArgs e)
         {
             UndoList.Add(CurrentStrokes.Clone());
+            DoList.Clear();
             var stroke = e.Stroke.Clone() as CustomStroke;
             AddStroke(stroke);
             this.DrawComponent?.AddStrokeEvent(stroke);
