@@ -202,7 +202,7 @@ namespace MireRa.Ink
                 {
                     TouchDevices.Add(e.TouchDevice.Id, e.TouchDevice);
                 }
-                if (deviceid == -1)
+                if (UndoStroke == null)
                 {
                     UndoStroke = new StrokeUnit();
                 }
@@ -600,7 +600,14 @@ namespace MireRa.Ink
             {
                 ss = new EllipseStylusShape(w, h);
             }
-            CurrentStrokes.Erase(ps, ss);
+            if (type == 0)
+            {
+                CurrentStrokes.Erase(ps, ss);
+            }
+            else
+            {
+                CurrentStrokes.Remove(CurrentStrokes.HitTest(ps, ss));
+            }
         }
 
         #region base
@@ -940,6 +947,15 @@ namespace MireRa.Ink
                         Uri uri = new Uri(mic.SetInstanceEraserImageByScreenWidth(SystemInformation.VirtualScreen.Width), UriKind.RelativeOrAbsolute);
                         mic.Cursor = new Cursor(Application.GetResourceStream(uri).Stream);
                     }
+                    else if (mic.EraserType == (int)EraserStyle.CircleEraser)
+                    {
+                        Uri uri = new Uri(mic.SetCircleEraserImageByScreenWidth(SystemInformation.VirtualScreen.Width), UriKind.RelativeOrAbsolute);
+                        mic.Cursor = new Cursor(Application.GetResourceStream(uri).Stream);
+                    }
+                }
+                else if (mic.EditingModeType == (int)EditingMode.Loop)
+                {
+                    mic.Cursor = System.Windows.Input.Cursors.Arrow;
                 }
             }
         }
