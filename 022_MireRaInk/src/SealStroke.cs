@@ -29,8 +29,8 @@ namespace MireRa.Ink
             };
             brushImg.Freeze();
 
-            // The points are computed once, from the construction-time points, and later edits do
-            // not update them.
+            // The points are computed once, from the construction-time points, and later edits
+            // other than transforms do not update them.
             SealPoints = GetSealPoints(spc,StrokeWidth);
         }
 
@@ -53,6 +53,15 @@ namespace MireRa.Ink
             foreach (Point pt in SealPoints.Intersect(pts).ToList())
             {
                 drawingContext.DrawImage(brushImg, new Rect(pt.X - StrokeWidth / 2, pt.Y - StrokeWidth / 2, StrokeWidth, StrokeWidth));
+            }
+        }
+
+        public override void Transform(Matrix transformMatrix, bool applyToStylusTip)
+        {
+            base.Transform(transformMatrix, applyToStylusTip);
+            for (int i = 0; i < SealPoints.Count; i++)
+            {
+                SealPoints[i] = transformMatrix.Transform(SealPoints[i]);
             }
         }
 
