@@ -75,6 +75,11 @@ namespace MireRa.Ipc.Common
 
         private void _Close()
         {
+            if (_syncObj == null)
+            {
+                return;
+            }
+
             lock (_syncObj)
             {
                 _isClosed = true;
@@ -126,30 +131,39 @@ namespace MireRa.Ipc.Common
                         }
                     }
 
-                    // The stream must be closed before the file behind it can be renamed.
-                    _fileStream.Close();
-
-                    // This walks from the highest index down, so each target name is freed before
-                    // the file below moves onto it.
-                    for (int i = fileInfos.Length - 1; i >= 0; i--)
+                    try
                     {
-                        if (i >= _maxFileCount - 1)
+                        // The stream must be closed before the file behind it can be renamed.
+                        _fileStream.Close();
+
+                        // This walks from the highest index down, so each target name is freed before
+                        // the file below moves onto it.
+                        for (int i = fileInfos.Length - 1; i >= 0; i--)
                         {
-                            logFile = Path.Combine(_logFolder, string.Format("ipc_{0}.{1}.log", _exeName, i));
-                            if (File.Exists(logFile))
+                            if (i >= _maxFileCount - 1)
                             {
-                                File.Delete(logFile);
+                                logFile = Path.Combine(_logFolder, string.Format("ipc_{0}.{1}.log", _exeName, i));
+                                if (File.Exists(logFile))
+                                {
+                                    File.Delete(logFile);
+                                }
+                            }
+                            else
+                            {
+                                logFile = Path.Combine(_logFolder, string.Format("ipc_{0}.{1}.log", _exeName, i + 1));
+                                string sourceFile = Path.Combine(_logFolder, string.Format("ipc_{0}.{1}.log", _exeName, i));
+                                if (File.Exists(sourceFile))
+                                {
+                                    File.Move(sourceFile, logFile);
+                                }
                             }
                         }
-                        else
-                        {
-                            logFile = Path.Combine(_logFolder, string.Format("ipc_{0}.{1}.log", _exeName, i + 1));
-                            fileInfos[i].MoveTo(logFile);
-                        }
                     }
-
-                    logFile = Path.Combine(_logFolder, "ipc_" + _exeName + ".0.log");
-                    _fileStream = new FileStream(logFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
+                    finally
+                    {
+                        logFile = Path.Combine(_logFolder, "ipc_" + _exeName + ".0.log");
+                        _fileStream = new FileStream(logFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
+                    }
                 }
             }
         }
@@ -164,6 +178,11 @@ namespace MireRa.Ipc.Common
             // The folder is created first so the FileStream constructor can open the file. The
             // defaults keep 3 files of 5242880 bytes (5 MiB) each.
             logFolder.CreateFolderIfNotExist();
+            if (Log.Instance._syncObj == null)
+            {
+                Log.Instance._syncObj = new object();
+                Log.Instance._exeName = System.IO.Path.GetFileNameWithoutExtension(Process.GetCurrentProcess().MainModule.FileName);
+            }
             Log.Instance._logFolder = logFolder;
             Log.Instance._Open(maxFileCount, maxLength);
         }
