@@ -110,9 +110,6 @@ namespace MireRa.Ipc
                         Log<IPC>.Info("未连接到服务端，无法收发消息");
                         return;
                     }
-                }
-                else
-                {
                     Instance._afterConnectedAction?.Invoke();
                 }
             }
@@ -254,10 +251,14 @@ namespace MireRa.Ipc
             var observerDic = Instance._observerDic;
             if (!observerDic.ContainsKey(ipcCommand)) return;
             //方法比较
-            observerDic[ipcCommand].RemoveAll(sub => !sub.subScriber.IsAlive || sub.subScriber.Target == subscriber);
-            if (!observerDic[ipcCommand].Any())
+            var tmpObservers = observerDic[ipcCommand];
+            lock (tmpObservers)
             {
-                observerDic.TryRemove(ipcCommand, out _);
+                tmpObservers.RemoveAll(sub => !sub.subScriber.IsAlive || sub.subScriber.Target == subscriber);
+                if (!tmpObservers.Any())
+                {
+                    observerDic.TryRemove(ipcCommand, out _);
+                }
             }
         }
 
