@@ -197,10 +197,14 @@ namespace MireRa.Ipc
             var observerDic = Instance._observerDic;
             if (!observerDic.ContainsKey(command)) return;
             //方法比较
-            observerDic[command].RemoveAll(sub => !sub.subScriber.IsAlive || sub.subScriber.Target == subscriber);
-            if (!observerDic[command].Any())
+            var tmpObservers = observerDic[command];
+            lock (tmpObservers)
             {
-                observerDic.TryRemove(command, out _);
+                tmpObservers.RemoveAll(sub => !sub.subScriber.IsAlive || sub.subScriber.Target == subscriber);
+                if (!tmpObservers.Any())
+                {
+                    observerDic.TryRemove(command, out _);
+                }
             }
         }
 
