@@ -173,13 +173,13 @@ namespace MireRa.Ipc
             {
                 length = BigBitConverter.ToInt32(msg, _currentIndex);
             }
-            // The length prefix is consumed only when the length is non-zero. An empty array
-            // therefore leaves _currentIndex on its prefix, so the next read starts there.
+            // The length prefix is always consumed, so an empty array moves _currentIndex past its
+            // prefix and the next read starts after it.
+            _currentIndex += bitLength;
             if (length ==0)
             {
                 return null;
             }
-            _currentIndex += bitLength;
             byte[] bytes = new byte[length];
             Buffer.BlockCopy(msg, _currentIndex, bytes, 0, length);
             _currentIndex += length;
@@ -203,9 +203,9 @@ namespace MireRa.Ipc
                 return list;
             }
             int lastIndex = _currentIndex + length;
-            // The loop stops one byte before the end. For example, with length 8 starting at index
-            // 10, it reads while the index is below 17.
-            while (_currentIndex < lastIndex - 1)
+            // The loop reads up to the end. For example, with length 8 starting at index
+            // 10, it reads while the index is below 18.
+            while (_currentIndex < lastIndex)
             {
                 list.Add(toListFun.Invoke());
             }
