@@ -65,13 +65,15 @@ namespace MireRa.Ipc
             {
                 // This follows the same framing steps as TcpServer.ReceiveData. When the server
                 // disconnects, receiving just stops, with no event and no reconnect.
-                clientInfo.RecvCount += socket.EndReceive(iar);
+                int read = socket.EndReceive(iar);
                 // 服务端关闭
-                if (clientInfo.RecvCount == 0)
+                if (read == 0)
                 {
+                    clientInfo.RecvCount = 0;
                     socket.Close();
                     return;
                 }
+                clientInfo.RecvCount += read;
                 // 当前接收数小于4
                 if (clientInfo.RecvCount < 4)
                 {
