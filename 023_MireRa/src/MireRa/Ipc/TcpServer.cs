@@ -137,6 +137,14 @@ namespace MireRa.Ipc
             catch (Exception ex)
             {
                 Log<IPC>.Error(ex.Message);
+                try
+                {
+                    ((Socket)iar.AsyncState).BeginAccept(_receiveConnectCallback, iar.AsyncState);
+                }
+                catch (Exception acceptEx)
+                {
+                    Log<IPC>.Error(acceptEx.Message);
+                }
                 return;
             }
             socket.SendBufferSize = SendBufferSize;
@@ -154,7 +162,7 @@ namespace MireRa.Ipc
             }
             Log<IPC>.Info($"客户端连接，当前客户端数：{ClientList.Count}");
             // Posting the next accept only after setting up this client keeps the server
-            // accepting. If EndAccept throws above, the method returns early and accepting stops.
+            // accepting. If EndAccept throws above, the next accept is posted before returning.
             _listenSocket.BeginAccept(_receiveConnectCallback, _listenSocket);
         }
         /// <summary>
@@ -169,9 +177,10 @@ namespace MireRa.Ipc
             {
                 // RecvCount adds up across partial reads of one frame and goes back to 0 after
                 // each complete message.
-                clientInfo.RecvCount += socket.EndReceive(iar);
+                int received = socket.EndReceive(iar);
+                clientInfo.RecvCount += received;
                 // 客户端关闭
-                if (clientInfo.RecvCount == 0)
+                if (received == 0)
                 {
                     socket.Close();
                     lock (ClientList)
