@@ -12,7 +12,13 @@ namespace System
 
         public static byte[] GetBytes(char value)
         {
-            return BitConverter.GetBytes(value);
+            byte[] retBytes = null;
+            retBytes = BitConverter.GetBytes(value);
+            if (BitConverter.IsLittleEndian)
+            {
+                Array.Reverse(retBytes);
+            }
+            return retBytes;
         }
 
         public static byte[] GetBytes(short value)
@@ -110,7 +116,19 @@ namespace System
 
         public static char ToChar(byte[] value, int startIndex)
         {
-            return BitConverter.ToChar(value, startIndex);
+            char ret;
+            if (BitConverter.IsLittleEndian)
+            {
+                byte[] tmp = new byte[2];
+                Buffer.BlockCopy(value, startIndex, tmp, 0, 2);
+                Array.Reverse(tmp);
+                ret = BitConverter.ToChar(tmp, 0);
+            }
+            else
+            {
+                ret = BitConverter.ToChar(value, startIndex);
+            }
+            return ret;
         }
 
         public static double ToDouble(byte[] value, int startIndex)
