@@ -34,15 +34,15 @@ namespace System
         {
             if (unixTimestamp <= 2147483647)
             {
-                var dt = new DateTime(1970, 1, 1);
-                dt = dt.ToLocalTime();
-                return dt.AddSeconds(unixTimestamp);
+                var dt = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+                dt = dt.AddSeconds(unixTimestamp);
+                return dt.ToLocalTime();
             }
             else
             {
-                var dt = new DateTime(1970, 1, 1);
-                dt = dt.ToLocalTime();
-                return dt.AddMilliseconds(unixTimestamp);
+                var dt = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+                dt = dt.AddMilliseconds(unixTimestamp);
+                return dt.ToLocalTime();
             }
         }
     }
