@@ -9,7 +9,13 @@ namespace System.IO
         public static byte[] Read(this Stream stream, uint length)
         {
             byte[] buffer = new byte[length];
-            stream.Read(buffer, 0, (int)length);
+            int offset = 0;
+            while (offset < (int)length)
+            {
+                int read = stream.Read(buffer, offset, (int)length - offset);
+                if (read == 0) break;
+                offset += read;
+            }
             return buffer;
         }
 
@@ -258,7 +264,13 @@ namespace System.IO
         public static async Task<byte[]> ReadAsync(this Stream stream, uint length, System.Threading.CancellationToken token = default)
         {
             byte[] buffer = new byte[length];
-            await stream.ReadAsync(buffer, 0, (int)length, token);
+            int offset = 0;
+            while (offset < (int)length)
+            {
+                int read = await stream.ReadAsync(buffer, offset, (int)length - offset, token);
+                if (read == 0) break;
+                offset += read;
+            }
             return buffer;
         }
 
