@@ -92,15 +92,15 @@ namespace MireRa.NetTask
                                             ClientsIsOverCritical = false,
                                             ClientIPs = new List<string>(),
                                             ClientCount = 0,
-                                            RequestCount = requestCount,
+                                            RequestCount = 0,
                                             IsNeedRepeat = false,
                                         });
                                     }
 
                                     ResponseClientTerminalInfo responseClientInfo = centerRequestDic[blockId][indexOfSegment];
-                                    // Overwritten by each client in turn, so the final count is
-                                    // the last client's count, not the sum.
-                                    responseClientInfo.RequestCount = requestCount;
+                                    // The largest count of any client is kept, so a later client's
+                                    // smaller count does not overwrite it.
+                                    responseClientInfo.RequestCount = Math.Max(responseClientInfo.RequestCount, requestCount);
                                     // Once over the critical value, more clients are no longer
                                     // recorded; ClientCount stops at critical plus one.
                                     if (!responseClientInfo.ClientsIsOverCritical)
