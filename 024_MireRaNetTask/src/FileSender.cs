@@ -549,9 +549,11 @@ namespace MireRa.NetTask
                 //文件大小整数倍分片数
                 uint numberOfIndex = (uint)(sumLength / (ConstantParam.udpMTU - packageHeadSize) + (sumLength % (ConstantParam.udpMTU - packageHeadSize) > 0 ? 1 : 0));
                 uint maxNumberOfIndex = (uint)(fileData.Length / (ConstantParam.udpMTU - packageHeadSize) + (fileData.Length % (ConstantParam.udpMTU - packageHeadSize) > 0 ? 1 : 0));
-                // With maxPackageSize 0 the stride becomes 0, and every chunk reuses packet
-                // numbers starting at 0.
-                maxSumOfIndex = (uint)(maxPackageSize / (ConstantParam.udpMTU - packageHeadSize) + (maxPackageSize % (ConstantParam.udpMTU - packageHeadSize) > 0 ? 1 : 0));
+                // With maxPackageSize 0 the current stride is kept, as in the other overload.
+                if (maxPackageSize != 0)
+                {
+                    maxSumOfIndex = (uint)(maxPackageSize / (ConstantParam.udpMTU - packageHeadSize) + (maxPackageSize % (ConstantParam.udpMTU - packageHeadSize) > 0 ? 1 : 0));
+                }
                 // Only the first chunk of a file records its packet count, and the value comes
                 // from sumLength.
                 if (!dicFileSize.IsExsit((byte)fileIndex))
@@ -701,7 +703,7 @@ namespace MireRa.NetTask
             }
 
             int numberOfItem = data[0] + (data[1] << 8) + (data[2] << 16) + (data[3] << 24);
-            if (data.Length != (numberOfItem + 1) * 4)//检查数据总体结构
+            if (data.Length != ((long)numberOfItem + 1) * 4)//检查数据总体结构
             {
                 return;
             }
