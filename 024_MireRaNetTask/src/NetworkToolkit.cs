@@ -409,7 +409,13 @@ namespace MireRa.NetTask
                             {
                                 if (data != null && data.Length != 0)
                                 {
-                                    sendFixUdp.Send(data, data.Length, sendfixEp);
+                                    try
+                                    {
+                                        sendFixUdp.Send(data, data.Length, sendfixEp);
+                                    }
+                                    catch (Exception)
+                                    {
+                                    }
                                 }
                             }
                         }
