@@ -17,6 +17,7 @@ namespace MireRa.NetTask
         private ScreenSender screenSender;
         private byte[] decodeCacheData;
         private object innerSynlock = new object();
+        private object decodeSynlock = new object();
 
         private int currentFrameUid = (int)-1;
         private int currentBelongtoKeyFrameUid = -1;
@@ -139,7 +140,15 @@ namespace MireRa.NetTask
                     try
                     {
                         int decodedDataLength = 0;
-                        int resCode = FfmpegwrapperDll.Decode(toDecodedData, toDecodedData.Length, decodeCacheData, ref decodedDataLength);
+                        int resCode;
+                        lock (decodeSynlock)
+                        {
+                            if (!isInited)
+                            {
+                                break;
+                            }
+                            resCode = FfmpegwrapperDll.Decode(toDecodedData, toDecodedData.Length, decodeCacheData, ref decodedDataLength);
+                        }
                         if (resCode == 0)
                         {
                             OnStudentShowerScreenDecoded(decodeCacheData, decodedDataLength);
@@ -246,8 +255,11 @@ namespace MireRa.NetTask
 
                 if (isInited)
                 {
-                    FfmpegwrapperDll.Release();
-                    isInited = false;
+                    lock (decodeSynlock)
+                    {
+                        FfmpegwrapperDll.Release();
+                        isInited = false;
+                    }
                 }
 
                 this.toDecodedDataCache.Clear();
