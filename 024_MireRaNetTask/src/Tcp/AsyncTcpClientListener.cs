@@ -17,6 +17,8 @@ namespace MireRa.NetTask.Tcp
 
         #region 构造函数，初始化
         private byte[] resultBuff = new byte[0];
+        //每个已连接客户端各自的接收缓存
+        private Dictionary<TCPClientState, byte[]> resultBuffs = new Dictionary<TCPClientState, byte[]>();
         /// <summary>
         /// 构造函数
         /// </summary>
@@ -129,6 +131,10 @@ namespace MireRa.NetTask.Tcp
             if (state != null)
             {
                 state.Close();
+                lock (resultBuffs)
+                {
+                    resultBuffs.Remove(state);
+                }
 
                 clients.Remove(state); clientCount--;
 
@@ -262,6 +268,14 @@ namespace MireRa.NetTask.Tcp
             if (IsRunning)
             {
                 TCPClientState state = (TCPClientState)ar.AsyncState;
+                byte[] resultBuff;
+                lock (resultBuffs)
+                {
+                    if (!resultBuffs.TryGetValue(state, out resultBuff))
+                    {
+                        resultBuff = new byte[0];
+                    }
+                }
                 NetworkStream stream = state.NetworkStream;
                 int recv = 0;
                 try
@@ -280,10 +294,15 @@ namespace MireRa.NetTask.Tcp
                         OnTcpDataReceived(resultBuff, (IPEndPoint)state.TcpClient.Client.RemoteEndPoint);
                         resultBuff = new byte[0];
                     }
+                    lock (resultBuffs)
+                    {
+                        resultBuffs.Remove(state);
+                    }
                     lock (clients)
                     {
                         clients.Remove(state);
                     }
+                    state.Close();
                     return;
                 }
 
@@ -306,6 +325,10 @@ namespace MireRa.NetTask.Tcp
                 Buffer.BlockCopy(resultBuff, 0, dstBytes, 0, resultBuff.Length);
                 Buffer.BlockCopy(destinationArray, 0, dstBytes, len, recv);
                 resultBuff = dstBytes;
+                lock (resultBuffs)
+                {
+                    resultBuffs[state] = dstBytes;
+                }
                 stream.BeginRead(state.Buffer, 0, state.Buffer.Length, new AsyncCallback(HandleDataReceived), state);
             }
         }
@@ -317,7 +340,13 @@ namespace MireRa.NetTask.Tcp
         {
             TcpClient client = (TcpClient)ar.AsyncState;
             //停止异步发送数据
-            client.GetStream().EndWrite(ar);
+            try
+            {
+                client.GetStream().EndWrite(ar);
+            }
+            catch (Exception)
+            {
+            }
         }
         #endregion
 
