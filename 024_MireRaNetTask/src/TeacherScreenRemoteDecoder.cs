@@ -90,6 +90,10 @@ namespace MireRa.NetTask
                     }
                     else
                     {
+                        RtmpTools.RtmpRecv_stop();
+                        this.codecParams = null;
+                        this.codecWidth = 0;
+                        this.codecHeight = 0;
                         isInited = false;
                         return false;
                     }
