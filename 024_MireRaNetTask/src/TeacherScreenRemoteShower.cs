@@ -91,6 +91,10 @@ namespace MireRa.NetTask
                         }
                         else
                         {
+                            RtmpTools.RecordStream_stop();
+                            codecParams = null;
+                            codecWidth = 0;
+                            codecHeight = 0;
                             isInited = false;
                             return false;
                         }
