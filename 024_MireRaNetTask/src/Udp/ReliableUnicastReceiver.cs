@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 
 namespace MireRa.NetTask.Udp
 {
@@ -169,9 +170,14 @@ namespace MireRa.NetTask.Udp
         public event Action<byte[], IPEndPoint> DataReceived;
         protected void OnDataReceived(byte[] data, IPEndPoint remoteEp)
         {
-            if (DataReceived != null && data != null && data.Length > 0 && remoteEp != null)
+            Action<byte[], IPEndPoint> handlers = DataReceived;
+            if (handlers != null && data != null && data.Length > 0 && remoteEp != null)
             {
-                DataReceived.BeginInvoke(data, remoteEp, null, null);
+                foreach (Action<byte[], IPEndPoint> item in handlers.GetInvocationList())
+                {
+                    Action<byte[], IPEndPoint> handler = item;
+                    ThreadPool.QueueUserWorkItem(_ => { try { handler(data, remoteEp); } catch { } });
+                }
             }
         }
     }
