@@ -75,7 +75,10 @@ namespace MireRa.SystemManager
                     {
                         string next = NextToken(args, ref ii);
                         if (next == null)
+                        {
+                            value = "true";                     // 最后一个开关量参数，赋"true"
                             break;
+                        }
                         if (IsArg(next))
                         {
                             // Step back one slot so the loop's next NextToken call returns this
@@ -93,7 +96,7 @@ namespace MireRa.SystemManager
 
                     // 添加参数配对
                     if (value != null)
-                        result.ArgPairs.Add(name, value);
+                        result.ArgPairs[name] = value;
                 }
                 else
                 {
