@@ -134,8 +134,8 @@ namespace MireRa.SystemManager
 		public static void NetFwDelApps(int port, string protocol)
 		{
 			INetFwMgr netFwMgr = (INetFwMgr)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwMgr"));
-			// Unlike NetFwAddPorts, this match is case-sensitive, so "tcp" removes the UDP entry.
-			if (protocol == "TCP")
+			// Like NetFwAddPorts, this match is case-insensitive.
+			if (protocol.ToUpper() == "TCP")
 			{
 				netFwMgr.LocalPolicy.CurrentProfile.GloballyOpenPorts.Remove(port, NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_TCP);
 			}
