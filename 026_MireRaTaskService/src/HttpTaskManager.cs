@@ -207,7 +207,7 @@ namespace MireRa.TaskService
                             else
                             {
                                 ///任务处理最小间隔时间判断
-                                if (task.TickCount > 0 && Environment.TickCount - task.TickCount < SyncInterval)
+                                if (task.TickCount != 0 && unchecked(Environment.TickCount - task.TickCount) < SyncInterval)
                                 {
                                     //没有达到设置的最小间隔时间,移动到最后一个任务添加队列
                                     lock (lockFileObj)
