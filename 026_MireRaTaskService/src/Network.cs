@@ -27,10 +27,11 @@ namespace MireRa.TaskService
         private static readonly Timer timer;
         private static readonly HttpClient httpClient = new HttpClient();
         private static string domainHeartbeat;
+        private static TimeSpan s_timeout;
         public static TimeSpan Timeout
         {
-            get { return httpClient.Timeout; }
-            set { httpClient.Timeout = value; }
+            get { return s_timeout; }
+            set { s_timeout = value; }
         }
 
         private static NetworkStateChangedEventArgs e;
@@ -59,7 +60,8 @@ namespace MireRa.TaskService
             s_period = defaultPeriod;
             httpClient.DefaultRequestHeaders.Add("User-Agent", "MireRa");
             // A 4 s request timeout, which is shorter than the 4096 ms timer period.
-            httpClient.Timeout = TimeSpan.FromMilliseconds(4000);
+            s_timeout = TimeSpan.FromMilliseconds(4000);
+            httpClient.Timeout = System.Threading.Timeout.InfiniteTimeSpan;
         }
 
         public static void InvalidateState()
@@ -74,7 +76,7 @@ namespace MireRa.TaskService
         {
             // Read on every tick, so a changed HDDomain applies without a restart; the URL is
             // logged only when it changes.
-            var domain = Common.ConfigHelper.MireRaConfiguration.AppSettings.Settings["HDDomain"].Value;
+            var domain = Common.ConfigHelper.MireRaConfiguration.AppSettings.Settings["HDDomain"]?.Value;
             var heartbeat = domain + API_Heartbeat_HDDomain;
             if (domainHeartbeat != heartbeat)
             {
@@ -102,12 +104,19 @@ namespace MireRa.TaskService
             {
                 // Connected means the heartbeat returned a non-blank body. A blank body or blank
                 // URI counts as offline.
-                if (!String.IsNullOrWhiteSpace(uri) && !String.IsNullOrWhiteSpace(httpClient.GetStringAsync(uri).Result))
-                    return true;
+                if (String.IsNullOrWhiteSpace(uri))
+                    return false;
+
+                using (var cts = new CancellationTokenSource(s_timeout))
+                using (var response = httpClient.GetAsync(uri, cts.Token).Result)
+                {
+                    if (!String.IsNullOrWhiteSpace(response.EnsureSuccessStatusCode().Content.ReadAsStringAsync().Result))
+                        return true;
+                }
 
                 return false;
             }
-            catch (AggregateException)
+            catch (Exception)
             {
                 return false;
             }
