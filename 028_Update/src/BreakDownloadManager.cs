@@ -167,6 +167,7 @@ namespace Update
                                 {
                                     Log.Error(ex.ToString());
                                 }
+                                var unzipOk = true;
                                 try
                                 {
                                     MireRa.CommonUtils.ZiplibHelper.UnZip(LocalPath, folder);
@@ -175,10 +176,11 @@ namespace Update
                                 catch(Exception ex)
                                 {
                                     Log.Error("解压更新包出错：" + ex.ToString());
+                                    unzipOk = false;
                                     if (DownloadErroCompleted != null)
                                         DownloadErroCompleted();
                                 }
-                                if (DownloadCompleted != null)
+                                if (unzipOk && DownloadCompleted != null)
                                     DownloadCompleted();
                                 SaveConfig();
                             }

@@ -107,8 +107,6 @@ namespace Update
             DownloadManager = new BreakDownloadManager();
             DownloadManager.DownloadCompleted += () =>
             {
-                // 解压出错时下载器先报错再报完成，此时保持 Error
-                if (CheckState == CheckStateType.Error) return;
                 Log.Info("更新包已下载");
                 CheckState = CheckStateType.Downloaded;
                 if (_installWhenDownloaded)
