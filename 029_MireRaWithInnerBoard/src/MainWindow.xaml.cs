@@ -439,11 +439,10 @@ namespace MireRa.WithInnerBoard
 
         private void SaveImageByTool(ScreenShotModel sm, string imagePath)
         {
-            // Scale from WPF units to physical pixels, taken from the virtual-screen width against
-            // the primary-screen width. For example, 3840 / 1920 = 2, so a 100-unit selection
-            // becomes 200 pixels. On multi-monitor setups this ratio also includes the extra
-            // screens.
-            double vx = System.Windows.Forms.SystemInformation.VirtualScreen.Width;
+            // Scale from WPF units to physical pixels, taken from the primary screen's pixel width
+            // against its WPF width. For example, 3840 / 1920 = 2, so a 100-unit selection
+            // becomes 200 pixels. Other monitors do not affect this ratio.
+            double vx = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width;
             double times = vx / SystemParameters.PrimaryScreenWidth;
             // Nothing is saved for an empty selection, so the file may not exist when
             // AddResourseImg reads it.
