@@ -55,6 +55,11 @@ namespace BelraTro.MireRa.Communication.Toolkit.Extension
             }
             uint outputFinalLength = 0;
             decompressStatus = CompressionWin32Wrapper.RtlDecompressBuffer((ushort)2, outputBytes, outputBytes.Length, bytes, bytes.Length, out outputFinalLength);
+            while (decompressStatus == 0 && outputBytes.Length > 0 && outputFinalLength == outputBytes.Length)
+            {
+                outputBytes = new byte[outputBytes.Length * 2];
+                decompressStatus = CompressionWin32Wrapper.RtlDecompressBuffer((ushort)2, outputBytes, outputBytes.Length, bytes, bytes.Length, out outputFinalLength);
+            }
             if (decompressStatus != 0)
             {
                 return null;
