@@ -24,6 +24,8 @@ namespace BelraTro.MireRa.Communication.Toolkit.IO
             // copied stay in place.
             try
             {
+                if (!dstBaseDirInfo.Exists)
+                    dstBaseDirInfo.Create();
                 //获取目录下所有文件
                 var FileInfos = srcBaseDirInfo.GetFiles();
                 if (FileInfos != null)
