@@ -47,10 +47,10 @@ namespace BelraTro.MireRa.Communication.Toolkit.Pipe
             {
                 if (!isStartRecvData)
                 {
-                    // The flag is set after the wait has begun, so the callback can run and see it
-                    // as false and return at once.
-                    server.BeginWaitForConnection(WaitForConnectionCallback, null);
+                    // The flag is set before the wait begins, so the callback always sees it as
+                    // true.
                     isStartRecvData = true;
+                    server.BeginWaitForConnection(WaitForConnectionCallback, null);
                 }
             }
         }
@@ -141,9 +141,9 @@ namespace BelraTro.MireRa.Communication.Toolkit.Pipe
                         continue;
                     }
 
-                    // A single Read may return fewer bytes than asked for. In that case the
-                    // message is dropped.
-                    int readCnt = server.Read(clientPipeConnectUnit.Buffer, 0, (int)count);
+                    // A single Read may return fewer bytes than asked for, so reads repeat until
+                    // the body is complete. If the stream ends first, the message is dropped.
+                    int readCnt = ReadPipeData(clientPipeConnectUnit.Buffer, (int)count);
                     if (readCnt != count)
                         continue;
                     if (readCnt > 0)
@@ -155,6 +155,22 @@ namespace BelraTro.MireRa.Communication.Toolkit.Pipe
                 }
                 catch { }
             }
+        }
+
+        /// <summary>
+        /// Reads count bytes into the start of buffer, stopping early at end of stream.
+        /// </summary>
+        private int ReadPipeData(byte[] buffer, int count)
+        {
+            int total = 0;
+            while (total < count)
+            {
+                int readCnt = server.Read(buffer, total, count - total);
+                if (readCnt <= 0)
+                    break;
+                total += readCnt;
+            }
+            return total;
         }
 
         /// <summary>
