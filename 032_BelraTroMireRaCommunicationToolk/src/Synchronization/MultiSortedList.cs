@@ -35,9 +35,8 @@ namespace BelraTro.MireRa.Communication.Toolkit.Synchronization
         {
             lock (this.lockObj)
             {
-                // When full, the entry with the smallest key is evicted, even if the key being
-                // added already exists and would only be replaced.
-                if (this.list.Count >= this.capacity && this.list.Count > 0)
+                // When full and the key being added is new, the entry with the smallest key is evicted.
+                if (this.list.Count >= this.capacity && this.list.Count > 0 && !this.list.ContainsKey(key))
                     this.list.RemoveAt(0);
                 this.list[key] = value;
             }
