@@ -241,10 +241,14 @@ namespace MireRa.Core
                 // An empty deck counts as a failure and leads to the "not installed or damaged"
                 // message.
                 if (PageSize == 0)
+                {
+                    pp.Close();
                     return false;
+                }
 
                 if (PageSize > maxPageSize)
                 {
+                    pp.Close();
                     throw new ApplicationException();
                 }
 
