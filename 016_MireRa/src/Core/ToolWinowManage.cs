@@ -545,6 +545,7 @@ namespace MireRa.Core
                 scoreWindow.Closed += (a, b) =>
                 {
                     RemoveWindow("小组评分");
+                    dctMinimizeWidth.Remove((Window)a);
                     scoreWindow.OnMinmizeTrans -= ScoreWindow_OnMinmizeTrans;
                     scoreWindow.OnRestoreTrans -= ScoreWindow_OnRestoreTrans;
                     scoreWindow.OnMaximizeTrans -= ScoreWindow_OnMaximizeTrans;
