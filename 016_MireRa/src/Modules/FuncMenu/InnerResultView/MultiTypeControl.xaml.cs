@@ -42,9 +42,9 @@ namespace MireRa.Modules.FuncMenu.InnerResultView
             }
             else
             {
-                // Only submitted answers that equal RightAnswer exactly count as correct. For
+                // Only submitted answers that equal RightAnswer, ignoring case, count as correct. For
                 // example, 7 of 30 online gives 0.2333, which rounds to 0.23 and shows as "23%".
-                List<TestAnswerResult> tempResult = model.TestAnswerResult.Where(x => x.IsSubmit == true && x.Selected == model.RightAnswer).OrderBy(x => x.Finishtime).ToList();
+                List<TestAnswerResult> tempResult = model.TestAnswerResult.Where(x => x.IsSubmit == true && x.Selected.ToUpper() == model.RightAnswer).OrderBy(x => x.Finishtime).ToList();
                 double precent = Math.Round((1.0 * tempResult.Count / model.OnLineCount), 2);
                 model.RightPercent = (precent * 100) + "%";
             }
