@@ -841,7 +841,7 @@ namespace MireRa.Modules.FuncMenu
                 }
                 else if (tir.TirId == "t0" || tir.TirId == "t1")
                 {
-                    correctList = boardExercise.TestAnswerResult.Where(x => x.IsSubmit && x.Selected == boardExercise.RightAnswer).OrderBy(x => x.Finishtime).ToList();
+                    correctList = boardExercise.TestAnswerResult.Where(x => x.IsSubmit && x.Selected.ToUpper() == boardExercise.RightAnswer).OrderBy(x => x.Finishtime).ToList();
                     correctPercent = Math.Round((1.0 * correctList.Count) / boardExercise.OnLineCount, 2);
                 }
                 else
