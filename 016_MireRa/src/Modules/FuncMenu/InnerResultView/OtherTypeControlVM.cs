@@ -63,7 +63,7 @@ namespace MireRa.Modules.FuncMenu.InnerResultView
                 // List.Equals compares references, so assigning a different list with the same
                 // items still notifies, while changing the held list in place and assigning it
                 // back raises nothing.
-                if (!currentTestAnswerResult.Equals(value))
+                if (!Object.Equals(currentTestAnswerResult, value))
                 {
                     currentTestAnswerResult = value;
                     OnPropertyChanged("CurrentTestAnswerResult");
