@@ -39,7 +39,7 @@ namespace MireRa.Modules.FuncMenu.InnerResultView
             {
                 // List equality is by reference, so a different list with the same items still
                 // replaces the current one and notifies.
-                if (currentTestAnswerResult.Equals(value)) 
+                if (Object.Equals(currentTestAnswerResult, value))
                 {
                     return;
                 }
