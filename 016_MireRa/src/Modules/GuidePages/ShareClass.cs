@@ -107,7 +107,9 @@ namespace MireRa.Modules.GuidePages
             }
             if (animationTime >= 0)
             {
-                storyBoard.Children.Add(moveAnimationX(element, formX, toX, animationTime));
+                var moveAnimation = moveAnimationX(element, formX, toX, animationTime);
+                moveAnimation.BeginTime = TimeSpan.FromMilliseconds(Math.Max(waitTime, 0));
+                storyBoard.Children.Add(moveAnimation);
             }
             return storyBoard;
         }
