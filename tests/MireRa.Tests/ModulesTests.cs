@@ -72,6 +72,27 @@ namespace MireRa.Tests
         }
 
         [Fact]
+        public void ExerciseResultList_CanBeClearedAndSetAgain()
+        {
+            // As the result panels' Loaded sets null when nobody answered, and a bar click sets a list.
+            var single = new MireRa.Modules.FuncMenu.InnerResultView.SingleTypeControlVM { CurrentTestAnswerResult = null };
+            single.CurrentTestAnswerResult = new System.Collections.Generic.List<TestAnswerResult>();
+            Assert.NotNull(single.CurrentTestAnswerResult);
+            var subjective = new MireRa.Modules.FuncMenu.InnerResultView.SubjectiveTypeControlVM { CurrentTestAnswerResult = null };
+            subjective.CurrentTestAnswerResult = new System.Collections.Generic.List<TestAnswerResult>();
+            Assert.NotNull(subjective.CurrentTestAnswerResult);
+            var author = new MireRa.Modules.FuncMenu.InnerResultView.TAuthorTypeControlVM { CurrentTestAnswerResult = null };
+            author.CurrentTestAnswerResult = new System.Collections.Generic.List<TestAnswerResult>();
+            Assert.NotNull(author.CurrentTestAnswerResult);
+            var other = new MireRa.Modules.FuncMenu.InnerResultView.OtherTypeControlVM { CurrentTestAnswerResult = null };
+            other.CurrentTestAnswerResult = new System.Collections.Generic.List<TestAnswerResult>();
+            Assert.NotNull(other.CurrentTestAnswerResult);
+            var link = new MireRa.Modules.FuncMenu.InnerResultView.LinkTypeControlVM { CurrentTestAnswerResult = null };
+            link.CurrentTestAnswerResult = new System.Collections.Generic.List<TestAnswerResult>();
+            Assert.NotNull(link.CurrentTestAnswerResult);
+        }
+
+        [Fact]
         public void CoursewareDownload_IsQueuedStartedAndCompleted()
         {
             string saveFile = Path.Combine(Path.GetTempPath(), "mirera-down-" + Guid.NewGuid().ToString("N") + ".edux");
