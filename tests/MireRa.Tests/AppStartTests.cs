@@ -92,6 +92,27 @@ namespace MireRa.Tests
         }
 
         [Fact]
+        public void StatisticsOfTwoUsersInTheBackupStaySeparate()
+        {
+            // Module.bak as Merge wrote it after a failed upload: one entry per user, its own UserId unset.
+            var backup = new System.Collections.Generic.List<ModuleStatisticsManager.ModuleStatModel>();
+            foreach (var user in new[] { "u1", "u2" })
+            {
+                var stat = new ModuleStatisticsManager.ModuleStatModel();
+                stat.StatisticsInfoList.Add(new ModuleStatisticsManager.UserStatisticsInfo { UserId = user, WidgetId = (int)ICModuleEnum.Minimize_Show, CourseNum = "", Count = user == "u1" ? 2 : 3 });
+                backup.Add(stat);
+            }
+            var merge = typeof(ModuleStatisticsManager).GetMethod("Merge", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            var merged = (System.Collections.Generic.List<ModuleStatisticsManager.ModuleStatModel>)merge.Invoke(ModuleStatisticsManager.Instance,
+                new object[] { new System.Collections.Generic.List<ModuleStatisticsManager.ModuleStatModel>(), backup });
+
+            var infos = merged.SelectMany(m => m.StatisticsInfoList).ToList();
+            Assert.Equal(2, infos.Single(i => i.UserId == "u1").Count);
+            Assert.Equal(3, infos.Single(i => i.UserId == "u2").Count);
+        }
+
+        [Fact]
         public void RefusedLicenceSyncLeavesProgramUnauthorized()
         {
             AppConfig.IsActive = true;
