@@ -21,6 +21,8 @@ namespace MireRa.Modules.Login
 
         private string basePath = AppDomain.CurrentDomain.BaseDirectory;
 
+        private readonly ManualResetEvent loadDone = new ManualResetEvent(true);
+
         public VprSetView()
         {
             this.InitializeComponent();
@@ -49,6 +51,7 @@ namespace MireRa.Modules.Login
         /// </summary>
         public void Init()
         {
+            loadDone.Reset();
             System.Threading.ThreadPool.QueueUserWorkItem((o) =>
             {
                 bool ieVpr = VPRTool.Init();
@@ -80,7 +83,14 @@ namespace MireRa.Modules.Login
                 // Stored users are loaded after the panel switch is queued, on both outcomes, so
                 // the panel can change before loading ends.
                 string vprSettingFile = System.IO.Path.Combine(this.basePath, "Users\\Vpr.Dat");
-                DatEx.LoadDataInfo("VprUser", vprSettingFile);
+                try
+                {
+                    DatEx.LoadDataInfo("VprUser", vprSettingFile);
+                }
+                finally
+                {
+                    loadDone.Set();
+                }
             });
         }
 
@@ -93,6 +103,7 @@ namespace MireRa.Modules.Login
             System.Threading.ThreadPool.QueueUserWorkItem((o) =>
             {
                 string vprSettingFile = System.IO.Path.Combine(this.basePath, "Users\\Vpr.Dat");
+                loadDone.WaitOne();
                 DatEx.SaveDataInfo("VprUser", vprSettingFile);
             });
 
