@@ -673,6 +673,8 @@ namespace MireRa.Modules.OnlineTest
                         {
                             analysis = analysis.Replace("$ANALYSIS$", "【分析】" + ex.Analysis);
                         }
+                        analysis = analysis.Replace("$VIDEOS$", "");
+                        analysis = analysis.Replace("$AUDIOS$", "");
                     }
 
                 #region 【选项列表】
