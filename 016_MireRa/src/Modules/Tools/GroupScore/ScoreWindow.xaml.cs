@@ -636,7 +636,8 @@ namespace MireRa.Modules.Tools.GroupScore
                 {
                     // Class group models get a 24x24 image of the same award, while the tiles get
                     // the 105x105 one.
-                    item.FlowerImage = string.Format("/MireRaApp;component/Images/More/评分/{0}24x24.png", dicScoreImage[tag]);
+                    if (item != null)
+                        item.FlowerImage = string.Format("/MireRaApp;component/Images/More/评分/{0}24x24.png", dicScoreImage[tag]);
                 }
             }
 
