@@ -81,6 +81,10 @@ namespace MireRa.RemoteControl.Mark
             {
                 cacheBoardMarkDataModel = GetBoardMarkDataModel();
             }
+            if (cacheBoardMarkDataModel == null)
+            {
+                return new List<BoardMarkItem>();
+            }
             return cacheBoardMarkDataModel.DataList.Where(r => indexs.Contains(r.Index)).ToList();
         }
         /// <summary>
