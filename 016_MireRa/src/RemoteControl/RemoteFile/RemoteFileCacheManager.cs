@@ -117,7 +117,7 @@ namespace MireRa.RemoteControl.RemoteFile
             {
                 Directory.CreateDirectory(dir);
             }
-            var filePath = Path.Combine(dir, filename);
+            var filePath = Path.Combine(dir, Path.GetFileName(filename));
             if (File.Exists(filePath))
             {
                 File.Delete(filePath);
