@@ -45,9 +45,8 @@ namespace MireRa.ClassManager.Model
             }
             set
             {
-                // Throws on assigning to the name field when it is null, which only happens if
-                // null was stored here first or via JSON.
-                if (!_name.Equals(value))
+                // A null name, stored here or read from JSON, can still be replaced.
+                if (!string.Equals(_name, value))
                 {
                     _name = value;
                     this.RaisePropertyChanged("Name");
