@@ -240,5 +240,29 @@ namespace MireRa.Tests
 
             Assert.Contains("SelectedClass", changed);
         }
+
+        // A roster from the server may carry "penNumber": null; the pen number must still be settable.
+        [Fact]
+        public void PenNumber_CanBeSetAfterANullFromTheServer()
+        {
+            var student = Newtonsoft.Json.JsonConvert.DeserializeObject<StudentModel>("{\"studentId\":\"s1\",\"penNumber\":null}");
+            student.PenNumber = "P7";
+            Assert.Equal("P7", student.PenNumber);
+        }
+
+        // Students added to an existing class in its detail dialog are dropped again when the dialog is cancelled.
+        [Fact]
+        public void ClassDetail_CancelledNewStudentsLeaveTheClass()
+        {
+            var classItem = NewClass(3);
+            var vm = ViewModelLocator.GetInstance().CreateClassDetailViewModel(classItem);
+            vm.NewStudentsCount = 2;
+            Assert.Equal(5, classItem.Students.Count);
+
+            vm.CancelSaveCommand.Execute(null);
+            vm.Dispose();
+
+            Assert.Equal(new[] { "s0", "s1", "s2" }, classItem.Students.Select(s => s.Id));
+        }
     }
 }
