@@ -115,5 +115,58 @@ namespace MireRa.Tests
                 server.StopReceive();
             }
         }
+
+        // A file pushed by URL whose server closes early (1000 of 2000 announced bytes) is not reported complete.
+        [Fact]
+        public void UrlDownloadCutShortIsNotReportedComplete()
+        {
+            var web = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            web.Start();
+            var served = System.Threading.Tasks.Task.Run(() =>
+            {
+                using (var client = web.AcceptTcpClient())
+                {
+                    var request = new byte[4096];
+                    client.Client.Receive(request);
+                    client.Client.Send(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 2000\r\nConnection: close\r\n\r\n"));
+                    client.Client.Send(new byte[1000]);
+                }
+            });
+            StandFileMetadata result = null;
+            var done = new ManualResetEvent(false);
+            var server = new TcpReceiveServer();
+            FileReceiver receiver = null;
+            server.Connected += s =>
+            {
+                receiver = new FileReceiver(s, MireRa.RemoteControl.EncryptMode.DESEncrypt, Key, IV);
+                receiver.DownloadCompleted += r => { result = r; done.Set(); };
+            };
+            server.OnReceived += (s, tag, data) => receiver.Receive(tag, data);
+            server.StartReceive(0);
+            try
+            {
+                using (var phone = new TcpClient())
+                {
+                    phone.Connect("127.0.0.1", server.LocalEndPoint.Port);
+                    var command = new MobilePlatformRemoteControlCommand
+                    {
+                        Command = MobilePlatformRemoteOperType.SendStandFileUrl,
+                        CommandParams = new { fileName = "clip.mp4", fileExt = ".mp4", url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)web.LocalEndpoint).Port + "/" + Guid.NewGuid() + ".mp4" }
+                    };
+                    byte[] json = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(command));
+                    Send(phone.Client, FileReceiver.CommandTag, DESEncryptAndDecryptHelper.Encrypt(json, Key, IV));
+
+                    Assert.True(done.WaitOne(10000));
+                }
+                Assert.True(result.IsCancelled || result.IsError);
+                Assert.NotEqual(100d, result.Progress);
+                served.Wait(5000);
+            }
+            finally
+            {
+                server.StopReceive();
+                web.Stop();
+            }
+        }
     }
 }
