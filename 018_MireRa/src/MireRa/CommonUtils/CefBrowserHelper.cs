@@ -54,9 +54,11 @@ namespace MireRa.CommonUtils
                 {
                     str1 = str1.Replace(array1[i], array2[i]);
                 }
-                // Plain substring search: "id" also matches inside "userid", and the first
-                // occurrence wins.
+                // Finds the first occurrence of the name that starts a parameter and is followed by '='.
                 int num1 = str1.IndexOf(pName);
+                while (num1 >= 0 && !((num1 == 0 || str1[num1 - 1] == '&' || str1[num1 - 1] == '?')
+                    && (num1 + pName.Length == str1.Length || str1[num1 + pName.Length] == '=')))
+                    num1 = str1.IndexOf(pName, num1 + 1);
                 if (num1 < 0)
                 {
                     return (string)null;
