@@ -78,9 +78,9 @@ namespace MireRa.Chromium
                             {
                                 continue;
                             }
-                            // Only the first "&name" in the whole string is compared with the
-                            // current position.
-                            if (str.IndexOf("&" + v) == i)
+                            // The search starts at this position, so only an "&name" beginning
+                            // exactly here counts as a separator.
+                            if (str.IndexOf("&" + v, i) == i)
                             {
                                 find = true;
                                 break;
