@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using MireRa.CommonUtils;
@@ -56,6 +57,51 @@ namespace MireRa.Tests
             Assert.Equal("0000000000", plain.Substring(0, 10));
             Assert.Equal("pässword", plain.Substring(26));
             Assert.Equal(Md5("pässword" + keyb).Substring(0, 16), plain.Substring(10, 16));
+        }
+
+        [Fact]
+        public void Rc4EncodeOfChineseTextDecodesToItsUtf8Bytes()
+        {
+            string token = RC4Crypto.Instance.encode("密码");
+            string key = Md5(Md5("YOUR_UC_KEY").Substring(0, 16));
+            string plain = Rc4(Encoding.GetEncoding("iso-8859-1").GetString(Convert.FromBase64String(Pad(token.Substring(1)))), key + Md5(key + "a"));
+            Assert.Equal("密码", Encoding.UTF8.GetString(Encoding.GetEncoding("iso-8859-1").GetBytes(plain.Substring(26))));
+        }
+
+        [Fact]
+        public void ResourceCacheStoresJpegAsImageAndReadsTablesByTheirAttributeName()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "mirera-res-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            SqlLiteHelper.DBPath = Path.Combine(dir, "MyResource.db");
+
+            string root = Path.Combine(dir, "O'Brien");
+            MyResourceManager.UpdateResPath("u1", "Teacher", root);
+            Assert.Equal(root, MyResourceManager.GetResPath("u1", "Teacher"));
+            MyResourceManager.SaveRes(new MyResourceEx { CourseId = "r1", Title = "photo.jpeg", FileExt = "jpeg", UserId = "u1", UserName = "Teacher" });
+
+            Assert.Equal("1", Assert.Single(OrmSys.Serialize<MyResourceEx>()).FileType);
+            Assert.Equal(root, Assert.Single(OrmSys.Serialize<MyResourcePathEx>()).ResPath);
+        }
+
+        [Fact]
+        public void GetParameterFindsTheNamedParameterAndItsSeparator()
+        {
+            Assert.Equal("5", CefBrowserHelper.GetParameter("question_id=q1&id=5", "id"));
+            // With listed names, the "&b" after the value ends it although "&b" also occurs earlier.
+            Assert.Equal("x", CefBrowserHelper.GetParameter("z=&b&a=x&b=2", "a", new List<string> { "a", "b" }));
+        }
+
+        [Fact]
+        public void RandomTreatsItemsEqualUnderTheComparerAsOne()
+        {
+            Assert.Single(new[] { "a", "A" }.Random(StringComparer.OrdinalIgnoreCase, 2));
+        }
+
+        [Fact]
+        public void NumberToBooleanConverterReadsTheLiteralTrue()
+        {
+            Assert.True(Newtonsoft.Json.JsonConvert.DeserializeObject<bool>("true", new Newtonsoft.Json.NumberToBooleanConverter()));
         }
 
         [Fact]
