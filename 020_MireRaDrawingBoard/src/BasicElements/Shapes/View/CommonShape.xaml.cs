@@ -170,10 +170,10 @@ namespace MireRa.DrawingBoard.BasicElements.Shapes.View
             _shape.Data = new ViewModel.CommonShapeViewModel();
 
             RichTextBox rtb = ((_shape.Content as Grid).Children[1] as RichTextBox);
-            rtb.Document = (FlowDocument)XamlReader.Load(XmlReader.Create(new StringReader(ele.Element("TextContent").Value)));
+            rtb.Document = (FlowDocument)PlateControls.View.PlateControl.LoadDocumentXaml(ele.Element("TextContent").Value);
 
             _shape.Data.ShapeModel.ShapeFont = new FontModel();
-            _shape.Data.ShapeModel.ShapeFont = (FontModel)XamlReader.Load(XmlReader.Create(new StringReader(ele.Element("ShapeFont").Value)));
+            _shape.Data.ShapeModel.ShapeFont = (FontModel)PlateControls.View.PlateControl.LoadDocumentXaml(ele.Element("ShapeFont").Value);
             _shape.Data.ShapeModel.ShapeOpacity = (double)ele.Element("ShapeOpacity");
 
             BrushConverter cvt = new BrushConverter();
@@ -200,9 +200,9 @@ namespace MireRa.DrawingBoard.BasicElements.Shapes.View
                 _shape.Data.ShapeModel.ShapeStrokeDashCap = PenLineCap.Flat;
             }
 
-            _shape.Data.ShapeModel.TextMargn = (Thickness)XamlReader.Load(XmlReader.Create(new StringReader(ele.Element("TextMargn").Value)));
+            _shape.Data.ShapeModel.TextMargn = (Thickness)PlateControls.View.PlateControl.LoadDocumentXaml(ele.Element("TextMargn").Value);
             
-            _shape.Data.ShapeModel.ShapeStrokeDashArray = (DoubleCollection)XamlReader.Load(XmlReader.Create(new StringReader(ele.Element("ShapeStrokeDashArray").Value)));
+            _shape.Data.ShapeModel.ShapeStrokeDashArray = (DoubleCollection)PlateControls.View.PlateControl.LoadDocumentXaml(ele.Element("ShapeStrokeDashArray").Value);
             _shape.Data.ShapeModel.ShapeStrokeThickness = (double)ele.Element("ShapeStrokeThickness");
             _shape.DataContext = _shape.Data;
 
