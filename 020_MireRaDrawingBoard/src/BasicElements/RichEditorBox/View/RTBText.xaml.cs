@@ -67,7 +67,7 @@ namespace MireRa.DrawingBoard.BasicElements.RichEditorBox.View
         public IElementControl Load(XElement item, bool isEdited = false)
         {
             RTBText text = new RTBText(rtb.MinWidth, rtb.MinHeight);
-            text.rtb.Document = (FlowDocument)XamlReader.Load(XmlReader.Create(new StringReader(item.Element("TextContent").Value)));
+            text.rtb.Document = (FlowDocument)PlateControls.View.PlateControl.LoadDocumentXaml(item.Element("TextContent").Value);
             return text;
         }
 
