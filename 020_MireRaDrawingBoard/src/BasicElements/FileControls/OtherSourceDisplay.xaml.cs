@@ -75,7 +75,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls
 
         private string getFileName(string path)
         {
-            string tempName = System.IO.Path.GetFileName(path);
+            string tempName = System.IO.Path.GetFileName(path) ?? string.Empty;
             if (tempName.LastIndexOf("@") > 0)
             {
                 return tempName.Substring(0, tempName.LastIndexOf("@")) + Path.GetExtension(path);
@@ -92,7 +92,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls
         {
             // The URI is relative, so it resolves against the base URI of the code that loads it.
             string uriStrFormat = @"../../Images/ResourceUpload/ResType/{0}.png";
-            switch (System.IO.Path.GetExtension(fileName).ToUpper())
+            switch ((System.IO.Path.GetExtension(fileName) ?? string.Empty).ToUpper())
             {
                 case ".TXT": return new BitmapImage(new Uri(string.Format(uriStrFormat, "txt"), UriKind.Relative));
                 case ".DOC":
