@@ -900,6 +900,7 @@ namespace MireRa.Ink
             // Every change that can be undone pushes a copy of the board before changing it. Undo
             // and redo restore whole copies.
             UndoList.Add(CurrentStrokes.Clone());
+            DoList.Clear();
             DrawingAttributes attri = new DrawingAttributes();
             // FitToCurve smooths the stroke through the given points.
             attri.FitToCurve = true; ;
@@ -1041,6 +1042,7 @@ namespace MireRa.Ink
             }
 
             UndoList.Add(CurrentStrokes.Clone());
+            DoList.Clear();
             CurrentStrokes.Add(s);
         }
 
@@ -1052,6 +1054,7 @@ namespace MireRa.Ink
             }
 
             UndoList.Add(CurrentStrokes.Clone());
+            DoList.Clear();
             CurrentStrokes.Add(s);
         }
 
@@ -1114,6 +1117,7 @@ namespace MireRa.Ink
         public void AddStrokeByCompass(Stroke sk)
         {
             UndoList.Add(CurrentStrokes.Clone());
+            DoList.Clear();
             CurrentStrokes.Add(sk);
 
         }
