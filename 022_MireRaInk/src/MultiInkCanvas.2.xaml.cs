@@ -244,7 +244,14 @@ namespace MireRa.Ink
                         System.Windows.Resources.StreamResourceInfo streamInfo2 = Application.GetResourceStream(resourceLocater2);
                         element.Cursor = new Cursor(streamInfo2.Stream);
                     }
+                    else if (element.EraserType == 2)
+                    {
+                        System.Uri resourceLocater3 = new System.Uri(element.SetCircleEraserImageByScreenWidth(System.Windows.Forms.SystemInformation.VirtualScreen.Width), System.UriKind.RelativeOrAbsolute);
+                        element.Cursor = new Cursor(Application.GetResourceStream(resourceLocater3).Stream);
+                    }
                 }
+                else if (element.EditingModeType == 0)
+                    element.Cursor = System.Windows.Input.Cursors.Arrow;
             }
         }
 
