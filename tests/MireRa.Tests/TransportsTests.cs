@@ -38,6 +38,52 @@ namespace MireRa.Tests
         }
 
         [Fact]
+        public void RestoredUploadWhoseFidTheServerNoLongerListsStartsOverAndCompletes()
+        {
+            byte[] data = new byte[150000];
+            new Random(3).NextBytes(data);
+            string file = Path.Combine(Path.GetTempPath(), "mirera-up-" + Guid.NewGuid().ToString("N") + ".mp4");
+            File.WriteAllBytes(file, data);
+
+            using (var server = new TestCmsServer())
+            {
+                var info = new UploaderInfo().Create(file, "up2", "u1", "Lesson.mp4");
+                var setting = server.Setting;
+                setting.UncompletedFilesUrl = server.Url + "nofiles";
+                info.Setting = setting;
+                info.UploadFileInfo = new UploadFileInfo { FId = "OLD", FileLength = data.Length, FilePos = 65536 };
+                var task = (Uploader)info.CreateTask();
+                UploadManager.Instance.Add(task, true);
+
+                Assert.True(TestCmsServer.WaitUntil(() => task.State == TaskState.Ended || task.State == TaskState.Error, 30000), "upload state " + task.State);
+                UploadManager.Instance.Remove(task);
+                Assert.Equal(TaskState.Ended, task.State);
+                Assert.Equal(data, server.Uploaded.ToArray());
+            }
+        }
+
+        [Fact]
+        public void CancelAsksTheServerToDeleteTheUploadsFid()
+        {
+            using (var server = new TestCmsServer())
+            {
+                var info = new UploaderInfo().Create(Path.GetTempFileName(), "up3", "u1");
+                var setting = server.Setting;
+                // A task not started yet still addresses the edge server.
+                setting.Edge_UncompletedFilesUrl = setting.UncompletedFilesUrl;
+                setting.DeleteUncompleteFiles = setting.Edge_DeleteUncompleteFiles = server.Url + "delete";
+                info.Setting = setting;
+                info.UploadFileInfo = new UploadFileInfo { FId = "F7", FileLength = 10 };
+                var task = (Uploader)info.CreateTask();
+
+                task.Cancel();
+
+                Assert.True(TestCmsServer.WaitUntil(() => server.Requests.Any(r => r.StartsWith("POST /delete") && r.Contains("F7")), 10000),
+                    string.Join("\n", server.Requests));
+            }
+        }
+
+        [Fact]
         public void RestoredDownloadAsksForTheRestByRangeAndCompletesTheFile()
         {
             string file = Path.Combine(Path.GetTempPath(), "mirera-down-" + Guid.NewGuid().ToString("N") + ".bin");
@@ -145,6 +191,10 @@ namespace MireRa.Tests
             {
                 string length = Regex.Match(text, @"fileLength=(\d+)").Groups[1].Value;
                 Reply(context, "{\"result\":\"000000\",\"data\":{\"fid\":\"F1\",\"fileLength\":" + length + ",\"filePos\":0}}");
+            }
+            else if (path == "/nofiles")
+            {
+                Reply(context, "{\"result\":\"000000\",\"data\":{\"uncompletedFiles\":[]}}");
             }
             else if (path == "/resume")
             {
