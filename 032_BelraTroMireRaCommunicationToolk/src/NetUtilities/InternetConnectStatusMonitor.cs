@@ -53,9 +53,13 @@ namespace BelraTro.MireRa.Communication.Toolkit.NetUtilities
             Action<InternetConnectStatus> tempHandler = InternetConnectStatusChangedNotify;
             if(tempHandler != null)
             {
-                // BeginInvoke runs the handlers on a thread-pool thread and returns at once, so
+                // Each handler runs on a thread-pool thread and this returns at once, so
                 // notifications may arrive out of order or after Stop.
-                tempHandler.BeginInvoke(internetConnectStatus, null, null);
+                foreach (Action<InternetConnectStatus> item in tempHandler.GetInvocationList())
+                {
+                    Action<InternetConnectStatus> handler = item;
+                    System.Threading.ThreadPool.QueueUserWorkItem(_ => { try { handler(internetConnectStatus); } catch { } });
+                }
             }
         }
 
