@@ -241,7 +241,18 @@ namespace MireRa.NetTask.Tcp
         {
             if (IsRunning)
             {
-                TcpClient client = listener.EndAcceptTcpClient(ar);
+                TcpClient client;
+                try
+                {
+                    client = listener.EndAcceptTcpClient(ar);
+                }
+                catch (Exception)
+                {
+                    //接受失败时继续监听新的客户端
+                    try { listener.BeginAcceptTcpClient(new AsyncCallback(HandleTcpClientAccepted), ar.AsyncState); }
+                    catch (Exception) { }
+                    return;
+                }
                 byte[] buffer = new byte[client.ReceiveBufferSize];
 
                 //创建对象状态
