@@ -39,6 +39,20 @@ namespace MireRa.Tests
         }
 
         [Fact]
+        public void ProtoReadStreamStaysAlignedAfterEmptyBytesAndBoolList()
+        {
+            // An empty byte array is its 4-byte zero length alone.
+            var reader = new ProtoReadStream(ProtoWriteStream.CombineDataAsync(new byte[0], 7).Result);
+            Assert.Null(reader.ReadBytes());
+            Assert.Equal(7, reader.ReadInt32());
+
+            // A list is its byte length, then the items; here three one-byte bools, then an int.
+            reader = new ProtoReadStream(new byte[] { 0, 0, 0, 3, 1, 0, 1, 0, 0, 0, 9 });
+            Assert.Equal(new List<bool> { true, false, true }, reader.ReadList(typeof(bool), () => reader.ReadBoolean()));
+            Assert.Equal(9, reader.ReadInt32());
+        }
+
+        [Fact]
         public void ChannelClientAndServerExchangeCommands()
         {
             var server = new Observer();
