@@ -39,5 +39,14 @@ namespace MireRa.Tests
             Assert.Equal("h", result.ArgPairs["g"]);
             Assert.Equal(new[] { "loose" }, result.Params);
         }
+
+        [Fact]
+        public void Parse_KeepsTrailingSwitchAndRepeatedSwitch()
+        {
+            var result = CommandLine.Parse(new[] { "-a", "1", "-a", "2", "-b" });
+
+            Assert.Equal("2", result.ArgPairs["a"]);
+            Assert.Equal("true", result.ArgPairs["b"]);
+        }
     }
 }
