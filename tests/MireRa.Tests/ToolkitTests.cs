@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
 using BelraTro.MireRa.Communication.Toolkit.Encrypt;
+using BelraTro.MireRa.Communication.Toolkit.IO;
 using BelraTro.MireRa.Communication.Toolkit.Pipe;
 using BelraTro.MireRa.Communication.Toolkit.Synchronization;
 using Xunit;
@@ -44,6 +46,33 @@ namespace MireRa.Tests
             Assert.Equal(new uint[] { 7, 9 }, backup.KeyList.ToArray());
             Assert.Null(backup[5]);
             Assert.Equal(new[] { "a", "c" }, backup.ValueList.ToArray());
+        }
+
+        [Fact]
+        public void MultiSortedList_AtCapacityReplacingAKeyEvictsNothing()
+        {
+            var backup = new MultiSortedList<uint, string>(2);
+            backup.Add(7, "a");
+            backup.Add(5, "b");
+            backup.Add(7, "c");
+            Assert.Equal(new uint[] { 5, 7 }, backup.KeyList.ToArray());
+            Assert.Equal(new[] { "b", "c" }, backup.ValueList.ToArray());
+        }
+
+        [Fact]
+        public void DirectoryCopy_CreatesAMissingTarget()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "dircopy-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(root, "src", "sub"));
+            File.WriteAllText(Path.Combine(root, "src", "a.txt"), "a");
+            File.WriteAllText(Path.Combine(root, "src", "sub", "b.txt"), "b");
+            try
+            {
+                DirectoryHelper.DirectoryCopy(Path.Combine(root, "src"), Path.Combine(root, "dst"));
+                Assert.Equal("a", File.ReadAllText(Path.Combine(root, "dst", "a.txt")));
+                Assert.Equal("b", File.ReadAllText(Path.Combine(root, "dst", "sub", "b.txt")));
+            }
+            finally { Directory.Delete(root, true); }
         }
 
         [Fact]
