@@ -58,5 +58,25 @@ namespace MireRa.Tests
             Assert.Equal(block, delivered);
             Assert.True(copiesOfSub1 >= 2, "lost subpackage was not resent");
         }
+
+        [Fact]
+        public void ReliableUnicast_BlockReachesEveryHandler()
+        {
+            byte[] block = Enumerable.Range(0, 50).Select(i => (byte)i).ToArray();
+            var first = new ManualResetEventSlim();
+            var second = new ManualResetEventSlim();
+
+            using (var receiver = new ReliableUnicastReceiver())
+            using (var sender = new ReliableUnicastSender())
+            {
+                receiver.DataReceived += (data, ep) => { if (data.SequenceEqual(block)) first.Set(); };
+                receiver.DataReceived += (data, ep) => { if (data.SequenceEqual(block)) second.Set(); };
+
+                sender.Send(block, new IPEndPoint(IPAddress.Loopback, receiver.LocalEndPoint.Port));
+
+                Assert.True(first.Wait(10000), "first handler got nothing");
+                Assert.True(second.Wait(10000), "second handler got nothing");
+            }
+        }
     }
 }
