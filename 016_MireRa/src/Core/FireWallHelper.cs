@@ -173,10 +173,9 @@ namespace MireRa.Core
         /// <param name="protocol">端口协议(TCP/UDP)</param>
         public static void NetFwDelApps(int port, string protocol)
         {
-            // Here the comparison is case-sensitive, so only exactly "TCP" removes a TCP port; any
-            // other string removes the UDP entry.
+            // Like NetFwAddPorts, this match is case-insensitive.
             INetFwMgr fw = (INetFwMgr)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwMgr"));
-            if (protocol == "TCP")
+            if (protocol.ToUpper() == "TCP")
                 fw.LocalPolicy.CurrentProfile.GloballyOpenPorts.Remove(port, NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_TCP);
             else
                 fw.LocalPolicy.CurrentProfile.GloballyOpenPorts.Remove(port, NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_UDP);
