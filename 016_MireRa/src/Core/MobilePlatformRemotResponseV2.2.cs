@@ -234,12 +234,11 @@ namespace MireRa.Core
                         flashDisplayer.VM.ExitFullScreenCommand.Execute(null);
                         switch (FlagState)
                         {
-                            // Play and stop go through the same call.
                             case 1://播放
-                                flashDisplayer.PlayOrStopByRemote();
+                                flashDisplayer.PlayOrStopByRemote(true);
                                 break;
                             case 3://停止
-                                flashDisplayer.PlayOrStopByRemote();
+                                flashDisplayer.PlayOrStopByRemote(false);
                                 break;
                             case 4://还原
                                 flashDisplayer.VM.ExitFullScreenCommand.Execute(null);
@@ -299,12 +298,12 @@ namespace MireRa.Core
 
         public void PlayFlash()
         {
-            Course.Instance.CurrentBoard.FlashDisplayer.PlayOrStopByRemote();
+            Course.Instance.CurrentBoard.FlashDisplayer.PlayOrStopByRemote(true);
         }
 
         public void StopFlash()
         {
-            Course.Instance.CurrentBoard.FlashDisplayer.PlayOrStopByRemote();
+            Course.Instance.CurrentBoard.FlashDisplayer.PlayOrStopByRemote(false);
         }
 
         public void MaximizeFlash()
