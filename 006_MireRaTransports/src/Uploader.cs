@@ -309,10 +309,9 @@ namespace MireRa.Transports
 
         public bool IsRuning()
         {
-            // Only the Running state counts. A worker inside Thread.Sleep reports WaitSleepJoin,
-            // so this returns false during retry waits.
+            // A worker inside a retry wait or a network call counts as running too.
             return (this.mainThread != null
-                && this.mainThread.ThreadState == ThreadState.Running);
+                && this.mainThread.IsAlive);
         }
 
         protected virtual void Upload(bool isRetry = false)
