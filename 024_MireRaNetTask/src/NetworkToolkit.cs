@@ -315,8 +315,8 @@ namespace MireRa.NetTask
 
 
         /// <summary>
-        /// Aborts receive threads, then closes their sockets; a thread blocked in Receive is not in
-        /// the Running state and ends when its socket closes.
+        /// Aborts receive threads, then closes their sockets; a thread blocked in Receive ends when
+        /// its socket closes.
         /// </summary>
         private void ReleaseWorks()
         {
@@ -546,12 +546,11 @@ namespace MireRa.NetTask
             return hex;
         }
         /// <summary>
-        /// Only threads in the exact Running state are aborted; a thread that is waiting, sleeping
-        /// or blocked is left alone.
+        /// Aborts a thread that has not ended, whether it is running, waiting, sleeping or blocked.
         /// </summary>
         public static void AbortThread(Thread thread)
         {
-            if (thread != null && thread.ThreadState == System.Threading.ThreadState.Running)
+            if (thread != null && thread.IsAlive)
             {
                 thread.Abort();
             }
