@@ -28,7 +28,7 @@ namespace MireRa.Ipc
                 return sslPolicyErrors == SslPolicyErrors.None;
             };
             ServicePointManager.DefaultConnectionLimit = int.MaxValue;
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+            if (ServicePointManager.SecurityProtocol != 0) ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls12;
 
             Task.Factory.StartNew(() =>
             {
