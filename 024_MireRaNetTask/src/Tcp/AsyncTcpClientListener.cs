@@ -16,7 +16,6 @@ namespace MireRa.NetTask.Tcp
         private int maxClient;
 
         #region 构造函数，初始化
-        private byte[] resultBuff = new byte[0];
         //每个已连接客户端各自的接收缓存
         private Dictionary<TCPClientState, byte[]> resultBuffs = new Dictionary<TCPClientState, byte[]>();
         /// <summary>
@@ -303,7 +302,6 @@ namespace MireRa.NetTask.Tcp
                     if (resultBuff.Length != 0)
                     {
                         OnTcpDataReceived(resultBuff, (IPEndPoint)state.TcpClient.Client.RemoteEndPoint);
-                        resultBuff = new byte[0];
                     }
                     lock (resultBuffs)
                     {
@@ -335,7 +333,6 @@ namespace MireRa.NetTask.Tcp
                 byte[] dstBytes = new byte[recv + resultBuff.Length];
                 Buffer.BlockCopy(resultBuff, 0, dstBytes, 0, resultBuff.Length);
                 Buffer.BlockCopy(destinationArray, 0, dstBytes, len, recv);
-                resultBuff = dstBytes;
                 lock (resultBuffs)
                 {
                     resultBuffs[state] = dstBytes;

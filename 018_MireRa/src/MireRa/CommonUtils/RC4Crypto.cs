@@ -58,6 +58,14 @@ namespace MireRa.CommonUtils
             return input.Substring(input.Length + begin);
         }
 
+        /// <summary>
+        /// Latin-1 text keeps one char per byte as before; only text with chars above 255 goes as its UTF-8 bytes.
+        /// </summary>
+        private string byte_string(string input)
+        {
+            return input.Any(c => c > 255) ? Encoding.GetEncoding("iso-8859-1").GetString(Encoding.UTF8.GetBytes(input)) : input;
+        }
+
         private string sprintf(string format, long input)
         {
             string result = "0000000000" + input.ToString();
@@ -92,9 +100,7 @@ namespace MireRa.CommonUtils
             String cryptkey = keya + md5((new StringBuilder(keya.ToString())).Append(keyc).ToString());
             int key_length = cryptkey.Length;
             @string = sprintf("%010d", expiry > 0 ? expiry : 0) + substr(md5((new StringBuilder(@string.ToString())).Append(keyb).ToString()), 0, 16) + @string;
-            // Latin-1 text keeps one char per byte as before; only text with chars above 255 goes as its UTF-8 bytes.
-            if (@string.Any(c => c > 255))
-                @string = Encoding.GetEncoding("iso-8859-1").GetString(Encoding.UTF8.GetBytes(@string));
+            @string = byte_string(@string);
             int string_length = @string.Length;
             StringBuilder result = new StringBuilder();
             int[] box = new int[256];
@@ -143,9 +149,7 @@ namespace MireRa.CommonUtils
             String cryptkey = keya + md5((new StringBuilder(keya.ToString())).Append(keyc).ToString());
             int key_length = cryptkey.Length;
             @string = sprintf("%010d", expiry > 0 ? expiry : 0) + substr(md5((new StringBuilder(@string.ToString())).Append(keyb).ToString()), 0, 16) + @string;
-            // Latin-1 text keeps one char per byte as before; only text with chars above 255 goes as its UTF-8 bytes.
-            if (@string.Any(c => c > 255))
-                @string = Encoding.GetEncoding("iso-8859-1").GetString(Encoding.UTF8.GetBytes(@string));
+            @string = byte_string(@string);
             int string_length = @string.Length;
             StringBuilder result = new StringBuilder();
             int[] box = new int[256];
