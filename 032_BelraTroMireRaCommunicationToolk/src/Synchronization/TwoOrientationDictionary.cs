@@ -20,10 +20,20 @@ namespace BelraTro.MireRa.Communication.Toolkit.Synchronization
         /// <param name="value"></param>
         public void Add(M key, N value)
         {
-            // Re-mapping a key or value leaves stale entries in the opposite map. For example,
-            // Add(1,"a") then Add(1,"b") leaves "a" still mapped back to 1.
+            // Re-mapping a key or value first removes its old entry from the opposite map. For example,
+            // Add(1,"a") then Add(1,"b") no longer maps "a" back to 1.
             lock (this.innerSynlock)
             {
+                N oldValue;
+                if (pDic.TryGetValue(key, out oldValue))
+                {
+                    rDic.Remove(oldValue);
+                }
+                M oldKey;
+                if (rDic.TryGetValue(value, out oldKey))
+                {
+                    pDic.Remove(oldKey);
+                }
                 pDic[key] = value;
                 rDic[value] = key;
             }
@@ -80,8 +90,6 @@ namespace BelraTro.MireRa.Communication.Toolkit.Synchronization
         /// <returns></returns>
         public TwoOrientationDictionary<M, N> Copy()
         {
-            // The copy is rebuilt from the forward map only, so stale reverse-only entries are not
-            // copied.
             lock (this.innerSynlock)
             {
                 TwoOrientationDictionary<M, N> newDictionary = new TwoOrientationDictionary<M, N>();
