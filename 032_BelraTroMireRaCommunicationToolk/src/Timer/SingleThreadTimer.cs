@@ -47,7 +47,7 @@ namespace BelraTro.MireRa.Communication.Toolkit.Timer
 
         #region 成员字段
 
-        private Thread workThread;
+        private volatile Thread workThread;
 
         private volatile bool isRunning;
 
@@ -77,8 +77,7 @@ namespace BelraTro.MireRa.Communication.Toolkit.Timer
                 isRunning = true;
 
                 // If Stop and then Start are called before the old thread sees the flag, the old
-                // loop keeps running and a second thread is started, so two threads can fire at
-                // once.
+                // loop sees that it is no longer the current worker and ends.
                 if (workThread == null)
                 {
                     workThread = new Thread(() => { WorkThreadEntry(); }) { IsBackground = true };
@@ -116,7 +115,7 @@ namespace BelraTro.MireRa.Communication.Toolkit.Timer
             // Each tick sleeps only for what is left of the interval after the handler runs. For
             // example, with Interval 1000 and a handler that takes 300 ms, it sleeps 700. A
             // handler that runs longer than the interval is followed by no sleep at all.
-            while (isRunning)
+            while (isRunning && workThread == Thread.CurrentThread)
             {
                 int tc = Environment.TickCount;
 
