@@ -10,6 +10,7 @@ namespace Quanevel.Common.Utility.Logger
         public LoggingForm()
         {
             InitializeComponent();
+            CreateHandle();
 
             LogManager.Instance.AttachLoggingMessage();
             LogManager.Instance.LoggingMessageEvent += Instance_LoggingMessageEvent;
@@ -19,10 +20,13 @@ namespace Quanevel.Common.Utility.Logger
 
         void LoggingForm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Closing only hides the form, so it stays subscribed and a later message shows it
+            // Closing by the user only hides the form, so it stays subscribed and a later message shows it
             // again.
-            e.Cancel = true;
-            this.Hide();
+            if (e.CloseReason == CloseReason.UserClosing)
+            {
+                e.Cancel = true;
+                this.Hide();
+            }
         }
 
         private void Instance_LoggingMessageEvent(log4net.Core.LoggingEvent obj)
