@@ -8,6 +8,7 @@ using BelraTro.MireRa.Communication.Toolkit.Encrypt;
 using BelraTro.MireRa.Communication.Toolkit.IO;
 using BelraTro.MireRa.Communication.Toolkit.Pipe;
 using BelraTro.MireRa.Communication.Toolkit.Synchronization;
+using BelraTro.MireRa.Communication.Toolkit.Timer;
 using Xunit;
 
 namespace MireRa.Tests
@@ -57,6 +58,41 @@ namespace MireRa.Tests
             backup.Add(7, "c");
             Assert.Equal(new uint[] { 5, 7 }, backup.KeyList.ToArray());
             Assert.Equal(new[] { "b", "c" }, backup.ValueList.ToArray());
+        }
+
+        [Fact]
+        public void TwoOrientationDictionary_RemappingLeavesNoPathBackToTheOldPartner()
+        {
+            // ClassManager numbers each class's students from "1", so an interactive id passes
+            // from one student to another.
+            var ids = new TwoOrientationDictionary<string, string>();
+            ids.Add("1", "stuA");
+            ids.Add("1", "stuB");
+            string key, value;
+            Assert.False(ids.TryGetKey("stuA", out key));
+            Assert.True(ids.TryGetKey("stuB", out key));
+            Assert.Equal("1", key);
+
+            ids.Add("2", "stuB");
+            Assert.False(ids.TryGetValue("1", out value));
+            Assert.False(ids.Copy().TryGetValue("1", out value));
+        }
+
+        [Fact]
+        public void SingleThreadTimer_StopThenStartLeavesOneWorkerFiring()
+        {
+            var timer = new SingleThreadTimer { Interval = 200 };
+            var firing = new List<int>();
+            bool restarted = false;
+            timer.Elapsed += () => { if (restarted) lock (firing) firing.Add(Thread.CurrentThread.ManagedThreadId); };
+            timer.Start();
+            Thread.Sleep(50);
+            restarted = true;
+            timer.Stop();
+            timer.Start();
+            Thread.Sleep(700);
+            timer.Stop();
+            lock (firing) Assert.Single(firing.Distinct());
         }
 
         [Fact]
