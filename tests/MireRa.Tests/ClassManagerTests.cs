@@ -178,7 +178,7 @@ namespace MireRa.Tests
         }
 
         // The class server's classes, read through the program's own settings (bin/MireRaApp.exe.config, built from
-        // 016_MireRa/App.config) with ClassDomain set to this server, as App.xaml.cs sets it from the platform.
+        // MireRaApp/App.config) with ClassDomain set to this server, as App.xaml.cs sets it from the platform.
         [Fact]
         public async Task OnlineClasses_AreReadFromTheClassServerTheShippedSettingsName()
         {
