@@ -131,8 +131,8 @@ namespace MireRa.ClassManager.ViewModel
 			{
 				this.IsLoading = true;
 				TeacherModel cacheTeacher = this.teacherAgent.GetCacheTeacher();
-				object obj;
-				Monitor.Enter(obj = this.classesSyncRoot);
+				object syncRoot;
+				Monitor.Enter(syncRoot = this.classesSyncRoot);
 				try
 				{
 					this.teacherAgent.Initialize(this.user.UserId, this.cachePath, this.user.USessionId, this.user.PlatformCode, this.realStuQuery, this.user.LoginPlatformCode);
@@ -175,7 +175,7 @@ namespace MireRa.ClassManager.ViewModel
 				}
 				finally
 				{
-					Monitor.Exit(obj);
+					Monitor.Exit(syncRoot);
 				}
 				// IsLoaded gates SaveCache. If it stays false, the cache is never overwritten with
 				// an empty teacher.
@@ -183,9 +183,9 @@ namespace MireRa.ClassManager.ViewModel
 				this.IsLoading = false;
 				return cacheTeacher != null;
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				throw ex2;
+				throw ex;
 			}
 			finally
 			{
@@ -196,19 +196,19 @@ namespace MireRa.ClassManager.ViewModel
 		private TeacherModel LoadOnlineTeacher()
 		{
 			TeacherModel onlineClasses = teacherAgent.GetOnlineClasses();
-			for (int num = onlineClasses.Classs.Count - 1; num >= 0; num--)
+			for (int index = onlineClasses.Classs.Count - 1; index >= 0; index--)
 			{
 				// Drops cloud-sourced classes that the caller no longer lists in realClasses.
 				// Local classes always survive. The loop walks backwards so RemoveAt does not
 				// shift indices that are still to be visited.
-				if (onlineClasses.Classs[num].Source != MireRa.ClassManager.Model.StoreSource.Local && (from s in realClasses
-					where s.Id == onlineClasses.Classs[num].Id
+				if (onlineClasses.Classs[index].Source != MireRa.ClassManager.Model.StoreSource.Local && (from s in realClasses
+					where s.Id == onlineClasses.Classs[index].Id
 					select s).Count() == 0)
 				{
-					onlineClasses.Classs.RemoveAt(num);
+					onlineClasses.Classs.RemoveAt(index);
 				}
 			}
-			int num2 = 0;
+			int insertIndex = 0;
 			foreach (IClass c in realClasses)
 			{
 				IClass item = c;
@@ -223,11 +223,11 @@ namespace MireRa.ClassManager.ViewModel
 						Name = item.Name,
 						Source = MireRa.ClassManager.Model.StoreSource.Cloud
 					};
-					// Classes missing online are inserted at the front in realClasses order. num2
+					// Classes missing online are inserted at the front in realClasses order. insertIndex
 					// keeps them in that order ahead of the existing ones. Classes that already
 					// exist only take the name from realClasses.
-					onlineClasses.Classs.Insert(num2, classModel);
-					num2++;
+					onlineClasses.Classs.Insert(insertIndex, classModel);
+					insertIndex++;
 				}
 				else
 				{
@@ -286,10 +286,10 @@ namespace MireRa.ClassManager.ViewModel
 						teacherModel.CacheLoaded = true;
 						teacherModel.CloudLoaded = false;
 					}
-					List<ClassModel> list = new List<ClassModel>();
-					List<ClassModel> list2 = new List<ClassModel>();
+					List<ClassModel> unloadedClasses = new List<ClassModel>();
+					List<ClassModel> realRosterClasses = new List<ClassModel>();
 					ClassModel classModel = null;
-					List<Task<bool>> list3 = new List<Task<bool>>();
+					List<Task<bool>> loadTasks = new List<Task<bool>>();
 					foreach (ClassModel @class in teacherModel.Classs)
 					{
 						if (IsOnlineMode)
@@ -306,10 +306,10 @@ namespace MireRa.ClassManager.ViewModel
 									{
 										Id = @class.Id
 									};
-									list2.Add(classModel);
-									list3.Add(InternalLoadRealStudentsAsync(classModel));
+									realRosterClasses.Add(classModel);
+									loadTasks.Add(InternalLoadRealStudentsAsync(classModel));
 								}
-								list.Add(@class);
+								unloadedClasses.Add(@class);
 							}
 							@class.HasChanged = false;
 						}
@@ -318,9 +318,9 @@ namespace MireRa.ClassManager.ViewModel
 							@class.CloudLoaded = false;
 						}
 					}
-					if (list.Count > 0)
+					if (unloadedClasses.Count > 0)
 					{
-						list3.Add(InternalLoadVirtualStudentsAsync(list));
+						loadTasks.Add(InternalLoadVirtualStudentsAsync(unloadedClasses));
 					}
 					teacherModel.HasChanged = false;
 					try
@@ -328,16 +328,16 @@ namespace MireRa.ClassManager.ViewModel
 						// Each load task catches its own errors and returns false, so WaitAll
 						// normally completes. A class whose load failed is simply left with
 						// CloudLoaded false.
-						Task.WaitAll(list3.ToArray());
-						foreach (ClassModel item in list2)
+						Task.WaitAll(loadTasks.ToArray());
+						foreach (ClassModel realRosterClass in realRosterClasses)
 						{
-							foreach (ClassModel item2 in list)
+							foreach (ClassModel unloadedClass in unloadedClasses)
 							{
-								if (item.Id.Equals(item2.Id))
+								if (realRosterClass.Id.Equals(unloadedClass.Id))
 								{
-									RemoveDuplication(item.Students, item2.Students);
-									item2.InitGroup();
-									item2.CloudLoaded = true;
+									RemoveDuplication(realRosterClass.Students, unloadedClass.Students);
+									unloadedClass.InitGroup();
+									unloadedClass.CloudLoaded = true;
 									break;
 								}
 							}
@@ -365,20 +365,20 @@ namespace MireRa.ClassManager.ViewModel
 		/// </summary>
 		private void RemoveDuplication(StudentCollection srcCollection, StudentCollection dstCollection)
 		{
-			// The loop walks backwards so that RemoveAt(num) does not skip the next element.
-			for (int num = dstCollection.Count - 1; num >= 0; num--)
+			// The loop walks backwards so that RemoveAt(index) does not skip the next element.
+			for (int index = dstCollection.Count - 1; index >= 0; index--)
 			{
-				if (dstCollection[num].Source != MireRa.ClassManager.Model.StoreSource.Local)
+				if (dstCollection[index].Source != MireRa.ClassManager.Model.StoreSource.Local)
 				{
 					IEnumerable<StudentModel> source = from s in srcCollection
-						where s.Id == dstCollection[num].Id
+						where s.Id == dstCollection[index].Id
 						select s;
 					if (source.Count() == 0)
 					{
-						dstCollection.RemoveAt(num);
+						dstCollection.RemoveAt(index);
 						continue;
 					}
-					dstCollection[num].Name = source.First().Name;
+					dstCollection[index].Name = source.First().Name;
 					// Removing the matched student from src means the insert loop below only sees
 					// students that dst does not already hold.
 					srcCollection.Remove(source.First());
@@ -421,14 +421,14 @@ namespace MireRa.ClassManager.ViewModel
 						Logger.Log.Error("LoadStudents：网络错误", ex);
 						result = false;
 					}
-					catch (NetResultException ex2)
+					catch (NetResultException ex)
 					{
-						Logger.Log.Error("LoadStudents：接口返回错误", ex2);
+						Logger.Log.Error("LoadStudents：接口返回错误", ex);
 						result = false;
 					}
-					catch (Exception ex3)
+					catch (Exception ex)
 					{
-						Logger.Log.Error("LoadStudents：未知错误", ex3);
+						Logger.Log.Error("LoadStudents：未知错误", ex);
 						result = false;
 					}
 					finally
@@ -447,35 +447,35 @@ namespace MireRa.ClassManager.ViewModel
 				bool result = true;
 				try
 				{
-					List<string> list = new List<string>();
+					List<string> classIds = new List<string>();
 					foreach (ClassModel virtualClass in virtualClassList)
 					{
-						list.Add(virtualClass.Id);
+						classIds.Add(virtualClass.Id);
 					}
 					IsLoading = true;
-					JArray val = teacherAgent.GetJsonVitualStudents(list).JObject["data"] as JArray;
+					JArray data = teacherAgent.GetJsonVitualStudents(classIds).JObject["data"] as JArray;
 					// Each item in the "data" array is matched to its class by classId. Items for
 					// unknown ids are ignored. The content field is a JSON list of students,
 					// stored escaped, so the backslashes are stripped before it is deserialized.
-					for (int i = 0; i < val.Count; i++)
+					for (int i = 0; i < data.Count; i++)
 					{
 						ClassModel classModel;
 						foreach (ClassModel item in virtualClassList)
 						{
 							classModel = item;
-							if (!classModel.Id.Equals(val[i]["classId"].ToString()))
+							if (!classModel.Id.Equals(data[i]["classId"].ToString()))
 							{
 								continue;
 							}
 							StudentModel studentModel = new StudentModel();
-							string text = val[i]["content"].ToString();
-							text = text.Replace("\\", "");
-							if (!string.IsNullOrEmpty(text))
+							string content = data[i]["content"].ToString();
+							content = content.Replace("\\", "");
+							if (!string.IsNullOrEmpty(content))
 							{
-								List<StudentModel> list2 = Newtonsoft.Json.JsonConvert.DeserializeObject<List<StudentModel>>(text);
-								foreach (StudentModel item2 in list2)
+								List<StudentModel> students = Newtonsoft.Json.JsonConvert.DeserializeObject<List<StudentModel>>(content);
+								foreach (StudentModel student in students)
 								{
-									classModel.Students.Add(item2);
+									classModel.Students.Add(student);
 								}
 							}
 							// Only local classes are finalised here. Cloud classes are finalised
@@ -495,14 +495,14 @@ namespace MireRa.ClassManager.ViewModel
 					Logger.Log.Error("LoadVirtualStudents：网络错误", ex);
 					result = false;
 				}
-				catch (NetResultException ex2)
+				catch (NetResultException ex)
 				{
-					Logger.Log.Error("LoadVirtualStudents：接口返回错误", ex2);
+					Logger.Log.Error("LoadVirtualStudents：接口返回错误", ex);
 					result = false;
 				}
-				catch (Exception ex3)
+				catch (Exception ex)
 				{
-					Logger.Log.Error("LoadVirtualStudents：未知错误", ex3);
+					Logger.Log.Error("LoadVirtualStudents：未知错误", ex);
 					result = false;
 				}
 				finally
@@ -531,8 +531,8 @@ namespace MireRa.ClassManager.ViewModel
 					teacherAgent.Initialize(user.UserId, cachePath, user.USessionId, user.PlatformCode, realStuQuery, user.LoginPlatformCode);
 					// The online result is assigned to Teacher immediately, so bindings see the
 					// new list before its students have been loaded.
-					TeacherModel value = Teacher = teacherAgent.GetOnlineClasses(virtualClass);
-					List<ClassModel> list = realClasses.Select(delegate(IClass s)
+					TeacherModel teacher = Teacher = teacherAgent.GetOnlineClasses(virtualClass);
+					List<ClassModel> realClassModels = realClasses.Select(delegate(IClass s)
 					{
 						ClassModel classModel = new ClassModel();
 						classModel.Id = s.Id;
@@ -540,31 +540,31 @@ namespace MireRa.ClassManager.ViewModel
 						classModel.Source = MireRa.ClassManager.Model.StoreSource.Cloud;
 						return classModel;
 					}).ToList();
-					value.MergeFrom(list);
-					value.Init();
-					foreach (ClassModel classs in value.Classs)
+					teacher.MergeFrom(realClassModels);
+					teacher.Init();
+					foreach (ClassModel classs in teacher.Classs)
 					{
 						classs.CloudLoaded = false;
 						classs.CacheLoaded = false;
 					}
-					value.CloudLoaded = true;
-					foreach (ClassModel @class in value.Classs)
+					teacher.CloudLoaded = true;
+					foreach (ClassModel @class in teacher.Classs)
 					{
 						ClassModel classItem = @class;
 						if (!classItem.CloudLoaded)
 						{
-							List<IStudent> list2 = new List<IStudent>();
-							IClass @class2 = realClasses.FirstOrDefault((IClass c) => c.Id == classItem.Id);
-							if (@class2 != null)
+							List<IStudent> realStudents = new List<IStudent>();
+							IClass realClass = realClasses.FirstOrDefault((IClass c) => c.Id == classItem.Id);
+							if (realClass != null)
 							{
-								list2 = @class2.StudentList.ToList();
+								realStudents = realClass.StudentList.ToList();
 							}
-							if (!studentsJson.TryGetValue(classItem.Id, out var value2))
+							if (!studentsJson.TryGetValue(classItem.Id, out var studentsJsonOfClass))
 							{
-								value2 = string.Empty;
+								studentsJsonOfClass = string.Empty;
 							}
 							classItem.Students.Clear();
-							foreach (StudentModel onlineStudent in teacherAgent.GetOnlineStudents(classItem.Id, list2, value2))
+							foreach (StudentModel onlineStudent in teacherAgent.GetOnlineStudents(classItem.Id, realStudents, studentsJsonOfClass))
 							{
 								classItem.Students.Add(onlineStudent);
 							}
@@ -573,7 +573,7 @@ namespace MireRa.ClassManager.ViewModel
 						}
 						classItem.HasChanged = false;
 					}
-					CoreSaveCache(value);
+					CoreSaveCache(teacher);
 					return true;
 				}
 				finally
@@ -604,7 +604,7 @@ namespace MireRa.ClassManager.ViewModel
 			{
 				if (IsOnlineMode)
 				{
-					bool flag = false;
+					bool studentsSaved = false;
 					foreach (ClassModel @class in Teacher.Classs)
 					{
 						// Only classes whose roster actually came from the cloud are pushed. A
@@ -612,12 +612,12 @@ namespace MireRa.ClassManager.ViewModel
 						// with an empty or stale list.
 						if (@class.CloudLoaded && @class.HasChanged)
 						{
-							flag = true;
+							studentsSaved = true;
 							teacherAgent.SaveOnlineStudents(@class.Id, @class.Students);
 							@class.CloudLoaded = true;
 						}
 					}
-					if (Teacher.CloudLoaded && (Teacher.HasChanged || flag))
+					if (Teacher.CloudLoaded && (Teacher.HasChanged || studentsSaved))
 					{
 						teacherAgent.SaveOnlineClasses(Teacher);
 					}
@@ -631,14 +631,14 @@ namespace MireRa.ClassManager.ViewModel
 				Logger.Log.Error("Save Teacher：网络错误", ex);
 				return false;
 			}
-			catch (NetResultException ex2)
+			catch (NetResultException ex)
 			{
-				Logger.Log.Error("Save Teacher：接口返回错误", ex2);
+				Logger.Log.Error("Save Teacher：接口返回错误", ex);
 				return false;
 			}
-			catch (Exception ex3)
+			catch (Exception ex)
 			{
-				Logger.Log.Error("Save Teacher：未知错误", ex3);
+				Logger.Log.Error("Save Teacher：未知错误", ex);
 				return false;
 			}
 			finally
@@ -669,14 +669,14 @@ namespace MireRa.ClassManager.ViewModel
 		public void CoreSaveCache(TeacherModel teacher)
 		{
 			TeacherModel cacheTeacher = teacherAgent.GetCacheTeacher();
-			int num = CountLoadedClass(teacher);
-			int num2 = CountLoadedClass(cacheTeacher);
+			int loadedCount = CountLoadedClass(teacher);
+			int cachedLoadedCount = CountLoadedClass(cacheTeacher);
 			// The cache is overwritten only when the new data is at least as complete as what is
 			// stored. Offline, it is always written. Online, it is written when every class is
 			// cloud-loaded, when more classes are loaded with the same class count, or when a
 			// non-empty class count differs. This keeps a partial online load from replacing a
 			// fuller cache.
-			if (!IsOnlineMode || num == teacher.Classs.Count || (num > num2 && teacher.Classs.Count == cacheTeacher.Classs.Count) || (teacher.Classs.Count > 0 && teacher.Classs.Count != cacheTeacher.Classs.Count))
+			if (!IsOnlineMode || loadedCount == teacher.Classs.Count || (loadedCount > cachedLoadedCount && teacher.Classs.Count == cacheTeacher.Classs.Count) || (teacher.Classs.Count > 0 && teacher.Classs.Count != cacheTeacher.Classs.Count))
 			{
 				teacherAgent.SaveCacheTeacher(teacher.Id, teacher);
 			}
@@ -684,15 +684,15 @@ namespace MireRa.ClassManager.ViewModel
 
 		private int CountLoadedClass(TeacherModel teacher)
 		{
-			int num = 0;
+			int count = 0;
 			foreach (ClassModel @class in teacher.Classs)
 			{
 				if (@class.CloudLoaded)
 				{
-					num++;
+					count++;
 				}
 			}
-			return num;
+			return count;
 		}
 
 		public Task SaveCacheAsync()
@@ -1122,14 +1122,14 @@ namespace MireRa.ClassManager.ViewModel
 						}
 						result = false;
 					}
-					catch (NetResultException ex2)
+					catch (NetResultException ex)
 					{
-						Logger.Log.Error("LoadStudents：接口返回错误", ex2);
+						Logger.Log.Error("LoadStudents：接口返回错误", ex);
 						result = false;
 					}
-					catch (Exception ex3)
+					catch (Exception ex)
 					{
-						Logger.Log.Error("LoadStudents：未知错误", ex3);
+						Logger.Log.Error("LoadStudents：未知错误", ex);
 						result = false;
 					}
 					finally
@@ -1169,14 +1169,14 @@ namespace MireRa.ClassManager.ViewModel
 						Logger.Log.Error("LoadStudents：网络错误", ex);
 						result = false;
 					}
-					catch (NetResultException ex2)
+					catch (NetResultException ex)
 					{
-						Logger.Log.Error("LoadStudents：接口返回错误", ex2);
+						Logger.Log.Error("LoadStudents：接口返回错误", ex);
 						result = false;
 					}
-					catch (Exception ex3)
+					catch (Exception ex)
 					{
-						Logger.Log.Error("LoadStudents：未知错误", ex3);
+						Logger.Log.Error("LoadStudents：未知错误", ex);
 						result = false;
 					}
 					finally
@@ -1398,8 +1398,8 @@ namespace MireRa.ClassManager.ViewModel
 					}
 					// Only the common prefix length is compared key by key. After that the length
 					// difference decides the result, so "AB" sorts before "ABC".
-					int num = Math.Min(x.Name.Length, y.Name.Length);
-					for (int i = 0; i < num; i++)
+					int commonLength = Math.Min(x.Name.Length, y.Name.Length);
+					for (int i = 0; i < commonLength; i++)
 					{
 						int oneCharSpell = GetSpellByOneChar(x.Name[i]);
 						int oneCharSpell2 = GetSpellByOneChar(y.Name[i]);
@@ -1412,12 +1412,12 @@ namespace MireRa.ClassManager.ViewModel
 							return -1;
 						}
 					}
-					int num2 = x.Name.Length - y.Name.Length;
-					if (num2 > 0)
+					int lengthDifference = x.Name.Length - y.Name.Length;
+					if (lengthDifference > 0)
 					{
 						return 1;
 					}
-					if (num2 == 0)
+					if (lengthDifference == 0)
 					{
 						return 0;
 					}
@@ -1442,13 +1442,13 @@ namespace MireRa.ClassManager.ViewModel
 				byte[] bytes = Encoding.Default.GetBytes(s);
 				if (bytes.Length > 1)
 				{
-					byte b = bytes[0];
-					byte b2 = bytes[1];
+					byte leadByte = bytes[0];
+					byte trailByte = bytes[1];
 					// Combines the lead and trail bytes big-endian into one value to compare
 					// against the ascending bracket table. For example, bytes 0xB0 and 0xA1 give
 					// 45217.
-					int num = (b << 8) + b2;
-					int[] array = new int[26]
+					int code = (leadByte << 8) + trailByte;
+					int[] bracketStarts = new int[26]
 					{
 						45217, 45253, 45761, 46318, 46826, 47010, 47297, 47614, 48119, 48119,
 						49062, 49324, 49896, 50371, 50614, 50622, 50906, 51387, 51446, 52218,
@@ -1458,14 +1458,14 @@ namespace MireRa.ClassManager.ViewModel
 					{
 						// The last bracket has no next table entry, so this fixed upper bound
 						// closes it. Values at or above it fall through and return 0.
-						int num2 = 55290;
+						int bracketEnd = 55290;
 						if (i != 25)
 						{
-							num2 = array[i + 1];
+							bracketEnd = bracketStarts[i + 1];
 						}
-						// Each bracket is half-open, [array[i], array[i+1]). Brackets with equal
+						// Each bracket is half-open, [bracketStarts[i], bracketStarts[i+1]). Brackets with equal
 						// neighbouring bounds are empty and can never match.
-						if (array[i] <= num && num < num2)
+						if (bracketStarts[i] <= code && code < bracketEnd)
 						{
 							return i + 200;
 						}
