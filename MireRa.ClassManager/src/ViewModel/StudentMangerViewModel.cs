@@ -386,7 +386,7 @@ namespace MireRa.ClassManager.ViewModel
 			}
 			foreach (StudentModel src in srcCollection)
 			{
-				if (((IEnumerable<StudentModel>)from s in dstCollection
+				if ((from s in dstCollection
 					where s.Id == src.Id
 					select s).Count() == 0)
 				{
