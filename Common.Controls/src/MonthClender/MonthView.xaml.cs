@@ -227,18 +227,18 @@ namespace Common.Controls.MonthClender
                     // over any given day.
                     for (var j = 0; j < 3; j++)
                     {
-                        var flag = false;
+                        var slotTaken = false;
                         foreach (var sourcekey in taskInfo.DayDataList)
                         {
                             var inDayData = sourcekey;
                             var rowInfo = sign.Row + "/" + j;
                             if (RowIndexDict.ContainsKey(inDayData) && RowIndexDict[inDayData].Contains(rowInfo))
                             {
-                                flag = true;
+                                slotTaken = true;
                                 break;
                             }
                         }
-                        if (!flag)
+                        if (!slotTaken)
                         {
                             myRowIndex = j;
                             break;
