@@ -99,11 +99,11 @@ namespace System
             {
                 var groups = match.Groups;
                 var uniqueFileName = groups[0].Value;
-                // Empty digits as in "a_.txt" fail to parse, leaving num 0.
-                int.TryParse(groups["Number"].Value, out int num);
+                // Empty digits as in "a_.txt" fail to parse, leaving number 0.
+                int.TryParse(groups["Number"].Value, out int number);
                 while (File.Exists(uniqueFileName))
                 {
-                    uniqueFileName = $"{groups["Path"].Value}{groups["Name"].Value}_{num++}.{groups["Extension"].Value}";
+                    uniqueFileName = $"{groups["Path"].Value}{groups["Name"].Value}_{number++}.{groups["Extension"].Value}";
                 }
 
                 return uniqueFileName;
@@ -116,45 +116,45 @@ namespace System
                 : $"{Path.GetDirectoryName(sourceFileName)}\\{Path.GetFileNameWithoutExtension(sourceFileName)}_0{Path.GetExtension(sourceFileName)}";
         }
 
-        public static string GetSortStr(this string val)
+        public static string GetSortStr(this string value)
         {
             // Pads a leading and trailing number to three digits for text sorting: "5a12" becomes
             // "005a012". Numbers longer than three are kept, and strings with digits in the middle
             // do not match and are returned unchanged.
-            return Regex.Replace(val, @"^(?<num1>[\d]*)(?<str>[^\d]*)(?<num2>[\d]*)$",
+            return Regex.Replace(value, @"^(?<num1>[\d]*)(?<str>[^\d]*)(?<num2>[\d]*)$",
                 (m) =>
                 {
                     StringBuilder newStr = new StringBuilder();
-                    string str = m.Groups["str"].Value;
-                    string num1 = m.Groups["num1"].Value;
-                    string num2 = m.Groups["num2"].Value;
+                    string middle = m.Groups["str"].Value;
+                    string leadingDigits = m.Groups["num1"].Value;
+                    string trailingDigits = m.Groups["num2"].Value;
 
-                    if (num1.Length == 1)
+                    if (leadingDigits.Length == 1)
                     {
-                        newStr.Append("00" + num1);
+                        newStr.Append("00" + leadingDigits);
                     }
-                    else if (num1.Length == 2)
+                    else if (leadingDigits.Length == 2)
                     {
-                        newStr.Append("0" + num1);
+                        newStr.Append("0" + leadingDigits);
                     }
-                    else if (num1.Length > 2)
+                    else if (leadingDigits.Length > 2)
                     {
-                        newStr.Append(num1);
+                        newStr.Append(leadingDigits);
                     }
 
-                    newStr.Append(str);
+                    newStr.Append(middle);
 
-                    if (num2.Length == 1)
+                    if (trailingDigits.Length == 1)
                     {
-                        newStr.Append("00" + num2);
+                        newStr.Append("00" + trailingDigits);
                     }
-                    else if (num2.Length == 2)
+                    else if (trailingDigits.Length == 2)
                     {
-                        newStr.Append("0" + num2);
+                        newStr.Append("0" + trailingDigits);
                     }
-                    else if (num2.Length > 2)
+                    else if (trailingDigits.Length > 2)
                     {
-                        newStr.Append(num2);
+                        newStr.Append(trailingDigits);
                     }
 
 
@@ -163,45 +163,45 @@ namespace System
 
         }
 
-        public static string UrlCombine(this string val, string append)
+        public static string UrlCombine(this string url, string append)
         {
-            if (string.IsNullOrEmpty(val))
+            if (string.IsNullOrEmpty(url))
             {
                 return append;
             }
             if (string.IsNullOrEmpty(append))
             {
-                return val;
+                return url;
             }
             // Exactly one slash at the join: "a/" + "/b" gives "a/b".
-            return val.TrimEnd('/') + "/" + append.TrimStart('/');
+            return url.TrimEnd('/') + "/" + append.TrimStart('/');
         }
 
-        public static string PathCombine(this string val, string append)
+        public static string PathCombine(this string path, string append)
         {
-            if (string.IsNullOrEmpty(val))
+            if (string.IsNullOrEmpty(path))
             {
                 return append;
             }
 
             if (string.IsNullOrEmpty(append))
             {
-                return val;
+                return path;
             }
 
-            // An absolute append makes Path.Combine discard val.
-            return Path.Combine(val, append);       // 这个函数底层实现已经做了统一
+            // An absolute append makes Path.Combine discard path.
+            return Path.Combine(path, append);       // 这个函数底层实现已经做了统一
         }
 
-        public static void DeleteFileIfExist(this string val)
+        public static void DeleteFileIfExist(this string path)
         {
             try
             {
                 // Any failure, including access denied, is swallowed, so callers cannot tell if
                 // the file still exists.
-                if (File.Exists(val))
+                if (File.Exists(path))
                 {
-                    File.Delete(val);
+                    File.Delete(path);
                 }
             }
             catch
@@ -209,19 +209,19 @@ namespace System
             }
         }
 
-        public static void DeleteFolderIfExist(this string val)
+        public static void DeleteFolderIfExist(this string folder)
         {
-            if (string.IsNullOrEmpty(val))
+            if (string.IsNullOrEmpty(folder))
             {
                 return;
             }
             try
             {
-                if (Directory.Exists(val))
+                if (Directory.Exists(folder))
                 {
                     // Recursive delete; failures are swallowed and can leave part of the tree
                     // behind.
-                    Directory.Delete(val, true);
+                    Directory.Delete(folder, true);
                 }
             }
             catch
@@ -229,21 +229,21 @@ namespace System
             }
         }
 
-        public static string CreateFolderIfNotExist(this string val)
+        public static string CreateFolderIfNotExist(this string folder)
         {
             // CreateDirectory 文件夹可能被访问拒绝
             try
             {
                 // An empty path gives null, the same result as a failure.
-                if (string.IsNullOrEmpty(val))
+                if (string.IsNullOrEmpty(folder))
                 {
                     return null;
                 }
-                if (!Directory.Exists(val))
+                if (!Directory.Exists(folder))
                 {
-                    Directory.CreateDirectory(val);
+                    Directory.CreateDirectory(folder);
                 }
-                return val;
+                return folder;
             }
             catch (Exception ex)
             {
@@ -256,16 +256,16 @@ namespace System
         /// <summary>
         /// 检验Folder的写权限
         /// </summary>
-        /// <param name="val"></param>
+        /// <param name="folder"></param>
         /// <returns></returns>
-        public static bool HasFolderAuth(this string val)
+        public static bool HasFolderAuth(this string folder)
         {
-            if (!Directory.Exists(val))
+            if (!Directory.Exists(folder))
             {
                 return false;
             }
 
-            var fileCheckPath = val.PathCombine("test.txt");
+            var fileCheckPath = folder.PathCombine("test.txt");
             try
             {
                 // An existing test.txt is deleted, so a user file with that name is lost; a
@@ -286,7 +286,7 @@ namespace System
             }
             catch
             {
-                Log.Info("没有此文件夹 " + val + " 的写权限");
+                Log.Info("没有此文件夹 " + folder + " 的写权限");
                 return false;
             }
         }
@@ -294,13 +294,13 @@ namespace System
         /// <summary>
         /// 获取目录的父目录绝对路径
         /// </summary>
-        /// <param name="val"></param>
+        /// <param name="path"></param>
         /// <returns></returns>
-        public static string GetParentFolder(this string val)
+        public static string GetParentFolder(this string path)
         {
             // Path.GetDirectoryName drops the last segment first, so C:\a\b\c gives C:\a: two
             // levels up from a folder path without a trailing slash.
-            return Directory.GetParent(Path.GetDirectoryName(val)).FullName;
+            return Directory.GetParent(Path.GetDirectoryName(path)).FullName;
         }
 
         /// <summary>

@@ -15,15 +15,15 @@ namespace MireRa.CommonUtils
         /// <summary>
         /// 取出Url中其中的一个参数值
         /// </summary>
-        /// <param name="str">Url字符串</param>
+        /// <param name="url">Url字符串</param>
         /// <param name="pName">参数名</param>
         /// <param name="paraNames">除了取出的参数,字符串中包含的可能的参数名称列表</param>
         /// <returns></returns>
-        public static string GetParameter(string str,string pName,List<string> paraNames=null)
+        public static string GetParameter(string url,string pName,List<string> paraNames=null)
         {
             // Returns null for missing input or a missing name; an empty string means the name was
             // found with no value.
-            if(string.IsNullOrEmpty(str) || string.IsNullOrEmpty(pName))
+            if(string.IsNullOrEmpty(url) || string.IsNullOrEmpty(pName))
             {
                 return null;
             }
@@ -31,10 +31,10 @@ namespace MireRa.CommonUtils
             // Without a list of known names, any '&' ends the value, so entities are masked first.
             if(paraNames==null || paraNames.Count <= 0)
             {
-                string str1 = str;
+                string maskedUrl = url;
                 // Entity texts that contain '&' and are swapped for '#' forms so they are not
                 // taken as separators; index i of both arrays must match.
-                string[] array1 = new string[5]
+                string[] entities = new string[5]
                {
                     "&nbsp;",
                     "&quot;",
@@ -42,7 +42,7 @@ namespace MireRa.CommonUtils
                     "&lt;",
                     "&gt;"
                };
-                string[] array2 = new string[5]
+                string[] maskedEntities = new string[5]
                 {
                     "#nbsp;",
                     "#quot;",
@@ -50,44 +50,44 @@ namespace MireRa.CommonUtils
                     "#lt;",
                     "#gt;"
                 };
-                for (int i = 0; i < array2.Length; i++)
+                for (int i = 0; i < maskedEntities.Length; i++)
                 {
-                    str1 = str1.Replace(array1[i], array2[i]);
+                    maskedUrl = maskedUrl.Replace(entities[i], maskedEntities[i]);
                 }
                 // Finds the first occurrence of the name that starts a parameter and is followed by '='.
-                int num1 = str1.IndexOf(pName);
-                while (num1 >= 0 && !((num1 == 0 || str1[num1 - 1] == '&' || str1[num1 - 1] == '?')
-                    && (num1 + pName.Length == str1.Length || str1[num1 + pName.Length] == '=')))
-                    num1 = str1.IndexOf(pName, num1 + 1);
-                if (num1 < 0)
+                int nameIndex = maskedUrl.IndexOf(pName);
+                while (nameIndex >= 0 && !((nameIndex == 0 || maskedUrl[nameIndex - 1] == '&' || maskedUrl[nameIndex - 1] == '?')
+                    && (nameIndex + pName.Length == maskedUrl.Length || maskedUrl[nameIndex + pName.Length] == '=')))
+                    nameIndex = maskedUrl.IndexOf(pName, nameIndex + 1);
+                if (nameIndex < 0)
                 {
                     return (string)null;
                 }
                 // Skips the name plus one character, assumed to be '='. Example: "a=1&b=2" with
                 // "a" gives "1".
-                for (int startIndex = num1 + pName.Length + 1; startIndex < str1.Length; ++startIndex)
+                for (int startIndex = nameIndex + pName.Length + 1; startIndex < maskedUrl.Length; ++startIndex)
                 {
-                    if (str1[startIndex] == '&')
+                    if (maskedUrl[startIndex] == '&')
                         break;
-                    result += str1[startIndex].ToString();
+                    result += maskedUrl[startIndex].ToString();
                 }
                 // Restores the masked entities so the returned value keeps its original text.
-                for (int i = 0; i < array2.Length; i++)
-                    result = result.Replace(array2[i], array1[i]);
+                for (int i = 0; i < maskedEntities.Length; i++)
+                    result = result.Replace(maskedEntities[i], entities[i]);
             }
             else
             {
                 // With known names, an '&' ends the value only when it starts "&" plus another
                 // listed name, so values may hold '&'.
-                int num1 = str.IndexOf(pName);
-                if (num1 < 0)
+                int nameIndex = url.IndexOf(pName);
+                if (nameIndex < 0)
                 {
                     return (string)null;
                 }
-                for (int startIndex = num1 + pName.Length + 1; startIndex < str.Length; ++startIndex)
+                for (int startIndex = nameIndex + pName.Length + 1; startIndex < url.Length; ++startIndex)
                 {
-                    bool flag=false;
-                    if (str[startIndex] == '&')
+                    bool nextNameFound=false;
+                    if (url[startIndex] == '&')
                     {
                         foreach(string tempName in paraNames)
                         {
@@ -95,16 +95,16 @@ namespace MireRa.CommonUtils
                                 continue;
                             // The search starts at this position, so only an "&name" beginning
                             // exactly here counts as a separator.
-                            if (str.IndexOf("&"+tempName, startIndex) == startIndex)
+                            if (url.IndexOf("&"+tempName, startIndex) == startIndex)
                             {
-                                flag = true;
+                                nextNameFound = true;
                                 break;
                             }
                         }
-                        if (flag)
+                        if (nextNameFound)
                             break;
                     }
-                    result += str[startIndex].ToString();
+                    result += url[startIndex].ToString();
                 }
             }
             return result;

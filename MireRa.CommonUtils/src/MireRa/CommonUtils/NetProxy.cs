@@ -1330,11 +1330,11 @@ namespace MireRa.CommonUtils
                         using (StreamReader streamReader = new StreamReader(responseStream))
                         {
                             // 以 UTF-8 的编码解析这些资源
-                            string text = streamReader.ReadToEnd();
+                            string responseText = streamReader.ReadToEnd();
                             // 将获得的资源作为实参传入回调函数中
                             if (CallBackResult != null)
                             {
-                                this.CallBackResult(text, commHttpWebRequest.resultkey);
+                                this.CallBackResult(responseText, commHttpWebRequest.resultkey);
                             }
                         }
                     }
@@ -1393,12 +1393,12 @@ namespace MireRa.CommonUtils
                         using (StreamReader streamReader = new StreamReader(responseStream))
                         {
                             // 以 UTF-8 的编码解析这些资源
-                            string text = streamReader.ReadToEnd();
+                            string responseText = streamReader.ReadToEnd();
 
                             // 将获得的资源作为实参传入回调函数中
                             if (CallBackResult != null)
                             {
-                                this.CallBackResult(text, commHttpWebRequest.resultkey);
+                                this.CallBackResult(responseText, commHttpWebRequest.resultkey);
                             }
 
                         }
@@ -1448,12 +1448,12 @@ namespace MireRa.CommonUtils
                         using (StreamReader streamReader = new StreamReader(responseStream))
                         {
                             // 以 UTF-8 的编码解析这些资源
-                            string text = streamReader.ReadToEnd();
+                            string responseText = streamReader.ReadToEnd();
 
                             // 将获得的资源作为实参传入回调函数中
                             if (CallBackResult != null)
                             {
-                                this.CallBackResult(text, commHttpWebRequest.resultkey);
+                                this.CallBackResult(responseText, commHttpWebRequest.resultkey);
                             }
                         }
                     }

@@ -507,9 +507,9 @@ namespace MireRa.CommonUtils
                     if (block != null && block.LineStackingStrategy == LineStackingStrategy.BlockLineHeight)
                     {
                         //  BlockLineHeight 高度为得到的值
-                        double num = Double.Parse(block.GetValue(Block.LineHeightProperty).ToString());
+                        double lineHeight = Double.Parse(block.GetValue(Block.LineHeightProperty).ToString());
                         //补足差值
-                        maxHeight += num - topMaxHeightRect.Height;
+                        maxHeight += lineHeight - topMaxHeightRect.Height;
                     }
                 }
             }

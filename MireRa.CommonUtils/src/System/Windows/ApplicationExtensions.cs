@@ -14,11 +14,11 @@ namespace System.Windows
             T result;
             // A missing key reads as null. Null fails the type test below, so a missing entry and
             // a null-valued entry both give defaultValue.
-            object obj2 = application.Properties[key];
+            object value = application.Properties[key];
             // A stored value of another type also gives defaultValue instead of throwing.
-            if (obj2 is T)
+            if (value is T)
             {
-                result = (T)obj2;
+                result = (T)value;
             }
             else
             {

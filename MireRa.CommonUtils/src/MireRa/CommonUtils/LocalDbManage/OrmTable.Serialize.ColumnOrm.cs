@@ -59,29 +59,29 @@ namespace MireRa.CommonUtils.LocalDbManage
         /// </summary>
         public string GetSqlValue<T>(T data)
         {
-            var val = GetValue(data);
+            var value = GetValue(data);
             switch (this.Type)
             {
                 case ColumnType.Bool:
-                    return object.Equals(true, val) ? "1" : "0";
+                    return object.Equals(true, value) ? "1" : "0";
                 case ColumnType.DateTime:
-                    if (val == null)
+                    if (value == null)
                     {
                         // A null date is replaced by the current time, not by SQL null.
-                        val = DateTime.Now;
+                        value = DateTime.Now;
                     }
                     // Format "s" gives sortable ISO text, e.g. '2020-01-02T03:04:05'.
-                    return string.Format("'{0}'", ((DateTime)val).ToString("s"));
+                    return string.Format("'{0}'", ((DateTime)value).ToString("s"));
                 case ColumnType.Int:
                 case ColumnType.Int64:
                 case ColumnType.Integer:
-                    if (val == null)
+                    if (value == null)
                         return "null";
-                    return val.ToString();
+                    return value.ToString();
                 default:
-                    if (val == null)
+                    if (value == null)
                         return "null";
-                    return string.Format("'{0}'", val.ToString().Replace("'", "''"));
+                    return string.Format("'{0}'", value.ToString().Replace("'", "''"));
             }
         }
     }

@@ -84,21 +84,21 @@ namespace MireRa.CommonUtils.LocalDbManage
             // assigned as read, so its type must match the property.
             this.ColumnOrms.ToList().ForEach(x =>
                                             {
-                                                Object val = DBNull.Value;
+                                                Object value = DBNull.Value;
                                                 try
                                                 {
                                                     if (dr.Table.Columns.Contains(x.FieldName))
                                                     {
-                                                        val = dr[x.FieldName];
+                                                        value = dr[x.FieldName];
                                                     }
                                                 }
                                                 catch (Exception ex)
                                                 {
                                                     Logger.Log.Error(ex);
                                                 }
-                                                if (val != DBNull.Value)
+                                                if (value != DBNull.Value)
                                                 {
-                                                    x.Property.SetValue(temp, val, null);
+                                                    x.Property.SetValue(temp, value, null);
                                                 }
                                             });
             return temp;
@@ -114,10 +114,10 @@ namespace MireRa.CommonUtils.LocalDbManage
                     .Where(x => !(x.Column.IsAutoAdd && x.Column.IsEntityKey)).ToList()
                     .ForEach(x =>
                         {
-                            var val = x.GetValue(data);
+                            var value = x.GetValue(data);
                             // A null value with no default is omitted, so the column falls back to
                             // NULL or its database default.
-                            if (val == null)
+                            if (value == null)
                             {
                                 if (string.IsNullOrWhiteSpace(x.Column.DefaultString))
                                 {

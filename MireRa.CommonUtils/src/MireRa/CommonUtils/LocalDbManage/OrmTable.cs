@@ -112,18 +112,18 @@ namespace MireRa.CommonUtils.LocalDbManage
         }
 
         /// <summary>
-        /// Joins val2 onto val1 with the separator, skipping the separator when val1 is empty: ("",
+        /// Joins value onto joined with the separator, skipping the separator when joined is empty: ("",
         /// "a", ",") gives "a", then ("a", "b", ",") gives "a,b".
         /// </summary>
-        protected String AddVale(String val1, String val2, String flag)
+        protected String AddVale(String joined, String value, String separator)
         {
-            if (!string.IsNullOrEmpty(val1))
+            if (!string.IsNullOrEmpty(joined))
             {
-                return val1 + flag + val2;
+                return joined + separator + value;
             }
             else
             {
-                return val2;
+                return value;
             }
         }
 

@@ -136,7 +136,7 @@ namespace MireRa.Windows.Ink
                             try
                             {
                                 int count = inkCanvas.Strokes.Count;
-                                bool flag = false;
+                                bool replaceAll = false;
                                 // An incremental update needs at least as many decoded strokes as
                                 // are shown, and a non-empty canvas. Anything else falls through
                                 // to a full replacement.
@@ -146,16 +146,16 @@ namespace MireRa.Windows.Ink
                                     {
                                         if (strokes[i].StylusPoints.Count != lastDataChangedCounts[i])
                                         {
-                                            flag = true;
+                                            replaceAll = true;
                                             break;
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    flag = true;
+                                    replaceAll = true;
                                 }
-                                if (!flag)
+                                if (!replaceAll)
                                 {
                                     StrokeCollection strokeCollection = new StrokeCollection();
                                     // The last shown stroke is not among those compared, so it and

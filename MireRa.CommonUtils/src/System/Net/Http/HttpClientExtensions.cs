@@ -142,14 +142,14 @@ namespace System.Net.Http
         {
             // JToken.FromObject uses Json.NET's default settings, so attributes on T control the
             // names sent.
-            string str = JToken.FromObject(obj).ToString();
-            StringContent content = new StringContent(str, Encoding.UTF8, "application/json");
+            string json = JToken.FromObject(obj).ToString();
+            StringContent content = new StringContent(json, Encoding.UTF8, "application/json");
             return content;
         }
         public static StringContent ToStringContent(this JObject obj)
         {
-            string str = obj.ToString();
-            StringContent content = new StringContent(str, Encoding.UTF8, "application/json");
+            string json = obj.ToString();
+            StringContent content = new StringContent(json, Encoding.UTF8, "application/json");
             return content;
         }
         public static FormUrlEncodedContent ToFormUrlEncodedContent<T>(this T obj)
@@ -221,7 +221,7 @@ namespace System.Net.Http
                         JObject resJson = JObject.Parse(res as string);
                         // Any "result" or "code" value other than "000000" is reported and logged.
                         // The call still returns the body normally and does not throw.
-                        if ((resJson.TryGetValue("result", out JToken val1) && val1.ToString() != "000000") || (resJson.TryGetValue("code", out JToken val2) && val2.ToString() != "000000"))
+                        if ((resJson.TryGetValue("result", out JToken resultCode) && resultCode.ToString() != "000000") || (resJson.TryGetValue("code", out JToken code) && code.ToString() != "000000"))
                         {
 
                             ReportInterface(new MireRa.ReportInterface()

@@ -17,23 +17,23 @@ namespace MireRa.Windows.Controls.Primitives
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Any value other than a bool or a non-null bool? counts as false.
-            bool flag = value is bool ? (bool)value : value is bool? ? ((bool?)value).GetValueOrDefault(false) : false;
+            bool visible = value is bool ? (bool)value : value is bool? ? ((bool?)value).GetValueOrDefault(false) : false;
 
             // Any non-null parameter inverts the result, whatever its value.
-            if (parameter != null) flag = !flag;
+            if (parameter != null) visible = !visible;
 
-            return flag ? Visibility.Visible : Visibility.Collapsed;
+            return visible ? Visibility.Visible : Visibility.Collapsed;
         }
 
         public override object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Only Visible maps to true; Hidden and Collapsed both map to false before the
             // inversion.
-            bool flag = value is Visibility && (Visibility)value == Visibility.Visible;
+            bool visible = value is Visibility && (Visibility)value == Visibility.Visible;
 
-            if (parameter != null) flag = !flag;
+            if (parameter != null) visible = !visible;
 
-            return flag;
+            return visible;
         }
     }
 }
