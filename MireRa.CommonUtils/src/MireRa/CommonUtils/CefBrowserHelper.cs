@@ -61,7 +61,7 @@ namespace MireRa.CommonUtils
                     nameIndex = maskedUrl.IndexOf(pName, nameIndex + 1);
                 if (nameIndex < 0)
                 {
-                    return (string)null;
+                    return null;
                 }
                 // Skips the name plus one character, assumed to be '='. Example: "a=1&b=2" with
                 // "a" gives "1".
@@ -82,7 +82,7 @@ namespace MireRa.CommonUtils
                 int nameIndex = url.IndexOf(pName);
                 if (nameIndex < 0)
                 {
-                    return (string)null;
+                    return null;
                 }
                 for (int startIndex = nameIndex + pName.Length + 1; startIndex < url.Length; ++startIndex)
                 {
