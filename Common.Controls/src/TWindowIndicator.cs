@@ -37,8 +37,7 @@ namespace Common.Controls
         }
         public static IBusyIndicator GetCurrentBusyIndicator()
         {
-            var win = TWindow.AllOpenedWindow.LastOrDefault();
-            return win;
+            return TWindow.AllOpenedWindow.LastOrDefault();
         }
 
         public static bool HasBusyState()

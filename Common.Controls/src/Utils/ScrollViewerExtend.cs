@@ -78,8 +78,7 @@ namespace Common.Controls.Utils
             {
                 // Example: a viewport of 400, an element of 100 at 500 and a current offset of 200
                 // give 500 + 200 - 150 = 550, leaving the element top at 150.
-                double y = position.Y + currentVerticalOffset - Math.Abs((heightOfScrollViewer - heightOfText)) / 2;
-                return y;
+                return position.Y + currentVerticalOffset - Math.Abs((heightOfScrollViewer - heightOfText)) / 2;
             }
             else
                 return null;

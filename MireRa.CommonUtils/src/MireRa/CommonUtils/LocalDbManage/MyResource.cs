@@ -265,8 +265,7 @@ namespace MireRa.CommonUtils.LocalDbManage
             string SQLstr = string.Format("SElECT * FROM MyResource WHERE CourseId='{0}'AND UserId='{1}'", EscapeSql(CourseId), EscapeSql(UserId));
             DataTable dt = SqlLiteHelper.ExecuteDataTable(SQLstr);
             List<MyResourceEx> list = dt.Serialize<MyResourceEx>();
-            MyResourceEx m = list.FirstOrDefault<MyResourceEx>();
-            return m;
+            return list.FirstOrDefault<MyResourceEx>();
         }
         /// <summary>
         /// 如果修改成功，则返回true

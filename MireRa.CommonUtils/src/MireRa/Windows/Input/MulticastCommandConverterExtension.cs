@@ -104,8 +104,7 @@ namespace MireRa.Windows.Input
         public override object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
             // 返回参数。
-            var commands = (this.commands);
-            return commands;
+            return this.commands;
         }
 
         private bool CanExecute(ICommand command, object parameter)

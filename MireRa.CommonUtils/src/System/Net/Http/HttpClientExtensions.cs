@@ -143,14 +143,12 @@ namespace System.Net.Http
             // JToken.FromObject uses Json.NET's default settings, so attributes on T control the
             // names sent.
             string json = JToken.FromObject(obj).ToString();
-            StringContent content = new StringContent(json, Encoding.UTF8, "application/json");
-            return content;
+            return new StringContent(json, Encoding.UTF8, "application/json");
         }
         public static StringContent ToStringContent(this JObject obj)
         {
             string json = obj.ToString();
-            StringContent content = new StringContent(json, Encoding.UTF8, "application/json");
-            return content;
+            return new StringContent(json, Encoding.UTF8, "application/json");
         }
         public static FormUrlEncodedContent ToFormUrlEncodedContent<T>(this T obj)
         {
@@ -164,8 +162,7 @@ namespace System.Net.Http
             // Each top-level property becomes one field. Nested objects or arrays are sent as
             // their JSON text, e.g. {"a":1,"b":[2]} gives a=1 and b holding the array text.
             IEnumerable<KeyValuePair<string, string>> nameValueCollection = token.Cast<KeyValuePair<string, JToken>>().Select(property => new KeyValuePair<string, string>(property.Key, property.Value.ToString()));
-            FormUrlEncodedContent content = new FormUrlEncodedContent(nameValueCollection);
-            return content;
+            return new FormUrlEncodedContent(nameValueCollection);
         }
         public static async Task<string> ReadContentStringAsync(this HttpContent httpContent)
         {
