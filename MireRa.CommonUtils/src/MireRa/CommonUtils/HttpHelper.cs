@@ -11,9 +11,9 @@ using System.Text;
 namespace MireRa.CommonUtils
 {
     /// <summary>
-    /// HTTP calls of the program. Moved here from 016 (MireRa.EdgeServ.HttpHelper); its POST is the
-    /// 5-argument one of 023's HttpHelperForIpc (isGzip: gzip the body as "key=..." and accept gzip).
-    /// The *Agent methods and HttpUploadFile are added for the callers in 016/026.
+    /// HTTP calls of the program. Moved here from MireRaApp (MireRa.EdgeServ.HttpHelper); its POST is the
+    /// 5-argument one of MireRa.Ipc's HttpHelperForIpc (isGzip: gzip the body as "key=..." and accept gzip).
+    /// The *Agent methods and HttpUploadFile are added for the callers in MireRaApp and MireRa.TaskService.
     /// </summary>
     public partial class HttpHelper
     {

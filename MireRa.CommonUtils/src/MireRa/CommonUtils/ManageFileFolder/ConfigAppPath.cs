@@ -5,7 +5,7 @@ using System.Reflection;
 namespace MireRa.CommonUtils.ManageFileFolder
 {
     /// <summary>
-    /// Application folders: the program folder (where this assembly lies, as 016's
+    /// Application folders: the program folder (where this assembly lies, as MireRaApp's
     /// GlobalConstant.ApplicationRootPath) and the named sub-folders under it.
     /// </summary>
     public static class ConfigAppPath
