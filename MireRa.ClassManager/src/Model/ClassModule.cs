@@ -284,7 +284,7 @@ namespace MireRa.ClassManager.Model
                             throw new Exception("学生数必须大于0");
                         }
 
-                        if (value > 120)
+                        if (value > MAX_STUDENTS_COUNT)
                         {
                             throw new Exception("班级学生数不能超过120个");
                         }

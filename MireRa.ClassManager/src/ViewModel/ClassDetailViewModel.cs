@@ -34,7 +34,7 @@ namespace MireRa.ClassManager.ViewModel
 
             // Offers 1 to (120 - current students). For example, with 100 students it offers
             // 1..20, and with 120 or more the list is empty.
-            for (int i = 1; i <= 120 - OrgClass.Students.Count; i++)
+            for (int i = 1; i <= ClassModel.MAX_STUDENTS_COUNT - OrgClass.Students.Count; i++)
             {
                 NewStudentsCounts.Add(i);
             }

@@ -801,7 +801,7 @@ namespace MireRa.ClassManager.ViewModel
 					if (SelectedClass != null)
 					{
 						// 120 students is the limit for a class.
-						if (SelectedClass.Students.Count >= 120)
+						if (SelectedClass.Students.Count >= ClassModel.MAX_STUDENTS_COUNT)
 						{
 							Notify(ShowMessage, new NotificationEventArgs<string, bool>(string.Empty, "班级最大学生数为120，无法再进行学生的添加！", delegate(bool result)
 							{
