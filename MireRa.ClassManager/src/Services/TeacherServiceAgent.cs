@@ -218,7 +218,7 @@ namespace MireRa.ClassManager.Services
             string result = HttpHelper.HttpPost(AppConfig.StudentUpdateContentUrl, content.ToString(), DEFAULT_TIMEOUT, "application/json;charset=utf-8", false);
             var res = new { result = "", msg = "" };
             res = JsonConvert.DeserializeAnonymousType(result, res);
-            if (res == null || res.result != "000000")
+            if (res == null || res.result != JsonResultAgent.SucceedCode)
             {
                 throw new ApplicationException("网络错误");
             }
@@ -334,7 +334,7 @@ namespace MireRa.ClassManager.Services
                 string result = HttpHelper.HttpPost(AppConfig.StudentUpdateClassesUrl, content.ToString(), DEFAULT_TIMEOUT, "application/json;charset=utf-8", true);
                 var res = new { result = "", msg = "" };
                 res = JsonConvert.DeserializeAnonymousType(result, res);
-                if (res == null || res.result != "000000")
+                if (res == null || res.result != JsonResultAgent.SucceedCode)
                 {
                     throw new ApplicationException("网络错误");
                 }
@@ -575,7 +575,7 @@ namespace MireRa.ClassManager.Services
             string result = HttpHelper.HttpPost(AppConfig.StudentUpdateStudensUrl, content.ToString(), DEFAULT_TIMEOUT, "application/json;charset=utf-8", true);
             var res = new { result = "", msg = "" };
             res = JsonConvert.DeserializeAnonymousType(result, res);
-            if (res == null || res.result != "000000")
+            if (res == null || res.result != JsonResultAgent.SucceedCode)
             {
                 throw new ApplicationException("网络错误");
             }

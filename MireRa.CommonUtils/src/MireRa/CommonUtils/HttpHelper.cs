@@ -223,7 +223,7 @@ namespace MireRa.CommonUtils
                         // Only result "000000" with non-null data counts as success. Any other
                         // code, a missing result or null data falls through to the throw below,
                         // with the raw JSON as the message.
-                        if (model.result == "000000" && model.data != null)
+                        if (model.result == JsonResultAgent.SucceedCode && model.data != null)
                         {
                             return model.data;
                         }
