@@ -331,10 +331,10 @@ namespace MireRa.NetTask
 
 
         public event Action<object> RemoteDataSend;
-        void OnRemoteDataSend(object obj)
+        void OnRemoteDataSend(object data)
         {
             var handler = RemoteDataSend;
-            if (handler != null) handler(obj);
+            if (handler != null) handler(data);
         }
 
         /// <summary>

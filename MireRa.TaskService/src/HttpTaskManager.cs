@@ -299,19 +299,19 @@ namespace MireRa.TaskService
         {
             try
             {
-                bool flag = false;
+                bool succeeded = false;
                 if (task.Method == HttpMethodType.Post)
                 {
-                    flag = HttpHelper.HttpPostAgent(task.Url, task.Data, RequestTimeOut, "application/json;charset=utf-8").CheckIsSucceed;
+                    succeeded = HttpHelper.HttpPostAgent(task.Url, task.Data, RequestTimeOut, "application/json;charset=utf-8").CheckIsSucceed;
                 }
                 else if (task.Method == HttpMethodType.Get)
                 {
-                    flag = HttpHelper.HttpGetAgent(task.Url, task.Data, RequestTimeOut).CheckIsSucceed;
+                    succeeded = HttpHelper.HttpGetAgent(task.Url, task.Data, RequestTimeOut).CheckIsSucceed;
                 }
                 // reTryCount is an instance field shared by all calls; it is reset here so the
                 // next task starts from zero.
                 reTryCount = 0;
-                return flag;
+                return succeeded;
             }
             catch (Exception ex)
             {

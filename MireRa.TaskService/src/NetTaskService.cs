@@ -44,14 +44,14 @@ namespace MireRa.TaskService
             TaskPipeService.Stop();
         }
 
-        private static void TaskPipeService_PipeMessageEvent(PipeMessage obj)
+        private static void TaskPipeService_PipeMessageEvent(PipeMessage message)
         {
             // "FireHttpTask" messages carry a JSON HttpTask; AddTask replaces any Id it contains.
-            if (obj.Id == HttpTaskMsg)
+            if (message.Id == HttpTaskMsg)
             {
                 try
                 {
-                    HttpTask task = JsonConvert.DeserializeObject<HttpTask>(obj.Message);
+                    HttpTask task = JsonConvert.DeserializeObject<HttpTask>(message.Message);
                     HttpTaskManager.Instance.AddTask(task);
                 }
                 catch (Exception ex)
@@ -61,14 +61,14 @@ namespace MireRa.TaskService
             }
             else
             {
-                Logger.Log.Info("TaskPipeService_PipeMessageEvent:" + obj.Id);
+                Logger.Log.Info("TaskPipeService_PipeMessageEvent:" + message.Id);
                 // Plugins are tried in list order. The first handler that returns true consumes
                 // the message, and a throwing handler passes it on to the next one.
                 foreach (var item in PluginsManager.Instance.PluginModuleList)
                 {
                     try
                     {
-                        if (item.MessageHander(obj.Id, obj.Message))
+                        if (item.MessageHander(message.Id, message.Message))
                         {
                             break;
                         }

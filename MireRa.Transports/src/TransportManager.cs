@@ -5,12 +5,12 @@ using System.Collections.ObjectModel;
 namespace MireRa.Transports
 {
     /// <summary>
-    /// Base for singleton transfer managers. T2 is the derived manager type, and one instance is
+    /// Base for singleton transfer managers. TManager is the derived manager type, and one instance is
     /// built through its public parameterless constructor.
     /// </summary>
-    public class TransportManager<T, T2>
+    public class TransportManager<T, TManager>
         where T : INetTask
-        where T2 : new()
+        where TManager : new()
     {
         protected List<T> taskList = new List<T>();
         protected object lockObj = new object();
@@ -18,8 +18,8 @@ namespace MireRa.Transports
         /// Static fields are per closed generic type, so UploadManager and DownloadManager each get
         /// their own instance and task list.
         /// </summary>
-        static T2 instance = new T2();
-        public static T2 Instance
+        static TManager instance = new TManager();
+        public static TManager Instance
         {
             get
             {
@@ -180,20 +180,20 @@ namespace MireRa.Transports
         /// <summary>
         /// A task cancelling itself is removed here, which pauses it once more.
         /// </summary>
-        private void task_Canceled(INetTask obj)
+        private void task_Canceled(INetTask task)
         {
-            this.Remove((T)obj);
+            this.Remove((T)task);
         }
 
         /// <summary>
         /// Only the transition to Ended is forwarded. It runs on whichever thread set State,
         /// usually the upload worker.
         /// </summary>
-        private void task_StateChanged(INetTask arg1, TaskState state)
+        private void task_StateChanged(INetTask task, TaskState state)
         {
             if (state == TaskState.Ended)
             {
-                OnEnded((T)arg1);
+                OnEnded((T)task);
             }
         }
         protected virtual void OnEnded(T d)

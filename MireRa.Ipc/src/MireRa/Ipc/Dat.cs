@@ -63,14 +63,14 @@ namespace MireRa.Ipc
 
         public static object GetData(string key)
         {
-            object obj = null;
+            object value = null;
             if (Dat.dic == null || Dat.dic.Count == 0
                 || !Dat.dic.ContainsKey(key))
             {
-                return obj;
+                return value;
             }
-            obj = Dat.dic[key];
-            return obj;
+            value = Dat.dic[key];
+            return value;
         }
 
         public static void SetData(string key, object data)
