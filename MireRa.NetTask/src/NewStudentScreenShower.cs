@@ -19,7 +19,7 @@ namespace MireRa.NetTask
         private object innerSynlock = new object();
         private object decodeSynlock = new object();
 
-        private int currentFrameUid = (int)-1;
+        private int currentFrameUid = -1;
         private int currentBelongtoKeyFrameUid = -1;
         private byte currentDifferFrameIndex = 255;
 
@@ -76,7 +76,7 @@ namespace MireRa.NetTask
                     decodeCacheData = new byte[decodeBufferSize];
                 }
 
-                currentFrameUid = (int)-1;
+                currentFrameUid = -1;
                 currentBelongtoKeyFrameUid = -1;
                 currentDifferFrameIndex = 255;
 
@@ -107,7 +107,7 @@ namespace MireRa.NetTask
                     decodeCacheData = new byte[decodeBufferSize];
                 }
 
-                currentFrameUid = (int)-1;
+                currentFrameUid = -1;
                 currentBelongtoKeyFrameUid = -1;
                 currentDifferFrameIndex = 255;
 

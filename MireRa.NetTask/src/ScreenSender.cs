@@ -351,7 +351,7 @@ namespace MireRa.NetTask
         private ulong CreateFixDataID(uint uid, ushort index)
         {
             ulong fixDataID = (ulong)uid << 32;
-            fixDataID += (ulong)index;
+            fixDataID += index;
             return fixDataID;
         }
 

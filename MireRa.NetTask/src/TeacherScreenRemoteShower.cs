@@ -121,8 +121,8 @@ namespace MireRa.NetTask
 
             if (type == 0xFF)
             {
-                codecWidth = (int)keyframe;
-                codecHeight = (int)length;
+                codecWidth = keyframe;
+                codecHeight = length;
                 return;
             }
             // Copied into managed memory because the native buffer is only read here and its

@@ -139,7 +139,7 @@ namespace MireRa.TaskService
             string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             // Uploads are written in the callback after pausing finishes. Downloads are paused but
             // not written here.
-            TransportManager<Uploader, UploadManager>.Instance.PauseAllAfterAsync((Action)(() => SaveUploads(user)));
+            TransportManager<Uploader, UploadManager>.Instance.PauseAllAfterAsync(() => SaveUploads(user));
             TransportManager<Downloader, DownloadManager>.Instance.PauseAll();
         }
 

@@ -52,7 +52,7 @@ namespace MireRa.Ipc
             httpWebRequest.KeepAlive = false;
             if (!isGzip)
             {
-                httpWebRequest.ContentLength = (long)Encoding.UTF8.GetByteCount(postStr);
+                httpWebRequest.ContentLength = Encoding.UTF8.GetByteCount(postStr);
             }
             if (timeout > 0)
             {
