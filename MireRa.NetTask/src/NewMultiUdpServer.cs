@@ -585,8 +585,7 @@ namespace MireRa.NetTask
             {
                 if (data != null && data.BlockID == blockID)
                 {
-                    double temp = (double)data.HasSendSegments / data.SumOfSegments;
-                    sendRate = temp;
+                    sendRate = (double)data.HasSendSegments / data.SumOfSegments;
                     return false;
                 }
                 return true;

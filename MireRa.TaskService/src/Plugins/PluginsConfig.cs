@@ -39,8 +39,7 @@ namespace MireRa.TaskService.Plugins
         {
             get
             {
-                PluginConfigCollection PluginConfig = (PluginConfigCollection)base["Plugins"];
-                return PluginConfig;
+                return (PluginConfigCollection)base["Plugins"];
             }
         }
     }
