@@ -34,7 +34,7 @@ namespace WindowsServiceHost
             {
                 try
                 {
-                    Log1.Info("成功打开服务！");
+                    ServiceLog.Info("成功打开服务！");
                     WindowsServiceHost.SilentUpdate.SlientUpdateMain sm = new WindowsServiceHost.SilentUpdate.SlientUpdateMain();
                     sm.StartTimer();
 
@@ -42,7 +42,7 @@ namespace WindowsServiceHost
                 }
                 catch (Exception ex)
                 {
-                    Log1.Error(ex, "打开服务发生异常");
+                    ServiceLog.Error(ex, "打开服务发生异常");
                 }
             }, TaskCreationOptions.LongRunning);
         }
@@ -52,11 +52,11 @@ namespace WindowsServiceHost
             try
             {
                 NetTaskService.Stop();
-                Log1.Info("成功关闭服务！");
+                ServiceLog.Info("成功关闭服务！");
             }
             catch (Exception ex)
             {
-                Log1.Error(ex, "关闭服务发生异常");
+                ServiceLog.Error(ex, "关闭服务发生异常");
             }
 
         }
@@ -77,11 +77,11 @@ namespace WindowsServiceHost
                         OnNetFwAddApp();
                     }
                     // 记录日记
-                    Log1.Info("OnCustomCommand：" + command);
+                    ServiceLog.Info("OnCustomCommand：" + command);
                 }
                 catch (Exception ex)
                 {
-                    Log1.Error(ex);
+                    ServiceLog.Error(ex);
                 }
             }
         }
@@ -95,7 +95,7 @@ namespace WindowsServiceHost
                 // directory, which for a service is the system directory.
                 string dir = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 string filePath = System.IO.Path.Combine(dir, @"Externals\ICPenHost.exe");
-                Log1.Info("OnNetFwAddApp:" + filePath);
+                ServiceLog.Info("OnNetFwAddApp:" + filePath);
                 if (System.IO.File.Exists(filePath))
                 {
                     try
@@ -118,21 +118,21 @@ namespace WindowsServiceHost
                             }
 
                         }
-                        Log1.Info("添加防火墙成功！");
+                        ServiceLog.Info("添加防火墙成功！");
                     }
                     catch (Exception ex)
                     {
-                        Log1.Error(ex);
+                        ServiceLog.Error(ex);
                     }
                 }
                 else
                 {
-                    Log1.Info(string.Format("添加防火墙失败，路径不存在：{0}", filePath));
+                    ServiceLog.Info(string.Format("添加防火墙失败，路径不存在：{0}", filePath));
                 }
             }
             catch (Exception ex)
             {
-                Log1.Error(ex);
+                ServiceLog.Error(ex);
             }
         }
 

@@ -35,10 +35,10 @@ namespace WindowsServiceHost.SilentUpdate
                 var time = Get(settings, "SlientUpdateTime");
                 if (time == DateTime.Now.ToString("HH:mm"))
                 {
-                    Log1.Info("静默更新时间到：" + time);
+                    ServiceLog.Info("静默更新时间到：" + time);
                     if (IsAppRunning())
                     {
-                        Log1.Info("互动课堂正在运行，不静默更新");
+                        ServiceLog.Info("互动课堂正在运行，不静默更新");
                         return;
                     }
                     // Checked anew each time, for the program's version (not the service's).
@@ -49,23 +49,23 @@ namespace WindowsServiceHost.SilentUpdate
             }
             catch (Exception ex)
             {
-                Log1.Error(ex, "静默更新检查出错");
+                ServiceLog.Error(ex, "静默更新检查出错");
             }
         }
 
         private void UpdateService_CheckStateChangedEvent(UpdateService.CheckStateType state)
         {
-            Log1.Info("静默更新：" + state);
+            ServiceLog.Info("静默更新：" + state);
             // The package is downloaded and unpacked; the installer runs unless the program was started meanwhile.
             if (state != UpdateService.CheckStateType.Downloaded || IsAppRunning()) return;
             try
             {
                 UpdateService.StartUpdater();
-                Log1.Info("静默更新：已启动 Updater.exe");
+                ServiceLog.Info("静默更新：已启动 Updater.exe");
             }
             catch (Exception ex)
             {
-                Log1.Error(ex, "启动更新程序出错");
+                ServiceLog.Error(ex, "启动更新程序出错");
             }
         }
 

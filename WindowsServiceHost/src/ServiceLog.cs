@@ -5,7 +5,7 @@ namespace WindowsServiceHost
     /// <summary>
     /// The service's log: the program's logger MireRa.Logger.Log (Logs\ beside the service).
     /// </summary>
-    static class Log1
+    static class ServiceLog
     {
         public static void Info(string message) => MireRa.Logger.Log.Info(message);
 
