@@ -1,4 +1,4 @@
-// The toolkit this library was written against as MireRa.NetTask.Common is BelraTro.MireRa.Communication.Toolkit (part 032).
+// The toolkit this library was written against as MireRa.NetTask.Common is BelraTro.MireRa.Communication.Toolkit.
 global using BelraTro.MireRa.Communication.Toolkit.Net;
 global using BelraTro.MireRa.Communication.Toolkit.Synchronization;
 global using BelraTro.MireRa.Communication.Toolkit.Timer;

@@ -21,7 +21,7 @@ namespace MireRa.TaskService
 
         public static void Start()
         {
-            // 006's uploads read IsExistEdgeServ through the host's "ConfigParam": the connectivity check's edge server state.
+            // MireRa.Transports' uploads read IsExistEdgeServ through the host's "ConfigParam": the connectivity check's edge server state.
             MireRa.Framework.AppContext.EventFacade.AddFuncT<string, string>("ConfigParam", name => name == "IsExistEdgeServ" ? Network.IsConnectedToEdgeServer.ToString() : null);
             TaskPipeService.PipeMessageEvent += TaskPipeService_PipeMessageEvent;
             TaskPipeService.Start();

@@ -21,7 +21,7 @@ namespace WindowsServiceHost
         {
             InitializeComponent();
             // The host of the framework's events and functions, as MireRaApp.exe's App has; the task service
-            // registers on it what 006's uploads ask ("ConfigParam").
+            // registers on it what MireRa.Transports' uploads ask ("ConfigParam").
             MireRa.Framework.AppContext.Current = new MireRa.Framework.AppHost();
         }
 

@@ -9,7 +9,7 @@ namespace WindowsServiceHost.SilentUpdate
     /// <summary>
     /// Timer of the silent self-update: once a minute it compares the time of day with the main
     /// program's SlientUpdateTime ("HH:mm", which the program keeps in MireRaApp.exe.config from its
-    /// server). At that minute, while MireRaApp.exe isn't running, the updater (028's UpdateService)
+    /// server). At that minute, while MireRaApp.exe isn't running, the updater (MireRa.Update's UpdateService)
     /// checks the update server that MireRaApp.exe.config names and downloads the package, and
     /// Updater.exe beside the program installs it.
     /// </summary>
