@@ -15,10 +15,9 @@ namespace MireRa.NetTask
         private bool isStarted = false;
         private const int packageHeadSize = 9;              //数据片报文头大小
         /// <summary>
-        /// The 9 subtracted here must equal packageHeadSize so that header plus payload fits in one
-        /// UDP MTU.
+        /// packageHeadSize is subtracted so that header plus payload fits in one UDP MTU.
         /// </summary>
-        private int packageSize = ConstantParam.udpMTU - 9; //此处一定要减去除了数据体外其素数据的大小
+        private int packageSize = ConstantParam.udpMTU - packageHeadSize; //此处一定要减去除了数据体外其素数据的大小
         private uint curBoardFrameIndex = 0;                //自动生成的ID从0开始
 
         /// <summary>

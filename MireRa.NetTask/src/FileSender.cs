@@ -353,7 +353,7 @@ namespace MireRa.NetTask
 
                     uint indexOfUidMax = numberOfIndex - 1;
                     // Size is remaining bytes plus the 13-byte header.
-                    byte[] dataMax = new byte[fs.Length - fs.Position + 13];
+                    byte[] dataMax = new byte[fs.Length - fs.Position + packageHeadSize];
                     FillPackageHead(dataMax, indexOfPkg, indexOfFile, numberOfIndex, indexOfUidMax);
                     fs.Read(dataMax, packageHeadSize, (int)(fs.Length - fs.Position));
                     udpServer.PostPlayData(dataMax);
@@ -395,7 +395,7 @@ namespace MireRa.NetTask
                     }
 
                     uint indexOfUidOfFileMax = numberOfIndex - 1;
-                    byte[] dataMax = new byte[ms.Length - ms.Position + 13];
+                    byte[] dataMax = new byte[ms.Length - ms.Position + packageHeadSize];
                     FillPackageHead(dataMax, indexOfPkg, indexOfFile, numberOfIndex, indexOfUidOfFileMax);
                     ms.Read(dataMax, packageHeadSize, (int)(ms.Length - ms.Position));
                     udpServer.PostPlayData(dataMax);
@@ -441,7 +441,7 @@ namespace MireRa.NetTask
 
                     uint indexOfUidOfFileMax = numberOfIndex - 1;
                     uint indexOfPkgMax = (uint)indexOfPkgStart + indexOfUidOfFileMax;
-                    byte[] dataMax = new byte[ms.Length - ms.Position + 13];
+                    byte[] dataMax = new byte[ms.Length - ms.Position + packageHeadSize];
                     FillPackageHead(dataMax, indexOfPkgMax, (byte)fileIndex, numberOfIndex, indexOfUidOfFileMax);
                     ms.Read(dataMax, packageHeadSize, (int)(ms.Length - ms.Position));
                     udpServer.PostPlayData(dataMax);
@@ -521,7 +521,7 @@ namespace MireRa.NetTask
 
                     uint indexOfUidOfFileMax = packageIndex * maxSumOfIndex + maxNumberOfIndex - 1;
                     uint indexOfPkgMax = indexOfPkgStart + indexOfUidOfFileMax;
-                    byte[] dataMax = new byte[ms.Length - ms.Position + 13];
+                    byte[] dataMax = new byte[ms.Length - ms.Position + packageHeadSize];
                     FillPackageHead(dataMax, indexOfPkgMax, fileIndex, numberOfIndex, indexOfUidOfFileMax);
                     ms.Read(dataMax, packageHeadSize, (int)(ms.Length - ms.Position));
                     udpServer.PostPlayData(dataMax);
@@ -580,7 +580,7 @@ namespace MireRa.NetTask
 
                     uint indexOfUidOfFileMax = packageIndex * maxSumOfIndex + maxNumberOfIndex - 1;
                     uint indexOfPkgMax = (uint)indexOfPkgStart + indexOfUidOfFileMax;
-                    byte[] dataMax = new byte[ms.Length - ms.Position + 13];
+                    byte[] dataMax = new byte[ms.Length - ms.Position + packageHeadSize];
                     FillPackageHead(dataMax, indexOfPkgMax, (byte)fileIndex, numberOfIndex, indexOfUidOfFileMax);
                     ms.Read(dataMax, packageHeadSize, (int)(ms.Length - ms.Position));
 

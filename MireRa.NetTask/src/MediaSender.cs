@@ -47,7 +47,7 @@ namespace MireRa.NetTask
         /// <summary>
         /// 每数据包封装的有效数据大小
         /// </summary>
-        int packageSize = ConstantParam.udpMTU - 19;
+        int packageSize = ConstantParam.udpMTU - packageHeadSize;
 
         /// <summary>
         /// 包头大小

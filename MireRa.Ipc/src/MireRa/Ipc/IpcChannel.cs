@@ -28,7 +28,7 @@ namespace MireRa.Ipc
         /// <summary>
         /// 是否在端口31875准备连接
         /// </summary>
-        public static bool IsReadied => _PortInUse(31875);
+        public static bool IsReadied => _PortInUse(TcpServer.Port);
         /// <summary>
         /// AES Key
         /// </summary>
@@ -96,7 +96,7 @@ namespace MireRa.Ipc
         private static void _ConnectIfNeed()
         {
             //端口没有监听不需要连接
-            if (!_PortInUse(31875))
+            if (!_PortInUse(TcpServer.Port))
             {
                 return;
             }
