@@ -227,8 +227,8 @@ namespace MireRa.Ipc
 
             if (observerList.Any() == false)
             {
-                List<WeakReference> val = null;
-                dic.TryRemove(observer.IpcModuleType, out val);
+                List<WeakReference> removedObservers = null;
+                dic.TryRemove(observer.IpcModuleType, out removedObservers);
             }
         }
     }
@@ -353,8 +353,8 @@ namespace MireRa.Ipc
 
             if (observerList.Any() == false)
             {
-                List<WeakReference> val = null;
-                dic.TryRemove(observer.IpcModuleType, out val);
+                List<WeakReference> removedObservers = null;
+                dic.TryRemove(observer.IpcModuleType, out removedObservers);
             }
         }
     }
