@@ -22,21 +22,21 @@ namespace MireRa.Modules.InterVote
 
         #region 绑定数据源
 
-        private VotingViewFront bcp;
+        private VotingViewFront votingViewFrontCtr;
         public VotingViewFront VotingViewFrontCtr
         {
             set
             {
-                if (!object.Equals(bcp, value))
+                if (!object.Equals(votingViewFrontCtr, value))
                 {
-                    bcp = value;
+                    votingViewFrontCtr = value;
                     OnPropertyChanged("VotingViewFrontCtr");
                 }
             }
 
             get
             {
-                return bcp;
+                return votingViewFrontCtr;
             }
         }
         #endregion

@@ -38,24 +38,24 @@ namespace MireRa.Modules.Login
         /// 刷新二维码状态定时器
         /// </summary>
         private System.Threading.Timer Timer2;
-        private ICommand cmp;
-        private ICommand cmq;
-        private ICommand cmr;
-        private ICommand cms;
-        private ICommand cmt;
+        private ICommand _close;
+        private ICommand _cancel;
+        private ICommand _forgot;
+        private ICommand _anonymousLogin;
+        private ICommand _getAccount;
 
         public ICommand Close
         {
             get
             {
-                return cmp;
+                return _close;
             }
 
             private set
             {
-                if (Equals(cmp, value))
+                if (Equals(_close, value))
                     return;
-                cmp = value;
+                _close = value;
                 this.RaisePropertyChanged(nameof(Close));
             }
         }
@@ -64,14 +64,14 @@ namespace MireRa.Modules.Login
         {
             get
             {
-                return cmq;
+                return _cancel;
             }
 
             private set
             {
-                if (Equals(cmq, value))
+                if (Equals(_cancel, value))
                     return;
-                cmq = value;
+                _cancel = value;
                 this.RaisePropertyChanged(nameof(Cancel));
             }
         }
@@ -80,14 +80,14 @@ namespace MireRa.Modules.Login
         {
             get
             {
-                return cmr;
+                return _forgot;
             }
 
             private set
             {
-                if (Equals(cmr, value))
+                if (Equals(_forgot, value))
                     return;
-                cmr = value;
+                _forgot = value;
                 this.RaisePropertyChanged(nameof(Forgot));
             }
         }
@@ -96,14 +96,14 @@ namespace MireRa.Modules.Login
         {
             get
             {
-                return cms;
+                return _anonymousLogin;
             }
 
             private set
             {
-                if (Equals(cms, value))
+                if (Equals(_anonymousLogin, value))
                     return;
-                cms = value;
+                _anonymousLogin = value;
                 this.RaisePropertyChanged(nameof(AnonymousLogin));
             }
         }
@@ -112,122 +112,122 @@ namespace MireRa.Modules.Login
         {
             get
             {
-                return cmt;
+                return _getAccount;
             }
 
             private set
             {
-                if (Equals(cmt, value))
+                if (Equals(_getAccount, value))
                     return;
-                cmt = value;
+                _getAccount = value;
                 this.RaisePropertyChanged(nameof(GetAccount));
             }
         }
 
-        private DelegateCommand cmu;
+        private DelegateCommand _loginCommand;
 
         public DelegateCommand LoginCommand
         {
             get
             {
-                return cmu;
+                return _loginCommand;
             }
 
             private set
             {
-                if (Equals(cmu, value))
+                if (Equals(_loginCommand, value))
                     return;
-                cmu = value;
+                _loginCommand = value;
                 this.RaisePropertyChanged(nameof(LoginCommand));
             }
         }
 
-        private DelegateCommand cmv;
+        private DelegateCommand _returnLoginCommand;
 
         public DelegateCommand ReturnLoginCommand
         {
             get
             {
-                return cmv;
+                return _returnLoginCommand;
             }
 
             private set
             {
-                if (Equals(cmv, value))
+                if (Equals(_returnLoginCommand, value))
                     return;
-                cmv = value;
+                _returnLoginCommand = value;
                 this.RaisePropertyChanged(nameof(ReturnLoginCommand));
             }
         }
 
-        private DelegateCommand cmw;
+        private DelegateCommand _showJXBLoginCodeCommand;
 
         public DelegateCommand ShowJXBLoginCodeCommand
         {
             get
             {
-                return cmw;
+                return _showJXBLoginCodeCommand;
             }
 
             private set
             {
-                if (Equals(cmw, value))
+                if (Equals(_showJXBLoginCodeCommand, value))
                     return;
-                cmw = value;
+                _showJXBLoginCodeCommand = value;
                 this.RaisePropertyChanged(nameof(ShowJXBLoginCodeCommand));
             }
         }
 
-        private DelegateCommand cmx;
+        private DelegateCommand _jxbLoginCommand;
 
         public DelegateCommand JXBLoginCommand
         {
             get
             {
-                return cmx;
+                return _jxbLoginCommand;
             }
 
             private set
             {
-                if (Equals(cmx, value))
+                if (Equals(_jxbLoginCommand, value))
                     return;
-                cmx = value;
+                _jxbLoginCommand = value;
                 this.RaisePropertyChanged(nameof(JXBLoginCommand));
             }
         }
 
-        private DelegateCommand cmy;
+        private DelegateCommand _selectAccountCommand;
 
         public DelegateCommand SelectAccountCommand
         {
             get
             {
-                return cmy;
+                return _selectAccountCommand;
             }
 
             private set
             {
-                if (Equals(cmy, value))
+                if (Equals(_selectAccountCommand, value))
                     return;
-                cmy = value;
+                _selectAccountCommand = value;
                 this.RaisePropertyChanged(nameof(SelectAccountCommand));
             }
         }
 
-        private DelegateCommand cmz;
+        private DelegateCommand _vprLoginCommand;
 
         public DelegateCommand VprLoginCommand
         {
             get
             {
-                return cmz;
+                return _vprLoginCommand;
             }
 
             private set
             {
-                if (Equals(cmz, value))
+                if (Equals(_vprLoginCommand, value))
                     return;
-                cmz = value;
+                _vprLoginCommand = value;
                 this.RaisePropertyChanged(nameof(VprLoginCommand));
             }
         }
@@ -248,22 +248,22 @@ namespace MireRa.Modules.Login
         public event Action<bool> IsLoadingChanged;
 
 
-        string cna;
+        string _latestLoginFlag;
         private string LatestLoginFlag
         {
             get
             {
-                return cna;
+                return _latestLoginFlag;
             }
 
             set
             {
-                if (string.Equals(cna, value, StringComparison.Ordinal))
+                if (string.Equals(_latestLoginFlag, value, StringComparison.Ordinal))
                 {
                     return;
                 }
 
-                cna = value;
+                _latestLoginFlag = value;
                 RaisePropertyChanged("LatestLoginFlag");
             }
         }

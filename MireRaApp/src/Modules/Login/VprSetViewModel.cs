@@ -46,14 +46,14 @@ namespace MireRa.Modules.Login
         /// </summary>
         private VprSetStatus nextStatus;
 
-        private DelegateCommand crc;
-        private DelegateCommand crd;
-        private DelegateCommand cre;
-        private DelegateCommand crf;
-        private DelegateCommand crg;
-        private DelegateCommand crh;
-        private DelegateCommand cri;
-        private DelegateCommand crj;
+        private DelegateCommand _captureCommand;
+        private DelegateCommand _stepCommand;
+        private DelegateCommand _recognizeCommand;
+        private DelegateCommand _finishCommand;
+        private DelegateCommand _captureAgainCommand;
+        private DelegateCommand _recognizeAgainCommand;
+        private DelegateCommand _cancelCommand;
+        private DelegateCommand _againCommand;
         /// <summary>
         /// Index of the next enrolment file, so each sample gets its own file name. It is reset to
         /// 0 whenever the sample list is restarted.
@@ -315,112 +315,112 @@ namespace MireRa.Modules.Login
 
         public DelegateCommand CaptureCommand
         {
-            get { return crc; }
+            get { return _captureCommand; }
             set
             {
-                if (Equals(crc, value))
+                if (Equals(_captureCommand, value))
                 {
                     return;
                 }
-                crc = value;
+                _captureCommand = value;
                 RaisePropertyChanged("CaptureCommand");
             }
         }
 
         public DelegateCommand StepCommand
         {
-            get { return crd; }
+            get { return _stepCommand; }
             set
             {
-                if (Equals(crd, value))
+                if (Equals(_stepCommand, value))
                 {
                     return;
                 }
-                crd = value;
+                _stepCommand = value;
                 RaisePropertyChanged("StepCommand");
             }
         }
 
         public DelegateCommand RecognizeCommand
         {
-            get { return cre; }
+            get { return _recognizeCommand; }
             set
             {
-                if (Equals(cre, value))
+                if (Equals(_recognizeCommand, value))
                 {
                     return;
                 }
-                cre = value;
+                _recognizeCommand = value;
                 RaisePropertyChanged("RecognizeCommand");
             }
         }
 
         public DelegateCommand FinishCommand
         {
-            get { return crf; }
+            get { return _finishCommand; }
             set
             {
-                if (Equals(crf, value))
+                if (Equals(_finishCommand, value))
                 {
                     return;
                 }
-                crf = value;
+                _finishCommand = value;
                 RaisePropertyChanged("FinishCommand");
             }
         }
 
         public DelegateCommand CaptureAgainCommand
         {
-            get { return crg; }
+            get { return _captureAgainCommand; }
             set
             {
-                if (Equals(crg, value))
+                if (Equals(_captureAgainCommand, value))
                 {
                     return;
                 }
-                crg = value;
+                _captureAgainCommand = value;
                 RaisePropertyChanged("CaptureAgainCommand");
             }
         }
 
         public DelegateCommand RecognizeAgainCommand
         {
-            get { return crh; }
+            get { return _recognizeAgainCommand; }
             set
             {
-                if (Equals(crh, value))
+                if (Equals(_recognizeAgainCommand, value))
                 {
                     return;
                 }
-                crh = value;
+                _recognizeAgainCommand = value;
                 RaisePropertyChanged("RecognizeAgainCommand");
             }
         }
 
         public DelegateCommand CancelCommand
         {
-            get { return cri; }
+            get { return _cancelCommand; }
             set
             {
-                if (Equals(cri, value))
+                if (Equals(_cancelCommand, value))
                 {
                     return;
                 }
-                cri = value;
+                _cancelCommand = value;
                 RaisePropertyChanged("CancelCommand");
             }
         }
 
         public DelegateCommand AgainCommand
         {
-            get { return crj; }
+            get { return _againCommand; }
             set
             {
-                if (Equals(crj, value))
+                if (Equals(_againCommand, value))
                 {
                     return;
                 }
-                crj = value;
+                _againCommand = value;
                 RaisePropertyChanged("AgainCommand");
             }
         }

@@ -22,7 +22,7 @@ namespace MireRa.Modules.More
 
 		#region Fields
 
-		private DemonstrateViewModel cbl;
+		private DemonstrateViewModel _viewModel;
 		private int _currentBmpWidth;
 		private int _currentBmpHeight;
 		private WriteableBitmap _imageSource;
@@ -61,16 +61,16 @@ namespace MireRa.Modules.More
 		{
 			get
 			{
-				return cbl;
+				return _viewModel;
 			}
 			set
 			{
 				// Skips the notification when the same view model is assigned again.
-				if (object.Equals(cbl, value))
+				if (object.Equals(_viewModel, value))
 				{
 					return;
 				}
-				cbl = value;
+				_viewModel = value;
 				OnPropertyChanged("ViewModel");
 			}
 		}

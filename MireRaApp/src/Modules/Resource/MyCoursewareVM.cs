@@ -48,18 +48,18 @@ namespace MireRa.Modules.Resource
         /// </summary>
         private bool lastNetState;
 
-        private bool aye = false;
+        private bool _isMinimized = false;
         /// <summary>
         /// Changing this re-raises the command properties, so bindings fetch new command objects;
         /// each getter builds a fresh DelegateCommand.
         /// </summary>
         public bool IsMinimized
         {
-            get { return aye; }
+            get { return _isMinimized; }
             set
             {
-                if (aye == value) return;
-                aye = value;
+                if (_isMinimized == value) return;
+                _isMinimized = value;
 
                 RaisePropertyChanged("OpenFileCommand");
                 RaisePropertyChanged("YesCommand");
