@@ -18,7 +18,7 @@ namespace MireRa.Modules.InterVote
     /// </summary>
     public partial class VotingViewBehind : UserControl
     {
-        // The constructor is in VotingViewBehind.2.xaml.cs.
+        // The constructor is in VotingViewBehind.Constructor.cs.
     }
 
     /// <summary>

@@ -15,7 +15,7 @@ namespace MireRa.Modules.InterVote
     public partial class VotingViewFront : UserControl
     {
         // Hosts arc and img1, which VotingFrontViewModel drives directly to draw the progress
-        // ring. The constructor is in VotingViewFront.2.xaml.cs.
+        // ring. The constructor is in VotingViewFront.Constructor.cs.
     }
 
 
