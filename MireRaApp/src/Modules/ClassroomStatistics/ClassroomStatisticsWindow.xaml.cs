@@ -56,7 +56,7 @@ namespace MireRa.Modules.ClassroomStatistics
                 thumbControl.WrapWidth = WidthVote;
                 thumbControl.pageWidth = 680;
                 thumbControl.Margin = new Thickness(0, 32, 15, 0);
-                thumbControl.num = 4;
+                thumbControl.itemsPerPage = 4;
             }
             else if (cswViewModel.StudentTestData.Count != 0 && cswViewModel.StudentVoteData.Count == 0)
             {
@@ -64,7 +64,7 @@ namespace MireRa.Modules.ClassroomStatistics
                 thumbControlTest.canvasPageContent.Width = WidthTest;
                 thumbControlTest.WrapWidth = WidthTest;
                 thumbControlTest.pageWidth = 680;
-                thumbControlTest.num = 4;
+                thumbControlTest.itemsPerPage = 4;
             }
             // If there is neither vote nor test data, no widths are set and the thumb controls
             // keep their defaults.
@@ -76,10 +76,10 @@ namespace MireRa.Modules.ClassroomStatistics
         {
             // Stays 0 when the score list is null or empty, so the loop adds nothing and the group
             // area is collapsed.
-            int num = 0;
+            int groupCount = 0;
             if (ScoreWindow.staticscoreControlList!=null && ScoreWindow.staticscoreControlList.Count>0)
             {
-                num = ScoreWindow.staticscoreControlList.Count;
+                groupCount = ScoreWindow.staticscoreControlList.Count;
             }
             else 
             {
@@ -87,11 +87,11 @@ namespace MireRa.Modules.ClassroomStatistics
             }
             try
             {
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < groupCount; i++)
                 {
                     // i+1 makes group numbers 1-based. Both the label and the divider rules depend
                     // on that.
-                    groupscoreWrapPanel.Children.Add(CreateGroupScoreControl(ScoreWindow.staticscoreControlList[i], i+1, num));
+                    groupscoreWrapPanel.Children.Add(CreateGroupScoreControl(ScoreWindow.staticscoreControlList[i], i+1, groupCount));
                 }
             }
             catch (Exception e)

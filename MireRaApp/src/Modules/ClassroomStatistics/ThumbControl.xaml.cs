@@ -104,13 +104,13 @@ namespace MireRa.Modules.ClassroomStatistics
         private void BackgroundControl_Loaded(object sender, RoutedEventArgs e)
         {
             pageWidth = this.canvasPageContent.ActualWidth;
-            // num is a double so the division is not truncated: 5 items at 2 per page gives 3
-            // pages. An empty list gives 0 pages, and SetBtnStatus then hides both buttons.
-            pageCount = (int)Math.Ceiling((double)StudentDataList.Count / num);
+            // itemsPerPage is a double so the division is not truncated: 5 items at 2 per page gives
+            // 3 pages. An empty list gives 0 pages, and SetBtnStatus then hides both buttons.
+            pageCount = (int)Math.Ceiling((double)StudentDataList.Count / itemsPerPage);
             SetBtnStatus();
         }
 
-        public double num = 2;
+        public double itemsPerPage = 2;
 
         private void BtnRight_Click(object sender, RoutedEventArgs e)
         {
@@ -131,7 +131,7 @@ namespace MireRa.Modules.ClassroomStatistics
             // Width and page count are read again on each click, since the size or the data may
             // have changed since Loaded.
             pageWidth = canvasPageContent.ActualWidth;
-            pageCount = (int)Math.Ceiling((double)StudentDataList.Count / num);
+            pageCount = (int)Math.Ceiling((double)StudentDataList.Count / itemsPerPage);
 
             // isInMove blocks a second click while an animation runs. Every early return below
             // must clear it, or paging stays locked.
@@ -152,12 +152,12 @@ namespace MireRa.Modules.ClassroomStatistics
                     return;
                 }
                 isInMove = true;
-                double num2 = 0;
-                double num3 = -this.pageWidth;
+                double formX = 0;
+                double toX = -this.pageWidth;
                 // At rest the offset is 0, so a full page move always takes 1000.
-                double num4 = 1000 * Math.Abs(Math.Abs(num3) - Math.Abs(num2)) / (this.pageWidth);
+                double time = 1000 * Math.Abs(Math.Abs(toX) - Math.Abs(formX)) / (this.pageWidth);
 
-                sboardRightBegin(num2, num3, num4);
+                sboardRightBegin(formX, toX, time);
             }
             else
             {
@@ -170,12 +170,12 @@ namespace MireRa.Modules.ClassroomStatistics
                     return;
                 }
                 isInMove = true;
-                double num1 = Canvas.GetLeft(this.wrapPanelPages);
+                double pageLeft = Canvas.GetLeft(this.wrapPanelPages);
                 // Offset from the current page's resting Left; 0 when the content is at rest.
-                double num2 = num1 + (this.currentSelect - 1) * this.pageWidth;
-                double num3 = this.pageWidth;
-                double num6 = 1000 * Math.Abs(Math.Abs(num3) - Math.Abs(num2)) / (this.pageWidth);
-                this.sboardLeftBegin(num2, num3, num6);
+                double formX = pageLeft + (this.currentSelect - 1) * this.pageWidth;
+                double toX = this.pageWidth;
+                double time = 1000 * Math.Abs(Math.Abs(toX) - Math.Abs(formX)) / (this.pageWidth);
+                this.sboardLeftBegin(formX, toX, time);
             }
         }
 
@@ -235,7 +235,7 @@ namespace MireRa.Modules.ClassroomStatistics
             // Width is read again and stored in the field, which the completion handlers also use
             // to place the content.
             pageWidth = canvasPageContent.ActualWidth;
-            pageCount = (int)Math.Ceiling((double)StudentDataList.Count / num);
+            pageCount = (int)Math.Ceiling((double)StudentDataList.Count / itemsPerPage);
             double pageLeft = Canvas.GetLeft(wrapPanelPages);
             // Resting Left of the current page, e.g. page 3 with width 800 gives -1600. A Left
             // below this means the content was dragged towards the next page.
@@ -250,13 +250,13 @@ namespace MireRa.Modules.ClassroomStatistics
                     isInMove = true;
                     // Every branch resets Left to the resting position and animates from the drag
                     // offset (pageLeft - cpw), so the offset is 0 when the content is at rest.
-                    double num1 = pageLeft + (this.currentSelect - 1) * pageWidth;
-                    double num2 = 0;
+                    double formX = pageLeft + (this.currentSelect - 1) * pageWidth;
+                    double toX = 0;
                     // Snap-back time scales with the distance still to cover, 1000 per full page
                     // width: a 200 offset on an 800 page gives 250.
-                    double num3 = 1000 * Math.Abs(num1) / (pageWidth);
+                    double time = 1000 * Math.Abs(formX) / (pageWidth);
                     Canvas.SetLeft(wrapPanelPages, cpw);
-                    this.sboard = ShareClass.CeaterAnimation_Xmove(wrapPanelPages, num1, num2, num3, 0.0);
+                    this.sboard = ShareClass.CeaterAnimation_Xmove(wrapPanelPages, formX, toX, time, 0.0);
                     sboard.Completed += sboardNoChange_Completed;
                     sboard.Begin();
                 }
@@ -284,11 +284,11 @@ namespace MireRa.Modules.ClassroomStatistics
                     else
                     {
                         isInMove = true;
-                        double num1 = pageLeft + (this.currentSelect - 1) * pageWidth;
-                        double num2 = 0;
-                        double num3 = 1000 * Math.Abs(num1) / (pageWidth);
+                        double formX = pageLeft + (this.currentSelect - 1) * pageWidth;
+                        double toX = 0;
+                        double time = 1000 * Math.Abs(formX) / (pageWidth);
                         Canvas.SetLeft(wrapPanelPages, cpw);
-                        this.sboard = ShareClass.CeaterAnimation_Xmove(wrapPanelPages, num1, num2, num3, 0.0);
+                        this.sboard = ShareClass.CeaterAnimation_Xmove(wrapPanelPages, formX, toX, time, 0.0);
                         sboard.Completed += sboardNoChange_Completed;
                         sboard.Begin();
                     }
@@ -301,11 +301,11 @@ namespace MireRa.Modules.ClassroomStatistics
                 {
                     //第一页不能再往左翻页了
                     isInMove = true;
-                    double num1 = pageLeft + (this.currentSelect - 1) * pageWidth;
-                    double num2 = 0;
-                    double num3 = 1000 * Math.Abs(num1) / (pageWidth);
+                    double formX = pageLeft + (this.currentSelect - 1) * pageWidth;
+                    double toX = 0;
+                    double time = 1000 * Math.Abs(formX) / (pageWidth);
                     Canvas.SetLeft(wrapPanelPages, cpw);
-                    this.sboard = ShareClass.CeaterAnimation_Xmove(wrapPanelPages, num1, num2, num3, 0.0);
+                    this.sboard = ShareClass.CeaterAnimation_Xmove(wrapPanelPages, formX, toX, time, 0.0);
                     sboard.Completed += sboardNoChange_Completed;
                     sboard.Begin();
                 }
@@ -330,11 +330,11 @@ namespace MireRa.Modules.ClassroomStatistics
                     else
                     {
                         isInMove = true;
-                        double num1 = pageLeft + (this.currentSelect - 1) * pageWidth;
-                        double num2 = 0;
-                        double num3 = 1000 * Math.Abs(num1) / (pageWidth);
+                        double formX = pageLeft + (this.currentSelect - 1) * pageWidth;
+                        double toX = 0;
+                        double time = 1000 * Math.Abs(formX) / (pageWidth);
                         Canvas.SetLeft(wrapPanelPages, cpw);
-                        this.sboard = ShareClass.CeaterAnimation_Xmove(wrapPanelPages, num1, num2, num3, 0.0);
+                        this.sboard = ShareClass.CeaterAnimation_Xmove(wrapPanelPages, formX, toX, time, 0.0);
                         sboard.Completed += sboardNoChange_Completed;
                         sboard.Begin();
                     }
