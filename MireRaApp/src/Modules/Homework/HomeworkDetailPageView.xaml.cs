@@ -226,14 +226,14 @@ namespace MireRa.Modules.Homework
             DataContext = this;
         }
 
-        private bool OnFilter(object obj)
+        private bool OnFilter(object item)
         {
             // Outside compare mode everything passes. While comparing, only answered students
             // pass, and objects that are not students are excluded.
-            return !IsComparing || (obj is IQuestionDetailStudent && ((IQuestionDetailStudent)obj).IsAnswered);
+            return !IsComparing || (item is IQuestionDetailStudent && ((IQuestionDetailStudent)item).IsAnswered);
         }
 
-        private void OnSelectedExampleChanged(HomeworkDetailPageView obj)
+        private void OnSelectedExampleChanged(HomeworkDetailPageView page)
         {
             Address = SelectedExample.BuildHtml();
         }

@@ -89,8 +89,8 @@ namespace MireRa.Modules.Login
             {
                 dispatchTimer.IsEnabled = false;
                 i = 0;
-                var obj = e.OriginalSource as FrameworkElement;
-                var chapter = obj.DataContext as TeachingChapter;
+                var element = e.OriginalSource as FrameworkElement;
+                var chapter = element.DataContext as TeachingChapter;
                 if (chapter == null)
                 {
                     return;
@@ -129,8 +129,8 @@ namespace MireRa.Modules.Login
 
         private void TreeView_ExpandedChanged(object sender, RoutedEventArgs e)
         {
-            var obj = e.OriginalSource as FrameworkElement;
-            var chapter = obj.DataContext as TeachingChapter;
+            var element = e.OriginalSource as FrameworkElement;
+            var chapter = element.DataContext as TeachingChapter;
             // A top-level node with no children is collapsed again as soon as it is expanded.
             if (chapter != null && chapter.ParentNode == null)
             {
@@ -211,8 +211,8 @@ namespace MireRa.Modules.Login
             {
                 return;
             }
-            var obj = e.OriginalSource as FrameworkElement;
-            var chapter = obj.DataContext as TeachingChapter;
+            var element = e.OriginalSource as FrameworkElement;
+            var chapter = element.DataContext as TeachingChapter;
             if (chapter == null)
             {
                 return;

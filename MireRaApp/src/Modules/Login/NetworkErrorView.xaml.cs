@@ -43,14 +43,14 @@ namespace MireRa.Modules.Login
 
                 // Starts true, so login still resumes when the entry assembly file is missing or
                 // the firewall environment check fails.
-                bool flag = true;
+                bool appAllowed = true;
                 var assemblyPath = Assembly.GetEntryAssembly().Location;
                 //防火墙有关操作
                 if (File.Exists(assemblyPath) && FireWallHelper.CheckEnvironment())
                 {
-                    flag = FireWallHelper.EnsureAppAllow(assemblyPath);
+                    appAllowed = FireWallHelper.EnsureAppAllow(assemblyPath);
                 }
-                if (flag)
+                if (appAllowed)
                 {
                     loginReset.Set();
                 }

@@ -64,13 +64,13 @@ namespace MireRa.Modules.Setting
             Update.UpdateService.CheckStateChangedEvent -= UpdateService_CheckStateChangedEvent;
         }
 
-        private void DownloadManager_ProgressChanged(decimal obj)
+        private void DownloadManager_ProgressChanged(decimal progress)
         {
             // Progress writes to progressText, so the update is posted to the UI thread. The value
             // is rounded to two places, e.g. 0.4567 becomes 0.46.
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
-                Progress = Math.Round(obj,2);
+                Progress = Math.Round(progress,2);
             }));
         }
         private void UpdateService_CheckStateChangedEvent(UpdateService.CheckStateType obj)

@@ -48,7 +48,7 @@ namespace MireRa.Modules.StudentManage
         private void btnOK_Click(object sender, RoutedEventArgs e)
         {
             ClassDetailViewModel viewModel = this.DataContext as ClassDetailViewModel;
-            bool flag = false;
+            bool hasError = false;
             foreach (StudentDetailViewModel s in viewModel.NewStudents)
             {
                 // Items without a generated container yield null and are skipped, so only students
@@ -65,13 +65,13 @@ namespace MireRa.Modules.StudentManage
                             // Only the first error of the first failing student is shown, and the
                             // break stops the scan there.
                             new ConfirmPopWindow(ConfirmMessageType.Warning, tempError[0].ErrorContent.ToString(), "关  闭").ShowDialog();
-                            flag = true;
+                            hasError = true;
                             break;
                         }
                     }
                 }
             }
-            if (!flag)
+            if (!hasError)
             {
                 // DialogResult can only be set on a window opened with ShowDialog, and the caller
                 // reads true as a save.
@@ -97,7 +97,7 @@ namespace MireRa.Modules.StudentManage
         private void cmdComfirmSave_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             ClassDetailViewModel viewModel = this.DataContext as ClassDetailViewModel;
-            bool flag = false;
+            bool hasError = false;
             foreach (StudentDetailViewModel s in viewModel.NewStudents)
             {
                 DependencyObject d = listBoxStudent.ItemContainerGenerator.ContainerFromItem(s);
@@ -111,13 +111,13 @@ namespace MireRa.Modules.StudentManage
                         {
                             // Unlike the OK button, this path shows no warning. An error only
                             // stops the save.
-                            flag = true;
+                            hasError = true;
                             break;
                         }
                     }
                 }
             }
-            if (!flag)
+            if (!hasError)
             {
                 (this.DataContext as ClassDetailViewModel).ConfirmSaveCommand.Execute();
             }

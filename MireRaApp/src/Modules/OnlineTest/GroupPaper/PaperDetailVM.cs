@@ -277,41 +277,41 @@ namespace MireRa.Modules.OnlineTest.GroupPaper
             }
             string baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
             string path = Path.Combine(baseDirectory, "Resources\\OnlineTest\\template\\");
-            string text = File.ReadAllText(path + "preview_grouppaper_template.txt");
-            string value = File.ReadAllText(path + "preview_grouppaper_item.txt");
+            string templateHtml = File.ReadAllText(path + "preview_grouppaper_template.txt");
+            string itemTemplate = File.ReadAllText(path + "preview_grouppaper_item.txt");
             if (this.CurrentPaperDetail.ExerciseAnalysis != null && this.CurrentPaperDetail.ExerciseAnalysis.Count > 0)
             {
-                string text2 = "";
-                int num = 0;
-                foreach (Exercise current in this.CurrentPaperDetail.ExerciseAnalysis)
+                string itemsHtml = "";
+                int order = 0;
+                foreach (Exercise exercise in this.CurrentPaperDetail.ExerciseAnalysis)
                 {
-                    string text3 = value;
-                    num++;
-                    text3 = text3.Replace("$Order_Numer$", num.ToString());
-                    text3 = text3.Replace("$TITLE$", current.Title);
-                    text3 = text3.Replace("$QUESTION_ID$", current.QuestionId);
-                    if (current.HasOptions && current.Options != null)
+                    string itemHtml = itemTemplate;
+                    order++;
+                    itemHtml = itemHtml.Replace("$Order_Numer$", order.ToString());
+                    itemHtml = itemHtml.Replace("$TITLE$", exercise.Title);
+                    itemHtml = itemHtml.Replace("$QUESTION_ID$", exercise.QuestionId);
+                    if (exercise.HasOptions && exercise.Options != null)
                     {
-                        string text4 = "";
-                        foreach (ChoiceItem current2 in current.Options)
+                        string optionsHtml = "";
+                        foreach (ChoiceItem option in exercise.Options)
                         {
-                            text4 = text4 + "<li>" + current2.Number + ". " + current2.Content + "</li>";
+                            optionsHtml = optionsHtml + "<li>" + option.Number + ". " + option.Content + "</li>";
                         }
-                        text3 = text3.Replace("$OPTION_LIST$", text4);
+                        itemHtml = itemHtml.Replace("$OPTION_LIST$", optionsHtml);
                     }
                     else
                     {
-                        text3 = text3.Replace("$OPTION_LIST$", "");
+                        itemHtml = itemHtml.Replace("$OPTION_LIST$", "");
                     }
-                    text2 += text3;
+                    itemsHtml += itemHtml;
                 }
-                text = text.Replace("$EDUDOMAIN$", ConfigurationManager.AppSettings["EDUDomain"]);
-                string text5 = text.Replace("$ITEMS$", text2);
-                text5 = text5.Replace("$RATIO$", GlobalConstantCU.CurrentScreenRatio.ToString());
-                string text6 = Path.Combine(baseDirectory, "Resources\\OnlineTest\\", "preview_grouppaper.html");
+                templateHtml = templateHtml.Replace("$EDUDOMAIN$", ConfigurationManager.AppSettings["EDUDomain"]);
+                string html = templateHtml.Replace("$ITEMS$", itemsHtml);
+                html = html.Replace("$RATIO$", GlobalConstantCU.CurrentScreenRatio.ToString());
+                string htmlPath = Path.Combine(baseDirectory, "Resources\\OnlineTest\\", "preview_grouppaper.html");
                 try
                 {
-                    File.WriteAllText(text6, text5);
+                    File.WriteAllText(htmlPath, html);
                 }
                 catch (Exception ex)
                 {
@@ -321,7 +321,7 @@ namespace MireRa.Modules.OnlineTest.GroupPaper
                 }
                 this.Browser.FrameLoadEnd -= new EventHandler<CefSharp.FrameLoadEndEventArgs>(this.Browser_FrameLoadEnd);
                 this.Browser.FrameLoadEnd += new EventHandler<CefSharp.FrameLoadEndEventArgs>(this.Browser_FrameLoadEnd);
-                this.lastHtml = "file:///" + text6;
+                this.lastHtml = "file:///" + htmlPath;
                 this.Browser.Address = this.lastHtml;
                 Logger.Log.Info("Browser.NavigateTo: " + this.lastHtml);
             }
@@ -338,7 +338,7 @@ namespace MireRa.Modules.OnlineTest.GroupPaper
                 else
                 {
                     string baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
-                    string text = Path.Combine(baseDirectory, "Resources\\answer-card\\answer_card_look.html");
+                    string htmlPath = Path.Combine(baseDirectory, "Resources\\answer-card\\answer_card_look.html");
                     string path = Path.Combine(baseDirectory, "Resources\\answer-card\\data\\answer_card_look.json");
                     JObject jObj = OnlineTestManager.Instance.GetAnswerSheetDataJson(paper, false);
                     try
@@ -354,7 +354,7 @@ namespace MireRa.Modules.OnlineTest.GroupPaper
                     }
                     this.Browser.FrameLoadEnd -= new EventHandler<CefSharp.FrameLoadEndEventArgs>(this.Browser_FrameLoadEnd);
                     this.Browser.FrameLoadEnd += new EventHandler<CefSharp.FrameLoadEndEventArgs>(this.Browser_FrameLoadEnd);
-                    this.lastHtml = "file:///" + text;
+                    this.lastHtml = "file:///" + htmlPath;
                     this.Browser.Address = this.lastHtml;
                     Logger.Log.Info("Browser.NavigateTo: " + this.lastHtml);
                 }
@@ -393,9 +393,9 @@ namespace MireRa.Modules.OnlineTest.GroupPaper
                 this.CurrentPaperDetail = OnlineTestManager.Instance.CompleteStatusAnalysis(paperId);
                 if (this.CurrentPaperDetail != null && this.CurrentPaperDetail.ExerciseAnalysis != null)
                 {
-                    for (int num = 0; num < this.CurrentPaperDetail.ExerciseAnalysis.Count; num++)
+                    for (int index = 0; index < this.CurrentPaperDetail.ExerciseAnalysis.Count; index++)
                     {
-                        this.CurrentPaperDetail.ExerciseAnalysis[num].ExerciseIndex += num;
+                        this.CurrentPaperDetail.ExerciseAnalysis[index].ExerciseIndex += index;
                     }
                 }
                 return this.CurrentPaperDetail.ExerciseAnalysis;
