@@ -142,12 +142,12 @@ namespace MireRa.Modules.GuidePages
             pageBar1.CreatePageEllipse(numcount);
             pageBar1.SelectPage(1);
             // Clicking a dot sets Index directly, and the bar marks that dot itself.
-            pageBar1.ac += SS;
+            pageBar1.pageClicked += OnPageClicked;
         }
 
-        private void SS(int obj)
+        private void OnPageClicked(int pageNumber)
         {
-            Index = obj;
+            Index = pageNumber;
             
 
         }

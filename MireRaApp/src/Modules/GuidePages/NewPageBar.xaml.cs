@@ -28,7 +28,7 @@ namespace MireRa.Modules.GuidePages
         /// <summary>
         /// Called with the 1-based page number of a clicked dot.
         /// </summary>
-        public Action<int> ac;
+        public Action<int> pageClicked;
 
         /// <summary>
         /// 标记集合
@@ -117,9 +117,9 @@ namespace MireRa.Modules.GuidePages
         {
             Ellipse item = sender as Ellipse;
             
-            // ac is raised before the bar marks the dot, so it has to be assigned before any dot
-            // can be clicked.
-            ac(int.Parse(item.Tag.ToString()));
+            // pageClicked is raised before the bar marks the dot, so it has to be assigned before
+            // any dot can be clicked.
+            pageClicked(int.Parse(item.Tag.ToString()));
             this.SelectPage(int.Parse(item.Tag.ToString()));
         }
     }
