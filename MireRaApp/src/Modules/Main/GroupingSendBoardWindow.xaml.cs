@@ -251,9 +251,9 @@ namespace MireRa.Modules.Main
         {
             // The thumbnail is created only when the board window, its view and its edit control
             // all exist; otherwise this step is skipped.
-            if (App.BoardWindow != null && (object)App.BoardWindow.BoardView != null && (object)App.BoardWindow.BoardView.EditControl != null)
+            if (App.BoardWindow != null && App.BoardWindow.BoardView != null && App.BoardWindow.BoardView.EditControl != null)
             {
-                ThumbnailImageManage.CreateThumbnailAndBigImages((UIElement)App.BoardWindow.BoardView.EditControl, 60, 1.0);
+                ThumbnailImageManage.CreateThumbnailAndBigImages(App.BoardWindow.BoardView.EditControl, 60, 1.0);
             }
         }
 
@@ -275,7 +275,7 @@ namespace MireRa.Modules.Main
             return new List<BoardBusinessData>(){ new BoardBusinessData() {
           // Reads page_{PageGuid}.jpg for the current page only; the file must already exist, or
           // ReadAllBytes throws.
-          BoardData = File.ReadAllBytes(Path.Combine(GlobalConstant.ClassData_BoardWritings, string.Format("page_{0}.jpg", (object) this.CurrentBoard.PageGuid))), 
+          BoardData = File.ReadAllBytes(Path.Combine(GlobalConstant.ClassData_BoardWritings, string.Format("page_{0}.jpg", this.CurrentBoard.PageGuid))), 
           BackgroundColor = BoardService.GetCurrentBoardBackgroundColor(this.CurrentBoard) } };
         }
 
