@@ -58,7 +58,7 @@ namespace PenNotebookSync
         {
             // The three text fields start from the same resource string, so comparing current or
             // last text against the default shows whether anything has been set yet.
-            _defaultText = Bootstrap3.Bootstrapper.GetString(440);
+            _defaultText = Bootstrap.Bootstrapper.GetString(440);
             _batteryStatus = BatteryStatus.Normal;
             _pens = new List<DigitalPen>();
             _scanWorker = new BackgroundWorker();
@@ -70,13 +70,13 @@ namespace PenNotebookSync
             // Created unsignaled, so a thread waiting on the download event blocks until something
             // sets it.
             _downloadEvent = new ManualResetEvent(false);
-            _currentText = Bootstrap3.Bootstrapper.GetString(440);
+            _currentText = Bootstrap.Bootstrapper.GetString(440);
             IsWaiting = false;
             _isRecording = false;
             // Auto-reconnect is the only flag that starts enabled; recording, scanning,
             // downloading and waiting all start off.
             _autoReconnect = true;
-            _lastText = Bootstrap3.Bootstrapper.GetString(440);
+            _lastText = Bootstrap.Bootstrapper.GetString(440);
             HasChanges = false;
             CurrentSession = null;
             // Minus one means no pen is selected; any index at zero or above points into the pen
