@@ -42,7 +42,7 @@ namespace SerialPen
         /// <summary>
         /// Tracks how far the parser has got through an incoming frame between DataReceived calls.
         /// </summary>
-        private UMcDEZ2oCTD45mvfLl.ReceiveState receiveState;
+        private FrameParser.ReceiveState receiveState;
         private byte[] frameBuffer;
         private static byte commandA0 = 160;
         private static byte[] commandA0Frame;
@@ -54,9 +54,9 @@ namespace SerialPen
         {
             // Builds the two-byte 0xA0 frame. The second byte stays 0 because new arrays are
             // zero-filled.
-            byte[] numArray;
-            commandA0Frame = numArray = new byte[2];
-            numArray[0] = 160;
+            byte[] frame;
+            commandA0Frame = frame = new byte[2];
+            frame[0] = 160;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
