@@ -58,7 +58,7 @@ namespace Quanevel.InteractiveClassroom.BuletoothPen.ICPenHost
                     }
                     #endregion
                     // 检查是否已经启动。
-                    using (var m1 = new Mutex(true, "Quanevel.InteractiveClassroom.BuletoothPen.CMDHost", out createdNew))
+                    using (var hostMutex = new Mutex(true, "Quanevel.InteractiveClassroom.BuletoothPen.CMDHost", out createdNew))
                     {
                         if (createdNew)
                         {

@@ -48,9 +48,9 @@ namespace MireRa.SystemManager
             CommandArgs result = new CommandArgs();
             // Starts at -1 because NextToken increments before reading, so the first call reads
             // index 0.
-            int ii = -1;
+            int index = -1;
 
-            string arg = NextToken(args, ref ii);
+            string arg = NextToken(args, ref index);
             while (arg != null)
             {
                 if (IsArg(arg))
@@ -73,7 +73,7 @@ namespace MireRa.SystemManager
                     }
                     while (value == null)
                     {
-                        string next = NextToken(args, ref ii);
+                        string next = NextToken(args, ref index);
                         if (next == null)
                         {
                             value = "true";                     // 最后一个开关量参数，赋"true"
@@ -83,7 +83,7 @@ namespace MireRa.SystemManager
                         {
                             // Step back one slot so the loop's next NextToken call returns this
                             // switch again and it is parsed as its own argument.
-                            ii -= 1;                            // 是下一个参数，回退
+                            index -= 1;                         // 是下一个参数，回退
                             value = "true";                     // 开关量参数，没有决定值，赋"true"
                         }
                         else if (next != "=")
@@ -106,7 +106,7 @@ namespace MireRa.SystemManager
                 }
 
                 // 迭代标记下一个
-                arg = NextToken(args, ref ii);
+                arg = NextToken(args, ref index);
             }
 
             return result;
@@ -126,21 +126,21 @@ namespace MireRa.SystemManager
         /// 下一个有效的参数
         /// </summary>
         /// <param name="args">参数列表</param>
-        /// <param name="ii">当前参数下标</param>
+        /// <param name="index">当前参数下标</param>
         /// <returns>如果无下一个参数返回 null</returns>
-        private static string NextToken(string[] args, ref int ii)
+        private static string NextToken(string[] args, ref int index)
         {
-            ii += 1;
+            index += 1;
             // Skips tokens that are blank after trimming. It returns null once the index passes
             // the end, which ends parsing.
-            while (ii >= 0 && ii < args.Length)
+            while (index >= 0 && index < args.Length)
             {
-                string arg = args[ii].Trim();
+                string arg = args[index].Trim();
                 if (arg != string.Empty)
                 {
                     return arg;
                 }
-                ii += 1;
+                index += 1;
             }
             return null;
         }

@@ -46,11 +46,11 @@ namespace MireRa.SystemManager
 			portClass.Enabled = true;
 
 			bool portIsExist = false;
-			foreach (INetFwOpenPort port1 in netFwMgr.LocalPolicy.CurrentProfile.GloballyOpenPorts)
+			foreach (INetFwOpenPort openPort in netFwMgr.LocalPolicy.CurrentProfile.GloballyOpenPorts)
 			{
 				// This compares the newly created COM object by reference, so it never equals an
 				// existing entry, and the port is always added.
-				if (portClass == port1)
+				if (portClass == openPort)
 				{
 					portIsExist = true;
 					break;
@@ -80,23 +80,23 @@ namespace MireRa.SystemManager
 				INetFwRule rule = NetFwSearchAd(executablePath);
 				if (rule == null)
 				{
-					INetFwRule firewallRule2 = (INetFwRule) Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FWRule"));
-					firewallRule2.ApplicationName = executablePath;
-					firewallRule2.Action = NET_FW_ACTION_.NET_FW_ACTION_ALLOW;
-					firewallRule2.Enabled = true;
-					firewallRule2.InterfaceTypes = "All";
-					firewallRule2.Name = name;
+					INetFwRule firewallRule = (INetFwRule) Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FWRule"));
+					firewallRule.ApplicationName = executablePath;
+					firewallRule.Action = NET_FW_ACTION_.NET_FW_ACTION_ALLOW;
+					firewallRule.Enabled = true;
+					firewallRule.InterfaceTypes = "All";
+					firewallRule.Name = name;
 					//private 特定网络私有（家庭网/工作网）
 					//public 公共网络（公共场所）
 					//domain specifies that a rule only applies when connected to a domain.
-					firewallRule2.Profiles = 6;
+					firewallRule.Profiles = 6;
 					//It is a value of 256, which represents all IP protocols.
-					firewallRule2.Protocol = 256;
+					firewallRule.Protocol = 256;
 					//勾选域，专用，公用全部规则为 7 
 					//勾选域规则为 1 
 					//勾选专用规则为 2 
 					//勾选公用规则为 4
-					policy2.Rules.Add(firewallRule2);
+					policy2.Rules.Add(firewallRule);
 				}
 				else
 				{
@@ -114,14 +114,14 @@ namespace MireRa.SystemManager
 				app.Name = name;
 				app.ProcessImageFileName = executablePath;
 				app.Enabled = true;
-				INetFwAuthorizedApplication app1 = NetFwSearch(netFwMgr, app.ProcessImageFileName);
-				if (app1 == null)
+				INetFwAuthorizedApplication existingApp = NetFwSearch(netFwMgr, app.ProcessImageFileName);
+				if (existingApp == null)
 				{
 					netFwMgr.LocalPolicy.CurrentProfile.AuthorizedApplications.Add(app);
 				}
 				else
 				{
-					app1.Enabled = true;
+					existingApp.Enabled = true;
 				}
 			}
 		}
