@@ -19,7 +19,7 @@ namespace MireRa.Framework.Events
             // A null delegate is ignored and leaves any existing entry under the name untouched; a
             // non-null one replaces it.
             if (func != null)
-                funcDict[name] = (obj) => func(obj);
+                funcDict[name] = (argument) => func(argument);
         }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace MireRa.Framework.Events
         public void AddFuncT<TPar, T>(string name, Func<TPar, T> func)
         {
             if (func != null)
-                funcDict[name] = (obj) => func(obj);
+                funcDict[name] = (argument) => func(argument);
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace MireRa.Framework.Events
         public void AddAction(string name, Action<object> action)
         {
             if (action != null)
-                funcDict[name] = (obj) => { action(obj); return null; };
+                funcDict[name] = (argument) => { action(argument); return null; };
         }
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace MireRa.Framework.Events
         public void AddActionT<TPar>(string name, Action<TPar> action)
         {
             if (action != null)
-                funcDict[name] = (obj) => { action(obj); return null; };
+                funcDict[name] = (argument) => { action(argument); return null; };
         }
 
         private Func<object, T> GetFunc<T>(string name)

@@ -85,12 +85,12 @@ namespace Quanevel.Common.Utility.Logger
             }
         }
 
-        private void LogManager_LoggingMessageEvent(LoggingEvent obj)
+        private void LogManager_LoggingMessageEvent(LoggingEvent loggingEvent)
         {
             // With no subscribers an entry is dropped.
             if (this.LoggingMessageEvent != null)
             {
-                this.LoggingMessageEvent(obj);
+                this.LoggingMessageEvent(loggingEvent);
             }
         }
     }

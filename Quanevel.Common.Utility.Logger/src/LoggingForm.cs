@@ -29,7 +29,7 @@ namespace Quanevel.Common.Utility.Logger
             }
         }
 
-        private void Instance_LoggingMessageEvent(log4net.Core.LoggingEvent obj)
+        private void Instance_LoggingMessageEvent(log4net.Core.LoggingEvent loggingEvent)
         {
             // Entries can arrive on a logging thread, so the UI work is queued onto the form's
             // thread; this needs the window handle to exist.
@@ -39,26 +39,26 @@ namespace Quanevel.Common.Utility.Logger
                 {
                     this.Show();
                 }
-                if (obj.LoggerName.ToLower() == "logdebug" && !HasDebug)
+                if (loggingEvent.LoggerName.ToLower() == "logdebug" && !HasDebug)
                 {
                     return;
                 }
                 // Setting SelectionColor before AppendText colours the text appended next.
-                if (obj.LoggerName.ToLower() == "logwarning")
+                if (loggingEvent.LoggerName.ToLower() == "logwarning")
                 {
                     rtbMsg.SelectionColor = Color.Olive;
                 }
-                else if (obj.LoggerName.ToLower() == "logerror")
+                else if (loggingEvent.LoggerName.ToLower() == "logerror")
                 {
                     rtbMsg.SelectionColor = Color.Red;
                 }
                 else
                     rtbMsg.SelectionColor = Color.Black;
 
-                string exceptionString = obj.GetExceptionString();
+                string exceptionString = loggingEvent.GetExceptionString();
 
                 // The time shown is when the form handles the entry, not when it was logged.
-                string msg = string.Format("[{0}][{1}]:{2}", DateTime.Now.ToShortTimeString(), obj.LoggerName, obj.MessageObject);
+                string msg = string.Format("[{0}][{1}]:{2}", DateTime.Now.ToShortTimeString(), loggingEvent.LoggerName, loggingEvent.MessageObject);
  
                 rtbMsg.AppendText(msg);
                 if (!string.IsNullOrEmpty(exceptionString))
