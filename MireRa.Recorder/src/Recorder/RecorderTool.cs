@@ -188,16 +188,16 @@ namespace MireRa.Recorder
                         FFmpegTool.CloseRecorder();
 
                         // The payload is "intermediate;final" separated by a semicolon; both parts
-                        // must be present or s[1] throws.
-                        var s = Encoding.UTF8.GetString(messageByte).Split(';');
+                        // must be present or paths[1] throws.
+                        var paths = Encoding.UTF8.GetString(messageByte).Split(';');
                         //take because close the recorder ,so called function :qtfaststart in new file
-                        FFmpegTool.ExecuteQtfaststart(string.Format("qt \"{0}\" \"{1}\"", TempMp4Path, s[0]));
+                        FFmpegTool.ExecuteQtfaststart(string.Format("qt \"{0}\" \"{1}\"", TempMp4Path, paths[0]));
 
                         try
                         {
                             // The final copy overwrites any existing file; a failure is logged and
                             // the stop still completes.
-                            File.Copy(s[0], s[1], true);
+                            File.Copy(paths[0], paths[1], true);
                         }
                         catch(Exception ex)
                         {
