@@ -429,14 +429,14 @@ namespace ELBEBEX.Device.Pen
 
             // First match wins; the areas in one configuration are expected not to overlap. Edges
             // are strict here too.
-            ButtonAreaModel match = currentConfig.ButtonAreaList.FirstOrDefault(bm =>
+            ButtonAreaModel match = currentConfig.ButtonAreaList.FirstOrDefault(area =>
             {
-                return penPoint.X > bm.X
-                 && penPoint.X < bm.X + bm.Width
-                 && penPoint.Y > bm.Y
-                 && penPoint.Y < bm.Y + bm.Height
-                 && penPoint.PageId >= bm.StartPageId
-                 && penPoint.PageId <= bm.EndPageId;
+                return penPoint.X > area.X
+                 && penPoint.X < area.X + area.Width
+                 && penPoint.Y > area.Y
+                 && penPoint.Y < area.Y + area.Height
+                 && penPoint.PageId >= area.StartPageId
+                 && penPoint.PageId <= area.EndPageId;
             });
 
             if (match != null)

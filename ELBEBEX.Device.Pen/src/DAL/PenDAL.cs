@@ -61,9 +61,9 @@ namespace ELBEBEX.Device.Pen.DAL
                 catch
                 { }
             }
-            string currentStr2 = strokeCollectionConverter.ConvertToString(strokeCollection);
+            string updatedStr = strokeCollectionConverter.ConvertToString(strokeCollection);
 
-            File.WriteAllText(pagePath, currentStr2);
+            File.WriteAllText(pagePath, updatedStr);
         }
 
         /// <summary>

@@ -425,16 +425,16 @@ namespace ELBEBEX.Device.Pen.Impl
                 return;
             }
 
-            byte[] bs = new byte[4];
+            byte[] passwordBytes = new byte[4];
             try
             {
                 // The digits are stored in reverse order, so that, read as a little-endian value,
                 // the first character ends up in the highest byte. For example "1234" gives bytes
                 // 4,3,2,1, which is 0x01020304.
-                bs[0] = byte.Parse(pwd.Substring(3, 1));
-                bs[1] = byte.Parse(pwd.Substring(2, 1));
-                bs[2] = byte.Parse(pwd.Substring(1, 1));
-                bs[3] = byte.Parse(pwd.Substring(0, 1));
+                passwordBytes[0] = byte.Parse(pwd.Substring(3, 1));
+                passwordBytes[1] = byte.Parse(pwd.Substring(2, 1));
+                passwordBytes[2] = byte.Parse(pwd.Substring(1, 1));
+                passwordBytes[3] = byte.Parse(pwd.Substring(0, 1));
             }
             catch
             {
@@ -449,7 +449,7 @@ namespace ELBEBEX.Device.Pen.Impl
             // or password-request callbacks.
             _passwordResultFun = resultFun;
 
-            int result = SetPenPassword(BitConverter.ToUInt32(bs, 0));
+            int result = SetPenPassword(BitConverter.ToUInt32(passwordBytes, 0));
             
             // Any result other than 1 reports failure straight away; a later callback may still
             // fire, because _passwordResultFun stays set.
