@@ -319,7 +319,6 @@ namespace ELBEBEX.Device.Pen.Impl
         private void OnNewCoordinate(UInt64 penAddress, int type, UInt64 time, UInt64 pageId, uint sectionId, uint ownerId, uint noteId, uint newPageId, Int32 x, Int32 y, byte imgSeqNbr, UInt16 force)
         {
             string penId = string.Format("{0,8:X8}", penAddress);
-            string sId = string.Format("{0,8:X8}", pageId);
 
             // The configuration is looked up only when the note id changes, which avoids a list
             // search for every point.
@@ -371,8 +370,6 @@ namespace ELBEBEX.Device.Pen.Impl
         /// <param name="isStreamGenerated"></param>
         private void OnPenDown(UInt64 nPenAddress, int type, UInt64 time, byte penDownSeqNbr, bool isStreamGenerated)
         {
-            string penId = string.Format("{0,8:X8}", nPenAddress);
-            string sId = string.Format("N2");
         }
 
         /// <summary>
@@ -385,9 +382,6 @@ namespace ELBEBEX.Device.Pen.Impl
         /// <param name="isStreamGenerated"></param>
         private void OnPenUp(UInt64 nPenSerial, int type, UInt64 time, byte penDownSeqNbr, bool isStreamGenerated)
         {
-            string penId = string.Format("{0,8:X8}", nPenSerial);
-            string sId = string.Format("N2");
-
             if (NewPenPoint != null)
             {
                 // The pen-up marker has no pen id or page; consumers treat IsEnd as the stroke
