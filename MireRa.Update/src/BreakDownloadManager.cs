@@ -133,7 +133,7 @@ namespace Update
             }));
 
             _currentTicks = DateTime.Now.Ticks;
-            var tt = Task.Factory.StartNew((() =>
+            Task.Factory.StartNew((() =>
                 {
                     while (Percent < 1 && _isDownloading)
                     {
