@@ -32,7 +32,7 @@ namespace Microsoft.Office.Interop.PowerPoint {
         /// sink list. Add accessors call it whenever m_ConnectionPoint is null.
         /// </summary>
         private void Init() {
-            System.Runtime.InteropServices.ComTypes.IConnectionPoint pCP = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)null;
+            System.Runtime.InteropServices.ComTypes.IConnectionPoint pCP = null;
             System.Guid g = new System.Guid(new byte[] {
                         99,
                         52,
@@ -53,7 +53,7 @@ namespace Microsoft.Office.Interop.PowerPoint {
             // FindConnectionPoint reports failure through an HRESULT, which the interop layer
             // turns into an exception. In that case the sink list is left unset.
             this.m_ConnectionPointContainer.FindConnectionPoint(ref g, out pCP);
-            this.m_ConnectionPoint = ((System.Runtime.InteropServices.ComTypes.IConnectionPoint)(pCP));
+            this.m_ConnectionPoint = pCP;
             this.m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
         
@@ -102,7 +102,7 @@ namespace Microsoft.Office.Interop.PowerPoint {
         /// sink list. Add accessors call it whenever m_ConnectionPoint is null.
         /// </summary>
         private void Init() {
-            System.Runtime.InteropServices.ComTypes.IConnectionPoint pCP = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)null;
+            System.Runtime.InteropServices.ComTypes.IConnectionPoint pCP = null;
             System.Guid g = new System.Guid(new byte[] {
                         109,
                         52,
@@ -121,7 +121,7 @@ namespace Microsoft.Office.Interop.PowerPoint {
                         38,
                         59});
             this.m_ConnectionPointContainer.FindConnectionPoint(ref g, out pCP);
-            this.m_ConnectionPoint = ((System.Runtime.InteropServices.ComTypes.IConnectionPoint)(pCP));
+            this.m_ConnectionPoint = pCP;
             this.m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
         
@@ -194,7 +194,7 @@ namespace Microsoft.Office.Interop.PowerPoint {
         /// sink list. Add accessors call it whenever m_ConnectionPoint is null.
         /// </summary>
         private void Init() {
-            System.Runtime.InteropServices.ComTypes.IConnectionPoint pCP = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)null;
+            System.Runtime.InteropServices.ComTypes.IConnectionPoint pCP = null;
             System.Guid g = new System.Guid(new byte[] {
                         193,
                         52,
@@ -213,7 +213,7 @@ namespace Microsoft.Office.Interop.PowerPoint {
                         38,
                         59});
             this.m_ConnectionPointContainer.FindConnectionPoint(ref g, out pCP);
-            this.m_ConnectionPoint = ((System.Runtime.InteropServices.ComTypes.IConnectionPoint)(pCP));
+            this.m_ConnectionPoint = pCP;
             this.m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
         

@@ -75,7 +75,7 @@ namespace DPMainController
 			});
 			// If this throws, m_ConnectionPoint stays null and the next add retries Init.
 			m_ConnectionPointContainer.FindConnectionPoint(ref riid, out ppCP);
-			m_ConnectionPoint = (IConnectionPoint)(object)ppCP;
+			m_ConnectionPoint = ppCP;
 			// A new list goes with each new connection point, to match the reset done on the last
 			// remove.
 			m_aEventSinkHelpers = new System.Collections.ArrayList();

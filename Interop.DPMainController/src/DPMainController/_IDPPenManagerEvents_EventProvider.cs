@@ -55,7 +55,7 @@ namespace DPMainController
 			// interop raises as an exception. Both fields below then stay null, so the next add
 			// tries Init again.
 			m_ConnectionPointContainer.FindConnectionPoint( ref eventGuid, out castConnectionPoint );
-			m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint) castConnectionPoint;
+			m_ConnectionPoint = castConnectionPoint;
 			// A fresh list is made each time, so m_ConnectionPoint and m_aEventSinkHelpers are
 			// always set together and cleared together. One list holds the sinks of every event
 			// kind, which is why the link is released only when no handler of any kind remains.
