@@ -5,13 +5,9 @@ namespace TELVIRO.Library
 	/// </summary>
 	public enum DevicePosition
 	{
-		// Token: 0x04000016 RID: 22
 		Top,
-		// Token: 0x04000017 RID: 23
 		Left,
-		// Token: 0x04000018 RID: 24
 		Right,
-		// Token: 0x04000019 RID: 25
 		Custom
 	}
 }
