@@ -27,17 +27,17 @@ namespace PenDevice
 
 		void ClearBuffer();
 
-		void SetLed(byte r);
+		void SetLed(byte value);
 
 		void ApplyTransform(Matrix m);
 
-		void ApplyTransform(Point[] points, Point[] types);
+		void ApplyTransform(Point[] before, Point[] after);
 
-		void ApplyTransform(int pen, int x, int y, int width, int height, int hdc);
+		void ApplyTransform(int x1, int y1, int x2, int y2, int x3, int y3);
 
 		void Shutdown();
 
-		void SetPenMode(int width);
+		void SetPenMode(int mode);
 
 		bool SelectBrush(byte red, byte green);
 
