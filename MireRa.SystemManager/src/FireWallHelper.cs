@@ -276,7 +276,7 @@ namespace MireRa.SystemManager
 		/// <summary>
 		/// Same as ClearNetFwRule, but it removes every matching rule, leaving none.
 		/// </summary>
-		public static void ClearNetFwRule2(string executablePath)
+		public static void ClearAllNetFwRules(string executablePath)
 		{
 			int RuleCount = 0;
 			INetFwPolicy2 firewallPolicy = (INetFwPolicy2)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwPolicy2"));
