@@ -84,16 +84,16 @@ namespace Update
                 {
                     using (TextReader tr = new StreamReader(_configPath))
                     {
-                        var di = xmlSerializer.Deserialize(tr) as BreakDownloadManager;
-                        if (md5.Equals(di.Md5))
+                        var savedConfig = xmlSerializer.Deserialize(tr) as BreakDownloadManager;
+                        if (md5.Equals(savedConfig.Md5))
                         {
-                            this.TotalSize = di.TotalSize;
+                            this.TotalSize = savedConfig.TotalSize;
                         }
                     }
-                    using (var af = new FileStream(LocalPath, FileMode.Open, FileAccess.Read))
+                    using (var partialFile = new FileStream(LocalPath, FileMode.Open, FileAccess.Read))
                     {
-                        this._downloadLength = af.Length;
-                        af.Close();
+                        this._downloadLength = partialFile.Length;
+                        partialFile.Close();
                     }
                 }
                 catch(Exception ex)

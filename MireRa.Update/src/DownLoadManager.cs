@@ -68,13 +68,13 @@ namespace Update
                 CurrentDownloader =null;
             }
             CurrentDownloader = new Downloader(task,GetBaseSavePath());
-            CurrentDownloader.Completed = (dd, ee) =>
+            CurrentDownloader.Completed = (downloader, args) =>
             {
                 try
                 {
-                    if (!ee.Cancelled)
+                    if (!args.Cancelled)
                     {
-                        if (ee.Error == null)
+                        if (args.Error == null)
                         {
                             //下载成功，移除该任务
                             if (task != null)
@@ -98,7 +98,7 @@ namespace Update
                         }
                         else
                         {
-                            throw ee.Error;
+                            throw args.Error;
                         }
                     }
                 }
@@ -122,9 +122,9 @@ namespace Update
                     }
                 }
             };
-            CurrentDownloader.ProgressChanged = (ss, pro) =>
+            CurrentDownloader.ProgressChanged = (downloader, progress) =>
             {
-                var p = Index / (decimal)Count + (1M / Count) * pro;
+                var p = Index / (decimal)Count + (1M / Count) * progress;
                 if (ProgressChanged != null)
                 {
                     ProgressChanged(p);

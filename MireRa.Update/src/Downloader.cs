@@ -29,10 +29,10 @@ namespace Update
 
         void web_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
-            var pro = (decimal) e.BytesReceived/(decimal) e.TotalBytesToReceive;
+            var progress = (decimal) e.BytesReceived/(decimal) e.TotalBytesToReceive;
             if (ProgressChanged != null)
             {
-                ProgressChanged.Invoke(this, pro);
+                ProgressChanged.Invoke(this, progress);
             }
         }
 
