@@ -3,9 +3,9 @@ namespace MireRa.CommonUtils.JsonObject
     /// <summary>
     /// 通知移动讲台的单项命令参数（序列化成 JSON）
     /// </summary>
-    public class aw<T>
+    public class ParamSingle<T>
     {
-        public aw(T item1)
+        public ParamSingle(T item1)
         {
             Item1 = item1;
         }

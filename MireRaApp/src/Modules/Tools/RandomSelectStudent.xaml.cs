@@ -369,7 +369,7 @@ namespace MireRa.Modules.Tools
                     var extDatas = new TeacherNotifyCommandData()
                     {
                         Command = TeacherNotifyOperType.NotifyPickedPerson,
-                        CommandParams = new aw<string>(student.Id)
+                        CommandParams = new ParamSingle<string>(student.Id)
                     };
 
                     var msg = JsonHelper.Serialize(extDatas);
@@ -602,7 +602,7 @@ namespace MireRa.Modules.Tools
                 var extDatas = new TeacherNotifyCommandData()
                 {
                     Command = TeacherNotifyOperType.NotifyPickedPerson,
-                    CommandParams = new aw<string>("0")
+                    CommandParams = new ParamSingle<string>("0")
                 };
                 var msg = JsonHelper.Serialize(extDatas);
                 MobilePlatformController.Instance.NotifyRemoteController(Encoding.UTF8.GetBytes(msg), true);
