@@ -305,11 +305,11 @@ namespace MireRa.Core
                 if (File.Exists(filepath))
                 {
                     var json = File.ReadAllText(filepath);
-                    var obj = JsonConvert.DeserializeObject<List<ModuleStatModel>>(json);
-                    if (obj != null)
+                    var loaded = JsonConvert.DeserializeObject<List<ModuleStatModel>>(json);
+                    if (loaded != null)
                     {
                         statlist.Clear();
-                        statlist = obj;
+                        statlist = loaded;
                     }
                 }
             }
@@ -322,10 +322,10 @@ namespace MireRa.Core
         /// <summary>
         /// 合并数据
         /// </summary>
-        private List<ModuleStatModel> Merge(List<ModuleStatModel> list1, List<ModuleStatModel> list2)
+        private List<ModuleStatModel> Merge(List<ModuleStatModel> memoryList, List<ModuleStatModel> backupList)
         {
             var dic = new Dictionary<string, UserStatisticsInfo>();
-            foreach (var stat in list1)
+            foreach (var stat in memoryList)
             {
                 foreach (var info in stat.StatisticsInfoList)
                 {
@@ -352,7 +352,7 @@ namespace MireRa.Core
 
                 }
             }
-            foreach (var stat in list2)
+            foreach (var stat in backupList)
             {
                 foreach (var info in stat.StatisticsInfoList)
                 {
