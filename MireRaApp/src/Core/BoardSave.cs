@@ -1288,10 +1288,10 @@ namespace MireRa.Core
                 if (coursePage.Strokes.Count > 0)
                 {
                     StrokeCollectionConverter converter = new StrokeCollectionConverter();
-                    string str = (string)converter.ConvertTo(coursePage.Strokes, typeof(string));
+                    string strokesText = (string)converter.ConvertTo(coursePage.Strokes, typeof(string));
                     // The element name uses the page's position, and pages without strokes are
                     // skipped. loadClassFiles reads by the same position.
-                    XElement stroke = new XElement("stroke" + i, str);
+                    XElement stroke = new XElement("stroke" + i, strokesText);
                     strokes.Add(stroke);
                 }
 
@@ -1869,18 +1869,18 @@ namespace MireRa.Core
             }
 
             XAttribute attatch = null;
-            object obj = null;
+            object value = null;
 
             foreach (PropertyInfo propertyInfo in properties)
             {
                 try
                 {
-                    obj = propertyInfo.GetValue(entity, null);
+                    value = propertyInfo.GetValue(entity, null);
                     // Null values are skipped, an existing attribute is never replaced, and getter
                     // exceptions are swallowed.
-                    if (obj == null) continue;
+                    if (value == null) continue;
                     if (element.Attribute(propertyInfo.Name) != null) continue;
-                    attatch = new XAttribute(propertyInfo.Name, obj);
+                    attatch = new XAttribute(propertyInfo.Name, value);
                     element.Add(attatch);
 
                 }

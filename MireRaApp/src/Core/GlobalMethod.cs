@@ -372,8 +372,8 @@ namespace MireRa.Core
             var index = 0;
             // History size is min(2, count - 1): count 5 keeps 2, count 2 keeps 1, count 1 keeps
             // none.
-            int num = count > 2 ? 2 : count-1;
-            while (RandomNum.Count > Math.Max(num, 0))
+            int historySize = count > 2 ? 2 : count-1;
+            while (RandomNum.Count > Math.Max(historySize, 0))
                 RandomNum.RemoveAt(0);
             Random _random = new Random();
             do
@@ -382,7 +382,7 @@ namespace MireRa.Core
                 
             }while (RandomNum.Contains(index));
             RandomNum.Add(index);
-            if (RandomNum.Count > num)
+            if (RandomNum.Count > historySize)
                 RandomNum.RemoveAt(0);
             return index;
         }

@@ -161,8 +161,8 @@ namespace MireRa.Core
                         {
                             // The group id is the developer key. A false return counts as a failed
                             // Init and tears both engines down.
-                            bool o = VPRTool.CreateGroup(AppConfig.DeveloperKey);//添加创建群组用于判断登记过的同学
-                            if (o)
+                            bool groupCreated = VPRTool.CreateGroup(AppConfig.DeveloperKey);//添加创建群组用于判断登记过的同学
+                            if (groupCreated)
                             {
                                 HasInit = true;
                                 result = true;
@@ -171,7 +171,7 @@ namespace MireRa.Core
                             {
                                 VPRTool.VPR_Release();
                                 VPRTool.HCI_Release();
-                                Log.Info("VPRTool.CreateGroup   " + o.ToString());
+                                Log.Info("VPRTool.CreateGroup   " + groupCreated.ToString());
                             }
                         }
                         else

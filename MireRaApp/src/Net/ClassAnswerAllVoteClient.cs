@@ -360,11 +360,11 @@ namespace MireRa.Net
                 studentId = studentId,
                 answer = answer
             };
-            var obj = JsonHelper.DeSerializeAnonymousType(terminalData.Params.ToString(), framework);
-            if (obj != null)
+            var parsed = JsonHelper.DeSerializeAnonymousType(terminalData.Params.ToString(), framework);
+            if (parsed != null)
             {
-                studentId = obj.studentId;
-                answer = obj.answer;
+                studentId = parsed.studentId;
+                answer = parsed.answer;
                 string stuInteractiveId = studentId;
                 string stuIdStr = string.Empty;
                 // The studentId field holds an interactive id. Unknown ids are dropped, and known

@@ -422,24 +422,24 @@ namespace MireRa.Net
             object parames = resultInfo.Params;
 
             // Template instance used only to give the anonymous type for deserialization.
-            var obj = new { studentId = "", fileStates = new List<object>() };
+            var feedback = new { studentId = "", fileStates = new List<object>() };
             string studentId;
             List<object> fileStates;
             try
             {
-                obj = JsonHelper.DeSerializeAnonymousType(parames.ToString(), obj);
+                feedback = JsonHelper.DeSerializeAnonymousType(parames.ToString(), feedback);
             }
             catch (System.Exception ex)
             {
                 Log.Error(string.Format("FileSender OnFeedbackReceived feedback Json Exception:{0}", parames.ToString()), ex);
-                obj = null;
+                feedback = null;
             }
-            if (obj == null)
+            if (feedback == null)
             {
                 return;
             }
-            studentId = obj.studentId;
-            fileStates = obj.fileStates;
+            studentId = feedback.studentId;
+            fileStates = feedback.fileStates;
             // A reply without a student id or without any file state is dropped.
             if (string.IsNullOrWhiteSpace(studentId) ||
                 fileStates == null || fileStates.Count <= 0)

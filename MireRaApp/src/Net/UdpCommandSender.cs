@@ -137,13 +137,13 @@ namespace MireRa.Net
             TeacherCommandDataEvent teacherCommandDataEvent = MireRa.Framework.AppContext.EventFacade.GetEvent<TeacherCommandDataEvent>();
             if (teacherCommandDataEvent != null)
             {
-                var obj = new
+                var pulseInfo = new
                 {
                     pulsedata = pulseData1,
                     m_HostIp = NetTask.GlobalNetworkParameter.HostIpInUse,
                     m_CurrentMulitCastUdpPort = localPort
                 };
-                teacherCommandDataEvent.Publish(JsonHelper.Serialize(obj));
+                teacherCommandDataEvent.Publish(JsonHelper.Serialize(pulseInfo));
             }
         }
 
