@@ -101,13 +101,13 @@ namespace MireRa.Controls
 		/// The shared default is set first, then the panel colour, then the selected line if there
 		/// is one.
 		/// </summary>
-		private void StrokeColorExecuted(SolidColorBrush obj)
+		private void StrokeColorExecuted(SolidColorBrush color)
 		{
-			ShapesViewModel.Instance.CurrentStrokeColor = obj;
-			this.CurrentStrokeColor = obj;
+			ShapesViewModel.Instance.CurrentStrokeColor = color;
+			this.CurrentStrokeColor = color;
 			if (Course.Instance.CurrentBoard.DesingerCanvas.CurrentItemList != null && Course.Instance.CurrentBoard.DesingerCanvas.CurrentItemList.Count > 0)
 			{
-				this.LineVM.LineStroke = obj;
+				this.LineVM.LineStroke = color;
 			}
 		}
 		private LineDataModel lineVM = new LineDataModel();

@@ -24,22 +24,22 @@ namespace MireRa.Controls
 		/// Order: the panel colour first, then the shared default, then the selected shape. An
 		/// empty or null selection list only changes the defaults.
 		/// </summary>
-		private void FillColorExecuted(SolidColorBrush obj)
+		private void FillColorExecuted(SolidColorBrush color)
 		{
-			this.CurrentFillColor = obj;
-			ShapesViewModel.Instance.CurrentFillColor = obj;
+			this.CurrentFillColor = color;
+			ShapesViewModel.Instance.CurrentFillColor = color;
 			if (Course.Instance.CurrentBoard.DesingerCanvas.CurrentItemList != null && Course.Instance.CurrentBoard.DesingerCanvas.CurrentItemList.Count > 0)
 			{
-				this.commonShapeVM.ShapeFill = obj;
+				this.commonShapeVM.ShapeFill = color;
 			}
 		}
-		private void StrokeColorExecuted(SolidColorBrush obj)
+		private void StrokeColorExecuted(SolidColorBrush color)
 		{
-			this.CurrentStrokeColor = obj;
-			ShapesViewModel.Instance.CurrentStrokeColor = obj;
+			this.CurrentStrokeColor = color;
+			ShapesViewModel.Instance.CurrentStrokeColor = color;
 			if (Course.Instance.CurrentBoard.DesingerCanvas.CurrentItemList != null && Course.Instance.CurrentBoard.DesingerCanvas.CurrentItemList.Count > 0)
 			{
-				this.commonShapeVM.ShapeStroke = obj;
+				this.commonShapeVM.ShapeStroke = color;
 			}
 		}
 		public CommonShapeDataModel CommonShapeVM

@@ -397,32 +397,32 @@ namespace MireRa.RemoteControl
             }
         }
 
-        private void MultiBigFileUploadListener_OnReceived(SocketSession arg1, int tag, byte[] arg2)
+        private void MultiBigFileUploadListener_OnReceived(SocketSession session, int tag, byte[] data)
         {
             if (multiBigFileReceiver != null)
             {
-                multiBigFileReceiver.Receive(tag, arg2);
+                multiBigFileReceiver.Receive(tag, data);
             }
         }
 
-        private void MultiBigFileUploadListener_Disconnected(SocketSession obj)
+        private void MultiBigFileUploadListener_Disconnected(SocketSession session)
         {
-            if (multiBigFileReceiver != null && multiBigFileReceiver.SocketSession == obj)
+            if (multiBigFileReceiver != null && multiBigFileReceiver.SocketSession == session)
             {
                 multiBigFileReceiver.DownloadListProgressChanged -= MultiBigFileReceiver_DownloadListProgressChanged;
                 multiBigFileReceiver.DownloadListCompleted -= OnMultiBigFileReceiver_DownloadListCompleted;
                 multiBigFileReceiver = null;
-                Log.Info("MultiBigFile:{0}已断开", obj.RemoteEndPoint.ToString());
+                Log.Info("MultiBigFile:{0}已断开", session.RemoteEndPoint.ToString());
             }
             else
-                Log.Warning("MultiBigFile:{0}非法连接已断开", obj.RemoteEndPoint.ToString());
+                Log.Warning("MultiBigFile:{0}非法连接已断开", session.RemoteEndPoint.ToString());
         }
 
         /// <summary>
         /// 多文件监听器有新的链接
         /// </summary>
-        /// <param name="obj"></param>
-        private void MultiBigFileUploadListener_Connected(SocketSession obj)
+        /// <param name="session"></param>
+        private void MultiBigFileUploadListener_Connected(SocketSession session)
         {
             bool isSameClient = true;
             try
@@ -430,7 +430,7 @@ namespace MireRa.RemoteControl
                 if (remoteControlClient != null)
                 {
                     var remoteEndPoint = remoteControlClient.Client.RemoteEndPoint as IPEndPoint;
-                    var newClientEndPoint = obj.Client.RemoteEndPoint as IPEndPoint;
+                    var newClientEndPoint = session.Client.RemoteEndPoint as IPEndPoint;
                     isSameClient = remoteEndPoint != null && newClientEndPoint != null
                         && remoteEndPoint.Address.ToString() == newClientEndPoint.Address.ToString();
                 }
@@ -441,29 +441,29 @@ namespace MireRa.RemoteControl
             }
             if (multiBigFileReceiver == null && CanConnectMobilePlatform && isSameClient)
             {
-                multiBigFileReceiver = new FileReceiver(obj, encryptMode, keyBytes, ivBytes);
+                multiBigFileReceiver = new FileReceiver(session, encryptMode, keyBytes, ivBytes);
                 multiBigFileReceiver.DownloadListProgressChanged += MultiBigFileReceiver_DownloadListProgressChanged;
                 multiBigFileReceiver.DownloadListCompleted += OnMultiBigFileReceiver_DownloadListCompleted;
-                Log.Info("MultiBigFile:{0}已连接", obj.RemoteEndPoint.ToString());
+                Log.Info("MultiBigFile:{0}已连接", session.RemoteEndPoint.ToString());
                 return;
             }
-            obj.SendDataObj<MireRa.RemoteControl.RemoteFile.RemoteDefaultResult>(3, new RemoteDefaultResult("000002", "当前不允许连接"));
-            obj.Close(SocketCloseReason.None, 0);
+            session.SendDataObj<MireRa.RemoteControl.RemoteFile.RemoteDefaultResult>(3, new RemoteDefaultResult("000002", "当前不允许连接"));
+            session.Close(SocketCloseReason.None, 0);
             Log.Info("MultiBigFile:当前连接{0}未关闭，阻止其他连接{1}",
                 multiBigFileReceiver != null ? multiBigFileReceiver.SocketSession.RemoteEndPoint.ToString() : string.Empty,
-                obj.RemoteEndPoint.ToString());
+                session.RemoteEndPoint.ToString());
         }
 
         /// <summary>
         /// 多文件下载进度更新（单个mp4文件）
         /// </summary>
-        /// <param name="obj"></param>
-        private void MultiBigFileReceiver_DownloadListProgressChanged(StandFileProgressInfoList obj)
+        /// <param name="fileList"></param>
+        private void MultiBigFileReceiver_DownloadListProgressChanged(StandFileProgressInfoList fileList)
         {
-            if (obj.Files != null && obj.Files.Count == 1
-                && obj.Files.All(r => r.FileExt.TrimStart('.').ToLower() == "mp4"))
+            if (fileList.Files != null && fileList.Files.Count == 1
+                && fileList.Files.All(r => r.FileExt.TrimStart('.').ToLower() == "mp4"))
             {
-                StandFileProgressInfo file = obj.Files.FirstOrDefault();
+                StandFileProgressInfo file = fileList.Files.FirstOrDefault();
                 if (StandFileDownloadPorgessChanged != null)
                 {
                     StandFileDownloadPorgessChanged(new StandFileMetadata()
@@ -472,9 +472,9 @@ namespace MireRa.RemoteControl
                         FileExt = file.FileExt,
                         FileName = file.FileName,
                         FilePath = file.FullName,
-                        Progress = obj.Progress,
-                        IsCancelled = obj.IsCancelled,
-                        IsError = obj.IsError
+                        Progress = fileList.Progress,
+                        IsCancelled = fileList.IsCancelled,
+                        IsError = fileList.IsError
                     });
                 }
             }
@@ -484,13 +484,13 @@ namespace MireRa.RemoteControl
         /// 多文件接收完成
         /// 单个视频按标准文件处理，图片作为上传图片指令处理
         /// </summary>
-        /// <param name="obj"></param>
-        private void OnMultiBigFileReceiver_DownloadListCompleted(StandFileProgressInfoList obj)
+        /// <param name="fileList"></param>
+        private void OnMultiBigFileReceiver_DownloadListCompleted(StandFileProgressInfoList fileList)
         {
-            if (obj.Files != null && obj.Files.Count == 1
-                && obj.Files.All(r => Utils.IsVideoByExt(r.FileExt)))
+            if (fileList.Files != null && fileList.Files.Count == 1
+                && fileList.Files.All(r => Utils.IsVideoByExt(r.FileExt)))
             {
-                StandFileProgressInfo file = obj.Files.FirstOrDefault();
+                StandFileProgressInfo file = fileList.Files.FirstOrDefault();
                 if (StandFileDownloadCompleted != null)
                 {
                     StandFileDownloadCompleted(new StandFileMetadata()
@@ -499,20 +499,20 @@ namespace MireRa.RemoteControl
                         FileExt = file.FileExt,
                         FileName = file.FileName,
                         FilePath = file.FullName,
-                        Progress = obj.Progress,
-                        IsCancelled = obj.IsCancelled,
-                        IsError = obj.IsError
+                        Progress = fileList.Progress,
+                        IsCancelled = fileList.IsCancelled,
+                        IsError = fileList.IsError
                     });
                 }
                 return;
             }
-            if (!obj.IsError && !obj.IsCancelled
-                && obj.Files.All(r => Utils.IsImageByExt(r.FileExt)))
+            if (!fileList.IsError && !fileList.IsCancelled
+                && fileList.Files.All(r => Utils.IsImageByExt(r.FileExt)))
             {
                 MobilePlatformRemoteControlCommand command = new MobilePlatformRemoteControlCommand();
                 command.Command = MobilePlatformRemoteOperType.UploadImageData;
                 List<byte[]> imageDatas = new List<byte[]>();
-                foreach (StandFileProgressInfo file in obj.Files)
+                foreach (StandFileProgressInfo file in fileList.Files)
                 {
                     imageDatas.Add(System.IO.File.ReadAllBytes(file.FullName));
                 }
@@ -536,34 +536,34 @@ namespace MireRa.RemoteControl
             }
         }
 
-        private void StandFileUploadListener_OnReceived(SocketSession arg1, int tag, byte[] arg2)
+        private void StandFileUploadListener_OnReceived(SocketSession session, int tag, byte[] data)
         {
             if (standFileReceiver != null)
             {
-                standFileReceiver.Receive(tag, arg2);
+                standFileReceiver.Receive(tag, data);
             }
         }
        
         
 
-        private void StandFileUploadListener_Disconnected(SocketSession obj)
+        private void StandFileUploadListener_Disconnected(SocketSession session)
         {
-            if (standFileReceiver != null && standFileReceiver.SocketSession == obj)
+            if (standFileReceiver != null && standFileReceiver.SocketSession == session)
             {
                 standFileReceiver.DownloadCompleted -= OnStandFileReceiver_DownloadCompleted; 
                 standFileReceiver.DownloadProgressChanged -= OnStandFileReceiver_DownloadPorgessChanged;
                 standFileReceiver = null;
-                Log.Info("{0}已断开", obj.RemoteEndPoint.ToString());
+                Log.Info("{0}已断开", session.RemoteEndPoint.ToString());
             }
             else
-                Log.Warning("{0}非法连接已断开", obj.RemoteEndPoint.ToString());
+                Log.Warning("{0}非法连接已断开", session.RemoteEndPoint.ToString());
         }
 
         /// <summary>
         /// 标准文件监听器有新的链接
         /// </summary>
-        /// <param name="obj"></param>
-        private void StandFileUploadListener_Connected(SocketSession obj)
+        /// <param name="session"></param>
+        private void StandFileUploadListener_Connected(SocketSession session)
         {
             bool isSameClient = true;
             try
@@ -571,7 +571,7 @@ namespace MireRa.RemoteControl
                 if (remoteControlClient != null)
                 {
                     var remoteEndPoint = remoteControlClient.Client.RemoteEndPoint as IPEndPoint;
-                    var newClientEndPoint = obj.Client.RemoteEndPoint as IPEndPoint;
+                    var newClientEndPoint = session.Client.RemoteEndPoint as IPEndPoint;
                     isSameClient = remoteEndPoint != null && newClientEndPoint != null
                         && remoteEndPoint.Address.ToString() == newClientEndPoint.Address.ToString();
                 }
@@ -582,28 +582,28 @@ namespace MireRa.RemoteControl
             }
             if (standFileReceiver == null && CanConnectMobilePlatform && isSameClient)
             {
-                standFileReceiver = new FileReceiver(obj, EncryptMode.None, null, null);
+                standFileReceiver = new FileReceiver(session, EncryptMode.None, null, null);
                 standFileReceiver.DownloadCompleted += OnStandFileReceiver_DownloadCompleted;
                 standFileReceiver.DownloadProgressChanged += OnStandFileReceiver_DownloadPorgessChanged;
-                Log.Info("{0}已连接", obj.RemoteEndPoint.ToString());
+                Log.Info("{0}已连接", session.RemoteEndPoint.ToString());
                 return;
             }
-            obj.SendDataObj<MireRa.RemoteControl.RemoteFile.RemoteDefaultResult>(3, new RemoteDefaultResult("000002", "当前不允许连接"));
-            obj.Close(SocketCloseReason.None, 0);
+            session.SendDataObj<MireRa.RemoteControl.RemoteFile.RemoteDefaultResult>(3, new RemoteDefaultResult("000002", "当前不允许连接"));
+            session.Close(SocketCloseReason.None, 0);
             Log.Info("当前连接{0}未关闭，阻止其他连接{1}",
                 standFileReceiver != null ? standFileReceiver.SocketSession.RemoteEndPoint.ToString() : string.Empty,
-                obj.RemoteEndPoint.ToString());
+                session.RemoteEndPoint.ToString());
         }
 
         /// <summary>
         /// 标准文件接收完成
         /// </summary>
         public event Action<StandFileMetadata> StandFileDownloadCompleted;
-        private void OnStandFileReceiver_DownloadCompleted(StandFileMetadata obj)
+        private void OnStandFileReceiver_DownloadCompleted(StandFileMetadata metadata)
         {
             if (StandFileDownloadCompleted != null)
             {
-                StandFileDownloadCompleted(obj);
+                StandFileDownloadCompleted(metadata);
             }
         }
 
@@ -611,11 +611,11 @@ namespace MireRa.RemoteControl
         /// 标准文件下载进度更新
         /// </summary>
         public event Action<StandFileMetadata> StandFileDownloadPorgessChanged;
-        private void OnStandFileReceiver_DownloadPorgessChanged(StandFileMetadata obj)
+        private void OnStandFileReceiver_DownloadPorgessChanged(StandFileMetadata metadata)
         {
             if (StandFileDownloadPorgessChanged != null)
             {
-                StandFileDownloadPorgessChanged(obj);
+                StandFileDownloadPorgessChanged(metadata);
             }
         }
 

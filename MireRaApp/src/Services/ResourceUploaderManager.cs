@@ -112,10 +112,10 @@ namespace MireRa.Services
             return ResourceUploaderState.None;
         }
 
-        private static void Up_Completed(INetTask obj)
+        private static void Up_Completed(INetTask task)
         {
-            obj.Completed -= Up_Completed;
-            Uploader uploader = obj as Uploader;
+            task.Completed -= Up_Completed;
+            Uploader uploader = task as Uploader;
             try
             {
                 dynamic taskInfo = uploader.TaskInfo;
@@ -129,10 +129,10 @@ namespace MireRa.Services
             }
         }
 
-        private static void Up_Canceled(INetTask obj)
+        private static void Up_Canceled(INetTask task)
         {
-            obj.Canceled -= Up_Canceled;
-            Uploader uploader = obj as Uploader;
+            task.Canceled -= Up_Canceled;
+            Uploader uploader = task as Uploader;
             try
             {
                 lock (LockObj)

@@ -27,10 +27,10 @@ namespace MireRa.RemoteControl.Mark
         /// Maps the outgoing and incoming course boards to their cached items by PageGuid. Either
         /// item is null when that page is not in the snapshot, and subscribers receive it as is.
         /// </summary>
-        void Instance_CurrentBoardChanged(CourseBoard arg1, CourseBoard arg2)
+        void Instance_CurrentBoardChanged(CourseBoard oldBoard, CourseBoard newBoard)
         {
-            BoardMarkItem oldItem = cacheBoardMarkDataModel.DataList.FirstOrDefault(r => r.BoardId == arg1.PageGuid.ToString());
-            BoardMarkItem newItem = cacheBoardMarkDataModel.DataList.FirstOrDefault(r => r.BoardId == arg2.PageGuid.ToString());
+            BoardMarkItem oldItem = cacheBoardMarkDataModel.DataList.FirstOrDefault(r => r.BoardId == oldBoard.PageGuid.ToString());
+            BoardMarkItem newItem = cacheBoardMarkDataModel.DataList.FirstOrDefault(r => r.BoardId == newBoard.PageGuid.ToString());
             if (BoardChanged != null)
             {
                 BoardChanged(oldItem, newItem);

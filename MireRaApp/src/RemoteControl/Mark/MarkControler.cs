@@ -234,39 +234,39 @@ namespace MireRa.RemoteControl.Mark
         /// Only the active picture session is closed and cleared. Any other session that
         /// disconnects is only logged.
         /// </summary>
-        private void AssistReceiveServer_Disconnected(SocketSession obj)
+        private void AssistReceiveServer_Disconnected(SocketSession session)
         {
-            if (this.SocketSession != null && this.SocketSession == obj)
+            if (this.SocketSession != null && this.SocketSession == session)
             {
                 this.SocketSession.Close(SocketCloseReason.None, 0);
                 this.SocketSession = null;
-                Logger.Log.Info("{0}AssistSocket已断开", obj.RemoteEndPoint.ToString());
+                Logger.Log.Info("{0}AssistSocket已断开", session.RemoteEndPoint.ToString());
             }
             else
             {
-                Logger.Log.Warning("{0}AssistSocket非法连接已断开", obj.RemoteEndPoint.ToString());
+                Logger.Log.Warning("{0}AssistSocket非法连接已断开", session.RemoteEndPoint.ToString());
             }
         }
 
         /// <summary>
         /// Only one picture session is kept; a new connection closes and replaces the previous one.
         /// </summary>
-        private void AssistReceiveServer_Connected(SocketSession obj)
+        private void AssistReceiveServer_Connected(SocketSession session)
         {
             if (this.SocketSession != null)
             {
                 this.SocketSession.Close(SocketCloseReason.None, 0);
             }
-            this.SocketSession = obj;
-            Logger.Log.Info("{0}AssistSocket已连接", obj.RemoteEndPoint.ToString());
+            this.SocketSession = session;
+            Logger.Log.Info("{0}AssistSocket已连接", session.RemoteEndPoint.ToString());
         }
 
 
-        private void TouchReceiver_MouseInfoEvent(MouseInfo obj)
+        private void TouchReceiver_MouseInfoEvent(MouseInfo mouseInfo)
         {
             if (MarkWindow != null)
             {
-                MarkWindow.FireMouseInfo(obj);
+                MarkWindow.FireMouseInfo(mouseInfo);
             }
         }
 

@@ -28,16 +28,16 @@ namespace MireRa.RemoteControl.Mark
         /// Empty datagrams are ignored. Decode or parse errors are logged at debug level and the
         /// datagram is dropped instead of being rethrown.
         /// </summary>
-        private void Server_OnReceived(System.Net.IPEndPoint arg1, byte[] arg2)
+        private void Server_OnReceived(System.Net.IPEndPoint remoteEp, byte[] data)
         {
-            if (arg2.Length == 0)
+            if (data.Length == 0)
             {
                 return;
             }
 
             try
             {
-                var touchStr = Encoding.UTF8.GetString(arg2);
+                var touchStr = Encoding.UTF8.GetString(data);
 
                 var info = JsonHelper.DeSerialize<MouseInfo>(touchStr);
 

@@ -80,14 +80,14 @@ namespace MireRa.RemoteControl.RemoteFile
         /// <summary>
         /// 会话关闭
         /// </summary>
-        /// <param name="obj"></param>
-        private void Session_Closed(SocketSession obj)
+        /// <param name="session"></param>
+        private void Session_Closed(SocketSession session)
         {
-            obj.Closed -= Session_Closed;
-            if (obj.CloseReason != SocketCloseReason.None && fileInfoList != null)
+            session.Closed -= Session_Closed;
+            if (session.CloseReason != SocketCloseReason.None && fileInfoList != null)
             {
-                fileInfoList.IsError = obj.CloseReason != SocketCloseReason.ConnectionReset;
-                fileInfoList.IsCancelled = (obj.CloseReason == SocketCloseReason.ConnectionReset);
+                fileInfoList.IsError = session.CloseReason != SocketCloseReason.ConnectionReset;
+                fileInfoList.IsCancelled = (session.CloseReason == SocketCloseReason.ConnectionReset);
                 OnDownloadCompleted(fileInfoList);
             }
         }
