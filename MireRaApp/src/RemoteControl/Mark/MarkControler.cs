@@ -217,7 +217,7 @@ namespace MireRa.RemoteControl.Mark
             TeacherNotifyCommandData dataModel = new TeacherNotifyCommandData()
             {
                 Command = TeacherNotifyOperType.NotifyMarkErrorInfo,
-                CommandParams = new An<string, string, int>("000002", msg, (int)(mode == MarkControlerMode.None ? this.DataControler.ControlerMode : mode))
+                CommandParams = new NotifyParams<string, string, int>("000002", msg, (int)(mode == MarkControlerMode.None ? this.DataControler.ControlerMode : mode))
             };
             string json = JsonHelper.Serialize<TeacherNotifyCommandData>(dataModel);
 
@@ -373,7 +373,7 @@ namespace MireRa.RemoteControl.Mark
                     TeacherNotifyCommandData dataModel = new TeacherNotifyCommandData()
                     {
                         Command = this.DataControler.OperNotifyMarkInfo,
-                        CommandParams = new An<string, int>(b.BoardId, b.Index)
+                        CommandParams = new NotifyParams<string, int>(b.BoardId, b.Index)
                     };
                     string json = JsonHelper.Serialize<TeacherNotifyCommandData>(dataModel);
                     Task.Factory.StartNew(() =>
