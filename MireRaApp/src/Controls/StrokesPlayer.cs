@@ -18,16 +18,16 @@ namespace MireRa.Controls
 
         private DispatcherTimer timer;
         /// <summary>
-        /// sk is the stroke being rebuilt, i indexes the source stroke and j the point within it.
+        /// currentStroke is the stroke being rebuilt, i indexes the source stroke and j the point within it.
         /// </summary>
-        private Stroke sk;
+        private Stroke currentStroke;
         private StrokeCollection data;
         private int i, j;
         /// <summary>
-        /// A tick every 20 ms drawing num points gives 50, 100 or 200 points per second for num 1,
+        /// A tick every 20 ms drawing pointsPerTick points gives 50, 100 or 200 points per second for pointsPerTick 1,
         /// 2 or 4.
         /// </summary>
-        private int interval = 20, gap = 4, num = 2;
+        private int interval = 20, gap = 4, pointsPerTick = 2;
 
         private void OnNotify()
         {
@@ -122,7 +122,7 @@ namespace MireRa.Controls
         {
             i = 0;
             j = 0;
-            sk = null;
+            currentStroke = null;
             this.Strokes.Clear();
         }
 
@@ -133,7 +133,7 @@ namespace MireRa.Controls
         {
             if (timer != null)
             {
-                num = 1;
+                pointsPerTick = 1;
             }
         }
 
@@ -144,7 +144,7 @@ namespace MireRa.Controls
         {
             if (timer != null)
             {
-                num = 2;
+                pointsPerTick = 2;
             }
         }
 
@@ -155,7 +155,7 @@ namespace MireRa.Controls
         {
             if (timer != null)
             {
-                num = 4;
+                pointsPerTick = 4;
             }
         }
 
@@ -170,7 +170,7 @@ namespace MireRa.Controls
             {
                 timer.Stop();
                 // After this, Play, Pause, Stop and the speed methods no longer touch the timer or
-                // num.
+                // pointsPerTick.
                 timer = null;
             }
         }
@@ -191,27 +191,27 @@ namespace MireRa.Controls
             if (data.Count > i)
             {
                 // draw a few points
-                for (int x = 0; x < num; x++)
+                for (int x = 0; x < pointsPerTick; x++)
                 {
                     if (data[i].StylusPoints.Count > j)
                     {
                         StylusPoint sp = data[i].StylusPoints[j];
 
                         // prepare next stroke
-                        if (sk == null)
+                        if (currentStroke == null)
                         {
-                            StylusPointCollection spc2 = new StylusPointCollection();
-                            spc2.Add(sp);
-                            sk = new Stroke(spc2);
+                            StylusPointCollection firstPoints = new StylusPointCollection();
+                            firstPoints.Add(sp);
+                            currentStroke = new Stroke(firstPoints);
                             // Cloned, so the replayed stroke does not share attributes with the
                             // recording.
-                            sk.DrawingAttributes = data[i].DrawingAttributes.Clone();
-                            this.Strokes.Add(sk);
+                            currentStroke.DrawingAttributes = data[i].DrawingAttributes.Clone();
+                            this.Strokes.Add(currentStroke);
                         }
                         // add points to the stroke one by one
                         else
                         {
-                            sk.StylusPoints.Add(sp);
+                            currentStroke.StylusPoints.Add(sp);
                         }
                         j++;
                     }
@@ -223,7 +223,7 @@ namespace MireRa.Controls
                         {
                             i++;
                             j = 0;
-                            sk = null;
+                            currentStroke = null;
                             // Ends the tick early so the next stroke starts on a fresh tick.
                             return;
                         }
