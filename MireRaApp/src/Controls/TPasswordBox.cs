@@ -197,7 +197,7 @@ namespace MireRa.Controls
             // Dispatcher.Invoke, because the PasswordBox may only be touched on the UI thread.
             ThreadPool.QueueUserWorkItem(s =>
             {
-                Thread.Sleep((int)200);
+                Thread.Sleep(200);
                 this.Dispatcher.Invoke(new Action(() =>
                 {
                     TextBoxUtils.SetControlScale(passwordBox, GlobalConstantCU.Scale);

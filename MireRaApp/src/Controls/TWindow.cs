@@ -77,7 +77,7 @@ namespace MireRa.Controls
                     }
                 }));
         public static readonly DependencyProperty ScaleProperty =
-            DependencyProperty.Register("Scale", typeof(double), typeof(TWindow), new PropertyMetadata((double)1.0));
+            DependencyProperty.Register("Scale", typeof(double), typeof(TWindow), new PropertyMetadata(1.0));
 
         public static readonly DependencyProperty BusyContentProperty = DependencyProperty.Register("BusyContent", typeof(object), typeof(TWindow), new PropertyMetadata("正在加载，请稍后..."));
 
@@ -418,7 +418,7 @@ namespace MireRa.Controls
 
         public object ToolbarContent
         {
-            get { return (object)GetValue(ToolbarContentProperty); }
+            get { return GetValue(ToolbarContentProperty); }
             set { SetValue(ToolbarContentProperty, value); }
         }
 
