@@ -27,8 +27,8 @@ namespace MireRa.Services
                     ))));
             // This pre-built instance is handed to HttpPost, and res is then replaced by that
             // call's return value, whose list is returned.
-            bx<List<ServerInfoModel>> res = new bx<List<ServerInfoModel>>(new List<ServerInfoModel>());
-            res = HttpHelperEx.HttpPost<bx<List<ServerInfoModel>>>(AppConfig.EdgeServListUrl, jsonObj.ToString(), res, 10 * 1000, "application/json;charset=utf-8");
+            ListResult<List<ServerInfoModel>> res = new ListResult<List<ServerInfoModel>>(new List<ServerInfoModel>());
+            res = HttpHelperEx.HttpPost<ListResult<List<ServerInfoModel>>>(AppConfig.EdgeServListUrl, jsonObj.ToString(), res, 10 * 1000, "application/json;charset=utf-8");
             return res.list;
         }
     }

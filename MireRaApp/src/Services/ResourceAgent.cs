@@ -224,9 +224,9 @@ namespace MireRa.Services
             // An out parameter must be assigned before it can be passed along. The real value is
             // read back from the response below.
             pageInfo = null;
-            bw<List<T>, PageInfoAgent> res_putin = new bw<List<T>, PageInfoAgent>(list, pageInfo);
+            PagedListResult<List<T>, PageInfoAgent> res_putin = new PagedListResult<List<T>, PageInfoAgent>(list, pageInfo);
 
-            bw<List<T>, PageInfoAgent> res = EdgeServHttp.HttpPostEdgeServ(AppConfig.IsExistEdgeServ, AppConfig.GetMyResourceListUrl(), AppConfig.QueryMyResourceListUrl, j_para.ToString(),res_putin, 10000, "application/json;charset=utf-8");
+            PagedListResult<List<T>, PageInfoAgent> res = EdgeServHttp.HttpPostEdgeServ(AppConfig.IsExistEdgeServ, AppConfig.GetMyResourceListUrl(), AppConfig.QueryMyResourceListUrl, j_para.ToString(),res_putin, 10000, "application/json;charset=utf-8");
             pageInfo = res.pageInfo;
             IEnumerable<T> t = res.list;
             return t;

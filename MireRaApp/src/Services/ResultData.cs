@@ -3,9 +3,9 @@ namespace MireRa.Services
     /// <summary>
     /// 应答数据 {"list": ...}
     /// </summary>
-    public class bx<T>
+    public class ListResult<T>
     {
-        public bx(T list)
+        public ListResult(T list)
         {
             this.list = list;
         }
@@ -16,9 +16,9 @@ namespace MireRa.Services
     /// <summary>
     /// 应答数据 {"list": ..., "pageInfo": ...}
     /// </summary>
-    public class bw<T1, T2>
+    public class PagedListResult<T1, T2>
     {
-        public bw(T1 list, T2 pageInfo)
+        public PagedListResult(T1 list, T2 pageInfo)
         {
             this.list = list;
             this.pageInfo = pageInfo;
