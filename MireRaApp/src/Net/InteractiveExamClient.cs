@@ -335,7 +335,7 @@ namespace MireRa.Net
             List<ushort> ports = new List<ushort>(this.examSender.FixRecvPorts);
             FileInfo examFile = new FileInfo(sendingExamFileInfo.FilePath);
             long sendSize = examFile.Length;
-            ClassTestCommandParams ct = new ClassTestCommandParams()
+            return new ClassTestCommandParams()
             {
                 ClassTestSubCommand = cmd,
                 ClassTestExamType = examType,
@@ -369,7 +369,6 @@ namespace MireRa.Net
                         }
                 }
             };
-            return ct;
         }
         #endregion
         #region Dispose

@@ -155,8 +155,7 @@ namespace MireRa.Services
 
         private static string initparam(Dictionary<string, string> form, string appSecret)
         {
-            string sign = GetSign(form, appSecret);
-            return sign;
+            return GetSign(form, appSecret);
         }
         #endregion
 

@@ -228,8 +228,7 @@ namespace MireRa.Services
 
             PagedListResult<List<T>, PageInfoAgent> res = EdgeServHttp.HttpPostEdgeServ(AppConfig.IsExistEdgeServ, AppConfig.GetMyResourceListUrl(), AppConfig.QueryMyResourceListUrl, j_para.ToString(),res_putin, 10000, "application/json;charset=utf-8");
             pageInfo = res.pageInfo;
-            IEnumerable<T> t = res.list;
-            return t;
+            return res.list;
         }
 
         public ResFile UploadResource(ResFile res, MireRa.Interface.ITeachingChapter chapter, MireRa.Model.User user)
