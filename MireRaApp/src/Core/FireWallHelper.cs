@@ -99,43 +99,43 @@ namespace MireRa.Core
         public static void NetFwAddPorts(string name, int port, string protocol)
         {
             //取得防火墙管理对象
-            INetFwMgr se = (INetFwMgr)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwMgr"));
+            INetFwMgr firewallManager = (INetFwMgr)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwMgr"));
             //创建端口对象
-            INetFwOpenPort o = (INetFwOpenPort)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwOpenPort"));
+            INetFwOpenPort openPort = (INetFwOpenPort)Activator.CreateInstance(NetFwProgID.GetTypeFromProgID("HNetCfg.FwOpenPort"));
             // Any protocol other than "TCP", in any letter case, opens a UDP port. The scope is
             // all computers.
-            o.Name = name;
-            o.Port = port;
+            openPort.Name = name;
+            openPort.Port = port;
             //判断是什么协议
             if (protocol.ToUpper() == "TCP")
-                o.Protocol = NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_TCP;
+                openPort.Protocol = NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_TCP;
             else
-                o.Protocol = NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_UDP;
+                openPort.Protocol = NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_UDP;
             //端口的作用域为所有计算机
-            o.Scope = NET_FW_SCOPE_.NET_FW_SCOPE_ALL;
+            openPort.Scope = NET_FW_SCOPE_.NET_FW_SCOPE_ALL;
             //是否立即启用
-            o.Enabled = true;
+            openPort.Enabled = true;
             // Adding is skipped when a port with the same number and protocol is already open,
             // whatever its name.
-            bool Flag = false;
+            bool portAlreadyOpen = false;
             //检查端口是否已经开启
-            foreach (INetFwOpenPort oops in se.LocalPolicy.CurrentProfile.GloballyOpenPorts)
+            foreach (INetFwOpenPort existingPort in firewallManager.LocalPolicy.CurrentProfile.GloballyOpenPorts)
             {
-                if (oops.Port == o.Port && oops.Protocol == o.Protocol)
+                if (existingPort.Port == openPort.Port && existingPort.Protocol == openPort.Protocol)
                 {
-                    Flag = true;
+                    portAlreadyOpen = true;
                     break;
                 }
             }
-            if (Flag)
+            if (portAlreadyOpen)
             {
                 Log.Info("exist");
             }
             //将端口添加到防火墙并且是开启状态
-            if (!Flag)
+            if (!portAlreadyOpen)
             {
                 // Changes only the current profile.
-                se.LocalPolicy.CurrentProfile.GloballyOpenPorts.Add(o);
+                firewallManager.LocalPolicy.CurrentProfile.GloballyOpenPorts.Add(openPort);
             }
         }
 
