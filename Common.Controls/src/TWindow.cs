@@ -20,7 +20,7 @@ namespace Common.Controls
     public class TWindow : Window, IWindow, IWindowBase, IBusyIndicator
     {
         private TBusyIndicator BusyIndicator;
-        private Action bp;
+        private Action closedSuccess;
 
         public Border ModalPanel;
 
@@ -106,13 +106,13 @@ namespace Common.Controls
             this.SetModal(false);
             // ClosedSuccessEvent handlers run only when DialogResult is true, so a cancel or the
             // title-bar close button does not raise them.
-            if (this.DialogResult == true && bp != null) bp();
+            if (this.DialogResult == true && closedSuccess != null) closedSuccess();
         }
 
         public event Action ClosedSuccessEvent
         {
-            add => bp += value;
-            remove => bp -= value;
+            add => closedSuccess += value;
+            remove => closedSuccess -= value;
         }
 
         private void TWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
