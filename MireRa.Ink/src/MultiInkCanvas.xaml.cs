@@ -1181,20 +1181,20 @@ namespace MireRa.Ink
             {
                 case (int)EraserStyle.SingleEraser:
                     mic.DrawComponent.SetEditingMode(1);
-                    Uri uri = new Uri(mic.SetEraserImageByScreenWidth(SystemInformation.VirtualScreen.Width), UriKind.RelativeOrAbsolute);
-                    mic.Cursor = new Cursor(Application.GetResourceStream(uri).Stream);
+                    Uri singleEraserCursorUri = new Uri(mic.SetEraserImageByScreenWidth(SystemInformation.VirtualScreen.Width), UriKind.RelativeOrAbsolute);
+                    mic.Cursor = new Cursor(Application.GetResourceStream(singleEraserCursorUri).Stream);
                     mic.touchEraser.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/MireRa.Ink;component/Images/Eraser/手背擦.png", UriKind.RelativeOrAbsolute));
                     break;
                 case (int)EraserStyle.InstanceEraser:
                     mic.DrawComponent.SetEditingMode(2);
-                    Uri uri2 = new Uri(mic.SetInstanceEraserImageByScreenWidth(SystemInformation.VirtualScreen.Width), UriKind.RelativeOrAbsolute);
-                    mic.Cursor = new Cursor(Application.GetResourceStream(uri2).Stream);
+                    Uri instanceEraserCursorUri = new Uri(mic.SetInstanceEraserImageByScreenWidth(SystemInformation.VirtualScreen.Width), UriKind.RelativeOrAbsolute);
+                    mic.Cursor = new Cursor(Application.GetResourceStream(instanceEraserCursorUri).Stream);
                     mic.touchEraser.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/MireRa.Ink;component/Images/Eraser/手背擦2.png", UriKind.RelativeOrAbsolute));
                     break;
                 case (int)EraserStyle.CircleEraser:
                     mic.DrawComponent.SetEditingMode(3);
-                    Uri uri3 = new Uri(mic.SetCircleEraserImageByScreenWidth(SystemInformation.VirtualScreen.Width), UriKind.RelativeOrAbsolute);
-                    mic.Cursor = new Cursor(Application.GetResourceStream(uri3).Stream);
+                    Uri circleEraserCursorUri = new Uri(mic.SetCircleEraserImageByScreenWidth(SystemInformation.VirtualScreen.Width), UriKind.RelativeOrAbsolute);
+                    mic.Cursor = new Cursor(Application.GetResourceStream(circleEraserCursorUri).Stream);
                     break;
                 default:
                     break;

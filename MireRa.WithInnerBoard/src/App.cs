@@ -39,8 +39,8 @@ namespace MireRa.WithInnerBoard
             }
             // Every 5 seconds the board checks whether the main program is still running, and
             // exits when neither its normal nor its debug-host process is found.
-            Timer t2 = new Timer { Interval = 5000.0 };
-            t2.Elapsed += (object o, ElapsedEventArgs ev) =>
+            Timer watchTimer = new Timer { Interval = 5000.0 };
+            watchTimer.Elapsed += (object o, ElapsedEventArgs ev) =>
             {
                 if (Process.GetProcessesByName("MireRaApp").Count() == 0
                 && Process.GetProcessesByName("MireRaApp.vshost").Count() == 0)
@@ -48,7 +48,7 @@ namespace MireRa.WithInnerBoard
                     Environment.Exit(0);
                 }
             };
-            t2.Start();
+            watchTimer.Start();
             #endregion
             if (win == null)
             {

@@ -521,11 +521,11 @@ namespace MireRa.WithInnerBoard.Controls
             // 将截图矩形修正到截屏区域内
             ModifyShotRect(ref rect);
 
-            var rect2 = GetMiddleControlAreaFromShotArea(rect);
+            var controlArea = GetMiddleControlAreaFromShotArea(rect);
 
-            UpdatePanelsSize(rect2);
+            UpdatePanelsSize(controlArea);
 
-            rectShotControl = rect2;
+            rectShotControl = controlArea;
             model.ShotLeft = rect.X;
             model.ShotTop = rect.Y;
             model.ShotWidth = rect.Width;
@@ -538,9 +538,9 @@ namespace MireRa.WithInnerBoard.Controls
         private void UpdateUI(Rect rectShotArea, Point mousePoint)
         {
             ModifyShotRect(ref rectShotArea);
-            Rect rect2 = GetMiddleControlAreaFromShotArea(rectShotArea);
-            UpdatePanelsSize(rect2);
-            rectShotControl = rect2;
+            Rect controlArea = GetMiddleControlAreaFromShotArea(rectShotArea);
+            UpdatePanelsSize(controlArea);
+            rectShotControl = controlArea;
             // Only the model position is capped at the screen size minus 64. The layout box keeps
             // the value GetMiddleControlAreaFromShotArea computed.
             model.ShotLeft = Math.Min(SystemParameters.PrimaryScreenWidth - 64, rectShotArea.X);

@@ -146,10 +146,10 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls {
         /// 剪裁状态改变时调用
         /// </summary>
         private void OnIsClippingChanged() {
-            bool flag = this.IsClipping;
+            bool clipping = this.IsClipping;
             DesignerItem parentItem = this.ParentItem;
             ArrangementModel model = parentItem.ItemArrangementModel;
-            if(flag) {
+            if(clipping) {
                 // Clipping needs at least 108 units in both directions. Resetting IsClipping
                 // re-enters this method with false, which restores the item's settings.
                 if(model.Width < 108 || model.Height < 108) {
@@ -159,13 +159,13 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls {
                 }
             }
             // While clipping, the item can't be dragged, decorated, double-clicked or faded.
-            parentItem.IsManipulationEnabled = !flag;
-            parentItem.ShowDragDecorator = !flag;
-            parentItem.CanShowDecorator = !flag;
-            parentItem.AllowDouleClick = !flag;
-            parentItem.AllowFadeOut = !flag;
+            parentItem.IsManipulationEnabled = !clipping;
+            parentItem.ShowDragDecorator = !clipping;
+            parentItem.CanShowDecorator = !clipping;
+            parentItem.AllowDouleClick = !clipping;
+            parentItem.AllowFadeOut = !clipping;
             parentItem.Select();
-            if(flag) {
+            if(clipping) {
                 // Brought to front so the clip handles aren't covered by other items.
                 DesignerCanvas.BringToFront.Execute(null, parentItem);
                 // After an earlier clip, entering clipping again undoes that clip's offset and
@@ -181,7 +181,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls {
                     BitmapSource = this.originalBitmap;
                 }
             }
-            parentItem.IsClipping = flag;
+            parentItem.IsClipping = clipping;
         }
 
         /// <summary>
@@ -389,11 +389,11 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls {
         private static object CoerceAngle(DependencyObject d, object baseValue) {
             // Negative angles wrap into the range 0 to 360, then round down to a right angle:
             // 135 gives 90, 400 gives 0, -100 gives 180.
-            var num = (double) baseValue % 360;
-            if(num < 0) num += 360;
-            if(num >= 270) return 270.0;
-            if(num >= 180) return 180.0;
-            if(num >= 90) return 90.0;
+            var angle = (double) baseValue % 360;
+            if(angle < 0) angle += 360;
+            if(angle >= 270) return 270.0;
+            if(angle >= 180) return 180.0;
+            if(angle >= 90) return 90.0;
             return 0.0;
         }
 

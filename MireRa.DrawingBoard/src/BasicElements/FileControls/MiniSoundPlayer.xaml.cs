@@ -609,8 +609,8 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls
             // 获取鼠标在声音Slider上的位置
             oldPoi = e.GetPosition(sender as System.Windows.IInputElement);
             // 计算声音
-            double val = (((sender as Slider).Value = ((sender as Slider).ActualHeight - oldPoi.Y) / (sender as Slider).ActualHeight * 100));
-            mediaPlayerMain.Volume = val / 100;
+            double volumePercent = (((sender as Slider).Value = ((sender as Slider).ActualHeight - oldPoi.Y) / (sender as Slider).ActualHeight * 100));
+            mediaPlayerMain.Volume = volumePercent / 100;
             if ((sender as System.Windows.Controls.Slider).Value!=0&&IsSilence)
             {
                 IsSilence = false;

@@ -108,10 +108,10 @@ namespace MireRa.DrawingBoard.BasicElements.PlateControls
                         textRange.ApplyPropertyValue(TextElement.FontFamilyProperty, themePlateInfo.TextFont.FontFamily);
 
                         //设置第一个文边台的样式
-                        TextRange textRange2 = new TextRange(textRTB.Document.ContentStart, textRTB.Document.ContentEnd);
-                        textRange2.ApplyPropertyValue(TextElement.ForegroundProperty, themePlateInfo.TextFont.FontForeground);
-                        textRange2.ApplyPropertyValue(TextElement.FontSizeProperty, themePlateInfo.TextFont.FontSize.ToString());
-                        textRange2.ApplyPropertyValue(TextElement.FontFamilyProperty, themePlateInfo.TextFont.FontFamily);
+                        TextRange textRTBRange = new TextRange(textRTB.Document.ContentStart, textRTB.Document.ContentEnd);
+                        textRTBRange.ApplyPropertyValue(TextElement.ForegroundProperty, themePlateInfo.TextFont.FontForeground);
+                        textRTBRange.ApplyPropertyValue(TextElement.FontSizeProperty, themePlateInfo.TextFont.FontSize.ToString());
+                        textRTBRange.ApplyPropertyValue(TextElement.FontFamilyProperty, themePlateInfo.TextFont.FontFamily);
 
                         if (themePlateInfo.PlateType == PlateControlType.Content)
                         {

@@ -50,20 +50,20 @@ namespace MireRa.DrawingBoard.BasicElements.PlateControls.View
                         {
                             Grid grid = ((this.Content as PlateTextControl).Content as Grid);
 
-                            RichTextBox rtb2 = grid.Children[1] as RichTextBox;
+                            RichTextBox mainRichTextBox = grid.Children[1] as RichTextBox;
 
-                            string xamlassembling = System.Windows.Markup.XamlWriter.Save(rtb2.Document);
+                            string xamlassembling = System.Windows.Markup.XamlWriter.Save(mainRichTextBox.Document);
 
                             // 存储文本块的内容
                             contextModel.Add(new XElement("Content", xamlassembling));
                             contextModel.Add(Utils.SaveFontModel(vm.PlateControlModel.TextFontModel));
                             contextModel.Add(Utils.SaveStyleModel(vm.PlateControlModel.StylesItemModel));
-                            contextModel.SetAttributeValue("Width", rtb2.Width);
-                            contextModel.SetAttributeValue("Height", rtb2.Height);
-                            contextModel.SetAttributeValue("MinHeight", rtb2.MinHeight);
+                            contextModel.SetAttributeValue("Width", mainRichTextBox.Width);
+                            contextModel.SetAttributeValue("Height", mainRichTextBox.Height);
+                            contextModel.SetAttributeValue("MinHeight", mainRichTextBox.MinHeight);
                             contextModel.SetAttributeValue("RecVisibility", vm.RecVisibility);
-                            contextModel.SetAttributeValue("HorizontalAlignment", rtb2.HorizontalAlignment);
-                            contextModel.SetAttributeValue("VerticalAlignment", rtb2.VerticalContentAlignment);
+                            contextModel.SetAttributeValue("HorizontalAlignment", mainRichTextBox.HorizontalAlignment);
+                            contextModel.SetAttributeValue("VerticalAlignment", mainRichTextBox.VerticalContentAlignment);
 
                             contextModel.SetAttributeValue("TextHorizontalAlignment", vm.PlateControlModel.TextFontModel.FontAlign);
                         }

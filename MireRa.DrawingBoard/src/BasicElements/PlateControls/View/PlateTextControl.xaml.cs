@@ -49,9 +49,9 @@ namespace MireRa.DrawingBoard.BasicElements.PlateControls.View
       // than the text box, so a 40-high box gives a 46-high item.
       if (Text.MinHeight != 0.0)
       {
-        double val2 = Math.Max(Utils.CalRichTextBoxHeight(Text), Text.MinHeight);
-        designerItem.Height = val2 + 6.0;
-        Text.Height = val2;
+        double textHeight = Math.Max(Utils.CalRichTextBoxHeight(Text), Text.MinHeight);
+        designerItem.Height = textHeight + 6.0;
+        Text.Height = textHeight;
       }
       switch (dataContext.ControlExtendType)
       {
@@ -90,13 +90,13 @@ namespace MireRa.DrawingBoard.BasicElements.PlateControls.View
         else
         {
           TextPointerContext pointerContext = smRichBox.CaretPosition.GetPointerContext(LogicalDirection.Backward);
-          int num = -1;
+          int offset = -1;
           // Right after an element start, the read reaches 3 positions back to get past the
           // element markers to real text.
           if (pointerContext == TextPointerContext.ElementStart && smRichBox.CaretPosition.GetPositionAtOffset(-3) != null)
-            num = -3;
-          if (smRichBox.CaretPosition.GetPositionAtOffset(num) != null)
-            fontTypeRange = new TextRange(smRichBox.CaretPosition, smRichBox.CaretPosition.GetPositionAtOffset(num));
+            offset = -3;
+          if (smRichBox.CaretPosition.GetPositionAtOffset(offset) != null)
+            fontTypeRange = new TextRange(smRichBox.CaretPosition, smRichBox.CaretPosition.GetPositionAtOffset(offset));
           else
             fontTypeRange = new TextRange(smRichBox.CaretPosition, smRichBox.CaretPosition);
         }

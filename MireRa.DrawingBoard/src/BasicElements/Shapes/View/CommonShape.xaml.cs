@@ -118,7 +118,7 @@ namespace MireRa.DrawingBoard.BasicElements.Shapes.View
             }
             string marrgin = XamlWriter.Save(Data.ShapeModel.TextMargn);
 
-            string text = XamlWriter.Save(rtb.Document);
+            string textContent = XamlWriter.Save(rtb.Document);
 
             if (Data.ShapeModel.ShapeStrokeDashArray == null)
             {
@@ -153,7 +153,7 @@ namespace MireRa.DrawingBoard.BasicElements.Shapes.View
             element.Add(new XElement("TextWidth", Data.ShapeModel.TextWidth));
             element.Add(new XElement("TextMaxHeight", Data.ShapeModel.TextMaxHeight));
             element.Add(new XElement("TextMargn", marrgin));
-            element.Add(new XElement("TextContent", text));
+            element.Add(new XElement("TextContent", textContent));
             element.Add(new XElement("ShapeStrokeDashArray", dashArray));
             element.Add(new XElement("ShapeStrokeThickness", Data.ShapeModel.ShapeStrokeThickness));
             element.Add(new XElement("IsTextVisitble", isTextVisitble));
