@@ -172,16 +172,16 @@ namespace MireRa.DrawingBoard.BasicElements.Shapes.ViewModel
                 item.ItemFuncModel.Add(boundryModel);
             }
 
-            FuncModel model3 = new FuncModel();
-            model3.Flag = 0;
-            model3.Title = R.Get("Board_Button_Content15");
-            model3.ImagePath = "/MireRa.DrawingBoard;component/BasicElements/Images/FuncMenu/置顶.tiff";
-            model3.FuncCommand = new DelegateCommand((Action)(() =>
+            FuncModel bringToFrontModel = new FuncModel();
+            bringToFrontModel.Flag = 0;
+            bringToFrontModel.Title = R.Get("Board_Button_Content15");
+            bringToFrontModel.ImagePath = "/MireRa.DrawingBoard;component/BasicElements/Images/FuncMenu/置顶.tiff";
+            bringToFrontModel.FuncCommand = new DelegateCommand((Action)(() =>
             {
                 // BringToFront acts on the canvas's current selection, not on this item directly.
                 DesignerCanvas.BringToFront.Execute(null, null);
             }));
-            item.ItemFuncModel.Add(model3);
+            item.ItemFuncModel.Add(bringToFrontModel);
 
             // Extra buttons from subscribers are inserted after bring-to-front, so they always
             // come after the built-in entries.
@@ -190,10 +190,10 @@ namespace MireRa.DrawingBoard.BasicElements.Shapes.ViewModel
                 OnAddMoreMenuEvent(item);
             }
 
-            FuncModel funcModel2 = new FuncModel();
-            funcModel2.Title = R.Get("");
-            funcModel2.ImagePath = "/MireRa.DrawingBoard;component/BasicElements/Images/FuncMenu/解锁.tiff";
-            funcModel2.FuncCommand = new DelegateCommand((Action)(() =>
+            FuncModel unlockModel = new FuncModel();
+            unlockModel.Title = R.Get("");
+            unlockModel.ImagePath = "/MireRa.DrawingBoard;component/BasicElements/Images/FuncMenu/解锁.tiff";
+            unlockModel.FuncCommand = new DelegateCommand((Action)(() =>
                 {
                     item.IsLock = false;
                     //清除选择的item
@@ -202,7 +202,7 @@ namespace MireRa.DrawingBoard.BasicElements.Shapes.ViewModel
             ));
             // Unlock goes into ItemFuncModel2, a separate list from the main menu. After clearing
             // IsLock it also removes the item from the selection.
-            item.ItemFuncModel2.Add(funcModel2);
+            item.ItemFuncModel2.Add(unlockModel);
         }
 
         /// <summary>
