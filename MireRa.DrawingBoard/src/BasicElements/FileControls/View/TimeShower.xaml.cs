@@ -38,7 +38,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls.View
 
         //定义字体大小属性
         public static readonly DependencyProperty TimerFontSizeProperty =
-            DependencyProperty.Register("TimerFontSize", typeof(int), typeof(TimeShower), new PropertyMetadata((int)14));
+            DependencyProperty.Register("TimerFontSize", typeof(int), typeof(TimeShower), new PropertyMetadata(14));
 
         //定义字体大小属性
         public int TimerFontSize

@@ -41,7 +41,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls.ViewModel
             {
                 // Equality goes through object.Equals, so a FileModel that overrides Equals and
                 // compares equal to the current one is ignored and no rebind happens.
-                if (object.Equals((object)this._fileModel, (object)value))
+                if (object.Equals(this._fileModel, value))
                     return;
                 this._fileModel = value;
                 this.OnPropertyChanged(nameof(FileModel));

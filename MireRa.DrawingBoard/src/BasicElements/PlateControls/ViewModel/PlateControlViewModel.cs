@@ -40,7 +40,7 @@ namespace MireRa.DrawingBoard.BasicElements.PlateControls.ViewModel
       set
       {
         // Setting an equal model raises no change notice.
-        if (object.Equals((object) this.plateControlModel, (object) value))
+        if (object.Equals(this.plateControlModel, value))
           return;
         this.plateControlModel = value;
         this.OnPropertyChanged("PlateControlModel");

@@ -45,14 +45,14 @@ namespace MireRa.DrawingBoard.BasicElements.Shapes.ViewModel
             // Runs the canvas delete first, while the selection is still intact, then raises
             // "DeleteShape" for the item; the event fires even when there is no current board or
             // canvas.
-            model.FuncCommand = new DelegateCommand((Action)(() =>
+            model.FuncCommand = new DelegateCommand(() =>
             {
                 if (PageManager.Course.Instance.CurrentBoard != null && PageManager.Course.Instance.CurrentBoard.DesingerCanvas != null)
                 {
                     PageManager.Course.Instance.CurrentBoard.DesingerCanvas.Delete_Executed(null, null);
                 }
                 AppContext.EventFacade.Action("DeleteShape", item);
-            }));
+            });
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace MireRa.DrawingBoard.BasicElements.Shapes.ViewModel
                 model.Title = R.Get("Board_Button_Content5");
                 model.Kind = 1;
                 model.ImagePath = "/MireRa.DrawingBoard;component/BasicElements/Images/FuncMenu/复制.tiff";
-                model.FuncCommand = new DelegateCommand((Action)(() =>
+                model.FuncCommand = new DelegateCommand(() =>
                 {
                     // Copy is a toggle: the first press hooks AddFunc onto the item so copies get
                     // their own menus, and the second press unhooks it. Both toggles create a new
@@ -109,20 +109,20 @@ namespace MireRa.DrawingBoard.BasicElements.Shapes.ViewModel
                         item.CanCopy = false;
                         item.AddFunc -= new Action<DesignerItem, object>(AddFunc);
                     }
-                }));
+                });
                 item.ItemFuncModel.Add(model);
 
                 //添加旋转权重按钮
                 FuncModel rotateFuncModel = new FuncModel();
                 rotateFuncModel.Title = R.Get("Board_Button_Content6");
                 rotateFuncModel.ImagePath = "/MireRa.DrawingBoard;component/BasicElements/Images/FuncMenu/旋转.tiff";
-                rotateFuncModel.FuncCommand = new DelegateCommand((Action)(() =>
+                rotateFuncModel.FuncCommand = new DelegateCommand(() =>
                 {
                     // Snaps the angle to the next multiple of 90, dropping any fraction first, so
                     // 0 becomes 90, 135 becomes 180 and 270 becomes 360. The value is never
                     // wrapped back to 0.
                     item.ItemArrangementModel.RotateAngle = ((int)item.ItemArrangementModel.RotateAngle / 90 + 1) * 90;
-                }));
+                });
                 item.ItemFuncModel.Add(rotateFuncModel);
 
                 //添加边框按钮，添加子菜单
@@ -148,7 +148,7 @@ namespace MireRa.DrawingBoard.BasicElements.Shapes.ViewModel
                 model.Title = R.Get("Board_Button_Content5");
                 model.Kind = 1;
                 model.ImagePath = "/MireRa.DrawingBoard;component/BasicElements/Images/FuncMenu/复制.tiff";
-                model.FuncCommand = new DelegateCommand((Action)(() =>
+                model.FuncCommand = new DelegateCommand(() =>
                 {
                     if (!item.CanCopy)
                     {
@@ -160,7 +160,7 @@ namespace MireRa.DrawingBoard.BasicElements.Shapes.ViewModel
                         item.CanCopy = false;
                         item.AddFunc -= new Action<DesignerItem, object>(AddFunc);
                     }
-                }));
+                });
                 item.ItemFuncModel.Add(model);
 
                 //添加边框按钮，添加子菜单
@@ -176,11 +176,11 @@ namespace MireRa.DrawingBoard.BasicElements.Shapes.ViewModel
             bringToFrontModel.Flag = 0;
             bringToFrontModel.Title = R.Get("Board_Button_Content15");
             bringToFrontModel.ImagePath = "/MireRa.DrawingBoard;component/BasicElements/Images/FuncMenu/置顶.tiff";
-            bringToFrontModel.FuncCommand = new DelegateCommand((Action)(() =>
+            bringToFrontModel.FuncCommand = new DelegateCommand(() =>
             {
                 // BringToFront acts on the canvas's current selection, not on this item directly.
                 DesignerCanvas.BringToFront.Execute(null, null);
-            }));
+            });
             item.ItemFuncModel.Add(bringToFrontModel);
 
             // Extra buttons from subscribers are inserted after bring-to-front, so they always
@@ -193,13 +193,13 @@ namespace MireRa.DrawingBoard.BasicElements.Shapes.ViewModel
             FuncModel unlockModel = new FuncModel();
             unlockModel.Title = R.Get("");
             unlockModel.ImagePath = "/MireRa.DrawingBoard;component/BasicElements/Images/FuncMenu/解锁.tiff";
-            unlockModel.FuncCommand = new DelegateCommand((Action)(() =>
+            unlockModel.FuncCommand = new DelegateCommand(() =>
                 {
                     item.IsLock = false;
                     //清除选择的item
                     PageManager.Course.Instance.CurrentBoard.DesingerCanvas.SelectionService.RemoveFromSelection(item);            
                 }
-            ));
+            );
             // Unlock goes into ItemFuncModel2, a separate list from the main menu. After clearing
             // IsLock it also removes the item from the selection.
             item.ItemFuncModel2.Add(unlockModel);
