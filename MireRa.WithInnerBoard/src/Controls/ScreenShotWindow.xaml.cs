@@ -125,12 +125,10 @@ namespace MireRa.WithInnerBoard.Controls
             }
             if (!IsFromCamer)
             {
-                var h2 = this.Height;
                 // The size's text form must be a whole number, or int.Parse throws
                 // FormatException.
-                int h = int.Parse(h2.ToString());
-                var w2 = this.Width;
-                int w = int.Parse(w2.ToString());
+                int h = int.Parse(this.Height.ToString());
+                int w = int.Parse(this.Width.ToString());
                 System.Drawing.Bitmap currentBitmap = ImgeTool.GetInstanse().ShotScreen(w, h, 0, 0);
                 bg_image.Width = SystemParameters.PrimaryScreenWidth;
                 bg_image.Height = SystemParameters.PrimaryScreenHeight;

@@ -162,8 +162,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls
                     {
                         CheckWMPVersion();
                         itemType = DesignerItemType.Media;
-                        UserControl mediaplayer = new FFmVideoPlayer(MediaType.Video, new Uri(filepath));
-                        return mediaplayer;
+                        return new FFmVideoPlayer(MediaType.Video, new Uri(filepath));
                     }
                 case "mp3":
                 case "wav":
@@ -250,8 +249,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls
                     {
                         CheckWMPVersion();
                         itemType = DesignerItemType.Media;
-                        UserControl mediaplayer = new FFmVideoPlayer(MediaType.Video, new Uri(filepath));
-                        return mediaplayer;
+                        return new FFmVideoPlayer(MediaType.Video, new Uri(filepath));
                     }
                 case "mp3":
                 case "wav":

@@ -207,8 +207,7 @@ namespace MireRa.DrawingBoard.BasicElements.PlateControls
         public static string GetApplicationImagePath(string imgPath)
         {
             // Pack URI pointing into this assembly's resources under BasicElements.
-            String url = "pack://application:,,,/MireRa.DrawingBoard;component/BasicElements/" + imgPath;
-            return url;
+            return "pack://application:,,,/MireRa.DrawingBoard;component/BasicElements/" + imgPath;
         }
     }
 }
