@@ -11,8 +11,6 @@ using System.Windows.Input.StylusPlugIns;
 using MireRa.DrawingBoard.Core.PageManager;
 using System.Threading.Tasks;
 using MireRa.CommonUtils;
-// The pen this canvas draws with; 018's static GlobalConstantCU carries no Default pen.
-using GlobalConstantCU = MireRa.Controls.Drawing.PenSettings;
 
 
 
@@ -122,7 +120,7 @@ namespace MireRa.Controls.Drawing
             {
                 return;
             }
-            switch (GlobalConstantCU.Default.PenType)
+            switch (PenSettings.Default.PenType)
             {
                 case PenMode.DynamicRenderer:
                 case PenMode.HighLight:
@@ -157,7 +155,7 @@ namespace MireRa.Controls.Drawing
                 AdaptStroke(e.Stroke);
                 return;
             }
-            switch (GlobalConstantCU.Default.PenType)
+            switch (PenSettings.Default.PenType)
             {
                 // Highlighter and fine-pen strokes are kept exactly as collected.
                 case PenMode.HighLight:
@@ -246,7 +244,7 @@ namespace MireRa.Controls.Drawing
             }
             // Brush and laser strokes come only from InkCanvas collection, so no manual stroke is
             // started for them.
-            if (GlobalConstantCU.Default.PenType != PenMode.CustomDynamicRenderer && GlobalConstantCU.Default.PenType != PenMode.LaserPen)
+            if (PenSettings.Default.PenType != PenMode.CustomDynamicRenderer && PenSettings.Default.PenType != PenMode.LaserPen)
             {
                 TouchPoint tp = e.GetTouchPoint(this);
                 StartStroke(e.TouchDevice.Id, tp.Position);
@@ -271,7 +269,7 @@ namespace MireRa.Controls.Drawing
             {
                 return;
             }
-            if (GlobalConstantCU.Default.PenType != PenMode.CustomDynamicRenderer && GlobalConstantCU.Default.PenType != PenMode.LaserPen)
+            if (PenSettings.Default.PenType != PenMode.CustomDynamicRenderer && PenSettings.Default.PenType != PenMode.LaserPen)
             {
                 TouchPoint tp = e.GetTouchPoint(this);
                 AddPointStroke(e.TouchDevice.Id, tp.Position);
@@ -289,7 +287,7 @@ namespace MireRa.Controls.Drawing
             {
                 return;
             }
-            if (GlobalConstantCU.Default.PenType != PenMode.CustomDynamicRenderer && GlobalConstantCU.Default.PenType != PenMode.LaserPen)
+            if (PenSettings.Default.PenType != PenMode.CustomDynamicRenderer && PenSettings.Default.PenType != PenMode.LaserPen)
             {
                 // Tapers the stroke this touch drew before capture is released.
                 AdaptStroke(e.TouchDevice.Id);
@@ -306,7 +304,7 @@ namespace MireRa.Controls.Drawing
             // Every hand-drawn point gets pressure 0.5, which the taper in AdaptStroke then
             // lowers.
             _stock.Add(new StylusPoint(pt.X, pt.Y, (float)0.5));
-            switch (GlobalConstantCU.Default.PenType)
+            switch (PenSettings.Default.PenType)
             {
                 case PenMode.CustomDynamicRenderer:
 
@@ -333,7 +331,7 @@ namespace MireRa.Controls.Drawing
                     break;
                 case PenMode.HighLight:
 
-                    if (id == this.id && GlobalConstantCU.Default.PenType == PenMode.HighLight)
+                    if (id == this.id && PenSettings.Default.PenType == PenMode.HighLight)
                     {
 
                         return;
@@ -386,7 +384,7 @@ namespace MireRa.Controls.Drawing
 
         private void AddPointStroke(int id, Point pt)
         {
-            if (id == this.id && GlobalConstantCU.Default.PenType == PenMode.HighLight)
+            if (id == this.id && PenSettings.Default.PenType == PenMode.HighLight)
             {
 
                 return;
