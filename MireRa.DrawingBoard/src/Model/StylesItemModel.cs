@@ -187,10 +187,10 @@ namespace MireRa.DrawingBoard.Model
                     return;
                 }
                 _styleFontFamily = value;
-                // This setter and IsChangedFontFamily pass their name through ev instead of a
+                // This setter and IsChangedFontFamily pass their name through PropertyNames instead of a
                 // string literal like the other setters. A rename has to keep the two in step with
                 // what the bindings listen for.
-                OnPropertyChanged(ev.StyleFontFamily);
+                OnPropertyChanged(PropertyNames.StyleFontFamily);
             }
         }
         private bool _isChangedFontFamily;
@@ -207,7 +207,7 @@ namespace MireRa.DrawingBoard.Model
                     return;
                 }
                 _isChangedFontFamily = value;
-                OnPropertyChanged(ev.IsChangedFontFamily);
+                OnPropertyChanged(PropertyNames.IsChangedFontFamily);
             }
         }
     }

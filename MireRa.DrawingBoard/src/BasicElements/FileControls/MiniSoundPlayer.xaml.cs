@@ -25,7 +25,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls
     /// </summary>
     public partial class MiniSoundPlayer : UserControl, IResource, IPlayStop, IFileControl, IDeleteRelease, ISelectControl, INotifyPropertyChanged
     {
-        private string sd;
+        private string resourceName;
         private TimeSpan _totalTime;
         private bool isloop;
         private bool isAutoPlay;
@@ -37,11 +37,11 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls
         public bool isPlay = false;
         public string ResourceName
         {
-            get { return sd; }
+            get { return resourceName; }
             set
             {
-                if (string.Equals(sd, value)) return;
-                sd = value;
+                if (string.Equals(resourceName, value)) return;
+                resourceName = value;
                 OnPropertyChanged("ResourceName");
             }
         }

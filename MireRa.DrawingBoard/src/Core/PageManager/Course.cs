@@ -56,7 +56,7 @@ namespace MireRa.DrawingBoard.Core.PageManager
                     return;
                 }
                 this._canSave = value;
-                OnPropertyChanged(ev.CanSave);
+                OnPropertyChanged(PropertyNames.CanSave);
             }
         }
 
@@ -270,7 +270,7 @@ namespace MireRa.DrawingBoard.Core.PageManager
                 }
                 // This is raised even when the same collection is assigned again, so bound lists
                 // can be made to refresh.
-                this.OnPropertyChanged(ev.BoardList);
+                this.OnPropertyChanged(PropertyNames.BoardList);
             }
         }
         /// <summary>
@@ -291,7 +291,7 @@ namespace MireRa.DrawingBoard.Core.PageManager
                 }
                 // This is raised even when the same collection is assigned again, as with
                 // BoardList.
-                this.OnPropertyChanged(ev.NodeList);
+                this.OnPropertyChanged(PropertyNames.NodeList);
             }
         }
 
@@ -310,7 +310,7 @@ namespace MireRa.DrawingBoard.Core.PageManager
                     return;
                 }
                 this._slideType = value;
-                this.OnPropertyChanged(ev.SlideType);
+                this.OnPropertyChanged(PropertyNames.SlideType);
             }
         }
 
@@ -481,8 +481,8 @@ namespace MireRa.DrawingBoard.Core.PageManager
                     _workingPath = value;
                     // AutoSavePath is announced with WorkingPath so bound views reread both
                     // folders together.
-                    OnPropertyChanged(ev.AutoSavePath);
-                    OnPropertyChanged(ev.WorkingPath);
+                    OnPropertyChanged(PropertyNames.AutoSavePath);
+                    OnPropertyChanged(PropertyNames.WorkingPath);
                 }
            }
         }public string RootPath
@@ -495,7 +495,7 @@ namespace MireRa.DrawingBoard.Core.PageManager
             {
                 if (_rootPath != value)
                 {
-                    _rootPath = value; OnPropertyChanged(ev.RootPath);
+                    _rootPath = value; OnPropertyChanged(PropertyNames.RootPath);
                 }
             }
         }
@@ -684,9 +684,9 @@ namespace MireRa.DrawingBoard.Core.PageManager
                 _courseID = value;
                 // The working and autosave defaults are both built from the ID, so every new ID
                 // announces them as well.
-                OnPropertyChanged(ev.WorkingPath);
-                OnPropertyChanged(ev.AutoSavePath);
-                OnPropertyChanged(ev.CourseID);
+                OnPropertyChanged(PropertyNames.WorkingPath);
+                OnPropertyChanged(PropertyNames.AutoSavePath);
+                OnPropertyChanged(PropertyNames.CourseID);
             }
         }
         /// <summary>
@@ -708,7 +708,7 @@ namespace MireRa.DrawingBoard.Core.PageManager
                     return;
                 }
                 _autoSavePath = value;
-                OnPropertyChanged(ev.AutoSavePath);
+                OnPropertyChanged(PropertyNames.AutoSavePath);
             }
         }
 

@@ -92,13 +92,13 @@ namespace MireRa.DrawingBoard.Model.NetAPIModel
         private string firstpageurl;
 
         /// <summary>
-        /// The field hq backs the GradeVersionChapter property; change notification uses the name
-        /// from ev, not the field name.
+        /// The field gradeVersionChapter backs the GradeVersionChapter property; change notification uses the name
+        /// from PropertyNames, not the field name.
         /// </summary>
-        private string hq;
+        private string gradeVersionChapter;
         /// <summary>
         /// Each setter returns early on an equal value and raises OnPropertyChanged with a name
-        /// taken from ev. That name must match the property name, or bindings will not refresh.
+        /// taken from PropertyNames. That name must match the property name, or bindings will not refresh.
         /// </summary>
         public int Count
         {
@@ -108,7 +108,7 @@ namespace MireRa.DrawingBoard.Model.NetAPIModel
                 if (count == value)
                     return;
                 count = value;
-                OnPropertyChanged(ev.Count);
+                OnPropertyChanged(PropertyNames.Count);
             }
         }
 
@@ -120,7 +120,7 @@ namespace MireRa.DrawingBoard.Model.NetAPIModel
                 if (currentpage == value)
                     return;
                 currentpage = value;
-                OnPropertyChanged(ev.Currentpage);
+                OnPropertyChanged(PropertyNames.Currentpage);
             }
         }
 
@@ -132,7 +132,7 @@ namespace MireRa.DrawingBoard.Model.NetAPIModel
                 if (pagesize == value)
                     return;
                 pagesize = value;
-                OnPropertyChanged(ev.PageSize);
+                OnPropertyChanged(PropertyNames.PageSize);
             }
         }
 
@@ -146,7 +146,7 @@ namespace MireRa.DrawingBoard.Model.NetAPIModel
                 if (string.Equals(coursewareid, value, StringComparison.Ordinal))
                     return;
                 coursewareid = value;
-                OnPropertyChanged(ev.CoursewareId);
+                OnPropertyChanged(PropertyNames.CoursewareId);
             }
         }
 
@@ -158,7 +158,7 @@ namespace MireRa.DrawingBoard.Model.NetAPIModel
                 if (string.Equals(coursewarename, value, StringComparison.Ordinal))
                     return;
                 coursewarename = value;
-                OnPropertyChanged(ev.CoursewareName);
+                OnPropertyChanged(PropertyNames.CoursewareName);
             }
         }
 
@@ -170,7 +170,7 @@ namespace MireRa.DrawingBoard.Model.NetAPIModel
                 if (string.Equals(src_source, value, StringComparison.Ordinal))
                     return;
                 src_source = value;
-                OnPropertyChanged(ev.SrcSource);
+                OnPropertyChanged(PropertyNames.SrcSource);
             }
         }
 
@@ -184,7 +184,7 @@ namespace MireRa.DrawingBoard.Model.NetAPIModel
                 if (DateTime.Equals(updatedate, value))
                     return;
                 updatedate = value;
-                OnPropertyChanged(ev.UpdateDate);
+                OnPropertyChanged(PropertyNames.UpdateDate);
             }
         }
 
@@ -196,7 +196,7 @@ namespace MireRa.DrawingBoard.Model.NetAPIModel
                 if (string.Equals(file_size, value, StringComparison.Ordinal))
                     return;
                 file_size = value;
-                OnPropertyChanged(ev.FileSize);
+                OnPropertyChanged(PropertyNames.FileSize);
             }
         }
 
@@ -215,7 +215,7 @@ namespace MireRa.DrawingBoard.Model.NetAPIModel
                 if (file_sizevalue == value)
                     return;
                 file_sizevalue = value;
-                OnPropertyChanged(ev.FileSizeValue);
+                OnPropertyChanged(PropertyNames.FileSizeValue);
             }
         }
 
@@ -227,7 +227,7 @@ namespace MireRa.DrawingBoard.Model.NetAPIModel
                 if (string.Equals(coursewaredescribe, value, StringComparison.Ordinal))
                     return;
                 coursewaredescribe = value;
-                OnPropertyChanged(ev.CoursewareDescribe);
+                OnPropertyChanged(PropertyNames.CoursewareDescribe);
             }
         }
         /// <summary>
@@ -241,7 +241,7 @@ namespace MireRa.DrawingBoard.Model.NetAPIModel
                 if (string.Equals(viewnumber,value, StringComparison.Ordinal))
                     return;
                 viewnumber = value;
-                OnPropertyChanged(ev.ViewNumber);
+                OnPropertyChanged(PropertyNames.ViewNumber);
             }
         }
         /// <summary>
@@ -255,7 +255,7 @@ namespace MireRa.DrawingBoard.Model.NetAPIModel
                 if (string.Equals(downloadnumber,value, StringComparison.Ordinal))
                     return;
                 downloadnumber = value;
-                OnPropertyChanged(ev.DownloadNumber);
+                OnPropertyChanged(PropertyNames.DownloadNumber);
             }
         }
         /// <summary>
@@ -269,7 +269,7 @@ namespace MireRa.DrawingBoard.Model.NetAPIModel
                 if (string.Equals(course_ware_author,value, StringComparison.Ordinal))
                     return;
                 course_ware_author = value;
-                OnPropertyChanged(ev.AuthorName);
+                OnPropertyChanged(PropertyNames.AuthorName);
             }
         }
         public string SrcFilePath
@@ -280,7 +280,7 @@ namespace MireRa.DrawingBoard.Model.NetAPIModel
                 if (string.Equals(src_file_path,value, StringComparison.Ordinal))
                     return;
                 src_file_path = value;
-                OnPropertyChanged(ev.SrcFilePath);
+                OnPropertyChanged(PropertyNames.SrcFilePath);
             }
         }
         public string FirstPageUrl
@@ -291,19 +291,19 @@ namespace MireRa.DrawingBoard.Model.NetAPIModel
                 if (string.Equals(firstpageurl,value, StringComparison.Ordinal))
                     return;
                 firstpageurl = value;
-                OnPropertyChanged(ev.FirstPageUrl);
+                OnPropertyChanged(PropertyNames.FirstPageUrl);
             }
         }
 
         public string GradeVersionChapter
         {
-            get { return hq; }
+            get { return gradeVersionChapter; }
             set
             {
-                if (string.Equals(hq, value, StringComparison.Ordinal))
+                if (string.Equals(gradeVersionChapter, value, StringComparison.Ordinal))
                     return;
-                hq = value;
-                OnPropertyChanged(ev.GradeVersionChapter);
+                gradeVersionChapter = value;
+                OnPropertyChanged(PropertyNames.GradeVersionChapter);
             }
         }
     }

@@ -117,7 +117,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls.ViewModel {
                 _isFullScreenTip = value;
                 // The private setter is reached only from IsFullScreen, so the tip cannot drift
                 // from the state.
-                OnPropertyChanged(ev.IsFullScreenTip);
+                OnPropertyChanged(PropertyNames.IsFullScreenTip);
             }
         }
 
@@ -145,7 +145,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls.ViewModel {
                     return;
                 }
                 _normalScreenHeight = value;
-                OnPropertyChanged(ev.NormalScreenHeight);
+                OnPropertyChanged(PropertyNames.NormalScreenHeight);
             }
         }
 
@@ -159,7 +159,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls.ViewModel {
                     return;
                 }
                 _normalScreenWidth = value;
-                OnPropertyChanged(ev.NormalScreenWidth);
+                OnPropertyChanged(PropertyNames.NormalScreenWidth);
             }
         }
 
@@ -173,7 +173,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls.ViewModel {
                     return;
                 }
                 _normalScreenLocationX = value;
-                OnPropertyChanged(ev.NormalScreenLocationX);
+                OnPropertyChanged(PropertyNames.NormalScreenLocationX);
             }
         }
 
@@ -187,7 +187,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls.ViewModel {
                     return;
                 }
                 _normalScreenLocationY = value;
-                OnPropertyChanged(ev.NormalScreenLocationY);
+                OnPropertyChanged(PropertyNames.NormalScreenLocationY);
             }
         }
 
@@ -202,7 +202,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls.ViewModel {
                     return;
                 }
                 _fileModel = value;
-                OnPropertyChanged(ev.FileModel);
+                OnPropertyChanged(PropertyNames.FileModel);
             }
         }
 
@@ -216,7 +216,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls.ViewModel {
                     return;
                 }
                 _normalScreenParent = value;
-                OnPropertyChanged(ev.NormalScreenParent);
+                OnPropertyChanged(PropertyNames.NormalScreenParent);
             }
         }
 
@@ -230,7 +230,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls.ViewModel {
                     return;
                 }
                 _isMaxScreenForNormal = value;
-                OnPropertyChanged(ev.IsMaxScreenForNormal);
+                OnPropertyChanged(PropertyNames.IsMaxScreenForNormal);
             }
         }
 
@@ -258,7 +258,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls.ViewModel {
                     return;
                 }
                 _fullScreenCommand = value;
-                OnPropertyChanged(ev.FullScreenCommand);
+                OnPropertyChanged(PropertyNames.FullScreenCommand);
             }
         }
 
@@ -272,7 +272,7 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls.ViewModel {
                     return;
                 }
                 _exitFullScreenCommand = value;
-                OnPropertyChanged(ev.ExitFullScreenCommand);
+                OnPropertyChanged(PropertyNames.ExitFullScreenCommand);
             }
         }
 

@@ -3,7 +3,7 @@ namespace MireRa.DrawingBoard
     /// <summary>
     /// Property names raised by the models of this library (each constant is its own name).
     /// </summary>
-    internal static class ev
+    internal static class PropertyNames
     {
         public const string AuthorName = "AuthorName";
         public const string AutoSavePath = "AutoSavePath";
