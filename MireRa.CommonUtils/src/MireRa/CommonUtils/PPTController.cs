@@ -38,7 +38,7 @@ namespace MireRa.CommonUtils
         public System.Threading.Timer Timer;
         public System.Action<string> ac;
         public List<string> list_ppt = new List<string>();
-        private object ob = new object();
+        private object syncRoot = new object();
         #region Office,WPS模式
         public PowerPoint.Application _pptApplication;//当前放映ppt
         public DispatcherTimer _hideMouseTimer;
@@ -115,7 +115,7 @@ namespace MireRa.CommonUtils
                       {
                           // The lock stops one tick from overlapping the next while COM calls
                           // hang, since RefreshPPTList and the lists are shared.
-                          lock (ob)
+                          lock (syncRoot)
                           {
                               RefreshPPTList();  //获取PPT进程里所有窗口
                               if (PPTList_Show.Count > 0)
@@ -1150,7 +1150,7 @@ namespace MireRa.CommonUtils
         {
             // Both lists are cleared and rebuilt on each call; any reference taken from them
             // earlier is cleared too.
-            lock (ob)
+            lock (syncRoot)
             {
                 PPTList.Clear();
                 PPTList_Show.Clear();

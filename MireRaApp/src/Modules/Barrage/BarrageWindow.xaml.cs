@@ -754,14 +754,14 @@ namespace MireRa.Modules.Barrage
                 gridLatest.Visibility = System.Windows.Visibility.Collapsed;
             }
             // Within 30 px of the top with the scrollbar shown, the More button's enabled state is
-            // requeried. flag limits this to once per approach and is reset after leaving that
+            // requeried. awayFromTop limits this to once per approach and is reset after leaving that
             // zone.
             if (scrollViewer.VerticalOffset < 30 && scrollViewer.ComputedVerticalScrollBarVisibility == Visibility.Visible)
             {
                 CommandManager.InvalidateRequerySuggested();
-                if (flag)
+                if (awayFromTop)
                 {
-                    flag = false;
+                    awayFromTop = false;
                     // Only an upward scroll into the top zone freezes trimming so older records
                     // can be browsed.
                     if (e.VerticalChange < 0)
@@ -772,12 +772,12 @@ namespace MireRa.Modules.Barrage
             }
             else
             {
-                flag = true;
+                awayFromTop = true;
             }
 
         }
 
-        private bool flag = true;
+        private bool awayFromTop = true;
 
         public bool IsVerticalScrollBarAtButtom(ScrollViewer _scrollViewer)
         {

@@ -35,7 +35,7 @@ namespace MireRa.Modules.StudentManage
         ///当前配对的学生
         private StudentModel CurrentStudent;
         ///弹窗是否弹出(写卡不弹出)
-        private bool bl = true;
+        private bool acceptSwitchNotice = true;
         ///配对线程列表
         private List<Thread> threadList = new List<Thread>();
         private OneKeyPairStudentView()
@@ -104,10 +104,10 @@ namespace MireRa.Modules.StudentManage
                         gridAllSuccess.Visibility = Visibility.Hidden;
                         tblFailCount.Text = "0";
                         gridPartSuccess.Visibility = Visibility.Hidden;
-                        // bl must be true before the restart call, or the guard in
+                        // acceptSwitchNotice must be true before the restart call, or the guard in
                         // viewModel_SwitchStudentNotice would return without starting the first
                         // student again.
-                        bl = true;
+                        acceptSwitchNotice = true;
                         // Marking the old view model as repeated keeps the restart call below from
                         // counting it as a success. Clearing IsSuccess keeps the new thread from
                         // waiting and keeps the card number from being shown.
@@ -137,7 +137,7 @@ namespace MireRa.Modules.StudentManage
                         gridAllSuccess.Visibility = Visibility.Hidden;
                         tblFailCount.Text = "0";
                         gridPartSuccess.Visibility = Visibility.Hidden;
-                        bl = true;
+                        acceptSwitchNotice = true;
                         currentOneKeyPairStudentViewModel.IsExistRepeated = true;
                         currentOneKeyPairStudentViewModel.IsSuccess = false;
                         viewModel_SwitchStudentNotice(null, null);
@@ -187,9 +187,9 @@ namespace MireRa.Modules.StudentManage
         private void viewModel_SwitchStudentNotice(object sender, NotificationEventArgs<string, bool> e)
         {
             //配对写卡专门设置（写卡先把弹窗关闭）
-            if (!bl)
+            if (!acceptSwitchNotice)
             {
-                // bl is false from the moment a success shows its number until the worker thread
+                // acceptSwitchNotice is false from the moment a success shows its number until the worker thread
                 // has waited and set it back to true. Switch notices in that window are dropped.
                 return;
             }
@@ -204,7 +204,7 @@ namespace MireRa.Modules.StudentManage
                 {
                     if (currentOneKeyPairStudentViewModel.IsSuccess)
                     {
-                        bl = false;
+                        acceptSwitchNotice = false;
                         tblCardNumber.Foreground = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#3595d9"));
                         tblCardNumber.Text = currentOneKeyPairStudentViewModel.CardNumber.ToString();
                     }
@@ -213,7 +213,7 @@ namespace MireRa.Modules.StudentManage
                 {
                     if (currentOneKeyPairStudentViewModel.IsSuccess)
                     {
-                        bl = false;
+                        acceptSwitchNotice = false;
                         tblCardNumber.Foreground = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#3595d9"));
                         tblCardNumber.Text = currentOneKeyPairStudentViewModel.PenNumber;
                     }
@@ -280,7 +280,7 @@ namespace MireRa.Modules.StudentManage
                                 }
                                 // This reopens switching once the assigned number has been on
                                 // screen long enough.
-                                bl = true;
+                                acceptSwitchNotice = true;
                             }
                         }
                         CurrentStudent = currentClass.Students[currentStudentIndex];

@@ -19,7 +19,7 @@ namespace MireRa.Modules.Tools
     /// </summary>
     public partial class GroupSelectWindow: TWindow, IWindowControllable, IAlwaysOnTop
     {
-        private List<GroupModel> lg;
+        private List<GroupModel> groupList;
         DispatcherTimer dispatcherTimer;
 
         public GroupSelectWindow()
@@ -32,12 +32,12 @@ namespace MireRa.Modules.Tools
             // The group list is copied once here, so groups added to or removed from the class
             // while this window is open are not shown. The same list is used to reset flags on
             // close.
-            lg = ClassModel.CurrentClass.Groups.ToList();
-            for (int i= 0; i < lg.Count; i++)
+            groupList = ClassModel.CurrentClass.Groups.ToList();
+            for (int i= 0; i < groupList.Count; i++)
             {
                 GroupSelectControl a = new GroupSelectControl();
                 a.Margin = new Thickness(14,10, 0, 0);
-                a.DataContext = lg[i];
+                a.DataContext = groupList[i];
                 WrapPanel.Children.Add(a);
             }
 
@@ -46,7 +46,7 @@ namespace MireRa.Modules.Tools
             // 688). The main border is always 10 px smaller than the window, and the wrap border
             // is 60 px narrower. A count of 0 or more than 12 matches no case, so the XAML sizes
             // stay.
-            switch (lg.Count)
+            switch (groupList.Count)
             {
                 case 1:
                     this.Width = 450;
@@ -266,10 +266,10 @@ namespace MireRa.Modules.Tools
         void GroupSelectWindow_OnClosed(object sender, EventArgs e)
         {
             dispatcherTimer?.Stop();
-            for(int i = 0; i<lg.Count; i++)
+            for(int i = 0; i<groupList.Count; i++)
             {
-                lg[i].IsGSSelecting = false;
-                lg[i].IsGSSelected = false;
+                groupList[i].IsGSSelecting = false;
+                groupList[i].IsGSSelected = false;
             }
         }
     }
