@@ -464,8 +464,7 @@ namespace MireRa.Transports
             {
                 // The assembly name is ignored; the type name is looked up only in the bound
                 // type's assembly, and null comes back if it is not there.
-                var t = Assembly.GetAssembly(type).GetType(typeName);
-                return t;
+                return Assembly.GetAssembly(type).GetType(typeName);
             }
         }
 

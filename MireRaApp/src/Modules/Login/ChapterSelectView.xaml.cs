@@ -166,8 +166,7 @@ namespace MireRa.Modules.Login
             var book = this.cbBook.SelectedItem as TeachingChapter;
             AsyncHelper.DoAsync(() =>
             {
-                var list = UserManager.Instance.GetNoRootTeachingChapterTreeByRoot(book);
-                return list;
+                return UserManager.Instance.GetNoRootTeachingChapterTreeByRoot(book);
             }, (ee) =>
             {
                 this.IsBusy = false;
