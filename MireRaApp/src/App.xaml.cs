@@ -193,7 +193,7 @@ namespace MireRa
             var host = new AppHost();
             host.Register<LauncherWindow, LauncherWindowEx>();
             MireRa.Framework.AppContext.Current = host;
-            // 006's uploads read their settings (IsExistEdgeServ) through the host's "ConfigParam".
+            // MireRa.Transports' uploads read their settings (IsExistEdgeServ) through the host's "ConfigParam".
             host.EventFacade.AddFuncT<string, string>("ConfigParam", AppConfig.GetConfigParam);
             // The handlers are hooked in the constructor so errors raised during OnStartup are
             // already caught.

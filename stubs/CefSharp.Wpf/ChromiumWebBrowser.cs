@@ -1,5 +1,5 @@
 // Stand-in for the Chromium host's WPF browser control (CefSharp.Wpf.ChromiumWebBrowser), with the members
-// 016, 018 and 020 call. No Chromium runs here: the control shows nothing, every navigation ends at once with an
+// MireRaApp, MireRa.CommonUtils and MireRa.DrawingBoard call. No Chromium runs here: the control shows nothing, every navigation ends at once with an
 // empty page (FrameLoadEnd is raised on the control's dispatcher, so callers that wait for a load go on), script
 // is not run, and JavaScript objects registered for a page are never called.
 using System;

@@ -1,6 +1,6 @@
 // Stand-in for the Chromium host's core types (namespace CefSharp), as the program names them: the browser,
-// frame and popup-window interfaces 018's LifeSpanHandler implements and uses, the page-load and script-result
-// types 016 reads, and the runtime start/stop. No Chromium runtime is loaded; nothing here renders or runs script.
+// frame and popup-window interfaces MireRa.CommonUtils's LifeSpanHandler implements and uses, the page-load and script-result
+// types MireRaApp reads, and the runtime start/stop. No Chromium runtime is loaded; nothing here renders or runs script.
 using System;
 using System.Threading.Tasks;
 

@@ -1,5 +1,5 @@
 // Stand-in for the PowerPoint COM object model (Microsoft.Office.Interop.PowerPoint): only the types and
-// members 016 (PPTManage) and 018 (PPTController, PPTPresentationAgent) call. There is no PowerPoint here:
+// members MireRaApp (PPTManage) and MireRa.CommonUtils (PPTController, PPTPresentationAgent) call. There is no PowerPoint here:
 // creating an Application fails with the COMException COM gives for a class that is not registered, so the
 // callers take their "Office not installed" paths. The other types are interfaces nothing implements, and
 // a running PowerPoint found through the ROT does not cast to them, so nothing is ever driven.

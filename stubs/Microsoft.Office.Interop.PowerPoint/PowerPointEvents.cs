@@ -1,4 +1,4 @@
-// Stand-in for the event side of the PowerPoint interop that part 010 (its sink helpers and event providers)
+// Stand-in for the event side of the PowerPoint interop that PowerPoint/ (its sink helpers and event providers)
 // builds on: the source interfaces, their _Event interfaces, the event delegates (with the arguments the sinks
 // forward) and the argument types. No PowerPoint runs here, so no connection point is ever advised; the
 // interfaces carry no members.

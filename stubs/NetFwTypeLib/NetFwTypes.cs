@@ -1,5 +1,5 @@
-// The Windows Firewall COM type library (NetFwTypeLib, netfw.h): the interfaces and enums the callers use (parts 014,
-// 015, 016, 025), as COM interfaces with their Guids. Each interface lists its vtable in netfw.h's order up to the
+// The Windows Firewall COM type library (NetFwTypeLib, netfw.h): the interfaces and enums the callers use (ICPenHost,
+// WindowsServiceHost, MireRaApp, MireRa.SystemManager), as COM interfaces with their Guids. Each interface lists its vtable in netfw.h's order up to the
 // last member a caller uses; the slots before it that nobody calls are declared only to keep that order.
 using System.Collections;
 using System.Runtime.InteropServices;

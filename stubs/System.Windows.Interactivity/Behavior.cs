@@ -1,5 +1,5 @@
 // Small replacement for the Blend SDK's System.Windows.Interactivity behaviours: Behavior<T> with AssociatedObject,
-// OnAttached and OnDetaching, which the program's behaviours (001, 016, 018, 020) derive from. No XAML or code in
+// OnAttached and OnDetaching, which the program's behaviours (Common.Controls, MireRaApp, MireRa.CommonUtils, MireRa.DrawingBoard) derive from. No XAML or code in
 // the program attaches a behaviour through Interaction.GetBehaviors, so that collection is not provided;
 // Attach/Detach run the hooks.
 namespace System.Windows.Interactivity

@@ -1,5 +1,5 @@
-// Stand-in for the pen device SDK used by part 011 (PenNotebookSync, UsbHid, TELVIRO.Library): the types
-// it names, as plain types. Part 011's bodies are empty, so no member of them is called.
+// Stand-in for the pen device SDK used by TELVIRO.Library (in PenNotebookSync, UsbHid and TELVIRO/Library): the types
+// it names, as plain types. TELVIRO.Library's bodies are empty, so no member of them is called.
 namespace TELVIRO.Components
 {
     public class DigitalPen

@@ -1,6 +1,6 @@
 // Small replacement for Extended.Wpf.Toolkit's BusyIndicator: a ContentControl that lays a translucent
 // "busy" layer with BusyContent over its content while IsBusy is true. The program derives TBusyIndicator
-// (parts 001 and 016) from it and binds IsBusy two-way.
+// (Common.Controls and MireRaApp) from it and binds IsBusy two-way.
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;

@@ -1,5 +1,5 @@
 // Small replacement for Extended.Wpf.Toolkit's WatermarkTextBox. The program only derives TWatermarkTextBox
-// (parts 001 and 016) from it and sets no watermark anywhere, so it is a plain TextBox here.
+// (Common.Controls and MireRaApp) from it and sets no watermark anywhere, so it is a plain TextBox here.
 using System.Windows.Controls;
 
 namespace Xceed.Wpf.Toolkit

@@ -16,7 +16,7 @@ using Xunit;
 namespace MireRa.Tests
 {
     /// <summary>
-    /// Part 017 (MireRa.ClassManager): the roster models, the group split, the local cache and the
+    /// MireRa.ClassManager: the roster models, the group split, the local cache and the
     /// real-class roster request. Loading classes through StudentManger needs a WPF Application
     /// (it hands the teacher to the dispatcher), so it is not run here.
     /// </summary>

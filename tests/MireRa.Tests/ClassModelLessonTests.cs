@@ -4,7 +4,7 @@ using Xunit;
 namespace MireRa.Tests
 {
     /// <summary>
-    /// Part 017's ClassModel as the main program's lesson class: the roll call by answer card.
+    /// MireRa.ClassManager's ClassModel as the main program's lesson class: the roll call by answer card.
     /// </summary>
     public class ClassModelLessonTests
     {

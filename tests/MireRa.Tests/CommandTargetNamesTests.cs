@@ -5,7 +5,7 @@ using Xunit;
 namespace MireRa.Tests
 {
     /// <summary>
-    /// The main program's target names (002 aliases) against the commands' targeting rule.
+    /// The main program's target names (BelraTro.MireRa.Communication.Data aliases) against the commands' targeting rule.
     /// </summary>
     public class CommandTargetNamesTests
     {

@@ -21,7 +21,7 @@ namespace MireRa.Tests
             Directory.CreateDirectory(dir);
             SqlLiteHelper.DBPath = Path.Combine(dir, "MyResource.db");
 
-            // As 016 does: the storage root of the user, then a downloaded courseware saved and looked up.
+            // As MireRaApp does: the storage root of the user, then a downloaded courseware saved and looked up.
             MyCoursewareManager.UpdateResPath("u1", "Teacher", dir);
             string path = MyCoursewareManager.SaveRes(new MyCoursewareEx
             {

@@ -7,7 +7,7 @@ using Xunit;
 namespace MireRa.Tests
 {
     /// <summary>
-    /// The drawing board (020) is WPF through and through; what runs without PresentationCore is
+    /// The drawing board (MireRa.DrawingBoard) is WPF through and through; what runs without PresentationCore is
     /// the file factory's handling of .tir packages (unpack, then ask the package what it is) and
     /// its video-by-extension rule.
     /// </summary>
