@@ -36,7 +36,7 @@ namespace MireRa.CommonUtils
         private const int SC_MINIMIZE = 0xF020;
         private const int WM_SYSCOMMAND = 0x0112;
         public System.Threading.Timer Timer;
-        public System.Action<string> ac;
+        public System.Action<string> presentationShown;
         public List<string> list_ppt = new List<string>();
         private object syncRoot = new object();
         #region Office,WPS模式
@@ -109,7 +109,7 @@ namespace MireRa.CommonUtils
                 if (Timer == null)
                 {
                     // Starts at once and repeats every 30 s. Each file being shown is reported to
-                    // ac once per lifetime of list_ppt, and only if it exists on disk, so unsaved
+                    // presentationShown once per lifetime of list_ppt, and only if it exists on disk, so unsaved
                     // or network presentations without a local file are never reported.
                     Timer = new System.Threading.Timer(o =>
                       {
@@ -143,10 +143,10 @@ namespace MireRa.CommonUtils
                                                       string fullname = ppt_show.SlideShowWindows[i + 1].Presentation.FullName;
                                                       if (!list_ppt.Contains(fullname) && File.Exists(fullname))
                                                       {
-                                                          // ac is called before the name is recorded; if ac
+                                                          // presentationShown is called before the name is recorded; if presentationShown
                                                           // throws, the tick is abandoned and the same file is
                                                           // reported again on the next tick.
-                                                          ac(fullname);
+                                                          presentationShown(fullname);
                                                           list_ppt.Add(fullname);
                                                       }
                                                   }
@@ -178,7 +178,7 @@ namespace MireRa.CommonUtils
                                                   string fullname = ppt_wps.SlideShowWindows[i + 1].Presentation.FullName;
                                                   if (!list_ppt.Contains(fullname) && File.Exists(fullname))
                                                   {
-                                                      ac(fullname);
+                                                      presentationShown(fullname);
                                                       list_ppt.Add(fullname);
                                                   }
                                               }
@@ -219,7 +219,7 @@ namespace MireRa.CommonUtils
                 Timer.Dispose();
                 Timer = null;
             }
-            ac = null;
+            presentationShown = null;
         }
         /// <summary>
         /// Returns the full path of every presentation being shown in Office or WPS, without
