@@ -245,8 +245,7 @@ namespace MireRa.Transports
         /// </summary>
         public static byte[] ObjectToByte(object obj)
         {
-            // UBinder pins type resolution to the assembly of the given type, so only type names
-            // found there can be read back.
+            // UBinder reads back only the types an object of the given type is made of.
             System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
             MemoryStream ms = new MemoryStream();
             formatter.Binder = new UBinder(obj.GetType());
@@ -454,17 +453,19 @@ namespace MireRa.Transports
         public class UBinder : System.Runtime.Serialization.SerializationBinder
         {
             Type type;
+            MireRa.CommonUtils.SerializableHelper.UBinder expected;
 
             public UBinder(Type t)
             {
                 type = t;
+                expected = new MireRa.CommonUtils.SerializableHelper.UBinder(t);
             }
 
             public override Type BindToType(string assemblyName, string typeName)
             {
-                // The assembly name is ignored; the type name is looked up only in the bound
-                // type's assembly, and null comes back if it is not there.
-                return Assembly.GetAssembly(type).GetType(typeName);
+                // The type name is looked up in the bound type's assembly, then in the named one,
+                // and a type that an object of the bound type is not made of is refused.
+                return expected.BindToType(assemblyName, typeName);
             }
         }
 

@@ -121,6 +121,7 @@ namespace MireRa.Tests
                 File.Delete(file);
             }
             Assert.Null(SerializableHelper.LoadBinaryFile<Sample>(file, true));
+            Assert.Throws<System.Runtime.Serialization.SerializationException>(() => SerializableHelper.ByteToObject<Sample>(SerializableHelper.ObjectToByte(new List<string> { value.Name })));
             Assert.Equal(value.Numbers, SerializableHelper.Deserialize<Sample>(SerializableHelper.Serialize(value)).Numbers);
         }
 

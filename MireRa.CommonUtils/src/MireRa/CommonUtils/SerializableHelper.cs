@@ -2,6 +2,7 @@ namespace MireRa.CommonUtils
 {
     using Newtonsoft.Json;
     using System;
+    using System.Collections.Generic;
     using System.IO;
     using System.IO.Compression;
     using System.Reflection;
@@ -368,13 +369,33 @@ namespace MireRa.CommonUtils
         public class UBinder : SerializationBinder
         {
             private Type type;
+            private HashSet<Type> expected = new HashSet<Type>();
             public UBinder(Type t)
             {
                 type = t;
+                Expect(t);
+            }
+            // A saved object of the bound type holds the types its serialized fields are declared with,
+            // their element and generic argument types, and theirs in turn.
+            private void Expect(Type t)
+            {
+                if (t == null || !expected.Add(t))
+                    return;
+                Expect(t.GetElementType());
+                foreach (Type argument in t.GetGenericArguments())
+                    Expect(argument);
+                for (Type declaring = t; declaring != null; declaring = declaring.BaseType)
+                    foreach (FieldInfo field in declaring.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!field.IsNotSerialized)
+                            Expect(field.FieldType);
             }
             public override Type BindToType(string assemblyName, string typeName)
             {
-                return Assembly.GetAssembly(type).GetType(typeName);
+                // Any other type named in the data is refused, not left to the formatter's own lookup.
+                Type found = Assembly.GetAssembly(type).GetType(typeName) ?? Type.GetType(typeName + ", " + assemblyName);
+                if (found == null || !expected.Contains(found))
+                    throw new SerializationException("Unexpected type " + typeName);
+                return found;
             }
         }
 
