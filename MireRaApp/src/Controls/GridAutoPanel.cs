@@ -55,9 +55,9 @@ namespace MireRa.Controls
 
                         rect2.X += w2;
                     }
-                }
 
-                index++;
+                    index++;
+                }
             }
 
             return new Size(countPageWidth, PageHeight);
