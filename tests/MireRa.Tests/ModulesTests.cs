@@ -14,7 +14,8 @@ namespace MireRa.Tests
 {
     /// <summary>
     /// The main program's module logic that has no WPF fields: the agent the local exercise pages talk
-    /// to, the score bands of HTML exercise results, and the courseware download hand-off.
+    /// to, the score bands of HTML exercise results, the marked state of a homework answer, and the
+    /// courseware download hand-off.
     /// </summary>
     public class ModulesTests
     {
@@ -90,6 +91,20 @@ namespace MireRa.Tests
             var link = new MireRa.Modules.FuncMenu.InnerResultView.LinkTypeControlVM { CurrentTestAnswerResult = null };
             link.CurrentTestAnswerResult = new System.Collections.Generic.List<TestAnswerResult>();
             Assert.NotNull(link.CurrentTestAnswerResult);
+        }
+
+        [Theory]
+        [InlineData("[]", 0, true)]
+        [InlineData("[]", 1, false)]
+        [InlineData("[{}]", 1, true)]
+        [InlineData("[{}]", 2, false)]
+        public void GuidanceStudent_MarkValueIsReadByWhetherTheAnswerHasAttachments(string files, int mark, bool marked)
+        {
+            // As HomeworkService reads a guidance detail: mark means marked as 1 with attachments, as 0 without.
+            Type type = typeof(TestAnswerResult).Assembly.GetType("MireRa.Models.Homework.GuidanceDetailStudent");
+            object student = Newtonsoft.Json.JsonConvert.DeserializeObject(
+                "{\"userId\":\"s1\",\"answerList\":[{\"userName\":\"Li\",\"mark\":" + mark + ",\"fileList\":" + files + "}]}", type);
+            Assert.Equal(marked, type.GetProperty("IsMarked").GetValue(student));
         }
 
         [Fact]

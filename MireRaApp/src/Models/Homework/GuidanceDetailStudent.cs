@@ -37,9 +37,9 @@ namespace MireRa.Models.Homework
             if (answers.Count > 0)
             {
                 Name = answers[0].StudentName;
-                // True when any answer has a mark value of exactly 1. Having at least one answer
-                // is what sets IsAnswered.
-                IsMarked = answers.Count(answer => answer.IsMarked == 1) > 0;
+                // True when any answer is marked: mark 1 for an answer with attachments, 0 for one
+                // without. Having at least one answer is what sets IsAnswered.
+                IsMarked = answers.Count(answer => answer.IsMarked == (answer.Attachments.Count > 0 ? 1 : 0)) > 0;
                 IsAnswered = true;
             }
         }
