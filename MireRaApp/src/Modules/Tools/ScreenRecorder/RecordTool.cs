@@ -47,7 +47,7 @@ namespace MireRa.Modules.Tools.ScreenRecorder
                 mediaPlayer = new MediaPlayer();
                 try
                 {
-                    mediaPlayer.Open(new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "extra.mp3"), UriKind.Relative));
+                    mediaPlayer.Open(new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "extra.mp3"), UriKind.Absolute));
                 }
                 catch (Exception ex1)
                 {
