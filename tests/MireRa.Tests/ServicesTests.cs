@@ -190,6 +190,35 @@ namespace MireRa.Tests
             }
         }
 
+        /// <summary>Holds the first report long enough for a small loopback download to finish.</summary>
+        private sealed class FirstReportHeld : IProgress<int>
+        {
+            private int calls;
+
+            public void Report(int value)
+            {
+                if (System.Threading.Interlocked.Increment(ref calls) == 1)
+                    System.Threading.Thread.Sleep(1000);
+            }
+        }
+
+        [Fact]
+        public void ResourceDownload_ReturnsWhenTheFileFinishesBeforeTheWait()
+        {
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".json");
+            using (var server = new JsonServer("{}"))
+            {
+                var resource = new MireRa.Model.ResourceModel { ResDownloadUrl = server.Url + "res" };
+                var item = new MireRa.Services.ResourceAgent.DownloadItem(resource, path, System.Threading.CancellationToken.None, new FirstReportHeld());
+                var download = System.Threading.Tasks.Task.Run(() => item.Download(resource));
+                Assert.True(download.Wait(10000));
+                Assert.True(download.Result);
+                Assert.Equal("{}", System.IO.File.ReadAllText(path));
+                item.Dispose();
+                System.IO.File.Delete(path);
+            }
+        }
+
         [Fact]
         public void EdgeServer_RequestFallsBackToTheCloudWhenTheEdgeServerIsDown()
         {

@@ -111,11 +111,13 @@ namespace MireRa.Services
                 client.DownloadFileCompleted += client_DownloadFileCompleted;
                 // The URL is read again from the resource on each attempt.
                 url = resource.ResDownloadUrl;
+                // Cleared before the start, so a download that finishes at once still leaves the
+                // event set for WaitOne.
+                finishEvent.Reset();
                 client.DownloadFileAsync(new Uri(url), filePath);
                 if (progress != null) {
                     progress.Report(0);
                 }
-                finishEvent.Reset();
                 // Blocks until DownloadFileCompleted sets the event.
                 finishEvent.WaitOne();
 
