@@ -334,7 +334,7 @@ namespace MireRa.NetTask
             }
             else if (this.BlockDataSendMode == BlockDataSendMode.SerialMode)
             {
-                dataList.Add(this.sendDataBuffer.ReadNextSegmentInWhole());
+                dataList.Add(this.sendDataBuffer.ReadNextSegmentInWhole(pauseSendBlockIdList));
             }
 
             if (this.multicastClient != null)
