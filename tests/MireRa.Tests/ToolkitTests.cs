@@ -112,6 +112,21 @@ namespace MireRa.Tests
         }
 
         [Fact]
+        public void DirectoryCopy_AFailedCopyReachesTheCaller()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "dircopy-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(root, "src", "sub"));
+            Directory.CreateDirectory(Path.Combine(root, "dst"));
+            // A file in the target with the subfolder's name makes the subfolder copy fail.
+            File.WriteAllText(Path.Combine(root, "dst", "sub"), "x");
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => DirectoryHelper.DirectoryCopy(Path.Combine(root, "src"), Path.Combine(root, "dst")));
+            }
+            finally { Directory.Delete(root, true); }
+        }
+
+        [Fact]
         public void Pipe_OversizedBodyIsSkippedAndFramingStaysAligned()
         {
             string name = "toolkit_" + Guid.NewGuid().ToString("N");

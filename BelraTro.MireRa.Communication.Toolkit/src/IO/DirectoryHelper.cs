@@ -20,8 +20,8 @@ namespace BelraTro.MireRa.Communication.Toolkit.IO
         }
         private static void DirectoryCopy_Internal(DirectoryInfo srcBaseDirInfo, DirectoryInfo dstBaseDirInfo)
         {
-            // Any exception stops this level without reaching the caller, and entries already
-            // copied stay in place.
+            // Any exception stops the copy and reaches the caller; entries already copied stay in
+            // place.
             try
             {
                 if (!dstBaseDirInfo.Exists)
@@ -54,6 +54,7 @@ namespace BelraTro.MireRa.Communication.Toolkit.IO
             }
             catch
             {
+                throw;
             }
         }
 
