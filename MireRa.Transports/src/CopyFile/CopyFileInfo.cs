@@ -12,8 +12,8 @@ namespace MireRa.Transports.CopyFile
     /// </summary>
     public class CopyFileInfo
     {
-        private int totalSize = 0;
-        private int position = 0;
+        private long totalSize = 0;
+        private long position = 0;
         private const int BUFFER_SIZE = 1024 * 4;
         private byte[] buffer;
         private Stream stream;
@@ -45,8 +45,7 @@ namespace MireRa.Transports.CopyFile
             CopyThead = new Thread(() =>
             {
                 FileStream fs = new FileStream(sourcePath, FileMode.Open, FileAccess.Read);  //总长度
-                // Cast to int, so sources over int.MaxValue bytes are not supported.
-                totalSize = (int)fs.Length;
+                totalSize = fs.Length;
                 stream = fs;
                 // The destination is opened in Append mode per chunk, so any old file must go
                 // first or the copy would be added after it.
@@ -64,7 +63,7 @@ namespace MireRa.Transports.CopyFile
                 else
                 {
                     buffer = new byte[totalSize];
-                    stream.BeginRead(buffer, 0, totalSize, AsyncCopyFile, null);
+                    stream.BeginRead(buffer, 0, buffer.Length, AsyncCopyFile, null);
                 }
             });
             CopyThead.IsBackground = true;
@@ -106,7 +105,7 @@ namespace MireRa.Transports.CopyFile
             {
                 lock (stream)
                 {
-                    int diffVal = totalSize - position;  //剩余的字节数
+                    long diffVal = totalSize - position;  //剩余的字节数
                     if (diffVal < BUFFER_SIZE) //当剩余字节少于BUFFER_SIZE时需要重新设置缓存长度
                     {
                         // Shrinks the last read, e.g. 10000 bytes: 4096, 4096, then 1808.
