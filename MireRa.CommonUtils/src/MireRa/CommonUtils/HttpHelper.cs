@@ -7,6 +7,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Net;
 using System.Text;
+using System.Threading;
 
 namespace MireRa.CommonUtils
 {
@@ -98,8 +99,8 @@ namespace MireRa.CommonUtils
             request.ContentLength = Encoding.UTF8.GetByteCount(postStr);
             try
             {
-                // The Timeout set above governs synchronous calls; it does not stop these
-                // Begin/End calls.
+                // The Timeout set above governs synchronous calls only, so the wait for the
+                // response is bounded below by aborting the request.
                 request.BeginGetRequestStream(ar1 =>
                 {
                     try
@@ -110,7 +111,7 @@ namespace MireRa.CommonUtils
                             myRequestStream.Write(requestBytes, 0, requestBytes.Length);
                             myRequestStream.Close();
                         }
-                        request.BeginGetResponse(ar2 =>
+                        IAsyncResult responseResult = request.BeginGetResponse(ar2 =>
                         {
                             try
                             {
@@ -137,6 +138,11 @@ namespace MireRa.CommonUtils
                             }
                         },
                         request);
+                        if (timeout > 0)
+                        {
+                            // Aborting makes EndGetResponse throw, so func gets that failure.
+                            ThreadPool.RegisterWaitForSingleObject(responseResult.AsyncWaitHandle, (state, timedOut) => { if (timedOut) request.Abort(); }, null, timeout, true);
+                        }
                     }
                     catch (Exception ex)
                     {
@@ -171,7 +177,7 @@ namespace MireRa.CommonUtils
             }
             // This call is outside any try, so an exception raised while starting the request
             // reaches the caller instead of func.
-            request.BeginGetResponse(ar =>
+            IAsyncResult responseResult = request.BeginGetResponse(ar =>
             {
                 try
                 {
@@ -198,6 +204,12 @@ namespace MireRa.CommonUtils
                 }
             },
             request);
+            if (timeout > 0)
+            {
+                // Timeout does not stop BeginGetResponse; aborting makes EndGetResponse throw, so
+                // func gets that failure.
+                ThreadPool.RegisterWaitForSingleObject(responseResult.AsyncWaitHandle, (state, timedOut) => { if (timedOut) request.Abort(); }, null, timeout, true);
+            }
         }
 
         /// <summary>
