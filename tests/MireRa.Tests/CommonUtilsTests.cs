@@ -203,5 +203,14 @@ namespace MireRa.Tests
             }
             return result.ToString();
         }
+
+        // A server error reply carries a code and a description: Message is the description, ErrorCode the code.
+        [Fact]
+        public void NetResultExceptionMessageIsTheServersDescription()
+        {
+            var ex = new NetResultException("{\"result\":\"000002\",\"resultDesc\":\"参数错误\"}");
+            Assert.Equal("参数错误", ex.Message);
+            Assert.Equal(2, ex.ErrorCode);
+        }
     }
 }

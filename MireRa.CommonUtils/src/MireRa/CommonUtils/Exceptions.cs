@@ -72,12 +72,11 @@ namespace MireRa.CommonUtils {
 			get {
 				if (result != null) {
 					try {
-						// A missing "result" key returns null, so ToString throws and the catch
-						// falls back to "resultDesc". When both keys exist, the code wins over the
-						// description.
-						return result.GetValue("result").ToString();
-					} catch {
+						// A missing "resultDesc" key returns null, so ToString throws and the catch
+						// falls back to the code in "result". ErrorCode gives the code either way.
 						return result.GetValue("resultDesc").ToString();
+					} catch {
+						return result.GetValue("result").ToString();
 					}
 				} else
 					return message;
