@@ -57,13 +57,13 @@ namespace StatisticsTool
                 {
                     try
                     {
-                        // Returns the "result" value itself. "resultDesc" is read only when this
+                        // Returns the "resultDesc" value. "result" is read only when this
                         // throws, and its own absence then escapes the getter.
-                        return this.result.GetValue("result").ToString();
+                        return this.result.GetValue("resultDesc").ToString();
                     }
                     catch
                     {
-                        return this.result.GetValue("resultDesc").ToString();
+                        return this.result.GetValue("result").ToString();
                     }
                 }
                 else
