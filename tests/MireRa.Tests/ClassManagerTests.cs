@@ -1,11 +1,15 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Threading;
 using System.Xml.Linq;
 using MireRa.ClassManager.Locators;
 using MireRa.ClassManager.Model;
@@ -263,6 +267,50 @@ namespace MireRa.Tests
             vm.Dispose();
 
             Assert.Equal(new[] { "s0", "s1", "s2" }, classItem.Students.Select(s => s.Id));
+        }
+
+        // A worker adding students while the UI thread handles the queued Reset must not change the list it reads.
+        [Fact]
+        public void Students_AddedOffTheUiThreadWaitForTheQueuedResetToBeRead()
+        {
+            var classItem = NewClass(10);
+            var created = new TaskCompletionSource<SlowReader>();
+            // The thread's dispatcher is made first: Mono's DispatcherObject only takes one that exists.
+            var ui = new Thread(() => { Dispatcher.CurrentDispatcher.VerifyAccess(); created.SetResult(new SlowReader()); Dispatcher.Run(); });
+            ui.Start();
+            SlowReader reader = created.Task.Result;
+            classItem.Students.CollectionChanged += reader.OnChanged;
+
+            classItem.Students.Add(new StudentModel { Id = "s10" });
+            Assert.True(reader.Reading.Wait(5000));
+            classItem.Students.Add(new StudentModel { Id = "s11" });
+            reader.Dispatcher.BeginInvoke(DispatcherPriority.Background, (Action)(() => reader.Dispatcher.InvokeShutdown()));
+            Assert.True(ui.Join(10000));
+
+            Assert.Null(reader.Error);
+        }
+
+        // A WPF handler on its own dispatcher thread that reads the whole list slowly.
+        private class SlowReader : DispatcherObject
+        {
+            public readonly ManualResetEventSlim Reading = new ManualResetEventSlim();
+            public Exception Error;
+
+            public void OnChanged(object sender, NotifyCollectionChangedEventArgs e)
+            {
+                try
+                {
+                    foreach (object student in (IEnumerable)sender)
+                    {
+                        Reading.Set();
+                        Thread.Sleep(20);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Error = ex;
+                }
+            }
         }
     }
 }
