@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Xml;
 using System.Xml.Serialization;
 
@@ -452,12 +451,10 @@ namespace MireRa.Transports
         #endregion
         public class UBinder : System.Runtime.Serialization.SerializationBinder
         {
-            Type type;
             MireRa.CommonUtils.SerializableHelper.UBinder expected;
 
             public UBinder(Type t)
             {
-                type = t;
                 expected = new MireRa.CommonUtils.SerializableHelper.UBinder(t);
             }
 
