@@ -147,5 +147,29 @@ namespace MireRa.Tests
             Assert.Equal(3u, received[0].Key);
             Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, received[0].Value);
         }
+
+        [Fact]
+        public void Pipe_ServesANewClientAfterTheFirstDisconnects()
+        {
+            string name = "toolkit_" + Guid.NewGuid().ToString("N");
+            var received = new List<uint>();
+            var got = new SemaphoreSlim(0);
+            using (var server = new ServerPipe(name))
+            {
+                server.ClientPipeDataReceived += (stamp, data) => { lock (received) received.Add(stamp); got.Release(); };
+                server.StartPipeDataRecv();
+                using (var first = new ClientPipe(name, 1))
+                {
+                    first.Send(new byte[] { 1 });
+                    Assert.True(got.Wait(5000));
+                }
+                var connected = new ManualResetEventSlim();
+                var second = new Thread(() => { using (var client = new ClientPipe(name, 2)) { client.Send(new byte[] { 2 }); connected.Set(); Thread.Sleep(2000); } }) { IsBackground = true };
+                second.Start();
+                Assert.True(connected.Wait(5000), "the second client never connected");
+                Assert.True(got.Wait(5000), "the second client's message never arrived");
+            }
+            Assert.Equal(new uint[] { 1, 2 }, received);
+        }
     }
 }

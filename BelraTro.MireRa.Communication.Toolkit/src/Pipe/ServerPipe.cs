@@ -30,7 +30,7 @@ namespace BelraTro.MireRa.Communication.Toolkit.Pipe
             this.clientPipeConnectUnitDic = new MultiSortedList<uint, ClientPipeConnectUnit>(maxClient);
 
             // Only one server instance is created, so only one client connection is served at a
-            // time.
+            // time; after a client disconnects the server waits for the next one.
             server = new NamedPipeServerStream(pipeName, PipeDirection.InOut, (int)maxClient, PipeTransmissionMode.Byte, PipeOptions.WriteThrough | PipeOptions.Asynchronous, (int)readBufferSize, 8 * 1024);
         }
 
@@ -100,8 +100,8 @@ namespace BelraTro.MireRa.Communication.Toolkit.Pipe
         #region 私有方法
 
         /// <summary>
-        /// After a client connects, this keeps reading on the callback's thread until Dispose. It
-        /// does not wait again for another connection.
+        /// After a client connects, this keeps reading on the callback's thread until the client
+        /// disconnects, then waits again for another connection; it stops at Dispose.
         /// </summary>
         private void WaitForConnectionCallback(IAsyncResult ar)
         {
@@ -117,8 +117,21 @@ namespace BelraTro.MireRa.Communication.Toolkit.Pipe
                 {
                     Byte[] rData = new Byte[pipeDataHeaderLength];
                     // A short header read is skipped, which can leave the stream out of alignment.
-                    // Once the client disconnects, Read returns 0 and the loop spins.
-                    if (server.Read(rData, 0, rData.Length) != rData.Length)
+                    // Once the client disconnects, Read returns 0 and the server waits for the next one.
+                    int headCnt = server.Read(rData, 0, rData.Length);
+                    if (headCnt == 0)
+                    {
+                        lock (innerSynlock)
+                        {
+                            if (isStartRecvData && server != null)
+                            {
+                                server.Disconnect();
+                                server.BeginWaitForConnection(WaitForConnectionCallback, null);
+                            }
+                        }
+                        return;
+                    }
+                    if (headCnt != rData.Length)
                         continue;
 
                     UInt32 stamp = BitConverter.ToUInt32(rData, 0);
