@@ -134,6 +134,9 @@ namespace MireRa.DrawingBoard.Core.Controls
             // forces it to 0, so from then on it stays at most 0.
             double minLeft = double.MaxValue;
             double minTop = double.MaxValue;
+            // The farthest right and bottom edges of the selection, an unset position counting as 0.
+            double maxRight = 0;
+            double maxBottom = 0;
 
             double left = 0;
             double top = 0;
@@ -145,6 +148,8 @@ namespace MireRa.DrawingBoard.Core.Controls
 
                 minLeft = double.IsNaN(left) ? 0 : Math.Min(left, minLeft);
                 minTop = double.IsNaN(top) ? 0 : Math.Min(top, minTop);
+                maxRight = Math.Max(maxRight, item.ActualWidth + (double.IsNaN(left) ? 0 : left + 5));
+                maxBottom = Math.Max(maxBottom, item.ActualHeight + (double.IsNaN(top) ? 0 : top + 5));
             }
 
             foreach (DesignerItem item in designerItems)
@@ -160,11 +165,11 @@ namespace MireRa.DrawingBoard.Core.Controls
                 if (double.IsNaN(top)) top = 0;
 
 
-                // A positive move that would push this item past the canvas edge is dropped, and
-                // the zero carries on to the items after it.
+                // A positive move that would push any selected item past the canvas edge is dropped
+                // for every item, so the selection keeps its layout.
                 if (deltaHorizontal > 0)
                 {
-                    if (item.ActualWidth + left + deltaHorizontal > (designer).ActualWidth)
+                    if (maxRight + deltaHorizontal > (designer).ActualWidth)
                     {
                         deltaHorizontal = 0;
                     }
@@ -172,7 +177,7 @@ namespace MireRa.DrawingBoard.Core.Controls
 
                 if (deltaVertical > 0)
                 {
-                    if (item.ActualHeight + top + deltaVertical > (designer).ActualHeight)
+                    if (maxBottom + deltaVertical > (designer).ActualHeight)
                     {
                         deltaVertical = 0;
                     }
