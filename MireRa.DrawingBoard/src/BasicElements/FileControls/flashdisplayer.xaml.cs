@@ -547,13 +547,13 @@ namespace MireRa.DrawingBoard.BasicElements.FileControls
 
         private void stopflash(bool hasselected)
         {
-            // Selecting leaves the movie running and only sets the flag. Unselecting also stops
-            // it.
+            // Selecting leaves the movie running and its flag as it is. Unselecting stops it and
+            // marks it stopped.
             if (!hasselected)
             {
                 this.SwitchStatus(false);
+                IsNotPlaying = true;
             }
-            IsNotPlaying = true;
         }
 
         #region Silent
