@@ -58,12 +58,12 @@ namespace StatisticsTool
                     try
                     {
                         // Returns the "resultDesc" value. "result" is read only when this
-                        // throws, and its own absence then escapes the getter.
+                        // throws, and the raw reply stands in when that is missing too.
                         return this.result.GetValue("resultDesc").ToString();
                     }
                     catch
                     {
-                        return this.result.GetValue("result").ToString();
+                        return this.result.GetValue("result")?.ToString() ?? this.json;
                     }
                 }
                 else

@@ -204,13 +204,15 @@ namespace MireRa.Tests
             return result.ToString();
         }
 
-        // A server error reply carries a code and a description: Message is the description, ErrorCode the code.
+        // A server error reply carries a code and a description: Message is the description, ErrorCode the code;
+        // a reply with neither gives its own text.
         [Fact]
         public void NetResultExceptionMessageIsTheServersDescription()
         {
             var ex = new NetResultException("{\"result\":\"000002\",\"resultDesc\":\"参数错误\"}");
             Assert.Equal("参数错误", ex.Message);
             Assert.Equal(2, ex.ErrorCode);
+            Assert.Equal("{\"x\":1}", new NetResultException("{\"x\":1}").Message);
         }
     }
 }

@@ -73,10 +73,11 @@ namespace MireRa.CommonUtils {
 				if (result != null) {
 					try {
 						// A missing "resultDesc" key returns null, so ToString throws and the catch
-						// falls back to the code in "result". ErrorCode gives the code either way.
+						// falls back to the code in "result", or to the raw reply when that is missing
+						// too. ErrorCode gives the code either way.
 						return result.GetValue("resultDesc").ToString();
 					} catch {
-						return result.GetValue("result").ToString();
+						return result.GetValue("result")?.ToString() ?? json;
 					}
 				} else
 					return message;
