@@ -84,6 +84,18 @@ namespace MireRa.Tests
             Assert.Equal(root, Assert.Single(OrmSys.Serialize<MyResourcePathEx>()).ResPath);
         }
 
+        // A null property leaves its column out of the insert, so the column's default applies.
+        [Fact]
+        public void OrmInsertLeavesANullColumnToItsDefault()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "mirera-orm-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            SqlLiteHelper.DBPath = Path.Combine(dir, "MyResource.db");
+            OrmSys.OrmSynchronize<KindRow>();
+            OrmSys.Add(new KindRow { Id = "a" });
+            Assert.Equal("plain", Assert.Single(OrmSys.Serialize<KindRow>()).Kind);
+        }
+
         [Fact]
         public void GetParameterFindsTheNamedParameterAndItsSeparator()
         {
@@ -159,6 +171,16 @@ namespace MireRa.Tests
             {
                 Directory.Delete(root, true);
             }
+        }
+
+        [TableOrm("KindRows")]
+        public class KindRow
+        {
+            [FileOrm(ColumnType.VarChar, Lenght = 10, IsEntityKey = true, IsNullable = false)]
+            public string Id { get; set; }
+
+            [FileOrm(ColumnType.VarChar, Lenght = 10, IsNullable = false, DefaultString = "DEFAULT 'plain'")]
+            public string Kind { get; set; }
         }
 
         [Serializable]

@@ -115,14 +115,11 @@ namespace MireRa.CommonUtils.LocalDbManage
                     .ForEach(x =>
                         {
                             var value = x.GetValue(data);
-                            // A null value with no default is omitted, so the column falls back to
-                            // NULL or its database default.
+                            // A null value is omitted, so the column falls back to NULL or its
+                            // database default.
                             if (value == null)
                             {
-                                if (string.IsNullOrWhiteSpace(x.Column.DefaultString))
-                                {
-                                    return;
-                                }
+                                return;
                             }
                             listField.Add(x.FieldName);
                             seriField.Add("@" + x.FieldName);

@@ -110,8 +110,8 @@ namespace MireRa.CommonUtils.ManageMyResource
             var values = new List<string>();
             ColumnOrms.Where(x => !x.Column.IsAutoAdd).ToList().ForEach(x =>
             {
-                //字符串 为 null 并且 DefaultString 为空时 则落库NULL字段值
-                if (x.GetValue(data) != null || !string.IsNullOrWhiteSpace(x.Column.DefaultString))
+                //字段值为 null 时不列出该字段，落库其默认值（无 DefaultString 时为 NULL）
+                if (x.GetValue(data) != null)
                 {
                     files.Add(x.FieldName);
                     values.Add(x.GetSqlValue(data));
