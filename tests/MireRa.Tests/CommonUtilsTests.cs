@@ -35,6 +35,8 @@ namespace MireRa.Tests
             Assert.Equal("O'Lesson.pptx", MyCoursewareManager.GetFullRes("c1", "u1").Title);
             Assert.Single(MyCoursewareManager.GetOfflineCourseware("u1", "ch1", "p1"));
             Assert.Empty(MyCoursewareManager.GetOfflineCourseware("u1", "ch2", "p1"));
+            Assert.True(MyCoursewareManager.UpdateResCurrentUsedTime("c1", "u1", new DateTime(2024, 5, 6, 7, 8, 9)));
+            Assert.Equal(new DateTime(2024, 5, 6, 7, 8, 9), MyCoursewareManager.GetFullRes("c1", "u1").CurrentUsedTime);
 
             // A row whose file is gone counts as missing and is removed.
             File.Delete(path);

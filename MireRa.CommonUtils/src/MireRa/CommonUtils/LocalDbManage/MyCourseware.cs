@@ -172,8 +172,9 @@ namespace MireRa.CommonUtils.LocalDbManage {
             DataTable dt = SqlLiteHelper.ExecuteDataTable(SQLstr);
             List<MyCoursewareEx> list = dt.Serialize<MyCoursewareEx>();
             MyCoursewareEx mre = list.FirstOrDefault();
-            // CurrentUsedTime is never assigned to mre. The row is written back with its existing
-            // values.
+            // This is the only field changed. The rest of the row is written back as read, after
+            // Convert escapes its quotes.
+            mre.CurrentUsedTime = CurrentUsedTime;
             OrmSys.Update<MyCoursewareEx>(Convert(mre));
             return true;
         }
@@ -354,6 +355,10 @@ namespace MireRa.CommonUtils.LocalDbManage {
         /// <override />
         [FileOrm(ColumnType.VarChar, Lenght = 256)]
         public string ResFullPath { get; set; }
+
+        /// <override />
+        [FileOrm(ColumnType.DateTime)]
+        public DateTime? CurrentUsedTime { get; set; }
 
         #endregion
     }

@@ -151,9 +151,11 @@ namespace MireRa.CommonUtils.ManageMyCourseware
                 return false;
             }
 
+            var coursewareEx = OrmSys.Serialize<MyCoursewareEx>(
+                                     SqlLiteHelper.ExecuteDataTable(String.Format("SElECT * FROM MyCourseware WHERE Id='{0}'AND UserId='{1}'", Escape(Id), Escape(UserId)))).FirstOrDefault();
+            coursewareEx.CurrentUsedTime = CurrentUsedTime;
             OrmSys.Update(
-                Convert(OrmSys.Serialize<MyCoursewareEx>(
-                                     SqlLiteHelper.ExecuteDataTable(String.Format("SElECT * FROM MyCourseware WHERE Id='{0}'AND UserId='{1}'", Escape(Id), Escape(UserId)))).FirstOrDefault()));
+                Convert(coursewareEx));
             return true;
         }
 
@@ -354,6 +356,12 @@ namespace MireRa.CommonUtils.ManageMyCourseware
         /// </summary>
         [FileOrm(ColumnType.VarChar, Lenght = 256)]
         public string ResFullPath { get; set; }
+
+        /// <summary>
+        ///     最近访问时间
+        /// </summary>
+        [FileOrm(ColumnType.DateTime)]
+        public DateTime? CurrentUsedTime { get; set; }
     }
 
     /// <summary>
