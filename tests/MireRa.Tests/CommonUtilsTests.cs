@@ -99,6 +99,18 @@ namespace MireRa.Tests
         }
 
         [Fact]
+        public void GetUniqueFileNameGivesAFreeNameInTheSameFolder()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "mirera-uniq-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "Demo.zip"), "a");
+            File.WriteAllText(Path.Combine(dir, "Demo_0.zip"), "b");
+            string name = Path.Combine(dir, "Demo.zip").GetUniqueFileName();
+            Assert.Equal(dir, Path.GetDirectoryName(name));
+            Assert.False(File.Exists(name));
+        }
+
+        [Fact]
         public void GetParameterFindsTheNamedParameterAndItsSeparator()
         {
             Assert.Equal("5", CefBrowserHelper.GetParameter("question_id=q1&id=5", "id"));

@@ -109,11 +109,12 @@ namespace System
                 return uniqueFileName;
             });
 
-            // An unchanged name means no match, so "_0" is appended without checking that it is
-            // free, e.g. C:\a\Demo.zip becomes C:\a\Demo_0.zip.
+            // An unchanged name means no match, so "_0" is appended in the same folder and that name
+            // is checked in turn, e.g. C:\a\Demo.zip becomes C:\a\Demo_0.zip, or C:\a\Demo_1.zip
+            // when that exists.
             return sourceFileName != result
                 ? result
-                : $"{Path.GetDirectoryName(sourceFileName)}\\{Path.GetFileNameWithoutExtension(sourceFileName)}_0{Path.GetExtension(sourceFileName)}";
+                : Path.Combine(Path.GetDirectoryName(sourceFileName), $"{Path.GetFileNameWithoutExtension(sourceFileName)}_0{Path.GetExtension(sourceFileName)}").GetUniqueFileName();
         }
 
         public static string GetSortStr(this string value)
