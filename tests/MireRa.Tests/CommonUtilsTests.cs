@@ -111,6 +111,17 @@ namespace MireRa.Tests
         }
 
         [Fact]
+        public void HasFolderAuthLeavesTheFolderAsItFoundIt()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "mirera-auth-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "test.txt"), "notes");
+            Assert.True(dir.HasFolderAuth());
+            Assert.Equal("notes", File.ReadAllText(Path.Combine(dir, "test.txt")));
+            Assert.Single(Directory.GetFiles(dir));
+        }
+
+        [Fact]
         public void GetParameterFindsTheNamedParameterAndItsSeparator()
         {
             Assert.Equal("5", CefBrowserHelper.GetParameter("question_id=q1&id=5", "id"));

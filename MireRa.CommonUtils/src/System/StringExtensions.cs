@@ -266,10 +266,10 @@ namespace System
                 return false;
             }
 
-            var fileCheckPath = folder.PathCombine("test.txt");
+            var fileCheckPath = folder.PathCombine(Guid.NewGuid().ToString("N") + ".txt");
             try
             {
-                // An existing test.txt is deleted, so a user file with that name is lost; a
+                // The probe's name is new, so no user file is touched; should it exist, a
                 // successful delete counts as write access.
                 if (File.Exists(fileCheckPath))
                 {
