@@ -122,6 +122,14 @@ namespace MireRa.Tests
         }
 
         [Fact]
+        public void GetParentFolderIsOneLevelUpWithOrWithoutATrailingSeparator()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "mirera-parent", "a", "b");
+            Assert.Equal(Path.Combine(Path.GetTempPath(), "mirera-parent", "a"), folder.GetParentFolder());
+            Assert.Equal(Path.Combine(Path.GetTempPath(), "mirera-parent", "a"), (folder + Path.DirectorySeparatorChar).GetParentFolder());
+        }
+
+        [Fact]
         public void GetParameterFindsTheNamedParameterAndItsSeparator()
         {
             Assert.Equal("5", CefBrowserHelper.GetParameter("question_id=q1&id=5", "id"));

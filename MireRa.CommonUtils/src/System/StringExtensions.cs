@@ -299,9 +299,8 @@ namespace System
         /// <returns></returns>
         public static string GetParentFolder(this string path)
         {
-            // Path.GetDirectoryName drops the last segment first, so C:\a\b\c gives C:\a: two
-            // levels up from a folder path without a trailing slash.
-            return Directory.GetParent(Path.GetDirectoryName(path)).FullName;
+            // A trailing separator is dropped first, so C:\a\b\c and C:\a\b\c\ both give C:\a\b.
+            return Directory.GetParent(path.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar)).FullName;
         }
 
         /// <summary>
