@@ -113,6 +113,10 @@ namespace MireRa.CommonUtils
 
         public int iflag = (int)-1;
 
+        /// <summary>
+        /// result is the reply text, or the exception when the request failed (server unreachable,
+        /// HTTP error status); state is the caller's key.
+        /// </summary>
         public delegate void CallbackResult(object result, object state);
 
         public CallbackResult CallBackResult;
@@ -1355,6 +1359,7 @@ namespace MireRa.CommonUtils
             catch (Exception err)
             {
                 Log.Error("CreateHttpwebRequest Error1[{0}].", err);
+                this.CallBackResult?.Invoke(err, key);
             }
         }
 
@@ -1420,6 +1425,7 @@ namespace MireRa.CommonUtils
             catch (Exception err)
             {
                 Log.Error("CreateHttpwebRequest,para Error[{0}].", err);
+                this.CallBackResult?.Invoke(err, key);
             }
         }
 
@@ -1474,6 +1480,7 @@ namespace MireRa.CommonUtils
             catch (Exception err)
             {
                 Log.Error("CreateHttpwebRequest,para Error[{0}].", err);
+                this.CallBackResult?.Invoke(err, key);
             }
         }
 
