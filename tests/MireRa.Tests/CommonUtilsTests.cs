@@ -98,35 +98,27 @@ namespace MireRa.Tests
             Assert.Equal("plain", Assert.Single(OrmSys.Serialize<KindRow>()).Kind);
         }
 
+        // The file helpers keep to the given folder: a free unique name beside the file, a write probe that
+        // leaves the user's files alone, and the parent one level up with or without a trailing separator.
         [Fact]
-        public void GetUniqueFileNameGivesAFreeNameInTheSameFolder()
+        public void StringExtensionsFileHelpersKeepToTheGivenFolder()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "mirera-uniq-" + Guid.NewGuid().ToString("N"));
+            string dir = Path.Combine(Path.GetTempPath(), "mirera-files-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(dir, "Demo.zip"), "a");
             File.WriteAllText(Path.Combine(dir, "Demo_0.zip"), "b");
             string name = Path.Combine(dir, "Demo.zip").GetUniqueFileName();
             Assert.Equal(dir, Path.GetDirectoryName(name));
             Assert.False(File.Exists(name));
-        }
 
-        [Fact]
-        public void HasFolderAuthLeavesTheFolderAsItFoundIt()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "mirera-auth-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(dir, "test.txt"), "notes");
             Assert.True(dir.HasFolderAuth());
             Assert.Equal("notes", File.ReadAllText(Path.Combine(dir, "test.txt")));
-            Assert.Single(Directory.GetFiles(dir));
-        }
+            Assert.Equal(3, Directory.GetFiles(dir).Length);
 
-        [Fact]
-        public void GetParentFolderIsOneLevelUpWithOrWithoutATrailingSeparator()
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "mirera-parent", "a", "b");
-            Assert.Equal(Path.Combine(Path.GetTempPath(), "mirera-parent", "a"), folder.GetParentFolder());
-            Assert.Equal(Path.Combine(Path.GetTempPath(), "mirera-parent", "a"), (folder + Path.DirectorySeparatorChar).GetParentFolder());
+            string folder = Path.Combine(dir, "a", "b");
+            Assert.Equal(Path.Combine(dir, "a"), folder.GetParentFolder());
+            Assert.Equal(Path.Combine(dir, "a"), (folder + Path.DirectorySeparatorChar).GetParentFolder());
         }
 
         [Fact]
