@@ -190,6 +190,13 @@ namespace MireRa.Tests
             }
         }
 
+        [Fact]
+        public void LocalUser_SemesterTypeIsReadFromTheServerKey()
+        {
+            var user = Newtonsoft.Json.JsonConvert.DeserializeObject<MireRa.Model.LocalUser>("{\"userName\":\"teacher\",\"semesterType\":\"2\"}");
+            Assert.Equal("2", user.SemesterType);
+        }
+
         /// <summary>Holds the first report long enough for a small loopback download to finish.</summary>
         private sealed class FirstReportHeld : IProgress<int>
         {

@@ -512,7 +512,7 @@ namespace MireRa.Model
         /// 本学期类型，String类型
         /// </summary>
         private String _semesterType;
-        [JsonProperty("semesterType ")]
+        [JsonProperty("semesterType")]
         public String SemesterType
         {
             get { return _semesterType; }
