@@ -191,6 +191,15 @@ namespace MireRa.Tests
         }
 
         [Fact]
+        public void Login_EachInterfaceKeepsItsOwnWorkspaceAddress()
+        {
+            var current = new MireRa.Model.ClientInterfaceInfo { WorkspaceUrl = "http://a/ws?x=1&uid=old" };
+            var user = new MireRa.Model.User { Personid = "U1", USessionId = "S1", ClientCurrentInterfaceInfo = current };
+            Assert.Equal("http://b/ws?x=2&uid=U1&usid=S1", MireRa.Services.UserManager.Instance.GetWorkspaceUrl("http://b/ws?x=2&uid=old", user));
+            Assert.Equal("http://b/ws?x=2&uid=U1&usid=S1", MireRa.Services.UserManager.Instance.GetWorkspaceUrl("http://b/ws?x=2", user));
+        }
+
+        [Fact]
         public void LocalUser_SemesterTypeIsReadFromTheServerKey()
         {
             var user = Newtonsoft.Json.JsonConvert.DeserializeObject<MireRa.Model.LocalUser>("{\"userName\":\"teacher\",\"semesterType\":\"2\"}");

@@ -2424,9 +2424,9 @@ namespace MireRa.Services
                 string returnUrl = null;
                 if (!string.IsNullOrWhiteSpace(sourceUrl) && user != null)
                 {
-                    var sourceLength = user.ClientCurrentInterfaceInfo.WorkspaceUrl.Length;
-                    int sousrceLet = user.ClientCurrentInterfaceInfo.WorkspaceUrl.IndexOf("&uid=");
-                    returnUrl = user.ClientCurrentInterfaceInfo.WorkspaceUrl.Substring(0, sousrceLet);
+                    var sourceLength = sourceUrl.Length;
+                    int sousrceLet = sourceUrl.IndexOf("&uid=");
+                    returnUrl = sousrceLet < 0 ? sourceUrl : sourceUrl.Substring(0, sousrceLet);
                     returnUrl += string.Format("&uid={0}&usid={1}", user.UserId, user.USessionId);
                 }
                 return returnUrl;

@@ -200,8 +200,8 @@ namespace MireRa.TerminalServices
                 if (!string.IsNullOrWhiteSpace(sourceUrl) && user != null)
                 {
                     int urlLength = sourceUrl.Length;
-                    int idx = user.ClientCurrentInterfaceInfo.WorkspaceUrl.IndexOf("&uid=");
-                    url = user.ClientCurrentInterfaceInfo.WorkspaceUrl.Substring(0, idx);
+                    int idx = sourceUrl.IndexOf("&uid=");
+                    url = idx < 0 ? sourceUrl : sourceUrl.Substring(0, idx);
                     url += string.Format("&uid={0}&usid={1}", user.UserId, user.USessionId);
                 }
                 return url;
