@@ -1774,7 +1774,7 @@ namespace MireRa.Services
             User userInfo = null;
             if (IsCountryPlantLogin)
             {
-                userInfo = GetPlatFormUserInfo(user.UserName, UserManager.Instance.RC4CPassword, Nation_LoginPlatformCode, Nation_PlatformCode);
+                userInfo = GetPlatFormUserInfo(user.UserName, UserManager.Instance.RC4CPassword, Nation_LoginPlatformCode, UserManager.Instance.CurrentLoginUrl, user.PlatformData.PlantFormUrl);
             }
             else
             {
@@ -1783,7 +1783,7 @@ namespace MireRa.Services
                 {
                     pwdparam = this.getPwdByEncryptType(user.PassWord, user.ClientCurrentInterfaceInfo.SecretType);
                 }
-                userInfo = this.GetPlatFormUserInfo(user.UserName, pwdparam, App.User.PlatformData.LoginPlantFormCode, UserManager.Instance.CurrentLoginUrl);
+                userInfo = this.GetPlatFormUserInfo(user.UserName, pwdparam, App.User.PlatformData.LoginPlantFormCode, UserManager.Instance.CurrentLoginUrl, user.PlatformData.PlantFormUrl);
             }
             return userInfo;
         }
