@@ -52,7 +52,6 @@ namespace MireRa.Modules.Tools.ScreenRecorder
                 catch (Exception ex1)
                 {
                     Log.Info("mediaPlayer.Open异常：" + ex1.Message);
-                    return;
                 }
                 mediaPlayer.MediaEnded += mediaPlayer_MediaEnded;
             }
@@ -67,7 +66,7 @@ namespace MireRa.Modules.Tools.ScreenRecorder
             {
                 if (pm.Command.Equals("Error"))
                 {
-                    counterWindow.Dispatcher.Invoke(new Action(() =>
+                    (counterWindow != null ? counterWindow.Dispatcher : App.Current.Dispatcher).Invoke(new Action(() =>
                     {
                         Window win = new MessageWindowAutoHide(pm.Message, EMessageType.Warning);
                         win.ShowDialog();
@@ -384,10 +383,11 @@ namespace MireRa.Modules.Tools.ScreenRecorder
                     catch { }
                 }, FFmpegTool.TEMPAUDIO);
             }
-            if (File.Exists(tempMP4))
+            try
             {
-                File.Delete(tempMP4);
+                if (File.Exists(tempMP4)) { File.Delete(tempMP4); }
             }
+            catch (Exception e) { Log.Info(e.ToString()); }
             CloseCounterWindow();
             Log.Info("record:canceled");
         }
