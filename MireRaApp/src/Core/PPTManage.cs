@@ -344,7 +344,12 @@ namespace MireRa.Core
                     System.Threading.Thread.Sleep(500);
                     try
                     {
-                        GlobalConstantCU.KillPPTProcess();
+                        // Running decks are closed only when the user agrees; the dialog runs on the UI thread.
+                        bool kill = GetPptProcessCount() == 0;
+                        if (!kill)
+                            App.Current.Dispatcher.Invoke(new Action(() => kill = new ConfirmPopWindow(ConfirmMessageType.Warning, "当前PPT已被占用，确定关闭后继续导入？", "关  闭").ShowDialog() == true));
+                        if (kill)
+                            GlobalConstantCU.KillPPTProcess();
                         var app = new PowerPoint.Application();
                         var newPpt = app.Presentations.Open(FileName, pptReadOnly, MsoTriState.msoFalse, MsoTriState.msoFalse);
                         Log.Info("已通过new获取Presentation");
