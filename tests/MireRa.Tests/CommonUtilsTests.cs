@@ -113,6 +113,7 @@ namespace MireRa.Tests
 
             File.WriteAllText(Path.Combine(dir, "test.txt"), "notes");
             Assert.True(dir.HasFolderAuth());
+            Assert.True(MireRa.Ipc.Common.StringExtensions.HasFolderAuth(dir));
             Assert.Equal("notes", File.ReadAllText(Path.Combine(dir, "test.txt")));
             Assert.Equal(3, Directory.GetFiles(dir).Length);
 

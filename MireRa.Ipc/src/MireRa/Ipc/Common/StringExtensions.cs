@@ -125,8 +125,8 @@ namespace MireRa.Ipc.Common
         }
 
         /// <summary>
-        /// Write access is probed by creating and then deleting test.txt. If test.txt already
-        /// exists, deleting it is the probe, and success also counts as access.
+        /// Write access is probed by creating and then deleting a file with a new name. Should it
+        /// already exist, deleting it is the probe, and success also counts as access.
         /// </summary>
         public static bool HasFolderAuth(this string val)
         {
@@ -135,7 +135,7 @@ namespace MireRa.Ipc.Common
                 return false;
             }
 
-            var fileName = val.PathCombine("test.txt");
+            var fileName = val.PathCombine(Guid.NewGuid().ToString("N") + ".txt");
 
             try
             {
